@@ -1,0 +1,11 @@
+/// <summary>
+/// Mix is zero, so an unassigned AttackType holds Mix.
+/// </summary>
+public enum AttackType
+{
+	Mix,
+	Melee,
+	Range,
+	Heal,
+	Summoner,
+}

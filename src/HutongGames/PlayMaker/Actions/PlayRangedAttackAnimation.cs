@@ -1,0 +1,155 @@
+using System;
+using UnityEngine;
+
+namespace HutongGames.PlayMaker.Actions
+{
+    /// <summary>
+    /// Like the melee version, but the clip suffix comes from the ranged attack combo, e.g. combo 1
+    /// plays "Shoot01".
+    /// </summary>
+    [ActionCategory(ActionCategory.Animation)]
+    [Tooltip("Plays an Sprite Animation on a Game Object.")]
+    public class PlayRangedAttackAnimation : FsmStateAction
+    {
+        [RequiredField]
+        [CheckForComponent(typeof(exSpriteAnimation))]
+        [Tooltip("Game Object to play the animation on.")]
+        public FsmOwnerDefault gameObject;
+
+        [Tooltip("The name of the animation to play.")]
+        public FsmString animName;
+
+        [Tooltip("Event to send when the animation is finished playing. NOTE: Not sent with Loop or PingPong wrap modes!")]
+        public FsmEvent finishEvent;
+
+        [Tooltip("Event to send when the animation loops. If you want to send this event to another FSM use Set Event Target. NOTE: This event is only sent with Loop and PingPong wrap modes.")]
+        public FsmEvent loopEvent;
+
+        [Tooltip("Stop playing the animation when this state is exited.")]
+        public bool stopOnExit;
+
+        private exSpriteAnimState anim;
+
+        private float prevAnimTime;
+
+        private int combo = 0;
+
+        public override void Reset()
+        {
+            this.gameObject = null;
+            this.animName = null;
+            this.finishEvent = null;
+            this.loopEvent = null;
+            this.stopOnExit = false;
+        }
+
+        public override void OnEnter()
+        {
+            this.DoPlayAnimation();
+        }
+
+        private void DoPlayAnimation()
+        {
+            GameObject go = Fsm.GetOwnerDefaultTarget(this.gameObject);
+            // An empty animName finishes quietly here, so the warning just below never shows.
+            if (go == null || string.IsNullOrEmpty(this.animName.Value))
+            {
+                this.Finish();
+                return;
+            }
+
+            if (string.IsNullOrEmpty(this.animName.Value))
+            {
+                base.LogWarning("Missing animName!");
+                this.Finish();
+                return;
+            }
+
+            exSpriteAnimation exSpriteAnimation = go.GetComponent<exSpriteAnimation>();
+            if (exSpriteAnimation == null)
+            {
+                base.LogWarning("Missing animation component!");
+                this.Finish();
+                return;
+            }
+
+            RangedAttack rangedAttack = go.GetComponent<RangedAttack>();
+            if (rangedAttack == null)
+            {
+                base.LogWarning("Missing ranged attack component!");
+                this.Finish();
+                return;
+            }
+
+            // Each combo step needs a clip named base plus two digits. A missing one logs only the
+            // base name.
+            this.anim = exSpriteAnimation.GetAnimation(this.animName.Value + rangedAttack.currentCombo.ToString("00"));
+            if (this.anim == null)
+            {
+                base.LogWarning("Missing animation: " + this.animName.Value);
+                this.Finish();
+                return;
+            }
+
+            exSpriteAnimation.Play(this.anim.name);
+
+            this.prevAnimTime = this.anim.time;
+        }
+
+        public override void OnUpdate()
+        {
+            GameObject go = Fsm.GetOwnerDefaultTarget(this.gameObject);
+            if ((go == null) || (anim == null))
+            {
+                return;
+            }
+
+            // Once past length, a ClampForever clip either finishes the action or resends
+            // finishEvent every update.
+            if (this.anim.wrapMode == WrapMode.ClampForever &&
+                this.anim.time > this.anim.length)
+            {	// animation finished, no more events, so we are finished
+                if (this.finishEvent == null)
+                {
+                    this.Finish();
+                }
+                else
+                {
+                    this.Fsm.Event(this.finishEvent);
+                }
+            }
+
+            // loopEvent fires when time passes length while the stored prevAnimTime was below it.
+            // prevAnimTime is only set on enter.
+            if (this.anim.wrapMode != WrapMode.ClampForever &&
+                this.anim.time > this.anim.length &&
+                this.prevAnimTime < this.anim.length)
+            {
+                this.Fsm.Event(this.loopEvent);
+            }
+        }
+
+        public override void OnExit()
+        {
+            if (this.stopOnExit)
+            {
+                this.StopAnimation();
+            }
+        }
+
+        private void StopAnimation()
+        {
+            GameObject go = Fsm.GetOwnerDefaultTarget(this.gameObject);
+
+            if (go != null)
+            {
+                exSpriteAnimation exSpriteAnimation = go.GetComponent<exSpriteAnimation>();
+                // Matches the base name, not the suffixed clip actually played.
+                if (exSpriteAnimation != null && exSpriteAnimation.IsPlaying(this.animName.Value))
+                {
+                    exSpriteAnimation.Stop();
+                }
+            }
+        }
+    }
+}

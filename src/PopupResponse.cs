@@ -1,0 +1,12 @@
+public enum PopupResponse
+{
+	/// <summary>
+	/// Confirm is zero and therefore the value of an unset response.
+	/// </summary>
+	Confirm,
+	Cancel,
+	Close,
+	FinishShow,
+	FinishHide,
+	Timesup,
+}

@@ -1,0 +1,4 @@
+/// <summary>
+/// Sender is typed SpecialAttack, so handlers need no cast.
+/// </summary>
+public delegate void SpecialAttackEventHandler(SpecialAttack sender);
