@@ -1,5 +1,4 @@
 using UnityEngine;
-using Smile.Serialization;
 
 
 public class DungeonIcon : MonoBehaviour {

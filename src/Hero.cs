@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using P31TDS.Element;
 
 public class Hero : Character
 {
@@ -120,9 +119,9 @@ public class Hero : Character
             return;
         }
 
-        if (!evData.Contains(ParamKeyBasic.Sender) 
-         || !evData.Contains(ParamKeySPAttack.Id) 
-         || !evData.Contains(ParamKeySPAttack.Position))
+        if (!evData.Contains((int)ParamKeyBasic.Sender) 
+         || !evData.Contains((int)ParamKeySPAttack.SPIndex) 
+         || !evData.Contains((int)ParamKeySPAttack.Position))
         {
             Debug.Log("Require ParamKeySPAttack not found");
             return;
@@ -135,15 +134,15 @@ public class Hero : Character
         }
 
         // forward request to the other
-        EventSender sender = (EventSender) evData[ParamKeyBasic.Sender];
-        int spIndex = (int)evData[ParamKeySPAttack.Id];
+        EventSender sender = (EventSender) evData[(int)ParamKeyBasic.Sender];
+        int spIndex = (int)evData[(int)ParamKeySPAttack.SPIndex];
         
-        Vector3 pos = (Vector3)evData[ParamKeySPAttack.Position];
+        Vector3 pos = (Vector3)evData[(int)ParamKeySPAttack.Position];
 
         int spLevel = Manager.UserProfileManager.EnemyProfile.SelectedSPLevel[this.spDef[spIndex].Key];
         
         // on real client (other player) we will do spAttack on recieved callback
-        if (sender == EventSender.Peer)
+        if (sender == EventSender.Host)
         {
             this.transform.position = pos;
         }
@@ -151,8 +150,9 @@ public class Hero : Character
         else
         {
             Hashtable parameters = evData;
-            parameters[ParamKeyBasic.Sender] = EventSender.Host;
-            parameters[ParamKeySPAttack.Position] = this.transform.position;
+            parameters.Remove((int)ParamKeyBasic.EventCode);
+            parameters[(int)ParamKeyBasic.Sender] = EventSender.Host;
+            parameters[(int)ParamKeySPAttack.Position] = this.transform.position;
             Manager.ResponseManager.SendResponseSpecialAttack(parameters);
         }
         this.DoHeroSPAttack(spIndex, spLevel);

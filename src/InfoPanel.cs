@@ -48,7 +48,7 @@ public class InfoPanel : MonoBehaviour {
 		
 		Localization localize = Localization.instance;
 		
-		if(Manager.UserProfileManager.GetSelectedProfile().GameMode == GameMode.Solo){
+		if(Manager.UserProfileManager.GetSelectedProfile().GameMode == GamePlayMode.PVE){
 			int level = Manager.DungeonConfig.GetStageLevel(currentProfile.CurrentDungeon, currentProfile.CurrentStage); 
 			// The last stage of a dungeon, or anything past it, counts as the boss stage and shows
 			// no number.

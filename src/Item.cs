@@ -7,7 +7,6 @@ using System.Collections;
 /// </summary>
 public abstract class Item : MonoBehaviour
 {
-	public delegate void ItemPickHandler(Item item);
 	public event ItemPickHandler itemPickEvent;
 	
 	/// <summary>

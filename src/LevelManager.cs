@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using ExitGames.Client.Photon.LoadBalancing;
-using meldevia;
 
 public class LevelManager : MonoBehaviour
 {
@@ -345,13 +344,13 @@ public class LevelManager : MonoBehaviour
         if (!Manager.RequestManager.CheckCustomRequestCode(CustomRequest.GameEnd, evData))
             return;
 
-        if (!evData.Contains(ParamKeyGameEnd.PlayerWinLose) || !evData.Contains(ParamKeyGameEnd.PVPAwardPoint))
+        if (!evData.Contains((int)ParamKeyGameEnd.PlayerWinLose) || !evData.Contains((int)ParamKeyGameEnd.PVPAwardPoint))
         {
             Debug.Log("Require key not found");
             return;
         }
-        PlayerWinLose playerWinLose = (PlayerWinLose)((int)evData[ParamKeyGameEnd.PlayerWinLose]);
-        pvpAwardPoint = (int)evData[ParamKeyGameEnd.PVPAwardPoint];
+        PlayerWinLose playerWinLose = (PlayerWinLose)((int)evData[(int)ParamKeyGameEnd.PlayerWinLose]);
+        pvpAwardPoint = (int)evData[(int)ParamKeyGameEnd.PVPAwardPoint];
         pvpPointReceived = true;
         Debug.Log("recevice " + pvpAwardPoint);
         ProcessGameEnd(playerWinLose);

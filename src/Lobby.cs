@@ -96,7 +96,7 @@ public class Lobby : MonoBehaviour
         loc = Localization.instance;
 
         //Default GameMode is PVP
-        if (Manager.UserProfileManager.GetSelectedProfile().GameMode == GamePlayMode.NoGameMode)
+        if (Manager.UserProfileManager.GetSelectedProfile().GameMode == GamePlayMode.PVE)
         {
             Manager.UserProfileManager.GetSelectedProfile().GameMode = GamePlayMode.PVP;
         }
@@ -481,23 +481,19 @@ public class Lobby : MonoBehaviour
         if (!Manager.RequestManager.CheckCustomRequestCode(CustomRequest.PVPProfile, evData))
             return;
 
-        // ht is the same table as evData, not a copy, so the response is built by editing the
-        // incoming request in place.
-        Hashtable ht = evData; //cause some side need send reqeust resp
-        if (!evData.Contains(ParamKeyLobby.ReturnBool)
-            || !evData.Contains(ParamKeyBasic.GameServerIP)
-            || !evData.Contains(ParamKeyLobby.PVPProfile))
+        // The response is a fresh table: the received one already holds the request's event code.
+        Hashtable ht = new Hashtable();
+        if (!evData.Contains((int)ParamKeyLobby.ReturnBool)
+            || !evData.Contains((int)ParamKeyBasic.GameServerIP)
+            || !evData.Contains((int)ParamKeyLobby.PVPProfile))
         {
             Debug.Log("Require ParamKeyLobby not found");
-            // Add throws if the key already exists. This path runs only when ReturnBool or another
-            // required key is missing, though it is also reached when ReturnBool is present and
-            // only the IP or profile key is absent.
             ht.Add(ParamKeyLobby.ReturnBool, false);
             Manager.ResponseManager.SendResponsePVPProfile(ht);
             return;
         }
 
-        string gameServerIP = (string)evData[ParamKeyBasic.GameServerIP];
+        string gameServerIP = (string)evData[(int)ParamKeyBasic.GameServerIP];
         Debug.Log("HandleRequestPVPProfile, ishost: " + Manager.PhotonNetworkManager.IsHost());
 
         bool GameServerMatch = false;
@@ -505,7 +501,7 @@ public class Lobby : MonoBehaviour
         //Check current game_server
         if (Manager.SceneManager.CurrentScene == Scene.Lobby)
         {
-            if (!evData.Contains(ParamKeyBasic.GameServerIP))
+            if (!evData.Contains((int)ParamKeyBasic.GameServerIP))
             {
                 Debug.Log("Old version");
                 return;
@@ -534,13 +530,13 @@ public class Lobby : MonoBehaviour
 
                 if (GameServerMatch)
                 {
-                    Manager.UserProfileManager.EnemyProfile = (PVPProfile)evData[ParamKeyLobby.PVPProfile];
+                    Manager.UserProfileManager.EnemyProfile = (PVPProfile)evData[(int)ParamKeyLobby.PVPProfile];
                     readyPage.EnemyInfo.RefreshInfo();
                     Manager.NetworkEventManager.HostInLobby = true;
                     Manager.NetworkEventManager.ClientReady = true;
 
-                    // ReturnBool stays false unless the servers match, which tells the requester
-                    // that the pairing failed.
+                    // ReturnBool is set only when the servers match; without it the requester
+                    // changes nothing.
                     ht[ParamKeyLobby.ReturnBool] = true;
                     ht[ParamKeyLobby.PVPProfile] = Manager.UserProfileManager.PvpProfile;
                     Manager.PopupManager.HideLastPopup();
@@ -557,8 +553,8 @@ public class Lobby : MonoBehaviour
         if (!Manager.ResponseManager.CheckCustomResponseCode(CustomResponse.PVPProfile, evData))
             return;
 
-        if (!evData.Contains(ParamKeyLobby.ReturnBool)
-            || !evData.Contains(ParamKeyLobby.PVPProfile))
+        if (!evData.Contains((int)ParamKeyLobby.ReturnBool)
+            || !evData.Contains((int)ParamKeyLobby.PVPProfile))
         {
             Debug.Log("Require ParamKeyLobby not found");
             return;
@@ -566,7 +562,7 @@ public class Lobby : MonoBehaviour
 
         // A false ReturnBool means the other side refused or its server did not match, and nothing
         // changes here.
-        if ((bool)evData[ParamKeyLobby.ReturnBool])
+        if ((bool)evData[(int)ParamKeyLobby.ReturnBool])
         {
             if (Manager.PhotonNetworkManager.IsHost())
             {
@@ -578,7 +574,7 @@ public class Lobby : MonoBehaviour
                 startButton.Visible = false;
             }
 
-            Manager.UserProfileManager.EnemyProfile = (PVPProfile)evData[ParamKeyLobby.PVPProfile];
+            Manager.UserProfileManager.EnemyProfile = (PVPProfile)evData[(int)ParamKeyLobby.PVPProfile];
             Manager.Audio.SoundControl.PlaySFX((int)MapSelectionSFXIndex.Battle);
             Manager.NetworkEventManager.ClientReady = true;
             ShowLobby(false);
@@ -593,16 +589,14 @@ public class Lobby : MonoBehaviour
     /// </summary>
     public void HandleRequestStartGame(byte eventCode, Hashtable evData)
     {
-        Hashtable ht = evData; //cause some side need send reqeust resp
+        Hashtable ht = new Hashtable();
 
         if (!Manager.RequestManager.CheckCustomRequestCode(CustomRequest.SendStartGame, evData))
         {
             return;
         }
 
-        // Checks ParamKeyBasic.ReturnBool but writes ParamKeyLobby.ReturnBool, so both keys are
-        // used here as they stand.
-        if (!evData.ContainsKey(ParamKeyBasic.ReturnBool))
+        if (!evData.ContainsKey((int)ParamKeyLobby.ReturnBool))
         {
             Debug.Log("ParamKeyLobby.ReturnBool not found");
             ht.Add(ParamKeyLobby.ReturnBool, false);
@@ -624,13 +618,13 @@ public class Lobby : MonoBehaviour
         if (!Manager.ResponseManager.CheckCustomResponseCode(CustomResponse.StartGame, evData))
             return;
 
-        if (!evData.ContainsKey(ParamKeyBasic.ReturnBool))
+        if (!evData.ContainsKey((int)ParamKeyLobby.ReturnBool))
         {
             Debug.Log("ParamKeyLobby.ReturnBool not found");
             return;
         }
 
-        if ((bool)evData[ParamKeyBasic.ReturnBool])
+        if ((bool)evData[(int)ParamKeyLobby.ReturnBool])
         {
             //Add Log for start game
             Debug.Log("tagtag");
@@ -705,7 +699,7 @@ public class Lobby : MonoBehaviour
         attributeMap.Add("CloseButtonVisible", "false");
         attributeMap.Add("CancelButtonVisible", "false");
 
-        string popupID = ((int)PopupType.GeneralAlert).ToString();
+        string popupID = ((int)PopupType.Massage).ToString();
         Definition def = new Definition(popupID) { AttributeMap = attributeMap };
         Manager.PopupManager.ShowPopup(null, def);
     }
@@ -719,7 +713,7 @@ public class Lobby : MonoBehaviour
         attributeMap.Add("OKButtonLabel", loc.Get("txt_OK"));
         attributeMap.Add("CancelButtonVisible", "false");
 
-        string popupID = ((int)PopupType.Confirmation).ToString();
+        string popupID = ((int)PopupType.Massage).ToString();
         Definition def = new Definition(popupID) { AttributeMap = attributeMap };
         // Confirming this popup leaves the lobby for map selection.
         Manager.PopupManager.ShowPopup(new PopupController.PopupHandler(PressNetworkConnectionErrorPoup), def);
@@ -751,7 +745,7 @@ public class Lobby : MonoBehaviour
         attributeMap.Add("CloseButtonVisible", "false");
         attributeMap.Add("CancelButtonVisible", "false");
 
-        string popupID = ((int)PopupType.GeneralAlert).ToString();
+        string popupID = ((int)PopupType.Massage).ToString();
         Definition alertDef = new Definition(popupID) { AttributeMap = attributeMap };
         Manager.PopupManager.ShowPopup(null, alertDef);
     }
@@ -766,7 +760,7 @@ public class Lobby : MonoBehaviour
         attributeMap.Add("CloseButtonVisible", "false");
         attributeMap.Add("CancelButtonVisible", "false");
 
-        string popupID = ((int)PopupType.GeneralAlert).ToString();
+        string popupID = ((int)PopupType.Massage).ToString();
         Definition def = new Definition(popupID) { AttributeMap = attributeMap };
         Manager.PopupManager.ShowPopup(new PopupController.PopupHandler(PressJoinRoomFailPopup), def);
         // The connection is dropped right away, and confirming the popup reconnects to master.

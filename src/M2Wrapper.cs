@@ -30,7 +30,7 @@ public class M2Wrapper : MonoBehaviour {
 			parameters.Add("Message", string.Format(localization.Get("txt_ReceivedGems"), credits));
 			parameters.Add("PopupIcon", "icon_caution");
 			parameters.Add("OKButtonLabel", localization.Get("txt_OK"));
-			string popupKey = ((int)PopupType.Message).ToString();
+			string popupKey = ((int)PopupType.Massage).ToString();
 			Definition popupDefinition = new Definition(popupKey);
 			popupDefinition.AttributeMap = parameters;
 
@@ -256,7 +256,7 @@ public class M2Wrapper : MonoBehaviour {
 					Manager.UpgradeManager.Purchase(BuyUnit.Gems, -(int)credits);
 					parameters.Add("Message", string.Format(localization.Get("txt_ReceivedGems"), credits));
 					parameters.Add("OKButtonLabel", localization.Get("txt_OK"));
-					string popupKey = ((int)PopupType.Message).ToString();
+					string popupKey = ((int)PopupType.Massage).ToString();
 					Definition popupDefinition = new Definition(popupKey);
 					popupDefinition.AttributeMap = parameters;
 
@@ -377,6 +377,16 @@ public class M2Wrapper : MonoBehaviour {
 		onPurchaseFailed(null);
 	}
 
+	/// <summary>
+	/// Pays gems for coins, with Purchase's signs (a negative price credits); the caller has
+	/// checked the gem balance.
+	/// </summary>
+	public void TransferGemToCoin(int gems, int coins)
+	{
+		Manager.UpgradeManager.Purchase(BuyUnit.Gems, gems);
+		Manager.UpgradeManager.Purchase(BuyUnit.Coins, -coins);
+	}
+
 	public void PurchasePackage(string packageKey)
 	{
 	
@@ -423,7 +433,7 @@ public class M2Wrapper : MonoBehaviour {
 		parameters.Add("Message", string.Format(localization.Get("txt_IAPSuccessMsg"), quantity));
 		parameters.Add("OKButtonLabel", localization.Get("txt_OK"));
 		parameters.Add("PopupIcon", "icon_caution");
-		string popupKey = ((int)PopupType.Message).ToString();
+		string popupKey = ((int)PopupType.Massage).ToString();
 		Definition popupDefinition = new Definition(popupKey);
 		popupDefinition.AttributeMap = parameters;
 
@@ -463,7 +473,7 @@ public class M2Wrapper : MonoBehaviour {
 		parameters.Add("Message", message);
 		parameters.Add("PopupIcon", "UI_popup_icon_warning");
 		parameters.Add("OKButtonLabel", localization.Get("txt_OK"));
-		string popupKey = ((int)PopupType.Message).ToString();
+		string popupKey = ((int)PopupType.Massage).ToString();
 		Definition popupDefinition = new Definition(popupKey);
 		popupDefinition.AttributeMap = parameters;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Smile.Serialization;
 using ExitGames.Client.Photon.LoadBalancing;
 
 /// <summary>
@@ -96,7 +95,7 @@ public class MPButton : UIButton
 		Debug.Log("OnClick mpBar");
 		//Is enough to upgrade MP generator
 		if(MPGenerator.PlayerMP >= mpGenerator.RequireMP){
-			if(Manager.UserProfileManager.GetSelectedProfile().GameMode == GamePlayMode.Single)
+			if(Manager.UserProfileManager.GetSelectedProfile().GameMode == GamePlayMode.PVE)
 			{
 				if(mpGenerator.UpgradeMPGenerator ())
 				{

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System;
 using ExitGames.Client.Photon.LoadBalancing;
-using ExitGames.Client.Photon.LiteLobby;
-using meldevia;
 
 /// <summary>
 /// Maintains a list of references to all Managers.

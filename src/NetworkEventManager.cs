@@ -224,7 +224,7 @@ public class NetworkEventManager : MonoBehaviour
     {
         // The main client is pumped everywhere except inside a PlayGame scene in TutorialPVE mode.
         // Tickets and bots are updated every frame regardless.
-        if (Manager.UserProfileManager.GetSelectedProfile().GameMode != GamePlayMode.TutorialPVE ||
+        if (Manager.UserProfileManager.GetSelectedProfile().GameMode != GamePlayMode.PVE ||
             Manager.SceneManager == null ||
             Manager.SceneManager.CurrentScene != Scene.PlayGame)
         {
@@ -605,9 +605,8 @@ public class NetworkEventManager : MonoBehaviour
         if (!Manager.RequestManager.CheckCustomRequestCode(CustomRequest.SendReady, evData))
             return;
 
-        // response refers to evData itself. The reply reuses the received table with its keys
-        // overwritten.
-        Hashtable response = evData;
+        // The reply is a fresh table: the received one already holds the request's event code.
+        Hashtable response = new Hashtable();
         if (!evData.Contains((int)ParamKeyLobby.ReturnBool) || !evData.Contains((int)ParamKeyLobby.PVPProfile))
         {
             Debug.Log("Require ParamKeyLobby not found");

@@ -1,4 +1,4 @@
-using System.IO;
+using System.Text.Json;
 using System;
 using System.Linq;
 using System.Collections.Generic;
@@ -290,14 +290,14 @@ public class PVPProfile {
     }
   }
 
-    // This should be in a custom 'formatter' class
+    // The Photon serializer pair that CustomTypes registers: the whole profile, as JSON of its properties.
     public static byte[] SerializePvpFile(object pvpProfileObject) {
-      PVPProfile pvpProfile = ( PVPProfile )pvpProfileObject;
-
-      // Only HeroKey is written, so nothing else in the profile survives this round trip.
-      MemoryStream ms = new MemoryStream();
-      BinaryWriter writer = new BinaryWriter( ms );
-      writer.Write(pvpProfile.HeroKey);
-      return ms.ToArray();
+      return JsonSerializer.SerializeToUtf8Bytes( ( PVPProfile )pvpProfileObject, JSON_OPTIONS );
     }
+
+    public static object DeserializePvpFile(byte[] data) {
+      return JsonSerializer.Deserialize<PVPProfile>( data, JSON_OPTIONS );
+    }
+
+    private static readonly JsonSerializerOptions JSON_OPTIONS = new JsonSerializerOptions { IncludeFields = true };
 }

@@ -8,4 +8,6 @@ public enum ParamKeySummonEvent {
 	/// MPData is 5 here but 2 in ParamKeyUpgradeMP; don't mix the enums.
 	/// </summary>
 	MPData,
+	CardIndex,
+	ServerTimeTick,
 }

@@ -236,7 +236,7 @@ public class PausePopup : PopupController
 
     public void OnGUI2()
     {
-        if (Manager.UserProfileManager.GetSelectedProfile().GameMode == GameMode.ProFight)
+        if (Manager.UserProfileManager.GetSelectedProfile().GameMode == GamePlayMode.PVE)
         {
             // The button is drawn fully transparent, so only its label shows after it is pressed.
             GUI.color = new Color(0, 0, 0, 0);

@@ -20,7 +20,7 @@ public class RangedAttack : Action
 
             if (d < mainTargetDistance)
             {
-                if (!target.UnitType.Equals(Character.UnitType.Player) || this.targets.Count == 1)
+                if (!target.UnitType.Equals(UnitType.Hero) || this.targets.Count == 1)
                 {
                     mainTargetDistance = d;
                     mainTarget = target;
@@ -115,7 +115,7 @@ public class RangedAttack : Action
         ammo.KnockbackDistance = this.knockbackDistance;
 
         ammo.FloorHeight = this.transform.position.y;
-        if (this.OwnerCharacter.UnitOwner == Character.UnitOwner.Player)
+        if (this.OwnerCharacter.UnitOwner == UnitOwner.Player)
         {
             ammo.FlyingDirection = Character.Direction.Right;
             ammo.gameObject.layer = 10;

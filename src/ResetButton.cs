@@ -28,7 +28,7 @@ public class ResetButton : MonoBehaviour
         warningHt.Add("CancelButtonLabel", Localization.instance.Get("txt_No"));
         warningHt.Add("PopupIcon", "UI_popup_icon_warning");
 
-        string id = ((int)PopupName.WarningMessage).ToString();
+        string id = ((int)PopupType.Massage).ToString();
         Definition popupDef = new Definition(id);
         popupDef.AttributeMap = warningHt;
         

@@ -101,7 +101,7 @@ public class ReviveManager : MonoBehaviour
 			hash.Add("PickedGemNum", pikedGems.ToString());
 
 		//---update ui
-		string key = ((int)PopupType.ReviveMenu).ToString();
+		string key = ((int)PopupType.Revive).ToString();
 		Definition popupDef = new Definition(key);
 		popupDef.AttributeMap = hash;
 		// Having a potion routes to ReviveResponse; otherwise to PurchaseResponse, which buys

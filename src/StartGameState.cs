@@ -6,4 +6,5 @@ public enum StartGameState
 	Normal,
 	WaitingSetup,
 	WaitingStartGame,
+	NormalWaiting,
 }

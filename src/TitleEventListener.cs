@@ -131,7 +131,7 @@ public class TitleEventListener : MonoBehaviour
 	//Option Button
 	private void OnClickOption(GameObject sender)
 	{
-		string popupID = PopupID.Option.ToString();
+		string popupID = ((int)PopupType.Option).ToString();
 		Definition optionPopupDef = new Definition(popupID);	
 		Manager.PopupManager.ShowPopup(OptionPopupResponse, optionPopupDef);
 	}
@@ -167,7 +167,7 @@ public class TitleEventListener : MonoBehaviour
 			param.Add("Message", localize.Get("txt_NetworkErrorMsg"));
 			param.Add("OKButtonLabel", localize.Get("txt_OK"));
 			
-			string id = PopupID.OkCancelPopup.ToString();
+			string id = ((int)PopupType.Massage).ToString();
 			Definition popupDef = new Definition(id);
 			popupDef.AttributeMap = param;
 			Manager.PopupManager.ShowPopup(null, popupDef);
@@ -183,7 +183,7 @@ public class TitleEventListener : MonoBehaviour
 			param.Add("OKButtonVisible", "false");
 			param.Add("CloseButtonVisible", "false");
 			
-			string popupID = PopupID.Banner.ToString();
+			string popupID = ((int)PopupType.Banner).ToString();
 			Definition optionPopupDef = new Definition(popupID);	
 			optionPopupDef.AttributeMap = param;
 			Manager.PopupManager.ShowPopup(OnClickBannerPopup, optionPopupDef);
@@ -198,7 +198,7 @@ public class TitleEventListener : MonoBehaviour
 			param.Add("Message", localize.Get("txt_NetworkErrorMsg"));
 			param.Add("OKButtonLabel", localize.Get("txt_OK"));
 			
-			string id = PopupID.OkCancelPopup.ToString();
+			string id = ((int)PopupType.Massage).ToString();
 			Definition popupDef = new Definition(id);
 			popupDef.AttributeMap = param;
 			Manager.PopupManager.ShowPopup(null, popupDef);
@@ -268,7 +268,7 @@ public class TitleEventListener : MonoBehaviour
 				param.Add("CancelButtonLabel", localize.Get("txt_Cancel"));
 				param.Add("CloseButtonVisible", "false");
 				
-				string id = PopupID.OkCancelPopup.ToString();
+				string id = ((int)PopupType.Massage).ToString();
 				Definition def = new Definition(id);
 				def.AttributeMap = param;
 				Manager.PopupManager.ShowPopup(PressExitPopup, def);
@@ -300,7 +300,7 @@ public class TitleEventListener : MonoBehaviour
 				param.Add("OKButtonLabel", localize.Get("txt_OK"));
 				param.Add("CloseButtonVisible", "false");
 				
-				string id = PopupID.OkCancelPopup.ToString();
+				string id = ((int)PopupType.Massage).ToString();
 				Definition def = new Definition(id);
 				def.AttributeMap = param;
 				Manager.PopupManager.ShowPopup(HandleForceUpdatePopupPressed, def);
@@ -327,7 +327,7 @@ public class TitleEventListener : MonoBehaviour
 					param.Add("CancelButtonLabel", localize.Get("txt_Cancel"));
 					param.Add("CloseButtonVisible", "false");
 					
-					string id = PopupID.OkCancelPopup.ToString();
+					string id = ((int)PopupType.Massage).ToString();
 					Definition def = new Definition(id);
 					def.AttributeMap = param;
 					Manager.PopupManager.ShowPopup(HandleForceUpdatePopupPressed, def);

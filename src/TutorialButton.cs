@@ -35,7 +35,7 @@ public class TutorialButton : MonoBehaviour
 		popupParams.Add("OKButtonLabel", Localization.instance.Get("txt_OK"));
 		popupParams.Add("PopupIcon", "UI_popup_icon_warning");
 		
-		string id = PopupID.OkCancelPopup.ToString();
+		string id = ((int)PopupType.Massage).ToString();
 		Definition def = new Definition(id);
 		def.AttributeMap = popupParams;
 		Manager.PopupManager.ShowPopup(TutorialResponse, def);

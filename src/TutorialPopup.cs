@@ -49,9 +49,9 @@ public class TutorialPopup : PopupController
 	public string tutorialName;
 	public int    tutorialID;
 	
-	public override PopupController.PopupType GetPopupType ()
+	public override PopupType GetPopupType ()
 	{
-		return PopupController.PopupType.Tutorial;
+		return PopupType.Tutorial;
 	}
 	
 	public override void SetupPopUp (PopupController.PopupHandler pHandler, Definition pDef)
@@ -214,8 +214,8 @@ public class TutorialPopup : PopupController
 			cameraMove.enabled = true;
 			Manager.PopupManager.HidePopup(showTicket);
 			if (responseHandler != null) {
-				responseHandler(PopupController.PopupResponse.Confirm);
-				responseHandler(PopupController.PopupResponse.Close);
+				responseHandler(PopupResponse.Confirm);
+				responseHandler(PopupResponse.Close);
 			}
 		}
 		return;
@@ -225,7 +225,7 @@ public class TutorialPopup : PopupController
 	{
 		Manager.PopupManager.HidePopup(showTicket);
 		if (responseHandler != null) {
-			responseHandler(PopupController.PopupResponse.Cancel);
+			responseHandler(PopupResponse.Cancel);
 		}
 		Debug.Log(name + "- SkipPressed");
 		return;

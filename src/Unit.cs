@@ -450,7 +450,7 @@ public class Unit : MonoBehaviour
             // Only units owned by ME get the green bar; every other owner gets red.
             if (hpSprite != null)
             {
-                if (unitOwner == UnitOwner.ME)
+                if (unitOwner == UnitOwner.Player)
                 {
                     hpSprite.SetSprite(hpSprite.atlas, hpSprite.atlas.GetIndexByName(SPRITE_PLAYER_HP));
                 }

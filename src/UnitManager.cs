@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-public delegate void WinLoseHandler(object sender);
 /// <summary>
 /// Process between element manager and player
 /// 
@@ -51,7 +50,7 @@ public class UnitManager : MonoBehaviour
 	
 	// -------------- data -----------------------
 	
-	private PlayerWinLose playerWinLose = PlayerWinLose.NoResult;
+	private PlayerWinLose playerWinLose = PlayerWinLose.Normal;
 	
 	private bool isSummonedFinish = false;
 	private Hero summonedHero, summonedEnemyHero;
@@ -580,7 +579,7 @@ public class UnitManager : MonoBehaviour
 			
 			
 		}
-		else if (unitType == UnitType.SummonUnit || unitType == UnitType.None || unitType == UnitType.EnvUnit || unitType == UnitType.ItemSummon)
+		else if (unitType == UnitType.SummonUnit || unitType == UnitType.Base || unitType == UnitType.EnvUnit || unitType == UnitType.ItemSummon)
 		{
 			
 			resourcePath = "Unit/Army/Creature/"+unitDef.Key+"/"
@@ -712,7 +711,7 @@ public class UnitManager : MonoBehaviour
 		}
 		
 		
-		if (playerWinLose == PlayerWinLose.NoResult) {
+		if (playerWinLose == PlayerWinLose.Normal) {
 			if (unit.UnitOwner == UnitOwner.Player) {
 				if (unit.SummonName.Equals(summonedHero.SummonName) || unit.SummonName.Equals(KEY_PORTALA)) {
 					playerWinLose = PlayerWinLose.Lose;
@@ -772,7 +771,7 @@ public class UnitManager : MonoBehaviour
 		List<string> enemyKey = new List<string>(unitCounter.EnemySpawnList.Keys); // there is chance that CallChildUnit in list will remove some element in spawnList
 		foreach (string key in enemyKey) {
 			// None-typed units, such as the portal, are left alone.
-			if (unitCounter.EnemySpawnList[key].UnitType != UnitType.None)
+			if (unitCounter.EnemySpawnList[key].UnitType != UnitType.Base)
 				unitCounter.EnemySpawnList[key].DealDamage(10000);
 		}
 	}
@@ -789,7 +788,7 @@ public class UnitManager : MonoBehaviour
 			playerWinLose = winLose;
 			characterList = unitCounter.PlayerSpawnList;
 			foreach (KeyValuePair<string, Character> entry in characterList) {
-				if (entry.Value != summonedHero && entry.Value.UnitType != UnitType.None) 
+				if (entry.Value != summonedHero && entry.Value.UnitType != UnitType.Base) 
 				{
 					if (playerWinLose == PlayerWinLose.Win || playerWinLose == PlayerWinLose.Draw) {
 						entry.Value.Fsm.SendEvent("VICTORY");
@@ -803,7 +802,7 @@ public class UnitManager : MonoBehaviour
 		} else {
 			characterList = unitCounter.EnemySpawnList;
 			foreach (KeyValuePair<string, Character> entry in characterList) {
-				if (entry.Value.UnitType != UnitType.None) 
+				if (entry.Value.UnitType != UnitType.Base) 
 				{
 					if (winLose == PlayerWinLose.Win || winLose == PlayerWinLose.Draw) {
 						entry.Value.Fsm.SendEvent("VICTORY");
@@ -832,15 +831,16 @@ public class UnitManager : MonoBehaviour
 		}
 
 		Hashtable response = evData;
-		if (!evData.Contains(ParamKeySummonEvent.CardIndex) 
-		    || !evData.Contains(ParamKeySummonEvent.ServerTimeTick)
-		    || !evData.Contains(ParamKeySummonEvent.UnitIndex) 
-		    || !evData.Contains(ParamKeySummonEvent.TimerIndex)) {
+		response.Remove((int)ParamKeyBasic.EventCode);
+		if (!evData.Contains((int)ParamKeySummonEvent.CardIndex) 
+		    || !evData.Contains((int)ParamKeySummonEvent.ServerTimeTick)
+		    || !evData.Contains((int)ParamKeySummonEvent.SummonIndex) 
+		    || !evData.Contains((int)ParamKeySummonEvent.CoolDownTimerIndex)) {
 			Debug.Log("request missing parameter");
-			Debug.Log(!evData.Contains(ParamKeySummonEvent.CardIndex));
-			Debug.Log(!evData.Contains(ParamKeySummonEvent.ServerTimeTick));
-			Debug.Log(!evData.Contains(ParamKeySummonEvent.UnitIndex));
-			Debug.Log(!evData.Contains(ParamKeySummonEvent.TimerIndex));
+			Debug.Log(!evData.Contains((int)ParamKeySummonEvent.CardIndex));
+			Debug.Log(!evData.Contains((int)ParamKeySummonEvent.ServerTimeTick));
+			Debug.Log(!evData.Contains((int)ParamKeySummonEvent.SummonIndex));
+			Debug.Log(!evData.Contains((int)ParamKeySummonEvent.CoolDownTimerIndex));
 
 			response[ParamKeySummonEvent.AllowSummon] = false;
 			Manager.ResponseManager.SendResponseSummon(response);
@@ -851,17 +851,17 @@ public class UnitManager : MonoBehaviour
 		PVPProfile enemyProfile = Manager.UserProfileManager.EnemyProfile;
 		// Type and range are checked before the casts and indexing, so a malformed request gets a
 		// refusal instead of an exception.
-		if (!(evData[ParamKeySummonEvent.UnitIndex] is int) || !(evData[ParamKeySummonEvent.TimerIndex] is int)
-		    || !IsIndexInRange(enemyProfile.SelectedSummonArmy, (int)evData[ParamKeySummonEvent.UnitIndex])
-		    || !IsIndexInRange(enemyProfile.CoolDownTimer, (int)evData[ParamKeySummonEvent.TimerIndex])) {
+		if (!(evData[(int)ParamKeySummonEvent.SummonIndex] is int) || !(evData[(int)ParamKeySummonEvent.CoolDownTimerIndex] is int)
+		    || !IsIndexInRange(enemyProfile.SelectedSummonArmy, (int)evData[(int)ParamKeySummonEvent.SummonIndex])
+		    || !IsIndexInRange(enemyProfile.CoolDownTimer, (int)evData[(int)ParamKeySummonEvent.CoolDownTimerIndex])) {
 			Debug.Log("request parameter out of range");
 			response[ParamKeySummonEvent.AllowSummon] = false;
 			Manager.ResponseManager.SendResponseSummon(response);
 			return;
 		}
 		
-		int unitIndex = (int)evData[ParamKeySummonEvent.UnitIndex];
-		int timerIndex = (int)evData[ParamKeySummonEvent.TimerIndex];
+		int unitIndex = (int)evData[(int)ParamKeySummonEvent.SummonIndex];
+		int timerIndex = (int)evData[(int)ParamKeySummonEvent.CoolDownTimerIndex];
 		string summonKey = enemyProfile.SelectedSummonArmy[unitIndex];
 		if (AbleSummonUnit(UnitOwner.Enemy, summonKey)) {
 			// The request is refused while that card's cooldown is above zero; a spawn resets it

@@ -11,7 +11,8 @@ public enum UnitType
 	EnemyUnit,
 
     /// <summary>
-    /// AllUnitType is last, so its value 7 equals the count of real types.
+    /// AllUnitType's value 7 equals the count of the real types before it.
     /// </summary>
     AllUnitType,
+    Boss,
 }

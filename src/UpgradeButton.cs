@@ -107,7 +107,7 @@ public class UpgradeButton : MonoBehaviour {
 		
 		// Enum.Parse throws if the buyUnit value is not a BuyUnit name or number.
 		buyUnit = (BuyUnit)System.Enum.Parse(typeof(BuyUnit), utVal);
-		buyUnitSprite.spriteName = ((int)buyUnit == (int)BuyUnit.Coin) ? "icon_gold" : "icon_gem";
+		buyUnitSprite.spriteName = ((int)buyUnit == (int)BuyUnit.Coins) ? "icon_gold" : "icon_gem";
 		buyUnitSprite.MakePixelPerfect();
 		
 		buyAmountLabel.text = price.ToString();
@@ -142,7 +142,7 @@ public class UpgradeButton : MonoBehaviour {
 		upgradeTitle.text = Localization.instance.Get(def.GetAttributeValue("name"));
 							
 		UserProfile user = Manager.UserProfileManager.GetSelectedProfile();
-		int cash = ((int)buyUnit == (int)BuyUnit.Coin) ? user.Coins : user.Gems;
+		int cash = ((int)buyUnit == (int)BuyUnit.Coins) ? user.Coins : user.Gems;
 		// Flags shortage even at max level, but only colours the price red when an upgrade is
 		// still possible.
 		if(cash < price) {
@@ -211,7 +211,7 @@ public class UpgradeButton : MonoBehaviour {
 				// Coins lead to the Transfer popup and gems to the Shop popup. Nothing is charged.
 				if(notEnoughCash) {
 					upgradePopup.SkipAnimation = true;
-					if((int)buyUnit == (int)BuyUnit.Coin) {
+					if((int)buyUnit == (int)BuyUnit.Coins) {
 						Manager.PopupManager.ShowPopup(PopupType.Transfer, new PopupController.PopupHandler(OnShopPopupClose), null, null);	
 					} else {
 						Manager.PopupManager.ShowPopup(PopupType.Shop, new PopupController.PopupHandler(OnShopPopupClose), null, null);	

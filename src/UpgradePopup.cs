@@ -61,9 +61,9 @@ public class UpgradePopup : PopupController
 	private bool			isItem;
 	private int 			itemQty;
 
-	public override PopupController.PopupType GetPopupType ()
+	public override PopupType GetPopupType ()
 	{
-		return PopupController.PopupType.Upgrade;
+		return PopupType.Upgrade;
 	}
 
 	public override void SetupPopUp (PopupController.PopupHandler pHandler, Definition pDef)

@@ -51,9 +51,9 @@ public class UseEnergyItem : MonoBehaviour {
 		tokens.Add("OKButtonLabel", local.Get("txt_Yes"));
 		tokens.Add("CancelButtonLabel", local.Get("txt_No"));
 		
-		// The popup definition's key is the numeric popup size, and its attribute map carries the
-		// text and layout tokens.
-		string key = ((int) PopupSize.Small).ToString();
+		// The popup definition's key is the numeric popup type (the message popup), and its
+		// attribute map carries the text and layout tokens.
+		string key = ((int) PopupType.Massage).ToString();
         Definition def = new Definition(key);
 		def.AttributeMap = tokens;
         Manager.PopupManager.ShowPopup(PressUserEnergyPopup, def);

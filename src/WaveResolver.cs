@@ -3,7 +3,6 @@ using System.Collections;
 using System;
 using System.Collections.Generic;
 
-public delegate void CriticalWaveEvent();
 
 /// <summary>
 /// Drives enemy waves in PVE: each wave waits its interval, then spawns one army per

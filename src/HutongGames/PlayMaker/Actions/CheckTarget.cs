@@ -67,7 +67,7 @@ namespace HutongGames.PlayMaker.Actions
 			// play the host checks only from the fixed update, and clients finish here without
 			// targeting.
 			if (Manager.UserProfileManager == null ||
-                Manager.UserProfileManager.GetSelectedProfile().GameMode == GamePlayMode.Arcade ||
+                Manager.UserProfileManager.GetSelectedProfile().GameMode == GamePlayMode.PVE ||
                 Manager.UserProfileManager.GetSelectedProfile().GameMode == GamePlayMode.FakePVP)
             {
                 this.DoCheckTarget();

@@ -205,9 +205,10 @@ namespace HutongGames.PlayMaker.Actions
 			}else{
 				validToUse = itemManager.UseSlotItem(itemKey, Utils.Hash(ItemArgsKey.EventSender,EventSender.Client));
 				Hashtable responseValue = evData;
-				// The incoming table is reused as the response: the sender becomes Host and the
-				// validity flag is added.
-				responseValue[ParamKeyBasic.Sender] = EventSender.Host;
+				// The incoming table, without its event code, is reused as the response: the sender
+				// becomes Host and the validity flag is added.
+				responseValue.Remove((int)ParamKeyBasic.EventCode);
+				responseValue[(int)ParamKeyBasic.Sender] = EventSender.Host;
 				responseValue.Add(ParamKeyUseItem.ValidToUse,validToUse);
 				
 				Manager.ResponseManager.SendResponseUseItem(responseValue);

@@ -41,7 +41,7 @@ namespace HutongGames.PlayMaker.Actions
         {
             // Player units get a 3-unit inset on the first bound, others on the second, matching
             // MoveCharacter.
-            if (this.character.UnitOwner == Unit.Owner.Player)
+            if (this.character.UnitOwner == UnitOwner.Player)
             {
                 this.envManager.BoundInMap(this.character.gameObject, -MAX_DISTANCE, 0);
             }

@@ -42,7 +42,7 @@ namespace HutongGames.PlayMaker.Actions
             // units right, others left.
             if (!(this.character is Hero))
             {
-                if (this.character.UnitOwner == Unit.Owner.Player)
+                if (this.character.UnitOwner == UnitOwner.Player)
                 {
                     this.character.MoveDirection = Character.Direction.Right;
                 }
@@ -85,7 +85,7 @@ namespace HutongGames.PlayMaker.Actions
 
             // Player units use a -3 inset on one bound, others on the other. The arguments'
             // meaning lies inside BoundInMap.
-            if (character.UnitOwner == Unit.Owner.Player)
+            if (character.UnitOwner == UnitOwner.Player)
             {
                 this.envManager.BoundInMap(character.gameObject, -MAX_DISTANCE, 0);
             }

@@ -54,7 +54,7 @@ namespace HutongGames.PlayMaker.Actions
             switch (character.MoveDirection)
             {
                 case Character.Direction.Left:
-                    if (character.UnitOwner == Unit.Owner.Player)
+                    if (character.UnitOwner == UnitOwner.Player)
                     {
                         // Assigns only on change, so an unchanged sprite is not rewritten every
                         // frame.
@@ -73,7 +73,7 @@ namespace HutongGames.PlayMaker.Actions
 
                     break;
                 case Character.Direction.Right:
-                    if (character.UnitOwner == Unit.Owner.Player)
+                    if (character.UnitOwner == UnitOwner.Player)
                     {
                         if (sprite.scale.x != 1)
                         {

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Manager;
 
 namespace ExitGames.Client.Photon.LoadBalancing
 {
@@ -201,7 +200,7 @@ public class PhotonNetworkManager : IPhotonPeerListener
 
         this.CurrentRoom = new Room(roomName);
         Hashtable actorProps = new Hashtable();
-        actorProps[((byte)254).ToString()] = NetworkEventManager.PlayerID;
+        actorProps[((byte)254).ToString()] = Manager.NetworkEventManager.PlayerID;
         actorProps[(byte)255] = PlayerName;
         return this.loadBalancingPeer.OpJoinRoom(roomName, actorProps);
     }
@@ -213,7 +212,7 @@ public class PhotonNetworkManager : IPhotonPeerListener
 
         this.CurrentRoom = new Room(roomName, customGameProperties, isVisible, isOpen, maxPlayers, propsListedInLobby);
         Hashtable actorProps = new Hashtable();
-        actorProps[((byte)254).ToString()] = NetworkEventManager.PlayerID;
+        actorProps[((byte)254).ToString()] = Manager.NetworkEventManager.PlayerID;
         actorProps[(byte)255] = PlayerName;
         return this.loadBalancingPeer.OpCreateRoom(roomName, isVisible, isOpen, maxPlayers, customGameProperties, propsListedInLobby, actorProps);
     }

@@ -1,0 +1,18 @@
+// The game's own tab button: a tap makes its panel the current one of the UITabHost above it.
+using UnityEngine;
+
+public class UITab : MonoBehaviour
+{
+	[SerializeField]
+	private UIPanel panel;
+
+	public UIPanel Panel
+	{
+		get { return panel; }
+	}
+
+	void OnClick()
+	{
+		NGUITools.FindInParents<UITabHost>(gameObject).Select(this);
+	}
+}
