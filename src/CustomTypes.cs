@@ -1,3 +1,4 @@
+// The game's registration of the types its Photon events carry (PVPProfile, Vector3, MPData).
 using System;
 using ExitGames.Client.Photon;
 using UnityEngine;
@@ -23,8 +24,8 @@ public static class CustomTypes
 
 	private static object DeserializeVector3(byte[] bytes)
 	{
-		float[] f = ToFloats(bytes);
-		return new Vector3(f[0], f[1], f[2]);
+		double[] d = ToDoubles(bytes);
+		return new Vector3((float)d[0], (float)d[1], (float)d[2]);
 	}
 
 	private static byte[] SerializeMPData(object customObject)
@@ -35,24 +36,24 @@ public static class CustomTypes
 
 	private static object DeserializeMPData(byte[] bytes)
 	{
-		float[] f = ToFloats(bytes);
+		double[] d = ToDoubles(bytes);
 		MPData mp = new MPData();
-		mp.CurrentMP = f[0];
-		mp.Capacity = f[1];
-		mp.GenMPRate = f[2];
+		mp.CurrentMP = (float)d[0];
+		mp.Capacity = (float)d[1];
+		mp.GenMPRate = d[2];
 		return mp;
 	}
 
-	private static byte[] ToBytes(params float[] values)
+	private static byte[] ToBytes(params double[] values)
 	{
-		byte[] bytes = new byte[values.Length * sizeof(float)];
+		byte[] bytes = new byte[values.Length * sizeof(double)];
 		Buffer.BlockCopy(values, 0, bytes, 0, bytes.Length);
 		return bytes;
 	}
 
-	private static float[] ToFloats(byte[] bytes)
+	private static double[] ToDoubles(byte[] bytes)
 	{
-		float[] values = new float[bytes.Length / sizeof(float)];
+		double[] values = new double[bytes.Length / sizeof(double)];
 		Buffer.BlockCopy(bytes, 0, values, 0, bytes.Length);
 		return values;
 	}

@@ -1,3 +1,4 @@
+// The game's client-side unit sync of a versus match.
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -334,7 +334,7 @@ public class DropItemsManager : MonoBehaviour
 		{
 			if (itemInstance == null)
 			{
-				resourceKey = RESOURCE_ITEM_DIR + "/" + itemDef.Key;
+				resourceKey = RESOURCE_ITEM_DIR + itemDef.Key;
 				if (itemDef.AttributeMap.ContainsKey("hidden") && (string)itemDef.AttributeMap["hidden"] != "0") {
 					resourceKey = "Item/BoxA";
 				}

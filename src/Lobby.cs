@@ -575,7 +575,7 @@ public class Lobby : MonoBehaviour
             }
 
             Manager.UserProfileManager.EnemyProfile = (PVPProfile)evData[(int)ParamKeyLobby.PVPProfile];
-            Manager.Audio.SoundControl.PlaySFX((int)MapSelectionSFXIndex.Battle);
+            Manager.Audio.SoundControl.PlaySFX((int)SoundControl.LobbySFX.Ready);
             Manager.NetworkEventManager.ClientReady = true;
             ShowLobby(false);
 

@@ -154,7 +154,7 @@ public class MPButton : UIButton
 			mpGenerator.SyncMPInfo(newMpInfo);
 			   
 			mpGenerator.PlayUpLevelEffect(UnitOwner.Player);
-			Manager.Audio.SoundControl.PlaySFX(SFX.PlayerMPLevelUp);
+			Manager.Audio.SoundControl.PlaySFX((int)SoundControl.InGameSFX.MPLevelUp);
 			readyImage.enabled = false;
 				blueBar[mpGenerator.CurrentMPLevel - 1].enabled = true;
 		}

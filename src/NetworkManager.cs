@@ -1,3 +1,4 @@
+// The game's base of RequestManager and ResponseManager: the event-code checks of received messages.
 using System.Collections;
 using UnityEngine;
 

@@ -236,7 +236,7 @@ public class ReviveManager : MonoBehaviour
 			&& summonedPortal.GetComponent<InvincibleBuff>() == null)
 		{
 			InvincibleBuff buff = summonedPortal.gameObject.AddComponent<InvincibleBuff>();
-			buff.AddBuff(bd);
+			buff.AddBuff(new BuffData { id = bd.id, value = bd.value, length = bd.length });
 			summonedPortal.Hp = summonedPortal.MaxHp;
 		}
 		

@@ -166,7 +166,7 @@ public class SlotItemButton : MonoBehaviour, IComparable<SlotItemButton> {
 				}
 				else
 				{
-					Manager.Audio.SoundControl.PlaySFX(SFX.DonotTrigger);
+					Manager.Audio.SoundControl.PlaySFX((int)SoundControl.InGameSFX.Error);
 				}
 			}
 			

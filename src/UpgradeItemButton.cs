@@ -92,7 +92,7 @@ public class UpgradeItemButton : UpgradeButton
 		// The panel closes whether or not the purchase went through.
 		if(Manager.UpgradeManager.PurchaseItem(def.Key)){
 			RefreshPeerButton();
-			Manager.Audio.SoundControl.PlaySFX((int)SoundLibrary.SFXList.RING_CLICK);
+			Manager.Audio.SoundControl.PlaySFX((int)SoundControl.UpgradeSFX.PurchaseSuccess);
 		}
 		Manager.PanelManager.CloseLastPanel();
 	}

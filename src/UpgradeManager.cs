@@ -85,7 +85,6 @@ public class UpgradeManager : MonoBehaviour
                 userProfile.SummonLimit = int.Parse(userProfile.AllSupportLevel["summonSlotLimit"].GetAttributeValue("size"));
 			}
 			
-			// The price is passed as is and added; a positive price raises the balance.
 			Purchase(buyUnit, price);
 			userProfileMgr.AddKeyPairConfig(userProfileMgr.GetSelectedHero() + "_" + key, currentLevel.ToString());
 			return true; //if purchase success
@@ -164,22 +163,23 @@ public class UpgradeManager : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Adds amount to the chosen currency, stores the new total and returns it; an unknown unit
+	/// Subtracts amount from the chosen currency, stores the new total and returns it; an unknown unit
 	/// returns 0 and changes nothing.
 	/// </summary>
 	public int Purchase(BuyUnit buyUnit, int amount)
 	{
+		userProfile = userProfileMgr.GetSelectedProfile();
 		int amt = 0;
 		if(buyUnit == BuyUnit.Coins)
 		{
-			userProfile.Coins += amount;
+			userProfile.Coins -= amount;
 			// Coin totals are stored per hero, gem totals once for all heroes.
 			userProfileMgr.AddKeyPairConfig(userProfileMgr.GetSelectedHero() + "_CoinTotal", userProfile.Coins.ToString());
 			amt = userProfile.Coins;
 		}
 		else if(buyUnit == BuyUnit.Gems)
 		{
-			userProfile.Gems += amount;
+			userProfile.Gems -= amount;
 			userProfileMgr.AddKeyPairConfig("GemTotal", userProfile.Gems.ToString());
 			amt = userProfile.Gems;
 		}
@@ -191,6 +191,7 @@ public class UpgradeManager : MonoBehaviour
 	/// </summary>
 	public bool IsLocked(PurchaseType purType, Definition def)
 	{
+		userProfile = userProfileMgr.GetSelectedProfile();
 		int dungeon3 = userProfile.GetLastDungeon();
 		int stageY = userProfile.GetLastStage(dungeon3);
 		int stageY2	= Manager.DungeonConfig.GetStageLevel(dungeon3,stageY);
@@ -270,6 +271,7 @@ public class UpgradeManager : MonoBehaviour
 	public bool AutoUnlock(PurchaseType purType, Configuration config, Definition def)
 	{
 		if(purType == PurchaseType.Item) return false;
+		userProfile = userProfileMgr.GetSelectedProfile();
 		int dungeon2 = userProfile.GetLastDungeon();
 		int stageX = userProfile.GetLastStage(dungeon2);
 		int stageX2	= Manager.DungeonConfig.GetStageLevel(dungeon2,stageX);

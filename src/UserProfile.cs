@@ -700,9 +700,7 @@ public class UserProfile
 		
 		foreach(KeyValuePair<string, ObjectLevelDefinition> element in allArmyLevel){
 			
-			// Unit and support levels go through AddListConfig, while LoadUnitLevel reads them
-			// with GetKeyPairConfig.
-			userProfileMgr.AddListConfig(heroKey + "_" + element.Key,element.Value.LevelNum.ToString());
+			userProfileMgr.AddKeyPairConfig(heroKey + "_" + element.Key,element.Value.LevelNum.ToString());
 		}
 		
 		SaveUsedItem();
@@ -713,7 +711,7 @@ public class UserProfile
 		
 		foreach (KeyValuePair<string, ObjectLevelDefinition> element in allSupportLevel)
 		{
-			userProfileMgr.AddListConfig(heroKey + "_" + element.Key,element.Value.LevelNum.ToString());
+			userProfileMgr.AddKeyPairConfig(heroKey + "_" + element.Key,element.Value.LevelNum.ToString());
 		}
 		
 		SaveLevelProgress();

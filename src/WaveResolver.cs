@@ -72,11 +72,9 @@ public class WaveResolver : MonoBehaviour
 				// Once two or fewer enemies remain during a critical wave, the handler fires and
 				// spawning is held for 2 seconds; the named StopCoroutine resets that wait.
 				if( unitManager.UnitCounter.EnemySpawnList.Count <= 2){
-					// Throws if no subscriber is attached, since the event is invoked without a
-					// null check.
-					criticalWaveHandler();
+					if (criticalWaveHandler != null) {criticalWaveHandler();}
 					StopCoroutine("PendingSpwan");
-					StartCoroutine(PendingSpwan());
+					StartCoroutine("PendingSpwan");
 				}
 			}
 		}

@@ -163,7 +163,10 @@ namespace UnityEngine
                 if ((object)mb != null && !mb.destroyed && Lookup(mb.GetType(), name) != null)
                 {
                     received = true;
-                    Call(mb, name, arg, hasArg);
+                    // A message that is a coroutine starts as one, as in the engine.
+                    IEnumerator routine = Call(mb, name, arg, hasArg) as IEnumerator;
+                    if (routine != null)
+                        StartCoroutine(mb, routine, null);
                 }
             }
             if (deep)

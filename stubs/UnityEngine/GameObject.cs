@@ -29,16 +29,14 @@ namespace UnityEngine
         public Transform transform { get { return trans; } }
         public GameObject gameObject { get { return this; } }
 
+        /// <summary>As in the engine's 3.x versions the game is written for, an object's own flag alone says
+        /// whether it runs: its children keep theirs (SetActiveRecursively sets them all).</summary>
         internal bool activeInHierarchy
         {
-            get
-            {
-                Transform p = trans.parent;
-                return activeSelfFlag && ((object)p == null || p.gameObject.activeInHierarchy);
-            }
+            get { return activeSelfFlag; }
         }
 
-        /// <summary>The old (3.x) flag: reads whether the object is active in the scene, sets it alone.</summary>
+        /// <summary>The old (3.x) flag: reads and sets whether the object is active.</summary>
         public bool active
         {
             get { return activeInHierarchy; }

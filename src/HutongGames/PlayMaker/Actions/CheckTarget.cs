@@ -63,7 +63,7 @@ namespace HutongGames.PlayMaker.Actions
             this.rangedAttack = go.GetComponent<RangedAttack>();
             this.idleAction = go.GetComponent<IdleAction>();
 
-			// Offline modes (no profile manager, Arcade, FakePVP) check right away. In networked
+			// Offline modes (no profile manager, PVE, FakePVP) check right away. In networked
 			// play the host checks only from the fixed update, and clients finish here without
 			// targeting.
 			if (Manager.UserProfileManager == null ||

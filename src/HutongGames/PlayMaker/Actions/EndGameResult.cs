@@ -31,7 +31,7 @@ namespace HutongGames.PlayMaker.Actions
 		private GameTimer 		waveTimer;
 		private MPGenerator 	mpGenerator;
 		private UnitManager		unitManager;
-		private ResultPanel		resultPanel;
+		private ResultPopup		resultPanel;
 		private LevelManager	levelManager;
 		private DropItemsManager dropItemsManager;
 		private int awardCoins;

@@ -38,7 +38,7 @@ namespace HutongGames.PlayMaker.Actions
 			if(gameTimer != null)
 			{
 				gameTimer.ResetTimer();
-				// The timer starts out paused, so something else must start it.
+				// A reset timer stands still, so this pause toggle starts it.
 				gameTimer.PauseTimer();
 			}
 			GameObject mpGeneratorObj = base.Fsm.GetOwnerDefaultTarget(mpGeneratorObject);

@@ -132,15 +132,15 @@ public class PhotonNetworkManager : IPhotonPeerListener
     
 	public bool ConnectToMaster(string appId, string appVersion, string playerName)
     {
+        this.AppId = appId;
+        this.AppVersion = appVersion;
+        this.PlayerName = playerName;
         if (!completePingTestOnStart)
         {
             PingTest();
         }
         else
         {
-            this.AppId = appId;
-            this.AppVersion = appVersion;
-            this.PlayerName = playerName;
             Debug.Log("ConnectToMaster : MasterServerAddress " + MasterServerAddress + " , AppId " + AppId);
             if (this.loadBalancingPeer.Connect(this.MasterServerAddress, this.AppId))
             {

@@ -1,0 +1,18 @@
+// The game's coin pickup: a hero that touches it collects its coins.
+using UnityEngine;
+
+/// <summary>
+/// A copy is worth its definition's affectedValue in coins; the pickup reports that amount through
+/// itemPickEvent, where DropItemsManager counts it.
+/// </summary>
+public class Coins : Item
+{
+	public override void TriggerEffect(Collider collider)
+	{
+		affectedValue = float.Parse(itemDef.GetAttributeValue("affectedValue"));
+		Manager.Audio.SoundControl.PlaySFX((int)SoundControl.InGameSFX.PickCoin);
+		AddToUserProfile((int)affectedValue);
+		PlayGetItemEffect();
+		SentDestoryEvent();
+	}
+}

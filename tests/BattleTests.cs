@@ -1,0 +1,94 @@
+// Tests of the battle's clock and MP generator, laid out as the battle scene holds them and started by the
+// GameCore FSM's StartInGame action.
+using HutongGames.PlayMaker;
+using HutongGames.PlayMaker.Actions;
+using UnityEngine;
+using Xunit;
+
+public class BattleTests
+{
+	private GameTimer timer;
+	private MPGenerator generator;
+
+	// The Manager with the data and a new player's profile (MP generator level 1), then the "Timer" and the
+	// "GameCore" whose FSM enters its play state at start.
+	private void LayOutBattle()
+	{
+		Host.Reset();
+		Host.BeginLayout();
+		GameObject manager = new GameObject("Manager");
+		manager.AddComponent<Manager>();
+		manager.AddComponent<GameConfiguration>().gameDefinitionXmlName = Data("Game");
+		manager.AddComponent<ArmyUnitConfiguration>().unitDefinitionXmlName = Data("ArmyUnit");
+		manager.AddComponent<EnvUnitConfiguration>().envUnitDefinitionXmlName = Data("EnvUnit");
+		manager.AddComponent<SpecialAttackConfiguration>().spDefinitionXmlName = Data("SpecialAttack");
+		manager.AddComponent<ItemConfiguration>().itemDefinitionXmlName = Data("Item");
+		new GameObject("UserProfileManager").AddComponent<UserProfileManager>().transform.parent = manager.transform;
+		Host.EndLayout();
+		Manager.UserProfileManager.RestoreDefaultProfile(Manager.UserProfileManager.GetSelectedHero());
+
+		Host.BeginLayout();
+		timer = new GameObject("Timer").AddComponent<GameTimer>();
+		GameObject gameCore = new GameObject("GameCore");
+		generator = gameCore.AddComponent<MPGenerator>();
+		StartInGame startInGame = new StartInGame();
+		startInGame.spawnTimerObject = new FsmOwnerDefault { GameObject = timer.gameObject };
+		gameCore.AddComponent<PlayMakerFSM>().Fsm.AddState("Play", startInGame);
+		Host.EndLayout();
+	}
+
+	private static TextAsset Data(string name)
+	{
+		return Resources.Load("Data/" + name) as TextAsset;
+	}
+
+	[Fact]
+	public void TheMatchClockRunsToItsLimitAndStandsWhilePaused()
+	{
+		LayOutBattle();
+		timer.TimeLimit = 180;
+
+		Host.Run(60, 0.5f);
+		Assert.Equal(60, timer.GetTimeBaseOnSecond(), 1);
+		Assert.Equal("1:00", timer.FormatTime);
+		timer.PauseTimer();
+		Host.Run(30, 0.5f);
+		Assert.Equal(60, timer.GetTimeBaseOnSecond(), 1);
+		timer.PauseTimer();
+		Host.Run(119, 0.5f);
+		Assert.False(timer.IsTimeUp());
+		Host.Run(5, 0.5f);
+		Assert.True(timer.IsTimeUp());
+		Assert.Equal(180, timer.GetTimeBaseOnSecond());
+	}
+
+	[Fact]
+	public void MPGrowsAtTheLevelsRateUpToItsCapacity()
+	{
+		LayOutBattle();
+
+		// Level 1 makes 1 MP a second up to 10.
+		Host.Run(4, 0.5f);
+		Assert.Equal(4, MPGenerator.PlayerMP, 1);
+		Host.Run(10, 0.5f);
+		Assert.Equal(10, MPGenerator.PlayerMP);
+	}
+
+	[Fact]
+	public void AnUpgradeSpendsItsMPForTheNextLevel()
+	{
+		LayOutBattle();
+		Host.Run(4, 0.5f);
+		Assert.False(generator.UpgradeMPGenerator());
+
+		// Level 1 costs 5 MP to leave; level 2 holds 15 at 1.2 a second and costs 8 to leave.
+		Host.Run(2, 0.5f);
+		Assert.True(generator.UpgradeMPGenerator());
+		Assert.Equal(2, generator.CurrentMPLevel);
+		Assert.Equal(1, MPGenerator.PlayerMP, 1);
+		Assert.Equal(15, generator.Capacity);
+		Assert.Equal(8, generator.RequireMP);
+		Host.Run(5, 0.5f);
+		Assert.Equal(7, MPGenerator.PlayerMP, 1);
+	}
+}
