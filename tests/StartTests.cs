@@ -115,6 +115,16 @@ public class StartTests
 				scenes.Add(Application.loadedLevelName);
 		}
 		Assert.Equal(new string[] { "Policy", "Loading", "MainMenu" }, scenes);
+		Assert.False(Manager.PanelManager.ScreenPlaneClone.active);
+
+		// The fade-out has ended, so the next changes fade in again and reach their scenes.
+		Manager.SceneManager.LoadSceneWithLoadingScreen(Scene.UserProfile);
+		Host.Run(3f);
+		Assert.Equal("UserProfile", Application.loadedLevelName);
+		Manager.SceneManager.OnClickBack();
+		Host.Run(3f);
+		Assert.Equal("MainMenu", Application.loadedLevelName);
+		Assert.False(Manager.PanelManager.ScreenPlaneClone.active);
 		Assert.Empty(Host.Exceptions);
 	}
 
