@@ -14,17 +14,7 @@ public class BattleTests
 	// "GameCore" whose FSM enters its play state at start.
 	private void LayOutBattle()
 	{
-		Host.Reset();
-		Host.BeginLayout();
-		GameObject manager = new GameObject("Manager");
-		manager.AddComponent<Manager>();
-		manager.AddComponent<GameConfiguration>().gameDefinitionXmlName = Data("Game");
-		manager.AddComponent<ArmyUnitConfiguration>().unitDefinitionXmlName = Data("ArmyUnit");
-		manager.AddComponent<EnvUnitConfiguration>().envUnitDefinitionXmlName = Data("EnvUnit");
-		manager.AddComponent<SpecialAttackConfiguration>().spDefinitionXmlName = Data("SpecialAttack");
-		manager.AddComponent<ItemConfiguration>().itemDefinitionXmlName = Data("Item");
-		new GameObject("UserProfileManager").AddComponent<UserProfileManager>().transform.parent = manager.transform;
-		Host.EndLayout();
+		Layout.Manager();
 		Manager.UserProfileManager.RestoreDefaultProfile(Manager.UserProfileManager.GetSelectedHero());
 
 		Host.BeginLayout();
@@ -35,11 +25,6 @@ public class BattleTests
 		startInGame.spawnTimerObject = new FsmOwnerDefault { GameObject = timer.gameObject };
 		gameCore.AddComponent<PlayMakerFSM>().Fsm.AddState("Play", startInGame);
 		Host.EndLayout();
-	}
-
-	private static TextAsset Data(string name)
-	{
-		return Resources.Load("Data/" + name) as TextAsset;
 	}
 
 	[Fact]

@@ -6,11 +6,6 @@ using Xunit;
 
 public class DataTests
 {
-	private static TextAsset Data(string name)
-	{
-		return Resources.Load("Data/" + name) as TextAsset;
-	}
-
 	private static List<string> Keys(IEnumerable definitions)
 	{
 		List<string> keys = new List<string>();
@@ -24,14 +19,9 @@ public class DataTests
 	[Fact]
 	public void LevelLookupGivesTheLevelEntryOrThePlaceholder()
 	{
-		Host.Reset();
-		Host.BeginLayout();
-		GameObject manager = new GameObject("Manager");
-		ArmyUnitConfiguration units = manager.AddComponent<ArmyUnitConfiguration>();
-		units.unitDefinitionXmlName = Data("ArmyUnit");
-		ItemConfiguration items = manager.AddComponent<ItemConfiguration>();
-		items.itemDefinitionXmlName = Data("Item");
-		Host.EndLayout();
+		Layout.Manager();
+		ArmyUnitConfiguration units = Manager.ArmyUnitConfig;
+		ItemConfiguration items = Manager.ItemConfig;
 
 		ObjectLevelDefinition level = units.GetSpecificLevel("Hero1", 2);
 		Assert.Equal("2", level.LevelNum);
@@ -50,16 +40,10 @@ public class DataTests
 	[Fact]
 	public void FiltersPickTheDefinitionsByTheirAttributes()
 	{
-		Host.Reset();
-		Host.BeginLayout();
-		GameObject manager = new GameObject("Manager");
-		ArmyUnitConfiguration units = manager.AddComponent<ArmyUnitConfiguration>();
-		units.unitDefinitionXmlName = Data("ArmyUnit");
-		ItemConfiguration items = manager.AddComponent<ItemConfiguration>();
-		items.itemDefinitionXmlName = Data("Item");
-		EnvUnitConfiguration envUnits = manager.AddComponent<EnvUnitConfiguration>();
-		envUnits.envUnitDefinitionXmlName = Data("EnvUnit");
-		Host.EndLayout();
+		Layout.Manager();
+		ArmyUnitConfiguration units = Manager.ArmyUnitConfig;
+		ItemConfiguration items = Manager.ItemConfig;
+		EnvUnitConfiguration envUnits = Manager.EnvUnitConfig;
 
 		Assert.Equal(new List<string> { "Slayer", "Gunner", "Mage" }, Keys(units.GetAutoHeroList()));
 		Assert.Equal(new List<string> { "Trump", "Belz", "Nocturneas", "Flamba" }, Keys(units.GetSummonableUnitList()));
@@ -74,14 +58,9 @@ public class DataTests
 	[Fact]
 	public void ADungeonStageMapsToItsLevel()
 	{
-		Host.Reset();
-		Host.BeginLayout();
-		GameObject manager = new GameObject("Manager");
-		DungeonConfiguration dungeons = manager.AddComponent<DungeonConfiguration>();
-		dungeons.dungeonDefinitionXmlName = Data("Dungeon");
-		LevelConfiguration levels = manager.AddComponent<LevelConfiguration>();
-		levels.levelDefinitionXmlName = Data("Level");
-		Host.EndLayout();
+		Layout.Manager();
+		DungeonConfiguration dungeons = Manager.DungeonConfig;
+		LevelConfiguration levels = Manager.LevelConfig;
 
 		Assert.Equal(2, dungeons.GetTotalDungeons());
 		Assert.Equal(20, dungeons.GetTotalStages(2));
@@ -99,15 +78,8 @@ public class DataTests
 	[Fact]
 	public void ALevelHandsOutItsWavesAndArmies()
 	{
-		Host.Reset();
-		Host.BeginLayout();
-		GameObject manager = new GameObject("Manager");
-		manager.AddComponent<Manager>();
-		ArmyUnitConfiguration units = manager.AddComponent<ArmyUnitConfiguration>();
-		units.unitDefinitionXmlName = Data("ArmyUnit");
-		LevelConfiguration levels = manager.AddComponent<LevelConfiguration>();
-		levels.levelDefinitionXmlName = Data("Level");
-		Host.EndLayout();
+		Layout.Manager();
+		ArmyUnitConfiguration units = Manager.ArmyUnitConfig;
 
 		// The boss stage of the first dungeon: four waves, the last one critical.
 		LevelDefinition level = Manager.LevelConfig.GetLevel(20);
@@ -143,12 +115,8 @@ public class DataTests
 	[Fact]
 	public void AHeroHasItsSkillsWithOneDefault()
 	{
-		Host.Reset();
-		Host.BeginLayout();
-		GameObject manager = new GameObject("Manager");
-		SpecialAttackConfiguration skills = manager.AddComponent<SpecialAttackConfiguration>();
-		skills.spDefinitionXmlName = Data("SpecialAttack");
-		Host.EndLayout();
+		Layout.Manager();
+		SpecialAttackConfiguration skills = Manager.SpConfig;
 
 		List<Definition> heroSkills = skills.GetHeroSPList("Hero2");
 		Assert.Equal(new List<string> { "HEROSP05", "HEROSP06", "HEROSP07", "HEROSP08" }, Keys(heroSkills));

@@ -7,20 +7,6 @@ using Xunit;
 
 public class NetworkTests
 {
-	// The Manager object with the network components the prefab carries.
-	private static void LayOutManager()
-	{
-		Host.Reset();
-		Manager.PhotonNetworkManager = new PhotonNetworkManager();
-		Host.BeginLayout();
-		GameObject manager = new GameObject("Manager");
-		manager.AddComponent<Manager>();
-		manager.AddComponent<NetworkEventManager>();
-		manager.AddComponent<RequestManager>();
-		manager.AddComponent<ResponseManager>();
-		Host.EndLayout();
-	}
-
 	// Services the clients; like NetworkEventManager, a client that gets disconnected connects again.
 	private static void Pump(params PhotonNetworkManager[] clients)
 	{
@@ -36,7 +22,7 @@ public class NetworkTests
 	[Fact]
 	public void HandlersPickTheirMessagesByTheCodeAsItArrives()
 	{
-		LayOutManager();
+		Layout.Manager();
 		// As the wire delivers them: the EventCode key and a request code as int, a response code as byte.
 		Hashtable request = new Hashtable { { -20, 105 } };
 		Hashtable response = new Hashtable { { -20, (byte)155 } };
@@ -52,8 +38,7 @@ public class NetworkTests
 	[Fact]
 	public void TwoClientsMeetInARoomAndOnesEventReachesTheOther()
 	{
-		GameServer.Reset();
-		LayOutManager();
+		Layout.Manager();
 		PhotonNetworkManager host = Manager.PhotonNetworkManager;
 		PhotonNetworkManager client = new PhotonNetworkManager();
 		Hashtable received = null;

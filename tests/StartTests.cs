@@ -1,21 +1,11 @@
 // Tests of the start: the first scene, the policy's agreement through the Loading scene, and the popup stack.
 using System.Collections.Generic;
 using System.Reflection;
-using ExitGames.Client.Photon.LoadBalancing;
 using UnityEngine;
 using Xunit;
 
 public class StartTests
 {
-	// The Manager prefab and the start's scenes as the example lays them out, on a fresh game server.
-	private static void LayOutStart()
-	{
-		Host.Reset();
-		GameServer.Reset();
-		Manager.PhotonNetworkManager = new PhotonNetworkManager();
-		Program.LayOutStart();
-	}
-
 	// The Policy scene: the panel with its two texts in a table and its agree button.
 	private static void LayOutPolicy()
 	{
@@ -80,7 +70,7 @@ public class StartTests
 	[Fact]
 	public void TheFirstStartRestoresTheProfilesAndOpensThePolicy()
 	{
-		LayOutStart();
+		Layout.Start();
 		Application.LoadLevel("InitScene");
 		Host.Run(1f);
 
@@ -100,7 +90,7 @@ public class StartTests
 	[Fact]
 	public void AgreeingToThePolicySavesItAndGoesThroughLoadingToTheMainMenu()
 	{
-		LayOutStart();
+		Layout.Start();
 		Host.RegisterScene("Policy", LayOutPolicy);
 		Application.LoadLevel("InitScene");
 		Host.Run(2f);

@@ -5,18 +5,6 @@ using Xunit;
 
 public class UiTests
 {
-	private static void AddConfig<T>(GameObject manager, Action<T> setData) where T : Configuration
-	{
-		GameObject child = new GameObject(typeof(T).Name);
-		child.transform.parent = manager.transform;
-		setData(child.AddComponent<T>());
-	}
-
-	private static TextAsset Data(string name)
-	{
-		return Resources.Load("Data/" + name) as TextAsset;
-	}
-
 	/// <summary>
 	/// Moves the saved first-visit and first-award dates back, as if that many days had passed.
 	/// </summary>
@@ -32,21 +20,7 @@ public class UiTests
 	[Fact]
 	public void TheDailyGiftCountsTheDaysOfItsRun()
 	{
-		Host.Reset();
-		Host.BeginLayout();
-		GameObject manager = new GameObject("Manager");
-		manager.AddComponent<Manager>();
-		manager.AddComponent<PopupManager>();
-		new GameObject("UserProfileManager").AddComponent<UserProfileManager>().transform.parent = manager.transform;
-		new GameObject("DailyRewardManager").AddComponent<DailyRewardManager>().transform.parent = manager.transform;
-		AddConfig<GiftConfiguration>(manager, c => c.giftDefinitionXmlName = Data("Gift"));
-		AddConfig<ArmyUnitConfiguration>(manager, c => c.unitDefinitionXmlName = Data("ArmyUnit"));
-		AddConfig<SpecialAttackConfiguration>(manager, c => c.spDefinitionXmlName = Data("SpecialAttack"));
-		AddConfig<GameConfiguration>(manager, c => c.gameDefinitionXmlName = Data("Game"));
-		AddConfig<EnvUnitConfiguration>(manager, c => c.envUnitDefinitionXmlName = Data("EnvUnit"));
-		AddConfig<ItemConfiguration>(manager, c => c.itemDefinitionXmlName = Data("Item"));
-		AddConfig<DungeonConfiguration>(manager, c => c.dungeonDefinitionXmlName = Data("Dungeon"));
-		Host.EndLayout();
+		Layout.Manager();
 		Host.Step(0.02f);
 
 		DailyRewardManager daily = Manager.DailyRewardManager;
