@@ -19,7 +19,7 @@ public class MPButton : UIButton
 	
 	private MPGenerator mpGenerator;
 	private UISlicedSprite background;
-	private bool allowPass;
+	private bool allowPass = true;
 	
 	/// <summary>
 	/// Gets or sets a value indicating whether this <see cref="MPButton"/> allow pass.
