@@ -133,8 +133,9 @@ public class BattleJobsTests
 		coin.collider.isTrigger = true;
 		coin.GetComponent<PlayMakerFSM>().Fsm.AddState("Picked", new FadeOutItem());
 		coin.GetComponent<PlayMakerFSM>().Fsm.AddGlobalTransition("Item/HERO_PICKED", "Picked");
-		new GameObject("Barrier").AddComponent<exSpriteAnimation>().animations.Add(new exSpriteAnimClip("start", 5, 0.1f, WrapMode.Default));
-		Host.RegisterPrefab("Effect/Item/Barrier/Barrier", GameObject.Find("Barrier"));
+		exSpriteAnimation barrier = new GameObject("Barrier").AddComponent<exSpriteAnimation>();
+		barrier.animations.Add(new exSpriteAnimClip("start", 5, 0.1f, WrapMode.Default));
+		Host.RegisterPrefab("Effect/Item/Barrier/Barrier", barrier.gameObject);
 
 		GameTimer timer = new GameObject("Timer").AddComponent<GameTimer>();
 		ProgressBar bar = new GameObject("ProgressBar").AddComponent<ProgressBar>();
@@ -148,7 +149,6 @@ public class BattleJobsTests
 		for (int i = 0; i < 10; i++)
 			clips.Add((AudioClip)Resources.Load("Sound/SFX/" + i));
 		Set(sound, "SFXList", clips.ToArray());
-		Set(sound, "CommonSFXList", clips.ToArray());
 
 		gameCore = new GameObject("GameCore");
 		gameCore.AddComponent<MPGenerator>();
@@ -208,7 +208,7 @@ public class BattleJobsTests
 	}
 
 	[Fact]
-	public void AFallenHeroIsRevivedWithAPotionAndWithoutOneTheStageIsLost()
+	public void AFallenHeroIsRevivedWithAPotionOrGemsAndWithoutThemTheStageIsLost()
 	{
 		LayOutStage(delegate(UserProfile p) { p.InGameItemQty["CI17_RevivePotion"] = 1; p.Gems = 6; });
 		Hero hero = units.SummonedHero;
