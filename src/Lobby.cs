@@ -279,7 +279,7 @@ public class Lobby : MonoBehaviour
         // the ready page.
         if (Manager.UserProfileManager.GetSelectedProfile().GameMode == GamePlayMode.FakePVP)
         {
-            if (Manager.NetworkEventManager.StartGameState == StartGameState.NormalWaiting)
+            if (Manager.NetworkEventManager.StartGameState == StartGameState.Normal)
             {
                 Manager.NetworkEventManager.StartGameState = StartGameState.WaitingSetup;
             }
@@ -288,7 +288,7 @@ public class Lobby : MonoBehaviour
         }
         else if (Manager.PhotonNetworkManager.CurrentRoom != null)
         {
-            if (Manager.NetworkEventManager.StartGameState == StartGameState.NormalWaiting)
+            if (Manager.NetworkEventManager.StartGameState == StartGameState.Normal)
             {
                 Manager.NetworkEventManager.StartGameState = StartGameState.WaitingSetup;
             }

@@ -299,7 +299,7 @@ public class SceneManager : MonoBehaviour
 			// otherwise the lobby is reloaded.
 			if(Manager.UserProfileManager.GetSelectedProfile().GameMode == GamePlayMode.PVE 
 				|| ( Manager.UserProfileManager.GetSelectedProfile().GameMode == GamePlayMode.PVP 
-					&& Manager.NetworkEventManager.StartGameState == StartGameState.NormalWaiting )
+					&& Manager.NetworkEventManager.StartGameState == StartGameState.Normal )
 			)
 				LoadSceneWithLoadingScreen(Scene.UpgradeMenu);
 			else

@@ -6,5 +6,4 @@ public enum StartGameState
 	Normal,
 	WaitingSetup,
 	WaitingStartGame,
-	NormalWaiting,
 }

@@ -620,6 +620,10 @@ public class PhotonNetworkManager : IPhotonPeerListener
 
                         }
                         State = ClientState.Disconnected;
+                        // The ping connection only measures the round trip: it is dropped, and the
+                        // Disconnected event's reconnect tries the next region.
+                        this.loadBalancingPeer.Disconnect();
+                        return;
                     }
                     else
                     {

@@ -1,0 +1,239 @@
+// Tests of the versus jobs: the player's game (its Manager, scenes and popups laid out as the engine's assets
+// hold them) meets a rival, a second client of the game's PhotonNetworkManager that the test drives as the
+// other player's game would, sending the game's own messages.
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using ExitGames.Client.Photon.LoadBalancing;
+using UnityEngine;
+using Xunit;
+
+public class PvpJobsTests
+{
+	private PhotonNetworkManager rival;
+	private PVPProfile rivalProfile;
+	private readonly List<Hashtable> received = new List<Hashtable>();
+
+	// The start with the popups the versus screens show (message and lobby popups, under the Manager's
+	// PopupRoot), the Lobby scene, and the rival connecting to the cloud.
+	private void StartGame()
+	{
+		Layout.Start();
+		Host.RegisterScene("InitScene", delegate
+		{
+			GameObject manager = (GameObject)Object.Instantiate(Resources.Load("Prefabs/Core/Manager"));
+			manager.name = "Manager";
+			Add<PopupRoot>(manager, PopupManager.POPUP_ROOT_NAME).preloadPopupList = new PopupController[]
+			{
+				Popup<MessagePopup>(new string[] { "screenPlane" }, new string[] { "title", "message" }),
+				Popup<LobbyPopup>(new string[] { "screenPlane", "popupIcon", "messageIcon" }, new string[] { "title", "message", "countDownMessage" }),
+			};
+		});
+		Host.RegisterScene("Lobby", LayOutLobby);
+		Application.LoadLevel("InitScene");
+		rival = new PhotonNetworkManager();
+		rival.EventHandler += (pn, e, data) => { if (e == PhotonNetworkEvent.Disconnected) pn.ConnectToMaster("YOUR_PHOTON_APP_ID", "1.0", "Rival"); };
+		rival.CustomEventHandler += (code, data) => received.Add(data);
+		rival.ConnectToMaster("YOUR_PHOTON_APP_ID", "1.0", "Rival");
+		Run(2f);
+		rivalProfile = new PVPProfile(true, true);
+		rivalProfile.PlayerName = "Rival";
+	}
+
+	// A popup prefab: its panel, screen plane, labels, body tween and buttons.
+	private static PopupController Popup<T>(string[] sprites, string[] labels) where T : PopupController
+	{
+		GameObject popup = new GameObject(typeof(T).Name);
+		popup.AddComponent<UIPanel>();
+		T controller = popup.AddComponent<T>();
+		foreach (string sprite in sprites)
+			Set(controller, sprite, Add<UISprite>(popup, sprite));
+		foreach (string label in labels)
+			Set(controller, label, Add<UILabel>(popup, label));
+		TweenScaleWithBounce bounce = Add<TweenScaleWithBounce>(popup, "Body");
+		bounce.enabled = false;
+		Set(controller, "animationObject", bounce);
+		Add<PopupConfirm>(bounce.gameObject, "OKButton").popController = controller;
+		Add<PopupCancel>(bounce.gameObject, "CancelButton").popController = controller;
+		Host.RegisterPrefab(PopupManager.POPUP_RESOURCE_PATH + typeof(T).Name, popup);
+		return controller;
+	}
+
+	// The Lobby scene: the lobby with its buttons, panel and friend list, the ready page with both cards, and
+	// the scene's sound control.
+	private static void LayOutLobby()
+	{
+		SoundControl sound = Add<SoundControl>(null, "SoundControl");
+		Set(sound, "CommonSFXList", new AudioClip[0]);
+		Set(sound, "SFXList", new AudioClip[0]);
+		FriendList friends = Add<FriendList>(null, "FriendList");	// started before the lobby that hides it
+		Lobby lobby = Add<Lobby>(null, "Lobby");
+		GameObject root = lobby.gameObject;
+		Set(friends, "table", Add<UITable>(friends.gameObject, "Table"));
+		Set(lobby, "friendList", friends);
+		Set(lobby, "challengeButton", Button<ChallengeButton>(root, "ChallengeButton"));
+		Set(lobby, "randomMatchButton", Button<RandomMatchButton>(root, "RandomMatchButton"));
+		Set(lobby, "startButton", Button<StartButton>(root, "StartButton"));
+		LobbyUpgradeButton upgrade = Button<LobbyUpgradeButton>(root, "UpgradeButton");
+		Set(upgrade, "lobby", lobby);
+		Set(lobby, "lobbyUpgradeButton", upgrade);
+		LobbyBackButton back = Add<LobbyBackButton>(root, "BackButton");
+		Set(back, "lobby", lobby);
+		Set(lobby, "backButton", back);
+		Set(lobby, "panel", new UIPanel[] { Add<UIPanel>(root, "Panel") });
+		Set(lobby, "stateMsg", Add<UILabel>(root, "StateMsg"));
+		Set(lobby, "stateMsgObject", lobby.transform.Find("StateMsg"));
+
+		ReadyPage ready = Add<ReadyPage>(root, "ReadyPage");
+		Set(ready, "lobby", lobby);
+		Set(ready, "backButton", back);
+		foreach (string list in new string[] { "playerCharList", "enemyCharList" })
+			Set(ready, list, new tk2dSprite[] { Sprite(ready, list), Sprite(ready, list), Sprite(ready, list) });
+		Set(ready, "vsThunderSprite", Sprite(ready, "Thunder"));
+		Set(ready, "vsSprite", Sprite(ready, "Vs"));
+		Set(ready, "fireBG", Add<tk2dStaticSpriteBatcher>(ready.gameObject, "Fire"));
+		Set(ready, "fireSprite", new tk2dAnimatedSprite[0]);
+		Set(ready, "waitingBG", Add<UISprite>(ready.gameObject, "WaitingBG"));
+		Set(ready, "waitingText", Add<UILabel>(ready.gameObject, "WaitingText"));
+		Set(ready, "countDownMessage", Add<UILabel>(ready.gameObject, "CountDown"));
+		Set(ready, "playerInfo", Card(ready, "PlayerInfo", true));
+		Set(ready, "enemyInfo", Card(ready, "EnemyInfo", false));
+		Set(lobby, "readyPage", ready);
+	}
+
+	private static T Button<T>(GameObject parent, string name) where T : Component
+	{
+		T button = Add<T>(parent, name);
+		button.gameObject.AddComponent<BoxCollider>();
+		Set(button, "backgoundImage", Add<UISprite>(button.gameObject, "Background"));
+		Set(button, "labelText", Add<UILabel>(button.gameObject, "Label"));
+		return button;
+	}
+
+	private static tk2dSprite Sprite(ReadyPage ready, string name)
+	{
+		tk2dSprite sprite = Add<tk2dSprite>(ready.gameObject, name);
+		sprite.gameObject.AddComponent<MeshRenderer>();
+		return sprite;
+	}
+
+	// A player's card: name, four army, four skill and four item icons.
+	private static PVPInfo Card(ReadyPage ready, string name, bool isPlayer)
+	{
+		PVPInfo card = Add<PVPInfo>(ready.gameObject, name);
+		Set(card, "isPlayer", isPlayer);
+		Set(card, "playerName", Add<UILabel>(card.gameObject, "Name"));
+		foreach (string list in new string[] { "armyList", "skillList", "itemList" })
+		{
+			UISprite[] icons = new UISprite[4];
+			for (int i = 0; i < icons.Length; i++)
+				icons[i] = Add<UISprite>(card.gameObject, list + i);
+			Set(card, list, icons);
+		}
+		return card;
+	}
+
+	private static T Add<T>(GameObject parent, string name) where T : Component
+	{
+		GameObject go = new GameObject(name);
+		if (parent != null)
+			go.transform.parent = parent.transform;
+		return go.AddComponent<T>();
+	}
+
+	// Sets a serialized field, as the engine's inspector does.
+	private static void Set(object target, string field, object value)
+	{
+		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+	}
+
+	// A tap, as NGUI sends it to the touched object.
+	private static void Tap(Component button)
+	{
+		button.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		button.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+		button.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+	}
+
+	// Frames of the player's game; the rival's game services its client each frame too.
+	private void Run(float seconds)
+	{
+		for (float t = 0; t < seconds; t += 0.02f)
+		{
+			rival.Service();
+			Host.Step(0.02f);
+		}
+	}
+
+	// The rival's game sends a message, as its RequestManager and ResponseManager build it.
+	private void Send(object code, params object[] keysAndValues)
+	{
+		Hashtable data = new Hashtable { { ParamKeyBasic.EventCode, code } };
+		for (int i = 0; i < keysAndValues.Length; i += 2)
+			data.Add(keysAndValues[i], keysAndValues[i + 1]);
+		rival.RaiseEvent(100, data);
+	}
+
+	// The last message the rival got with that code (a request code as int, a response code as byte).
+	private Hashtable Got(object code)
+	{
+		return received.FindLast(data => Equals(data[(int)ParamKeyBasic.EventCode], code));
+	}
+
+	private static T Find<T>(string name) where T : Component
+	{
+		return GameObject.Find(name).GetComponent<T>();
+	}
+
+	private Room PlayersRoom()
+	{
+		foreach (Room room in rival.Rooms.Values)
+			if ((string)room.CustomProperties["HostPlayer"] == "Player")
+				return room;
+		return null;
+	}
+
+	[Fact]
+	public void TheGameFindsItsRegionJoinsTheLobbyAndHostsAnOpenRoom()
+	{
+		StartGame();
+
+		Assert.Equal(ClientState.Joined, Manager.PhotonNetworkManager.State);
+		Room room = PlayersRoom();
+		Assert.NotNull(room);
+		Assert.Equal(true, room.CustomProperties["AllowJoins"]);
+		Assert.Equal(0, room.CustomProperties["Priority"]);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	// The rival joins the player's room as the game's JoinButton does and readies itself; the player takes the
+	// challenge and both meet on the lobby's ready page.
+	private void MeetInTheLobby()
+	{
+		StartGame();
+		rival.JoinRoom(PlayersRoom().Name);
+		Run(1f);
+		Send(CustomRequest.SendReady, ParamKeyLobby.ReturnBool, false, ParamKeyLobby.StartGameState, false, ParamKeyLobby.PVPProfile, rivalProfile);
+		Run(1.5f);
+		Assert.Equal(Localization.instance.Get("txt_ReadyForChallenge"), Find<UILabel>("message").text);
+		Tap(Find<PopupConfirm>("OKButton"));
+		Run(4f);
+		Send(CustomResponse.PVPProfile, ParamKeyLobby.ReturnBool, true, ParamKeyLobby.PVPProfile, rivalProfile);
+		Run(1f);
+	}
+
+	[Fact]
+	public void ARivalJoiningThePlayersRoomIsOfferedAndBothMeetOnTheReadyPage()
+	{
+		MeetInTheLobby();
+
+		Hashtable ready = Got((byte)CustomResponse.ClientReady);
+		Assert.Equal(true, ready[(int)ParamKeyLobby.ReturnBool]);
+		Assert.Equal("Player", ((PVPProfile)ready[(int)ParamKeyLobby.PVPProfile]).PlayerName);
+		Assert.NotNull(Got((int)CustomRequest.PVPProfile));
+		Assert.Equal("Lobby", Application.loadedLevelName);
+		Assert.Equal("Rival", Find<PVPInfo>("EnemyInfo").transform.Find("Name").GetComponent<UILabel>().text);
+		Assert.True(Find<StartButton>("StartButton").Visible);
+		Assert.Empty(Host.Exceptions);
+	}
+}
