@@ -673,6 +673,8 @@ public class NetworkEventManager : MonoBehaviour
         else
         {
             response[ParamKeyLobby.ReturnBool] = true;
+            // This side now waits for the start; back in the lobby it answers that its setup is done.
+            startGameState = StartGameState.WaitingStartGame;
             // The setup request moves this side straight to the selection menu.
             Manager.SceneManager.LoadSceneWithLoadingScreen(Scene.SelectionMenu);
         }

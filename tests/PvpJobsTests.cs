@@ -55,6 +55,8 @@ public class PvpJobsTests
 		Set(controller, "animationObject", bounce);
 		Add<PopupConfirm>(bounce.gameObject, "OKButton").popController = controller;
 		Add<PopupCancel>(bounce.gameObject, "CancelButton").popController = controller;
+		foreach (string button in new string[] { "OKButton", "CancelButton" })
+			bounce.transform.Find(button).gameObject.AddComponent<BoxCollider>();
 		Host.RegisterPrefab(PopupManager.POPUP_RESOURCE_PATH + typeof(T).Name, popup);
 		return controller;
 	}
@@ -150,6 +152,7 @@ public class PvpJobsTests
 	// A tap, as NGUI sends it to the touched object.
 	private static void Tap(Component button)
 	{
+		Assert.True(button.gameObject.active && button.collider.enabled, button.name + " can be touched");
 		button.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
 		button.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 		button.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
@@ -234,6 +237,87 @@ public class PvpJobsTests
 		Assert.Equal("Lobby", Application.loadedLevelName);
 		Assert.Equal("Rival", Find<PVPInfo>("EnemyInfo").transform.Find("Name").GetComponent<UILabel>().text);
 		Assert.True(Find<StartButton>("StartButton").Visible);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void TheHostsStartSendsBothToSetupAndThenStartsTheVersusGame()
+	{
+		MeetInTheLobby();
+		Tap(Find<StartButton>("StartButton"));
+		Run(4f);
+		Assert.NotNull(Got((int)CustomRequest.SendStartSetup));
+		Assert.Equal("SelectMenu", Application.loadedLevelName);
+
+		// Both finish their setup and come back; the rival's lobby tells the host.
+		Manager.SceneManager.OnClickContinue();
+		Run(4f);
+		Send(CustomResponse.StartSetup, ParamKeyLobby.ReturnBool, true);
+		Run(1f);
+		Tap(Find<StartButton>("StartButton"));
+		Run(1f);
+		Assert.NotNull(Got((int)CustomRequest.SendStartGame));
+		Send(CustomResponse.StartGame, ParamKeyLobby.ReturnBool, true);
+		Run(4f);
+
+		Assert.Equal("CoreGame", Application.loadedLevelName);
+		Assert.Equal(60, Manager.UserProfileManager.PvpPoint);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	// The rival hosts a challenge room as the game's ChallengeButton does; the player, who has had a first match,
+	// enters the lobby from the battle button and seeks a random match.
+	private void MatchAtRandom()
+	{
+		StartGame();
+		Hashtable props = new Hashtable { { "AllowJoins", true }, { "SelectedHero", "Hero2" }, { "Priority", 1 }, { "HostPlayer", "Rival" }, { "HostPlayerID", "000001" } };
+		rival.CreateRoom("Rival000", true, true, 2, props, new string[] { "HostPlayer", "ClientPlayer", "AllowJoins", "HostPlayerID", "ClientPlayerID", "Priority" });
+		Manager.UserProfileManager.FirstRandomMatch = false;
+		LobbyButton battle = Add<LobbyButton>(null, "BattleButton");
+		battle.glow = Add<UISprite>(battle.gameObject, "Glow");
+		battle.gameObject.AddComponent<BoxCollider>();
+		Tap(battle);
+		Run(4f);
+		Tap(Find<RandomMatchButton>("RandomMatchButton"));
+		Run(2f);
+		// A player joined the rival's room: its game takes the challenge and, in its lobby, sends its profile.
+		Assert.Equal(2, rival.CurrentRoom.Players.Count);
+		Send(CustomRequest.PVPProfile, ParamKeyLobby.ReturnBool, false, ParamKeyLobby.PVPProfile, rivalProfile, ParamKeyBasic.GameServerIP, rival.GameServerAddress);
+		Run(2f);
+	}
+
+	[Fact]
+	public void ARandomMatchFindsAnOpenChallengeAndItsClientBecomesThePlayersConnection()
+	{
+		MatchAtRandom();
+
+		Hashtable answer = Got((byte)CustomResponse.PVPProfile);
+		Assert.Equal(true, answer[(int)ParamKeyLobby.ReturnBool]);
+		Assert.Equal("Player", ((PVPProfile)answer[(int)ParamKeyLobby.PVPProfile]).PlayerName);
+		Assert.Equal(rival.GameServerAddress, Manager.PhotonNetworkManager.GameServerAddress);
+		Assert.Empty(Manager.NetworkEventManager.pnManagerList);
+		Assert.Equal("Rival", Find<PVPInfo>("EnemyInfo").transform.Find("Name").GetComponent<UILabel>().text);
+		Assert.Equal(0, Manager.PopupManager.NumOfPopupOnTop());
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void TheJoinerFollowsTheHostIntoSetupReportsItAndStartsWithIt()
+	{
+		MatchAtRandom();
+		Send(CustomRequest.SendStartSetup, ParamKeyLobby.ReturnBool, false);
+		Run(4f);
+		Assert.Equal("SelectMenu", Application.loadedLevelName);
+
+		Manager.SceneManager.OnClickContinue();
+		Run(4f);
+		Assert.Equal(true, Got((byte)CustomResponse.StartSetup)[(int)ParamKeyLobby.ReturnBool]);
+		Send(CustomRequest.SendStartGame, ParamKeyLobby.ReturnBool, false);
+		Run(4f);
+
+		Assert.Equal(true, Got((byte)CustomResponse.StartGame)[(int)ParamKeyLobby.ReturnBool]);
+		Assert.Equal("CoreGame", Application.loadedLevelName);
+		Assert.Equal(60, Manager.UserProfileManager.PvpPoint);
 		Assert.Empty(Host.Exceptions);
 	}
 }
