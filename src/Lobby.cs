@@ -936,6 +936,8 @@ public class Lobby : MonoBehaviour
             }
             else
             {
+                // The computer opponent has no setup of its own, so back from this one the game starts.
+                Manager.NetworkEventManager.ClientStartState = StartGameState.WaitingStartGame;
                 Manager.SceneManager.LoadSceneWithLoadingScreen(Scene.SelectionMenu);
             }
         }

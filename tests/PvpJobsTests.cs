@@ -265,6 +265,16 @@ public class PvpJobsTests
 		Assert.Empty(Host.Exceptions);
 	}
 
+	// The menu's battle button takes the player to the lobby.
+	private void EnterLobby()
+	{
+		LobbyButton battle = Add<LobbyButton>(null, "BattleButton");
+		battle.glow = Add<UISprite>(battle.gameObject, "Glow");
+		battle.gameObject.AddComponent<BoxCollider>();
+		Tap(battle);
+		Run(4f);
+	}
+
 	// The rival hosts a challenge room as the game's ChallengeButton does; the player, who has had a first match,
 	// enters the lobby from the battle button and seeks a random match.
 	private void MatchAtRandom()
@@ -273,11 +283,7 @@ public class PvpJobsTests
 		Hashtable props = new Hashtable { { "AllowJoins", true }, { "SelectedHero", "Hero2" }, { "Priority", 1 }, { "HostPlayer", "Rival" }, { "HostPlayerID", "000001" } };
 		rival.CreateRoom("Rival000", true, true, 2, props, new string[] { "HostPlayer", "ClientPlayer", "AllowJoins", "HostPlayerID", "ClientPlayerID", "Priority" });
 		Manager.UserProfileManager.FirstRandomMatch = false;
-		LobbyButton battle = Add<LobbyButton>(null, "BattleButton");
-		battle.glow = Add<UISprite>(battle.gameObject, "Glow");
-		battle.gameObject.AddComponent<BoxCollider>();
-		Tap(battle);
-		Run(4f);
+		EnterLobby();
 		Tap(Find<RandomMatchButton>("RandomMatchButton"));
 		Run(2f);
 		// A player joined the rival's room: its game takes the challenge and, in its lobby, sends its profile.
@@ -316,6 +322,29 @@ public class PvpJobsTests
 		Run(4f);
 
 		Assert.Equal(true, Got((byte)CustomResponse.StartGame)[(int)ParamKeyLobby.ReturnBool]);
+		Assert.Equal("CoreGame", Application.loadedLevelName);
+		Assert.Equal(60, Manager.UserProfileManager.PvpPoint);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void AFirstRandomMatchEndsAgainstAComputerRivalThatTheGameStartsWith()
+	{
+		StartGame();
+		EnterLobby();
+		Tap(Find<RandomMatchButton>("RandomMatchButton"));
+		Run(12f);
+		Assert.Equal(GamePlayMode.FakePVP, Manager.UserProfileManager.GetSelectedProfile().GameMode);
+		Assert.Equal("Player", Find<PVPInfo>("EnemyInfo").transform.Find("Name").GetComponent<UILabel>().text);
+
+		Tap(Find<StartButton>("StartButton"));
+		Run(4f);
+		Assert.Equal("SelectMenu", Application.loadedLevelName);
+		Manager.SceneManager.OnClickContinue();
+		Run(4f);
+		Tap(Find<StartButton>("StartButton"));
+		Run(4f);
+
 		Assert.Equal("CoreGame", Application.loadedLevelName);
 		Assert.Equal(60, Manager.UserProfileManager.PvpPoint);
 		Assert.Empty(Host.Exceptions);
