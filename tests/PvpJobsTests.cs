@@ -19,6 +19,7 @@ public class PvpJobsTests
 	private void StartGame()
 	{
 		Layout.Start();
+		FacebookHost.Reset();
 		Host.RegisterScene("InitScene", delegate
 		{
 			GameObject manager = (GameObject)Object.Instantiate(Resources.Load("Prefabs/Core/Manager"));
@@ -347,6 +348,58 @@ public class PvpJobsTests
 
 		Assert.Equal("CoreGame", Application.loadedLevelName);
 		Assert.Equal(60, Manager.UserProfileManager.PvpPoint);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void WhenTheRivalLeavesTheReadyPageThePlayerIsToldAndBackInTheOpenLobby()
+	{
+		MeetInTheLobby();
+		rival.LeaveRoom();
+		Run(3f);
+
+		Assert.Equal(Localization.instance.Get("txt_OpponentDisconnectLobby"), Find<UILabel>("message").text);
+		Assert.True(Find<RandomMatchButton>("RandomMatchButton").Visible);
+		Assert.False(Manager.NetworkEventManager.ClientReady);
+		Assert.Equal(ClientState.JoinedLobby, Manager.PhotonNetworkManager.State);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void AChallengeHostsARoomForRandomMatchesAndSendsTheProfileWhenARivalJoins()
+	{
+		StartGame();
+		FacebookHost.SetUser("100", "Hana", null);
+		Manager.FacebookWrapper.Login();
+		EnterLobby();
+		Tap(Find<ChallengeButton>("ChallengeButton"));
+		Run(2f);
+		rival.JoinRandomRoom(new Hashtable { { "AllowJoins", true }, { "Priority", 1 } }, 2);
+		Run(1f);
+		Send(CustomRequest.SendReady, ParamKeyLobby.ReturnBool, false, ParamKeyLobby.StartGameState, false, ParamKeyLobby.PVPProfile, rivalProfile);
+		Run(1f);
+
+		Hashtable request = Got((int)CustomRequest.PVPProfile);
+		Assert.Equal(rival.GameServerAddress, request[(int)ParamKeyBasic.GameServerIP]);
+		Assert.Equal("Hana", ((PVPProfile)request[(int)ParamKeyLobby.PVPProfile]).PlayerName);
+		Send(CustomResponse.PVPProfile, ParamKeyLobby.ReturnBool, true, ParamKeyLobby.PVPProfile, rivalProfile);
+		Run(1f);
+		Assert.Equal("Rival", Find<PVPInfo>("EnemyInfo").transform.Find("Name").GetComponent<UILabel>().text);
+		Assert.True(Find<StartButton>("StartButton").Visible);
+		Assert.Equal(0, Manager.PopupManager.NumOfPopupOnTop());
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void TicketsRefillOneEveryThirtySecondsAndTheRoomTakesNoJoinsBelowAMatchsWorth()
+	{
+		StartGame();
+		Manager.UserProfileManager.PvpPoint = 0;
+		PlayerPrefs.SetString("LastPvpPointTime", System.DateTime.Now.AddSeconds(-95).ToString());
+		Run(1f);
+
+		Assert.Equal(3, Manager.UserProfileManager.PvpPoint);
+		Assert.Equal(false, PlayersRoom().CustomProperties["AllowJoins"]);
 		Assert.Empty(Host.Exceptions);
 	}
 }
