@@ -121,6 +121,8 @@ public class LevelManager : MonoBehaviour
         if (Manager.PhotonNetworkManager != null)
         {
             Manager.PhotonNetworkManager.ResetCustomEventHandler();
+            // The lobby's handshake handlers outlive the level: they are subscribed again.
+            Manager.NetworkEventManager.RefreshHandler();
         }
     }
 

@@ -402,4 +402,29 @@ public class PvpJobsTests
 		Assert.Equal(false, PlayersRoom().CustomProperties["AllowJoins"]);
 		Assert.Empty(Host.Exceptions);
 	}
+
+	[Fact]
+	public void AfterALevelThePlayersRoomStillAnswersARivalsReady()
+	{
+		StartGame();
+		// A level: the battle scene's timer and the GameCore's level manager with its unit manager.
+		Host.RegisterScene("CoreGame", delegate
+		{
+			new GameObject("Timer").AddComponent<GameTimer>();
+			GameObject units = new GameObject("Units");
+			units.SetActive(false);
+			Add<LevelManager>(null, "GameCore").unitManager = units.AddComponent<UnitManager>();
+		});
+		Manager.SceneManager.LoadScene(Scene.PlayGame);
+		Run(1f);
+		Manager.SceneManager.LoadScene(Scene.MapSelection);
+		Run(1f);
+
+		rival.JoinRoom(PlayersRoom().Name);
+		Run(1f);
+		Send(CustomRequest.SendReady, ParamKeyLobby.ReturnBool, false, ParamKeyLobby.StartGameState, false, ParamKeyLobby.PVPProfile, rivalProfile);
+		Run(1f);
+		Assert.Equal(true, Got((byte)CustomResponse.ClientReady)[(int)ParamKeyLobby.ReturnBool]);
+		Assert.Empty(Host.Exceptions);
+	}
 }
