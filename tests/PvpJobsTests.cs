@@ -73,6 +73,12 @@ public class PvpJobsTests
 		Lobby lobby = Add<Lobby>(null, "Lobby");
 		GameObject root = lobby.gameObject;
 		Set(friends, "table", Add<UITable>(friends.gameObject, "Table"));
+		FriendListItem item = Add<FriendListItem>(null, "FriendListItem");
+		Set(item, "playerName", Add<UILabel>(item.gameObject, "Name"));
+		Set(item, "profilePicture", Add<UITexture>(item.gameObject, "Picture"));
+		Set(item, "button", Button<JoinButton>(item.gameObject, "JoinButton"));
+		Host.RegisterPrefab("Prefabs/Lobby/FriendListItem", item.gameObject);
+		Set(friends, "friendListItemObject", item.gameObject);
 		Set(lobby, "friendList", friends);
 		Set(lobby, "challengeButton", Button<ChallengeButton>(root, "ChallengeButton"));
 		Set(lobby, "randomMatchButton", Button<RandomMatchButton>(root, "RandomMatchButton"));
@@ -281,13 +287,24 @@ public class PvpJobsTests
 	private void MatchAtRandom()
 	{
 		StartGame();
-		Hashtable props = new Hashtable { { "AllowJoins", true }, { "SelectedHero", "Hero2" }, { "Priority", 1 }, { "HostPlayer", "Rival" }, { "HostPlayerID", "000001" } };
-		rival.CreateRoom("Rival000", true, true, 2, props, new string[] { "HostPlayer", "ClientPlayer", "AllowJoins", "HostPlayerID", "ClientPlayerID", "Priority" });
+		RivalHosts(1);
 		Manager.UserProfileManager.FirstRandomMatch = false;
 		EnterLobby();
 		Tap(Find<RandomMatchButton>("RandomMatchButton"));
 		Run(2f);
-		// A player joined the rival's room: its game takes the challenge and, in its lobby, sends its profile.
+		TakeTheChallenge();
+	}
+
+	// The rival's game hosts a room at that priority as NetworkEventManager.CreateRoom does.
+	private void RivalHosts(int priority)
+	{
+		Hashtable props = new Hashtable { { "AllowJoins", true }, { "SelectedHero", "Hero2" }, { "Priority", priority }, { "HostPlayer", "Rival" }, { "HostPlayerID", "200" } };
+		rival.CreateRoom("Rival000", true, true, 2, props, new string[] { "HostPlayer", "ClientPlayer", "AllowJoins", "HostPlayerID", "ClientPlayerID", "Priority" });
+	}
+
+	// A player joined the rival's room: the rival's game takes the challenge and, in its lobby, sends its profile.
+	private void TakeTheChallenge()
+	{
 		Assert.Equal(2, rival.CurrentRoom.Players.Count);
 		Send(CustomRequest.PVPProfile, ParamKeyLobby.ReturnBool, false, ParamKeyLobby.PVPProfile, rivalProfile, ParamKeyBasic.GameServerIP, rival.GameServerAddress);
 		Run(2f);
@@ -425,6 +442,26 @@ public class PvpJobsTests
 		Send(CustomRequest.SendReady, ParamKeyLobby.ReturnBool, false, ParamKeyLobby.StartGameState, false, ParamKeyLobby.PVPProfile, rivalProfile);
 		Run(1f);
 		Assert.Equal(true, Got((byte)CustomResponse.ClientReady)[(int)ParamKeyLobby.ReturnBool]);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void AFriendsRoomIsListedAndJoiningItBringsBothToTheReadyPage()
+	{
+		StartGame();
+		FacebookHost.SetUser("100", "Hana", new Dictionary<string, string> { { "200", "Rival" } });
+		Manager.FacebookWrapper.Login();
+		RivalHosts(0);
+		EnterLobby();
+		Run(2f);
+		Tap(Find<JoinButton>("JoinButton"));
+		Run(1f);
+		Assert.Equal("Hana", ((PVPProfile)Got((int)CustomRequest.SendReady)[(int)ParamKeyLobby.PVPProfile]).PlayerName);
+		TakeTheChallenge();
+
+		Assert.Equal(true, Got((byte)CustomResponse.PVPProfile)[(int)ParamKeyLobby.ReturnBool]);
+		Assert.Equal("Rival", Find<PVPInfo>("EnemyInfo").transform.Find("Name").GetComponent<UILabel>().text);
+		Assert.Equal(0, Manager.PopupManager.NumOfPopupOnTop());
 		Assert.Empty(Host.Exceptions);
 	}
 }
