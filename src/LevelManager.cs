@@ -121,8 +121,6 @@ public class LevelManager : MonoBehaviour
         if (Manager.PhotonNetworkManager != null)
         {
             Manager.PhotonNetworkManager.ResetCustomEventHandler();
-            // The lobby's handshake handlers outlive the level: they are subscribed again.
-            Manager.NetworkEventManager.RefreshHandler();
         }
     }
 

@@ -200,6 +200,12 @@ public class NetworkEventManager : MonoBehaviour
 
     }
 
+    // A level's LevelManager clears every custom handler as it goes, so each new level subscribes them again.
+    public void OnLevelWasLoaded(int level)
+    {
+        RefreshHandler();
+    }
+
     /// <summary>
     /// Each handler is removed before it is added again. Removing a delegate that is not attached
     /// does nothing, so repeated OnEnable calls leave exactly one subscription per handler.

@@ -31,6 +31,14 @@ public class PvpJobsTests
 			};
 		});
 		Host.RegisterScene("Lobby", LayOutLobby);
+		// The level's part the versus jobs reach: the timer, and the GameCore's level manager with its unit manager.
+		Host.RegisterScene("CoreGame", delegate
+		{
+			new GameObject("Timer").AddComponent<GameTimer>();
+			GameObject units = new GameObject("Units");
+			units.SetActive(false);
+			Add<LevelManager>(null, "GameCore").unitManager = units.AddComponent<UnitManager>();
+		});
 		Application.LoadLevel("InitScene");
 		rival = new PhotonNetworkManager();
 		rival.EventHandler += (pn, e, data) => { if (e == PhotonNetworkEvent.Disconnected) pn.ConnectToMaster("YOUR_PHOTON_APP_ID", "1.0", "Rival"); };
@@ -265,10 +273,15 @@ public class PvpJobsTests
 		Run(1f);
 		Assert.NotNull(Got((int)CustomRequest.SendStartGame));
 		Send(CustomResponse.StartGame, ParamKeyLobby.ReturnBool, true);
-		Run(4f);
+		Run(7f);
 
 		Assert.Equal("CoreGame", Application.loadedLevelName);
 		Assert.Equal(60, Manager.UserProfileManager.PvpPoint);
+		// The level tells the rival it is ready, and starts once the rival's level answers.
+		Assert.NotNull(Got((int)CustomRequest.StartGameReady));
+		Send(CustomResponse.StartGameReady);
+		Run(1f);
+		Assert.False(Find<LevelManager>("GameCore").PendingStartGame);
 		Assert.Empty(Host.Exceptions);
 	}
 
@@ -424,14 +437,6 @@ public class PvpJobsTests
 	public void AfterALevelThePlayersRoomStillAnswersARivalsReady()
 	{
 		StartGame();
-		// A level: the battle scene's timer and the GameCore's level manager with its unit manager.
-		Host.RegisterScene("CoreGame", delegate
-		{
-			new GameObject("Timer").AddComponent<GameTimer>();
-			GameObject units = new GameObject("Units");
-			units.SetActive(false);
-			Add<LevelManager>(null, "GameCore").unitManager = units.AddComponent<UnitManager>();
-		});
 		Manager.SceneManager.LoadScene(Scene.PlayGame);
 		Run(1f);
 		Manager.SceneManager.LoadScene(Scene.MapSelection);
