@@ -203,6 +203,12 @@ public class PvpJobsTests
 		return GameObject.Find(name).GetComponent<T>();
 	}
 
+	// The name on the ready page's opponent card.
+	private static string EnemyName()
+	{
+		return Find<PVPInfo>("EnemyInfo").transform.Find("Name").GetComponent<UILabel>().text;
+	}
+
 	private Room PlayersRoom()
 	{
 		foreach (Room room in rival.Rooms.Values)
@@ -250,7 +256,7 @@ public class PvpJobsTests
 		Assert.Equal("Player", ((PVPProfile)ready[(int)ParamKeyLobby.PVPProfile]).PlayerName);
 		Assert.NotNull(Got((int)CustomRequest.PVPProfile));
 		Assert.Equal("Lobby", Application.loadedLevelName);
-		Assert.Equal("Rival", Find<PVPInfo>("EnemyInfo").transform.Find("Name").GetComponent<UILabel>().text);
+		Assert.Equal("Rival", EnemyName());
 		Assert.True(Find<StartButton>("StartButton").Visible);
 		Assert.Empty(Host.Exceptions);
 	}
@@ -333,7 +339,7 @@ public class PvpJobsTests
 		Assert.Equal("Player", ((PVPProfile)answer[(int)ParamKeyLobby.PVPProfile]).PlayerName);
 		Assert.Equal(rival.GameServerAddress, Manager.PhotonNetworkManager.GameServerAddress);
 		Assert.Empty(Manager.NetworkEventManager.pnManagerList);
-		Assert.Equal("Rival", Find<PVPInfo>("EnemyInfo").transform.Find("Name").GetComponent<UILabel>().text);
+		Assert.Equal("Rival", EnemyName());
 		Assert.Equal(0, Manager.PopupManager.NumOfPopupOnTop());
 		Assert.Empty(Host.Exceptions);
 	}
@@ -366,7 +372,7 @@ public class PvpJobsTests
 		Tap(Find<RandomMatchButton>("RandomMatchButton"));
 		Run(12f);
 		Assert.Equal(GamePlayMode.FakePVP, Manager.UserProfileManager.GetSelectedProfile().GameMode);
-		Assert.Equal("Player", Find<PVPInfo>("EnemyInfo").transform.Find("Name").GetComponent<UILabel>().text);
+		Assert.Equal("Player", EnemyName());
 
 		Tap(Find<StartButton>("StartButton"));
 		Run(4f);
@@ -414,7 +420,7 @@ public class PvpJobsTests
 		Assert.Equal("Hana", ((PVPProfile)request[(int)ParamKeyLobby.PVPProfile]).PlayerName);
 		Send(CustomResponse.PVPProfile, ParamKeyLobby.ReturnBool, true, ParamKeyLobby.PVPProfile, rivalProfile);
 		Run(1f);
-		Assert.Equal("Rival", Find<PVPInfo>("EnemyInfo").transform.Find("Name").GetComponent<UILabel>().text);
+		Assert.Equal("Rival", EnemyName());
 		Assert.True(Find<StartButton>("StartButton").Visible);
 		Assert.Equal(0, Manager.PopupManager.NumOfPopupOnTop());
 		Assert.Empty(Host.Exceptions);
@@ -437,6 +443,7 @@ public class PvpJobsTests
 	public void AfterALevelThePlayersRoomStillAnswersARivalsReady()
 	{
 		StartGame();
+		// A level of the campaign, then back to the menus.
 		Manager.SceneManager.LoadScene(Scene.PlayGame);
 		Run(1f);
 		Manager.SceneManager.LoadScene(Scene.MapSelection);
@@ -465,7 +472,7 @@ public class PvpJobsTests
 		TakeTheChallenge();
 
 		Assert.Equal(true, Got((byte)CustomResponse.PVPProfile)[(int)ParamKeyLobby.ReturnBool]);
-		Assert.Equal("Rival", Find<PVPInfo>("EnemyInfo").transform.Find("Name").GetComponent<UILabel>().text);
+		Assert.Equal("Rival", EnemyName());
 		Assert.Equal(0, Manager.PopupManager.NumOfPopupOnTop());
 		Assert.Empty(Host.Exceptions);
 	}
