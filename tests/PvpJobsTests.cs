@@ -95,6 +95,7 @@ public class PvpJobsTests
 		Set(upgrade, "lobby", lobby);
 		Set(lobby, "lobbyUpgradeButton", upgrade);
 		LobbyBackButton back = Add<LobbyBackButton>(root, "BackButton");
+		back.gameObject.AddComponent<BoxCollider>();
 		Set(back, "lobby", lobby);
 		Set(lobby, "backButton", back);
 		Set(lobby, "panel", new UIPanel[] { Add<UIPanel>(root, "Panel") });
@@ -398,6 +399,26 @@ public class PvpJobsTests
 		Assert.True(Find<RandomMatchButton>("RandomMatchButton").Visible);
 		Assert.False(Manager.NetworkEventManager.ClientReady);
 		Assert.Equal(ClientState.JoinedLobby, Manager.PhotonNetworkManager.State);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void BackLeavesTheRivalsRoomForTheOpenLobbyAndThenTheLobbyForAFreshRoom()
+	{
+		MeetInTheLobby();
+		Tap(Find<LobbyBackButton>("BackButton"));
+		Run(2f);
+		Assert.Single(rival.CurrentRoom.Players);
+		Assert.True(Find<RandomMatchButton>("RandomMatchButton").Visible);
+		Assert.Equal(0, Manager.PopupManager.NumOfPopupOnTop());
+
+		Tap(Find<LobbyBackButton>("BackButton"));
+		Run(4f);
+		rival.LeaveRoom();
+		Run(2f);
+		Assert.Equal("MapSelection", Application.loadedLevelName);
+		// The rival still held the first room, so the new one is hosted under the next name.
+		Assert.EndsWith("001", PlayersRoom().Name);
 		Assert.Empty(Host.Exceptions);
 	}
 
