@@ -423,6 +423,33 @@ public class PvpJobsTests
 	}
 
 	[Fact]
+	public void OnTheMapTheAlertFlashesWhenARivalJoinsAndATapTakesThePlayerToTheLobby()
+	{
+		StartGame();
+		Host.RegisterScene("MapSelection", delegate
+		{
+			PVPAlert alert = Add<PVPAlert>(null, "PVPAlert");
+			alert.gameObject.AddComponent<BoxCollider>().enabled = false;
+			Set(alert, "pvpAlertSprite", Add<UISprite>(alert.gameObject, "Alert"));
+			Set(alert, "arrow", Add<UISprite>(alert.gameObject, "Arrow"));
+		});
+		Manager.SceneManager.LoadScene(Scene.MapSelection);
+		Run(1f);
+		rival.JoinRoom(PlayersRoom().Name);
+		Run(0.5f);
+		UISprite sprite = Find<UISprite>("Alert");
+		float alpha = sprite.color.a;
+		Run(0.3f);
+		Assert.NotEqual(alpha, sprite.color.a);
+
+		Tap(Find<PVPAlert>("PVPAlert"));
+		Run(4f);
+		Assert.Equal("Lobby", Application.loadedLevelName);
+		Assert.NotNull(Got((int)CustomRequest.PVPProfile));
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
 	public void AChallengeHostsARoomForRandomMatchesAndSendsTheProfileWhenARivalJoins()
 	{
 		StartGame();
