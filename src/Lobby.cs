@@ -279,7 +279,7 @@ public class Lobby : MonoBehaviour
         // the ready page.
         if (Manager.UserProfileManager.GetSelectedProfile().GameMode == GamePlayMode.FakePVP)
         {
-            if (Manager.NetworkEventManager.StartGameState == StartGameState.NormalWaiting)
+            if (Manager.NetworkEventManager.StartGameState == StartGameState.Normal)
             {
                 Manager.NetworkEventManager.StartGameState = StartGameState.WaitingSetup;
             }
@@ -288,7 +288,7 @@ public class Lobby : MonoBehaviour
         }
         else if (Manager.PhotonNetworkManager.CurrentRoom != null)
         {
-            if (Manager.NetworkEventManager.StartGameState == StartGameState.NormalWaiting)
+            if (Manager.NetworkEventManager.StartGameState == StartGameState.Normal)
             {
                 Manager.NetworkEventManager.StartGameState = StartGameState.WaitingSetup;
             }
@@ -936,6 +936,8 @@ public class Lobby : MonoBehaviour
             }
             else
             {
+                // The computer opponent has no setup of its own, so back from this one the game starts.
+                Manager.NetworkEventManager.ClientStartState = StartGameState.WaitingStartGame;
                 Manager.SceneManager.LoadSceneWithLoadingScreen(Scene.SelectionMenu);
             }
         }

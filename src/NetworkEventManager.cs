@@ -200,6 +200,12 @@ public class NetworkEventManager : MonoBehaviour
 
     }
 
+    // A level's LevelManager clears every custom handler as it goes, so each new level subscribes them again.
+    public void OnLevelWasLoaded(int level)
+    {
+        RefreshHandler();
+    }
+
     /// <summary>
     /// Each handler is removed before it is added again. Removing a delegate that is not attached
     /// does nothing, so repeated OnEnable calls leave exactly one subscription per handler.
@@ -673,6 +679,8 @@ public class NetworkEventManager : MonoBehaviour
         else
         {
             response[ParamKeyLobby.ReturnBool] = true;
+            // This side now waits for the start; back in the lobby it answers that its setup is done.
+            startGameState = StartGameState.WaitingStartGame;
             // The setup request moves this side straight to the selection menu.
             Manager.SceneManager.LoadSceneWithLoadingScreen(Scene.SelectionMenu);
         }
