@@ -5,9 +5,9 @@ public class PopupClose : MonoBehaviour
     public PopupController popController;
 
     /// <summary>
-    /// Lowercase "c" here, unlike PopupCancel and PopupConfirm.
+    /// Routes the NGUI click to ClosePressed on the assigned controller.
     /// </summary>
-    public void Onclick()
+    public void OnClick()
     {
         popController.ClosePressed();
     }

@@ -571,7 +571,7 @@ public class UserProfileManager : MonoBehaviour
 	
 
 
-	private float sfxVolume = 0.25f;
+	private float sfxVolume = 1f;
 	private float bgmVolume = 0.25f;
 	private bool autoLogin = true;
 	private GameLanguage currentLang;

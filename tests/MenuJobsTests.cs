@@ -1,0 +1,215 @@
+// Tests of the menus' jobs as a player meets them: the title screen, the options, the popups, the scene
+// flow buttons, the pause menu, the opening and ending, the profile reset and the in-game HUD bits.
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+public class MenuJobsTests
+{
+	private static readonly List<PopupResponse> answers = new List<PopupResponse>();
+
+	private static T Add<T>(GameObject parent, string name) where T : Component
+	{
+		GameObject go = new GameObject(name);
+		if (parent != null)
+			go.transform.parent = parent.transform;
+		return go.AddComponent<T>();
+	}
+
+	// Sets a serialized field, as the engine's inspector does.
+	private static void Set(object target, string field, object value)
+	{
+		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+	}
+
+	// A tap, as NGUI sends it to the touched object.
+	private static void Tap(Component button)
+	{
+		foreach (object arg in new object[] { true, false })
+			button.SendMessage("OnPress", arg, SendMessageOptions.DontRequireReceiver);
+		button.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+	}
+
+	// A popup prefab: the controller on a panel, with its screen plane and its button routers.
+	private static T Popup<T>() where T : PopupController
+	{
+		T popup = Add<UIPanel>(null, typeof(T).Name).gameObject.AddComponent<T>();
+		Set(popup, "screenPlane", Add<UISprite>(popup.gameObject, "ScreenPlane"));
+		Add<PopupConfirm>(popup.gameObject, "OK").popController = popup;
+		Add<PopupClose>(popup.gameObject, "Close").popController = popup;
+		return popup;
+	}
+
+	// The Manager prefab's instance, with the popup root under it holding these popup prefabs, so the popups
+	// serve every scene.
+	private static void LayOutManager(params PopupController[] popups)
+	{
+		foreach (PopupController popup in popups)
+			Host.RegisterPrefab(PopupManager.POPUP_RESOURCE_PATH + popup.name, popup.gameObject);
+		GameObject manager = (GameObject)Object.Instantiate(Resources.Load("Prefabs/Core/Manager"));
+		manager.name = "Manager";
+		Add<PopupRoot>(manager, PopupManager.POPUP_ROOT_NAME).preloadPopupList = popups;
+		Host.EndLayout();
+		// As on a first start.
+		Manager.UserProfileManager.RestoreDefaultProfile("Hero1");
+		answers.Clear();
+	}
+
+	// The message popup prefab, with its title and message labels.
+	private static MessagePopup MessageBox()
+	{
+		MessagePopup message = Popup<MessagePopup>();
+		Set(message, "title", Add<UILabel>(message.gameObject, "Title"));
+		Set(message, "message", Add<UILabel>(message.gameObject, "Message"));
+		return message;
+	}
+
+	// The options popup prefab: the auto-login switch, the two volume sliders, the version and language labels.
+	private static OptionPopup OptionBox()
+	{
+		OptionPopup option = Popup<OptionPopup>();
+		GameObject go = option.gameObject;
+		Set(option, "tutorialButton", Add<UIEnhancedImageButton>(go, "Tutorial"));
+		Set(option, "autoLoginThumb", Add<UIButtonEventDispatcher>(go, "AutoLogin").gameObject.AddComponent<UIImageButton>());
+		foreach (string name in new string[] { "sfx", "bgm" })
+		{
+			UISlider slider = Add<UISlider>(go, name);
+			slider.thumb = Add<UISprite>(slider.gameObject, "Thumb").transform;
+			slider.eventReceiver = go;
+			slider.functionName = name == "sfx" ? "OnSFXChange" : "OnBGMChange";
+			Set(option, name + "Slider", slider);
+		}
+		Set(option, "versionLabel", Add<UILabel>(go, "Version"));
+		Set(option, "languageBtnLabel", Add<UILabel>(go, "Language"));
+		return option;
+	}
+
+	private static string Text(PopupType type, string label)
+	{
+		return Manager.PopupManager.GetPopupByType(type).transform.Find(label).GetComponent<UILabel>().text;
+	}
+
+	private static SoundControl Sounds()
+	{
+		SoundControl sounds = Add<SoundControl>(null, "SoundControl");
+		Set(sounds, "CommonSFXList", new AudioClip[] { new AudioClip(), new AudioClip() });
+		sounds.BgmSound = new AudioClip();
+		return sounds;
+	}
+
+	private static List<string> Scenes(float seconds)
+	{
+		List<string> scenes = new List<string> { Application.loadedLevelName };
+		for (float t = 0; t < seconds; t += 0.02f)
+		{
+			Host.Step(0.02f);
+			if (scenes[scenes.Count - 1] != Application.loadedLevelName)
+				scenes.Add(Application.loadedLevelName);
+		}
+		return scenes;
+	}
+
+	// ---------------------------------------------------------------- title screen
+
+	private static TitleEventListener title;
+
+	// The MainMenu scene: the title's listener with its seven buttons, their labels and the logo sprites.
+	private static void LayOutTitle()
+	{
+		title = Add<TitleEventListener>(null, "Title");
+		Set(title, "soundControl", Sounds());
+		foreach (string name in new string[] { "startBt", "optionBt", "moregameBt", "likeBt", "supportBt", "privacyBt", "advBt" })
+		{
+			GameObject button = Add<UIButtonEventDispatcher>(title.gameObject, name).gameObject;
+			button.AddComponent<TweenPosition>().enabled = false;
+			Set(title, name, button);
+		}
+		foreach (string name in new string[] { "startBtLabel", "optionBtLabel", "moregameBtLabel" })
+			Set(title, name, Add<UILabel>(title.gameObject, name));
+		Set(title, "titleSprite", Add<tk2dSprite>(title.gameObject, "Logo"));
+		Set(title, "subTitleSprite", Add<tk2dSprite>(title.gameObject, "SubTitle"));
+	}
+
+	private static void StartOnTitle()
+	{
+		Layout.Start();
+		MunerisHost.Reset();
+		Host.BeginLayout();
+		LayOutManager(MessageBox(), OptionBox());
+		Host.RegisterScene("MainMenu", LayOutTitle);
+		Application.LoadLevel("MainMenu");
+		Host.Run(1f);
+	}
+
+	private static Component Button(string name)
+	{
+		return GameObject.Find(name).GetComponent<UIButtonEventDispatcher>();
+	}
+
+	[Fact]
+	public void TheTitlesStartButtonGoesOnceThroughLoadingToTheProfileScreen()
+	{
+		StartOnTitle();
+		Tap(Button("startBt"));
+		Tap(Button("startBt"));
+		Assert.Equal(new string[] { "MainMenu", "Loading", "UserProfile" }, Scenes(3f));
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void TheOptionsChosenOnTheTitleAreAppliedAndSavedOnClose()
+	{
+		StartOnTitle();
+		Tap(Button("optionBt"));
+		Host.Run(1f);
+		PopupController option = Manager.PopupManager.GetPopupByType(PopupType.Option);
+		Assert.Equal(Manager.Version, Text(PopupType.Option, "Version"));
+		// A first start's volumes: full sound effects, a quarter of the music.
+		UISlider effects = option.transform.Find("sfx").GetComponent<UISlider>();
+		UISlider music = option.transform.Find("bgm").GetComponent<UISlider>();
+		Assert.Equal(new float[] { 1f, 0.25f }, new float[] { effects.sliderValue, music.sliderValue });
+
+		// Half the sound effects, a tenth of the music (heard once the thumb is let go), auto login off and
+		// the next language after Korean: English.
+		effects.sliderValue = 0.5f;
+		music.sliderValue = 0.1f;
+		Tap(music.thumb);
+		Assert.Equal(0.1f, GameObject.Find("Background Music").GetComponent<AudioSource>().volume);
+		Tap(option.transform.Find("AutoLogin"));
+		option.SendMessage("LangRightPressed");
+		Assert.Equal("English", Text(PopupType.Option, "Language"));
+
+		Tap(option.transform.Find("Close"));
+		Host.Run(1f);
+		UserProfileManager profiles = Manager.UserProfileManager;
+		Assert.Equal(0, Manager.PopupManager.NumOfPopupOnTop());
+		Assert.Equal(new float[] { 0.5f, 0.1f }, new float[] { PlayerPrefs.GetFloat(UserProfileManager.KEY_SFX_VOLUME), PlayerPrefs.GetFloat(UserProfileManager.KEY_BGM_VOLUME) });
+		Assert.False(profiles.PVPAutoLogin);
+		Assert.Equal(GameLanguage.English, profiles.CurrentLanguage);
+		Assert.Equal("English", Localization.instance.currentLanguage);
+		tk2dSprite logo = GameObject.Find("Logo").GetComponent<tk2dSprite>();
+		Assert.Equal(logo.GetSpriteIdByName("logo_DNF_EN"), logo.spriteId);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void EscapeOnTheTitleAsksAndOKQuits()
+	{
+		StartOnTitle();
+		Host.PressKey(KeyCode.Escape);
+		Host.Run(1f);
+		Assert.Equal(Localization.instance.Get("txt_QuitMessage"), Text(PopupType.Massage, "Message"));
+
+		// Escape again closes it; the third asks again, and OK quits.
+		Host.PressKey(KeyCode.Escape);
+		Host.Run(1f);
+		Assert.Equal(0, Manager.PopupManager.NumOfPopupOnTop());
+		Assert.False(Host.HasQuit);
+		Host.PressKey(KeyCode.Escape);
+		Host.Run(1f);
+		Tap(Manager.PopupManager.GetPopupByType(PopupType.Massage).GetComponentInChildren<PopupConfirm>());
+		Assert.True(Host.HasQuit);
+		Assert.Empty(Host.Exceptions);
+	}
+}
