@@ -219,6 +219,7 @@ public class UserProfileManager : MonoBehaviour
 					profileList[i].SaveUserProfile();
 				}
 				PlayerPrefs.SetInt(updateRewardKey, 1);
+				GetSelectedProfile().ReloadUserProfile();
 			}
 			
 		}

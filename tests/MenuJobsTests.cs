@@ -52,7 +52,8 @@ public class MenuJobsTests
 		Add<PopupRoot>(manager, PopupManager.POPUP_ROOT_NAME).preloadPopupList = popups;
 		Host.EndLayout();
 		// As on a first start.
-		Manager.UserProfileManager.RestoreDefaultProfile("Hero1");
+		foreach (string hero in new string[] { "Hero1", "Hero2", "Hero3" })
+			Manager.UserProfileManager.RestoreDefaultProfile(hero);
 		answers.Clear();
 	}
 
@@ -190,6 +191,28 @@ public class MenuJobsTests
 		Assert.Equal("English", Localization.instance.currentLanguage);
 		tk2dSprite logo = GameObject.Find("Logo").GetComponent<tk2dSprite>();
 		Assert.Equal(logo.GetSpriteIdByName("logo_DNF_EN"), logo.spriteId);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void AMandatoryUpdateCannotBeDismissedAndItsOKOpensTheStoreAndRewardsOnce()
+	{
+		StartOnTitle();
+		int coins = Manager.UserProfileManager.GetSelectedProfile().Coins;
+		MunerisHost.Cargo = "{\"forceUpdate\": {\"version\": \"1.1\", \"value\": true, \"msg\": \"Update!\", \"reward\": {\"coin\": 100}}}";
+		Host.PressKey(KeyCode.Escape);
+		Host.Run(0.5f);
+		Assert.Equal("Update!", Text(PopupType.Massage, "Message"));
+
+		for (int i = 0; i < 2; i++)
+		{
+			Tap(Manager.PopupManager.GetPopupByType(PopupType.Massage).GetComponentInChildren<PopupConfirm>());
+			Host.Run(0.5f);
+			Assert.Equal(coins + 100, Manager.UserProfileManager.GetSelectedProfile().Coins);
+			Assert.Equal(1, Manager.PopupManager.NumOfPopupOnTop());
+		}
+		Assert.Equal("http://market.olleh.com/appDetail?ptype=C&pid=OLLEH_APP_ID", Host.OpenedUrls[1]);
+		MunerisHost.Reset();
 		Assert.Empty(Host.Exceptions);
 	}
 
