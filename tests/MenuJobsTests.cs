@@ -235,4 +235,87 @@ public class MenuJobsTests
 		Assert.True(Host.HasQuit);
 		Assert.Empty(Host.Exceptions);
 	}
+
+	// ---------------------------------------------------------------- scene flow
+
+	// After Layout.Start and the scenes' layouts: the Manager alone, with no popups, in the given scene once
+	// its fade-out has ended; that hero chosen.
+	private static void StartIn(Scene scene, string hero)
+	{
+		Host.BeginLayout();
+		LayOutManager();
+		Manager.UserProfileManager.SetSelectedHero(hero);
+		Manager.SceneManager.LoadScene(scene);
+		Host.Run(1.5f);
+	}
+
+	[Fact]
+	public void ContinueLeadsFromTheProfileThroughTheOpeningOrTheMenusToTheBattle()
+	{
+		Layout.Start();
+		StartIn(Scene.UserProfile, "Hero1");
+		List<string> reached = new List<string>();
+		for (int i = 0; i < 5; i++)
+		{
+			Manager.SceneManager.OnClickContinue();
+			Host.Run(3f);
+			reached.Add(Application.loadedLevelName);
+			if (i == 0)
+			{
+				// Once the opening was watched, the profile leads to the map.
+				Manager.UserProfileManager.isWatchedOpening = true;
+				Manager.SceneManager.LoadScene(Scene.UserProfile);
+				Host.Run(1.5f);
+			}
+		}
+		Assert.Equal(new string[] { "OP_slayer", "MapSelection", "UpgradeMenu", "SelectMenu", "CoreGame" }, reached);
+		Assert.Equal(GamePlayMode.PVE, Manager.UserProfileManager.GetSelectedProfile().GameMode);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void TheEndingThanksTheChosenHeroAndItsContinueButtonGoesToTheMap()
+	{
+		Layout.Start();
+		Host.RegisterScene("Ending", delegate
+		{
+			EndingPanel panel = Add<EndingPanel>(null, "EndingPanel");
+			Set(panel, "endingMessage", Add<UILabel>(panel.gameObject, "Message"));
+			Set(panel, "heroSprite", new GameObject[] { Add<MeshRenderer>(null, "Slayer").gameObject, Add<MeshRenderer>(null, "Gunner").gameObject, Add<MeshRenderer>(null, "Mage").gameObject });
+			Add<ContinueButton>(null, "Continue");
+		});
+		StartIn(Scene.Ending, "Hero2");
+
+		Localization text = Localization.instance;
+		Assert.Equal(string.Format(text.Get("txt_EndMessage"), text.Get("txt_Hero02Name")), GameObject.Find("Message").GetComponent<UILabel>().text);
+		Assert.Equal(new bool[] { false, true, false }, new bool[] { GameObject.Find("Slayer").renderer.enabled, GameObject.Find("Gunner").renderer.enabled, GameObject.Find("Mage").renderer.enabled });
+		Tap(GameObject.Find("Continue").transform);
+		Host.Run(3f);
+		Assert.Equal("MapSelection", Application.loadedLevelName);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void TheBackButtonStepsBackAndLeavesTheUpgradeMenuByTheGameMode()
+	{
+		Layout.Start();
+		foreach (string level in new string[] { "UpgradeMenu", "MapSelection" })
+			Host.RegisterScene(level, delegate { Add<BackButton>(null, "Back"); });
+		StartIn(Scene.UpgradeMenu, "Hero1");
+		List<string> reached = new List<string>();
+		for (int i = 0; i < 3; i++)
+		{
+			if (i == 2)
+			{
+				Manager.UserProfileManager.GetSelectedProfile().GameMode = GamePlayMode.PVP;
+				Manager.SceneManager.LoadScene(Scene.UpgradeMenu);
+				Host.Run(1.5f);
+			}
+			Tap(GameObject.Find("Back").transform);
+			Host.Run(3f);
+			reached.Add(Application.loadedLevelName);
+		}
+		Assert.Equal(new string[] { "MapSelection", "UserProfile", "Lobby" }, reached);
+		Assert.Empty(Host.Exceptions);
+	}
 }
