@@ -41,6 +41,14 @@ public class MenuJobsTests
 		return popup;
 	}
 
+	// A fresh engine, game server and Muneris service, laying out from here.
+	private static void Begin()
+	{
+		Layout.Start();
+		MunerisHost.Reset();
+		Host.BeginLayout();
+	}
+
 	// The Manager prefab's instance, with the popup root under it holding these popup prefabs, so the popups
 	// serve every scene.
 	private static void LayOutManager(params PopupController[] popups)
@@ -134,9 +142,7 @@ public class MenuJobsTests
 
 	private static void StartOnTitle()
 	{
-		Layout.Start();
-		MunerisHost.Reset();
-		Host.BeginLayout();
+		Begin();
 		LayOutManager(MessageBox(), OptionBox());
 		Host.RegisterScene("MainMenu", LayOutTitle);
 		Application.LoadLevel("MainMenu");
@@ -238,12 +244,11 @@ public class MenuJobsTests
 
 	// ---------------------------------------------------------------- scene flow
 
-	// After Layout.Start and the scenes' layouts: the Manager alone, with no popups, in the given scene once
-	// its fade-out has ended; that hero chosen.
-	private static void StartIn(Scene scene, string hero)
+	// After Begin: the Manager with these popups, in the given scene once its fade-out has ended, that hero
+	// chosen.
+	private static void StartIn(Scene scene, string hero, params PopupController[] popups)
 	{
-		Host.BeginLayout();
-		LayOutManager();
+		LayOutManager(popups);
 		Manager.UserProfileManager.SetSelectedHero(hero);
 		Manager.SceneManager.LoadScene(scene);
 		Host.Run(1.5f);
@@ -252,7 +257,7 @@ public class MenuJobsTests
 	[Fact]
 	public void ContinueLeadsFromTheProfileThroughTheOpeningOrTheMenusToTheBattle()
 	{
-		Layout.Start();
+		Begin();
 		StartIn(Scene.UserProfile, "Hero1");
 		List<string> reached = new List<string>();
 		for (int i = 0; i < 5; i++)
@@ -276,7 +281,7 @@ public class MenuJobsTests
 	[Fact]
 	public void TheEndingThanksTheChosenHeroAndItsContinueButtonGoesToTheMap()
 	{
-		Layout.Start();
+		Begin();
 		Host.RegisterScene("Ending", delegate
 		{
 			EndingPanel panel = Add<EndingPanel>(null, "EndingPanel");
@@ -298,7 +303,7 @@ public class MenuJobsTests
 	[Fact]
 	public void TheBackButtonStepsBackAndLeavesTheUpgradeMenuByTheGameMode()
 	{
-		Layout.Start();
+		Begin();
 		foreach (string level in new string[] { "UpgradeMenu", "MapSelection" })
 			Host.RegisterScene(level, delegate { Add<BackButton>(null, "Back"); });
 		StartIn(Scene.UpgradeMenu, "Hero1");
@@ -316,6 +321,88 @@ public class MenuJobsTests
 			reached.Add(Application.loadedLevelName);
 		}
 		Assert.Equal(new string[] { "MapSelection", "UserProfile", "Lobby" }, reached);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void AtTheOpeningsEndANewPlayerIsTakenToTheTutorialWhoseManagerLastsIntoTheBattle()
+	{
+		Begin();
+		GameObject tutorial = Add<TutorialManager>(null, "TutorialManager").gameObject;
+		Set(tutorial.GetComponent<TutorialManager>(), "tutorialPanel", Add<UIPanel>(tutorial, "Panel"));
+		Add<Camera>(tutorial, "Camera");
+		Set(tutorial.GetComponent<TutorialManager>(), "tutorialObjects", new GameObject[0]);
+		Host.RegisterPrefab("Prefabs/Tutorial/TutorialManager", tutorial);
+		Host.RegisterScene("UserProfile", delegate { Sounds(); });
+		Host.RegisterScene("OP_slayer", delegate
+		{
+			Sounds();
+			Add<OpeningEventListener>(null, "Opening").gameObject.AddComponent<Animation>().GetComponent<OpeningEventListener>().tutorialManager = tutorial;
+		});
+		StartIn(Scene.UserProfile, "Hero1");
+		Manager.SceneManager.OnClickContinue();
+		Host.Run(3f);
+		Assert.Equal("OP_slayer", Application.loadedLevelName);
+
+		GameObject.Find("Opening").SendMessage("AnimationEnd");
+		Assert.Equal(new string[] { "OP_slayer", "Loading", "CoreGame" }, Scenes(3f).ToArray());
+		Assert.True(Manager.UserProfileManager.isWatchedOpening);
+		// The tutorial's director came through the Loading scene and set itself up in the battle.
+		TutorialManager manager = (TutorialManager)Object.FindObjectsOfType(typeof(TutorialManager))[0];
+		Assert.True(manager.GetComponentInChildren<UIPanel>().enabled);
+		Assert.NotNull(manager.TutorialPointsObject);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	// ---------------------------------------------------------------- battle HUD
+
+	// The battle scene's pause button, the clock and the GameCore's level manager (its own Start and Update,
+	// the battle's, kept off), with the scene's music playing.
+	private static void LayOutBattle()
+	{
+		Add<GameTimer>(null, "Timer");
+		Add<LevelManager>(null, "GameCore").enabled = false;
+		Set(Add<PauseButton>(null, "Pause"), "pauseImage", Add<UISprite>(null, "PauseImage"));
+		Set(Sounds(), "automaticalPlayBGM", true);
+	}
+
+	private static PausePopup PauseBox()
+	{
+		PausePopup pause = Popup<PausePopup>();
+		foreach (string label in new string[] { "title", "continueButtonLabel", "restartButtonLabel", "exitButtonLabel" })
+			Set(pause, label, Add<UILabel>(pause.gameObject, label));
+		return pause;
+	}
+
+	[Fact]
+	public void PauseStopsTheBattleAndItsMusicResumeGoesOnAndTheFirstExitLeavesForTheMap()
+	{
+		Begin();
+		Host.RegisterScene("CoreGame", LayOutBattle);
+		StartIn(Scene.SelectionMenu, "Hero1", MessageBox(), PauseBox());
+		Manager.SceneManager.OnClickContinue();
+		Host.Run(3f);
+		AudioSource music = GameObject.Find("Background Music").GetComponent<AudioSource>();
+		Assert.True(music.isPlaying);
+
+		Tap(GameObject.Find("Pause").transform);
+		Host.Run(0.5f);
+		PopupController pause = Manager.PopupManager.GetPopupByType(PopupType.Pause);
+		Assert.Equal(Localization.instance.Get("txt_CPause"), Text(PopupType.Pause, "title"));
+		Assert.Equal(0f, Time.timeScale);
+		Assert.False(music.isPlaying);
+		pause.SendMessage("ResumeGame");
+		Host.Run(0.5f);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.True(music.isPlaying);
+
+		// Escape pauses too; the first exit asks nothing and marks the tutorial passed.
+		Host.PressKey(KeyCode.Escape);
+		Host.Run(0.5f);
+		Manager.PopupManager.GetPopupByType(PopupType.Pause).SendMessage("ExitPressed");
+		Assert.Equal(new string[] { "CoreGame", "Loading", "MapSelection" }, Scenes(3f).ToArray());
+		Assert.True(Manager.UserProfileManager.isPassedTutorial);
+		Assert.Equal(1f, Time.timeScale);
 		Assert.Empty(Host.Exceptions);
 	}
 }
