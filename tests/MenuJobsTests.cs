@@ -223,6 +223,24 @@ public class MenuJobsTests
 	}
 
 	[Fact]
+	public void TheTitlesIntroPlaysItsSoundOnceThenSlidesTheButtonsInWithTheMusic()
+	{
+		StartOnTitle();
+		Set(title, "introSFX", new AudioClip { name = "Intro", length = 1f });
+		title.SendMessage("PlaySFX");
+		Host.Step(0.02f);
+		Assert.True(GameObject.Find("Audio: Intro").GetComponent<AudioSource>().isPlaying);
+		Host.Run(1f);
+		Assert.Null(GameObject.Find("Audio: Intro"));
+
+		title.SendMessage("AnimationEnd");
+		Assert.True(GameObject.Find("startBt").GetComponent<TweenPosition>().enabled);
+		AudioSource music = GameObject.Find("Background Music").GetComponent<AudioSource>();
+		Assert.Equal(new object[] { true, true, 0.25f }, new object[] { music.isPlaying, music.loop, music.volume });
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
 	public void EscapeOnTheTitleAsksAndOKQuits()
 	{
 		StartOnTitle();
@@ -354,16 +372,77 @@ public class MenuJobsTests
 		Assert.Empty(Host.Exceptions);
 	}
 
+	[Fact]
+	public void TheProfileResetAsksAndThenRestoresTheHerosDefaultProfile()
+	{
+		Begin();
+		Host.RegisterScene("UserProfile", delegate { Add<ResetButton>(null, "Reset"); });
+		StartIn(Scene.UserProfile, "Hero2", MessageBox());
+		UserProfile profile = Manager.UserProfileManager.GetSelectedProfile();
+		profile.Coins = 500;
+		profile.SaveUserProfile();
+
+		Tap(GameObject.Find("Reset").transform);
+		Assert.Equal(Localization.instance.Get("txt_RestoreProfileMsg"), Text(PopupType.Massage, "Message"));
+		Tap(Manager.PopupManager.GetPopupByType(PopupType.Massage).GetComponentInChildren<PopupConfirm>());
+		Assert.Equal(0, Manager.UserProfileManager.GetSelectedProfile().Coins);
+		Assert.Equal("0", PlayerPrefs.GetString("Hero2_" + UserProfileManager.KEY_COIN_TOTAL));
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void TheTutorialDialogGreetsTheHeroByNameAndAnswersEachNextUntilItCloses()
+	{
+		Begin();
+		DialogPopup dialog = Popup<DialogPopup>();
+		GameObject go = dialog.gameObject;
+		Set(dialog, "message", Add<UILabel>(go, "message"));
+		UIImageButton next = Add<UIImageButton>(go, "Next");
+		Add<UISprite>(next.gameObject, "Sprite");
+		Set(dialog, "nextButton", next);
+		Set(dialog, "nextButtonLabel", Add<UILabel>(next.gameObject, "Label"));
+		Set(dialog, "tutorSprite", Add<UISprite>(go, "Tutor"));
+		Set(dialog, "dialogBox", Add<TweenPosition>(go, "Box"));
+		StartIn(Scene.PlayGame, "Hero1", dialog);
+
+		Definition def = new Definition(((int)PopupType.Tutorial).ToString());
+		def.AttributeMap["tutorialType"] = ((int)TutorialType.InGame).ToString();
+		def.AttributeMap["Section"] = "1";
+		PopupController shown = Manager.PopupManager.ShowPopup(answers.Add, def);
+		Host.Run(0.5f);
+		Localization text = Localization.instance;
+		Assert.Equal(string.Format(text.Get("txt_Tutorial01"), text.Get("txt_Hero01Name")), Text(PopupType.Tutorial, "message"));
+		Assert.Equal(text.Get("txt_Next"), Text(PopupType.Tutorial, "Next/Label"));
+
+		shown.SendMessage("NextPressed");
+		Host.Run(0.5f);
+		Assert.Equal(text.Get("txt_Tutorial02"), Text(PopupType.Tutorial, "message"));
+		shown.SendMessage("NextPressed");
+		Host.Run(0.5f);
+		Assert.Equal(new PopupResponse[] { PopupResponse.FinishShow, PopupResponse.Confirm, PopupResponse.Close, PopupResponse.FinishHide }, answers);
+		Assert.Equal(0, Manager.PopupManager.NumOfPopupOnTop());
+		Assert.Empty(Host.Exceptions);
+	}
+
 	// ---------------------------------------------------------------- battle HUD
 
-	// The battle scene's pause button, the clock and the GameCore's level manager (its own Start and Update,
-	// the battle's, kept off), with the scene's music playing.
+	// The battle scene's pause button, stage info and wave bar 400 wide, the clock and the GameCore's level
+	// manager (its own Start and Update, the battle's, kept off), with the scene's music playing.
 	private static void LayOutBattle()
 	{
 		Add<GameTimer>(null, "Timer");
 		Add<LevelManager>(null, "GameCore").enabled = false;
 		Set(Add<PauseButton>(null, "Pause"), "pauseImage", Add<UISprite>(null, "PauseImage"));
 		Set(Sounds(), "automaticalPlayBGM", true);
+		InfoPanel info = Add<InfoPanel>(null, "Info");
+		foreach (string label in new string[] { "stageLabel", "stageNum" })
+			Set(info, label, Add<UILabel>(info.gameObject, label));
+		Set(info, "enemyLabels", new GameObject[0]);
+		Set(info, "objectInfo", new GameObject("ObjectInfo"));
+		ProgressBar bar = Add<ProgressBar>(null, "ProgressBar");
+		Set(bar, "waveBar", Add<UIFilledSprite>(bar.gameObject, "Bar"));
+		bar.transform.Find("Bar").localScale = new Vector3(400, 1, 1);
+		Set(bar, "wavePoint", Add<UISprite>(bar.gameObject, "Point"));
 	}
 
 	private static PausePopup PauseBox()
@@ -404,5 +483,51 @@ public class MenuJobsTests
 		Assert.True(Manager.UserProfileManager.isPassedTutorial);
 		Assert.Equal(1f, Time.timeScale);
 		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void TheBattleShowsItsStageAndTheWaveBarGoesDownAsEnemiesFall()
+	{
+		Begin();
+		Host.RegisterScene("CoreGame", LayOutBattle);
+		StartIn(Scene.PlayGame, "Hero1");
+		Assert.Equal(Localization.instance.Get("txt_Stage") + " 1", GameObject.Find("stageLabel").GetComponent<UILabel>().text + " " + GameObject.Find("stageNum").GetComponent<UILabel>().text);
+
+		// The first stage sends two waves of two goblins.
+		GameObject goblin = new GameObject("Goblin");
+		goblin.SetActive(false);
+		goblin.AddComponent<Character>().UnitType = UnitType.EnemyUnit;
+		GameObject.Find("ProgressBar").GetComponent<ProgressBar>().UnitDead(goblin.GetComponent<Character>());
+		Assert.Equal(0.75f, GameObject.Find("Bar").GetComponent<UIFilledSprite>().fillAmount);
+		Assert.Equal(100f, GameObject.Find("Point").transform.localPosition.x);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void ACoolDownButtonAndItsGroupRefillOverTheDurationAndIgnorePressesMeanwhile()
+	{
+		Begin();
+		List<UIFilledButton> group = new List<UIFilledButton>();
+		for (int i = 0; i < 2; i++)
+		{
+			UIFilledButton button = Add<UIFilledButton>(null, "Slot" + i);
+			Add<UISprite>(button.gameObject, "Icon");
+			Add<UIFilledSprite>(button.gameObject, "Fill");
+			button.normalSprite = "slot";
+			button.disabledSprite = "slot_off";
+			button.FillDuration = 2f;
+			group.Add(button);
+		}
+		Host.EndLayout();
+		group[0].CoolDownGroup = group;
+
+		Tap(group[0]);
+		Host.Run(1f);
+		Tap(group[1]);
+		foreach (UIFilledButton button in group)
+			Assert.Equal(new object[] { true, "slot_off", 0.5f }, new object[] { button.filling, button.target.spriteName, (float)System.Math.Round(button.fillTarget.fillAmount, 2) });
+		Host.Run(1.1f);
+		foreach (UIFilledButton button in group)
+			Assert.Equal(new object[] { false, "slot", 0f }, new object[] { button.filling, button.target.spriteName, button.fillTarget.fillAmount });
 	}
 }
