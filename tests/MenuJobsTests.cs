@@ -23,6 +23,11 @@ public class MenuJobsTests
 		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
 	}
 
+	private static void Tap(string name)
+	{
+		Tap(GameObject.Find(name).transform);
+	}
+
 	// A tap, as NGUI sends it to the touched object.
 	private static void Tap(Component button)
 	{
@@ -65,11 +70,10 @@ public class MenuJobsTests
 		answers.Clear();
 	}
 
-	// The message popup prefab, with its title and message labels.
+	// The message popup prefab, with its message label.
 	private static MessagePopup MessageBox()
 	{
 		MessagePopup message = Popup<MessagePopup>();
-		Set(message, "title", Add<UILabel>(message.gameObject, "Title"));
 		Set(message, "message", Add<UILabel>(message.gameObject, "Message"));
 		return message;
 	}
@@ -94,9 +98,14 @@ public class MenuJobsTests
 		return option;
 	}
 
+	private static PopupController Shown(PopupType type)
+	{
+		return Manager.PopupManager.GetPopupByType(type);
+	}
+
 	private static string Text(PopupType type, string label)
 	{
-		return Manager.PopupManager.GetPopupByType(type).transform.Find(label).GetComponent<UILabel>().text;
+		return Shown(type).transform.Find(label).GetComponent<UILabel>().text;
 	}
 
 	private static SoundControl Sounds()
@@ -149,17 +158,23 @@ public class MenuJobsTests
 		Host.Run(1f);
 	}
 
-	private static Component Button(string name)
-	{
-		return GameObject.Find(name).GetComponent<UIButtonEventDispatcher>();
-	}
-
 	[Fact]
-	public void TheTitlesStartButtonGoesOnceThroughLoadingToTheProfileScreen()
+	public void TheTitlesIntroBringsInTheButtonsAndTheMusicAndStartGoesOnceThroughLoadingToTheProfile()
 	{
 		StartOnTitle();
-		Tap(Button("startBt"));
-		Tap(Button("startBt"));
+		Set(title, "introSFX", new AudioClip { name = "Intro", length = 1f });
+		title.SendMessage("PlaySFX");
+		Host.Step(0.02f);
+		Assert.True(GameObject.Find("Audio: Intro").GetComponent<AudioSource>().isPlaying);
+		Host.Run(1f);
+		Assert.Null(GameObject.Find("Audio: Intro"));
+		title.SendMessage("AnimationEnd");
+		Assert.True(GameObject.Find("startBt").GetComponent<TweenPosition>().enabled);
+		AudioSource music = GameObject.Find("Background Music").GetComponent<AudioSource>();
+		Assert.Equal(new object[] { true, true, 0.25f }, new object[] { music.isPlaying, music.loop, music.volume });
+
+		Tap("startBt");
+		Tap("startBt");
 		Assert.Equal(new string[] { "MainMenu", "Loading", "UserProfile" }, Scenes(3f));
 		Assert.Empty(Host.Exceptions);
 	}
@@ -168,9 +183,9 @@ public class MenuJobsTests
 	public void TheOptionsChosenOnTheTitleAreAppliedAndSavedOnClose()
 	{
 		StartOnTitle();
-		Tap(Button("optionBt"));
+		Tap("optionBt");
 		Host.Run(1f);
-		PopupController option = Manager.PopupManager.GetPopupByType(PopupType.Option);
+		PopupController option = Shown(PopupType.Option);
 		Assert.Equal(Manager.Version, Text(PopupType.Option, "Version"));
 		// A first start's volumes: full sound effects, a quarter of the music.
 		UISlider effects = option.transform.Find("sfx").GetComponent<UISlider>();
@@ -206,37 +221,20 @@ public class MenuJobsTests
 		StartOnTitle();
 		int coins = Manager.UserProfileManager.GetSelectedProfile().Coins;
 		MunerisHost.Cargo = "{\"forceUpdate\": {\"version\": \"1.1\", \"value\": true, \"msg\": \"Update!\", \"reward\": {\"coin\": 100}}}";
+		Host.Run(0.5f);
 		Host.PressKey(KeyCode.Escape);
 		Host.Run(0.5f);
 		Assert.Equal("Update!", Text(PopupType.Massage, "Message"));
 
 		for (int i = 0; i < 2; i++)
 		{
-			Tap(Manager.PopupManager.GetPopupByType(PopupType.Massage).GetComponentInChildren<PopupConfirm>());
+			Tap(Shown(PopupType.Massage).transform.Find("OK"));
 			Host.Run(0.5f);
 			Assert.Equal(coins + 100, Manager.UserProfileManager.GetSelectedProfile().Coins);
 			Assert.Equal(1, Manager.PopupManager.NumOfPopupOnTop());
 		}
 		Assert.Equal("http://market.olleh.com/appDetail?ptype=C&pid=OLLEH_APP_ID", Host.OpenedUrls[1]);
 		MunerisHost.Reset();
-		Assert.Empty(Host.Exceptions);
-	}
-
-	[Fact]
-	public void TheTitlesIntroPlaysItsSoundOnceThenSlidesTheButtonsInWithTheMusic()
-	{
-		StartOnTitle();
-		Set(title, "introSFX", new AudioClip { name = "Intro", length = 1f });
-		title.SendMessage("PlaySFX");
-		Host.Step(0.02f);
-		Assert.True(GameObject.Find("Audio: Intro").GetComponent<AudioSource>().isPlaying);
-		Host.Run(1f);
-		Assert.Null(GameObject.Find("Audio: Intro"));
-
-		title.SendMessage("AnimationEnd");
-		Assert.True(GameObject.Find("startBt").GetComponent<TweenPosition>().enabled);
-		AudioSource music = GameObject.Find("Background Music").GetComponent<AudioSource>();
-		Assert.Equal(new object[] { true, true, 0.25f }, new object[] { music.isPlaying, music.loop, music.volume });
 		Assert.Empty(Host.Exceptions);
 	}
 
@@ -255,7 +253,7 @@ public class MenuJobsTests
 		Assert.False(Host.HasQuit);
 		Host.PressKey(KeyCode.Escape);
 		Host.Run(1f);
-		Tap(Manager.PopupManager.GetPopupByType(PopupType.Massage).GetComponentInChildren<PopupConfirm>());
+		Tap(Shown(PopupType.Massage).transform.Find("OK"));
 		Assert.True(Host.HasQuit);
 		Assert.Empty(Host.Exceptions);
 	}
@@ -312,7 +310,7 @@ public class MenuJobsTests
 		Localization text = Localization.instance;
 		Assert.Equal(string.Format(text.Get("txt_EndMessage"), text.Get("txt_Hero02Name")), GameObject.Find("Message").GetComponent<UILabel>().text);
 		Assert.Equal(new bool[] { false, true, false }, new bool[] { GameObject.Find("Slayer").renderer.enabled, GameObject.Find("Gunner").renderer.enabled, GameObject.Find("Mage").renderer.enabled });
-		Tap(GameObject.Find("Continue").transform);
+		Tap("Continue");
 		Host.Run(3f);
 		Assert.Equal("MapSelection", Application.loadedLevelName);
 		Assert.Empty(Host.Exceptions);
@@ -334,7 +332,7 @@ public class MenuJobsTests
 				Manager.SceneManager.LoadScene(Scene.UpgradeMenu);
 				Host.Run(1.5f);
 			}
-			Tap(GameObject.Find("Back").transform);
+			Tap("Back");
 			Host.Run(3f);
 			reached.Add(Application.loadedLevelName);
 		}
@@ -382,9 +380,9 @@ public class MenuJobsTests
 		profile.Coins = 500;
 		profile.SaveUserProfile();
 
-		Tap(GameObject.Find("Reset").transform);
+		Tap("Reset");
 		Assert.Equal(Localization.instance.Get("txt_RestoreProfileMsg"), Text(PopupType.Massage, "Message"));
-		Tap(Manager.PopupManager.GetPopupByType(PopupType.Massage).GetComponentInChildren<PopupConfirm>());
+		Tap(Shown(PopupType.Massage).transform.Find("OK"));
 		Assert.Equal(0, Manager.UserProfileManager.GetSelectedProfile().Coins);
 		Assert.Equal("0", PlayerPrefs.GetString("Hero2_" + UserProfileManager.KEY_COIN_TOTAL));
 		Assert.Empty(Host.Exceptions);
@@ -464,13 +462,12 @@ public class MenuJobsTests
 		AudioSource music = GameObject.Find("Background Music").GetComponent<AudioSource>();
 		Assert.True(music.isPlaying);
 
-		Tap(GameObject.Find("Pause").transform);
+		Tap("Pause");
 		Host.Run(0.5f);
-		PopupController pause = Manager.PopupManager.GetPopupByType(PopupType.Pause);
 		Assert.Equal(Localization.instance.Get("txt_CPause"), Text(PopupType.Pause, "title"));
 		Assert.Equal(0f, Time.timeScale);
 		Assert.False(music.isPlaying);
-		pause.SendMessage("ResumeGame");
+		Shown(PopupType.Pause).SendMessage("ResumeGame");
 		Host.Run(0.5f);
 		Assert.Equal(1f, Time.timeScale);
 		Assert.True(music.isPlaying);
@@ -478,7 +475,7 @@ public class MenuJobsTests
 		// Escape pauses too; the first exit asks nothing and marks the tutorial passed.
 		Host.PressKey(KeyCode.Escape);
 		Host.Run(0.5f);
-		Manager.PopupManager.GetPopupByType(PopupType.Pause).SendMessage("ExitPressed");
+		Shown(PopupType.Pause).SendMessage("ExitPressed");
 		Assert.Equal(new string[] { "CoreGame", "Loading", "MapSelection" }, Scenes(3f).ToArray());
 		Assert.True(Manager.UserProfileManager.isPassedTutorial);
 		Assert.Equal(1f, Time.timeScale);
