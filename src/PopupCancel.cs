@@ -6,10 +6,10 @@ public class PopupCancel : MonoBehaviour
 
 
     /// <summary>
-    /// Routes the NGUI click to ClosePressed on the assigned controller.
+    /// Routes the NGUI click to CancelPressed on the assigned controller.
     /// </summary>
     public void OnClick()
     {
-        popController.ClosePressed();
+        popController.CancelPressed();
     }
 }

@@ -42,6 +42,7 @@ public class MenuJobsTests
 		T popup = Add<UIPanel>(null, typeof(T).Name).gameObject.AddComponent<T>();
 		Set(popup, "screenPlane", Add<UISprite>(popup.gameObject, "ScreenPlane"));
 		Add<PopupConfirm>(popup.gameObject, "OK").popController = popup;
+		Add<PopupCancel>(popup.gameObject, "Cancel").popController = popup;
 		Add<PopupClose>(popup.gameObject, "Close").popController = popup;
 		return popup;
 	}
@@ -70,11 +71,18 @@ public class MenuJobsTests
 		answers.Clear();
 	}
 
-	// The message popup prefab, with its message label.
+	// The message popup prefab, with its message label and its cancel and close buttons.
 	private static MessagePopup MessageBox()
 	{
 		MessagePopup message = Popup<MessagePopup>();
 		Set(message, "message", Add<UILabel>(message.gameObject, "Message"));
+		foreach (string name in new string[] { "Cancel", "Close" })
+		{
+			GameObject button = message.transform.Find(name).gameObject;
+			Add<UISprite>(button, "Sprite");
+			Set(message, name.ToLower() + "Button", button.AddComponent<UIImageButton>());
+		}
+		Set(message, "cancelButtonLabel", Add<UILabel>(message.gameObject, "CancelLabel"));
 		return message;
 	}
 
@@ -239,15 +247,15 @@ public class MenuJobsTests
 	}
 
 	[Fact]
-	public void EscapeOnTheTitleAsksAndOKQuits()
+	public void EscapeOnTheTitleAsksToQuitCancelKeepsPlayingAndOKQuits()
 	{
 		StartOnTitle();
 		Host.PressKey(KeyCode.Escape);
 		Host.Run(1f);
 		Assert.Equal(Localization.instance.Get("txt_QuitMessage"), Text(PopupType.Massage, "Message"));
 
-		// Escape again closes it; the third asks again, and OK quits.
-		Host.PressKey(KeyCode.Escape);
+		// Cancel closes it; asked again, OK quits.
+		Tap(Shown(PopupType.Massage).transform.Find("Cancel"));
 		Host.Run(1f);
 		Assert.Equal(0, Manager.PopupManager.NumOfPopupOnTop());
 		Assert.False(Host.HasQuit);
