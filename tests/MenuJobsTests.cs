@@ -116,6 +116,11 @@ public class MenuJobsTests
 		return Shown(type).transform.Find(label).GetComponent<UILabel>().text;
 	}
 
+	private static string Text(string label)
+	{
+		return GameObject.Find(label).GetComponent<UILabel>().text;
+	}
+
 	private static SoundControl Sounds()
 	{
 		SoundControl sounds = Add<SoundControl>(null, "SoundControl");
@@ -306,18 +311,19 @@ public class MenuJobsTests
 	public void TheEndingThanksTheChosenHeroAndItsContinueButtonGoesToTheMap()
 	{
 		Begin();
+		string[] heroes = { "Slayer", "Gunner", "Mage" };
 		Host.RegisterScene("Ending", delegate
 		{
 			EndingPanel panel = Add<EndingPanel>(null, "EndingPanel");
 			Set(panel, "endingMessage", Add<UILabel>(panel.gameObject, "Message"));
-			Set(panel, "heroSprite", new GameObject[] { Add<MeshRenderer>(null, "Slayer").gameObject, Add<MeshRenderer>(null, "Gunner").gameObject, Add<MeshRenderer>(null, "Mage").gameObject });
+			Set(panel, "heroSprite", System.Array.ConvertAll(heroes, delegate (string hero) { return Add<MeshRenderer>(null, hero).gameObject; }));
 			Add<ContinueButton>(null, "Continue");
 		});
 		StartIn(Scene.Ending, "Hero2");
 
 		Localization text = Localization.instance;
-		Assert.Equal(string.Format(text.Get("txt_EndMessage"), text.Get("txt_Hero02Name")), GameObject.Find("Message").GetComponent<UILabel>().text);
-		Assert.Equal(new bool[] { false, true, false }, new bool[] { GameObject.Find("Slayer").renderer.enabled, GameObject.Find("Gunner").renderer.enabled, GameObject.Find("Mage").renderer.enabled });
+		Assert.Equal(string.Format(text.Get("txt_EndMessage"), text.Get("txt_Hero02Name")), Text("Message"));
+		Assert.Equal(new bool[] { false, true, false }, System.Array.ConvertAll(heroes, delegate (string hero) { return GameObject.Find(hero).renderer.enabled; }));
 		Tap("Continue");
 		Host.Run(3f);
 		Assert.Equal("MapSelection", Application.loadedLevelName);
@@ -352,16 +358,16 @@ public class MenuJobsTests
 	public void AtTheOpeningsEndANewPlayerIsTakenToTheTutorialWhoseManagerLastsIntoTheBattle()
 	{
 		Begin();
-		GameObject tutorial = Add<TutorialManager>(null, "TutorialManager").gameObject;
-		Set(tutorial.GetComponent<TutorialManager>(), "tutorialPanel", Add<UIPanel>(tutorial, "Panel"));
-		Add<Camera>(tutorial, "Camera");
-		Set(tutorial.GetComponent<TutorialManager>(), "tutorialObjects", new GameObject[0]);
-		Host.RegisterPrefab("Prefabs/Tutorial/TutorialManager", tutorial);
+		TutorialManager tutorial = Add<TutorialManager>(null, "TutorialManager");
+		Set(tutorial, "tutorialPanel", Add<UIPanel>(tutorial.gameObject, "Panel"));
+		Set(tutorial, "tutorialObjects", new GameObject[0]);
+		Add<Camera>(tutorial.gameObject, "Camera");
+		Host.RegisterPrefab("Prefabs/TutorialManager", tutorial.gameObject);
 		Host.RegisterScene("UserProfile", delegate { Sounds(); });
 		Host.RegisterScene("OP_slayer", delegate
 		{
 			Sounds();
-			Add<OpeningEventListener>(null, "Opening").gameObject.AddComponent<Animation>().GetComponent<OpeningEventListener>().tutorialManager = tutorial;
+			Add<Animation>(null, "Opening").gameObject.AddComponent<OpeningEventListener>().tutorialManager = tutorial.gameObject;
 		});
 		StartIn(Scene.UserProfile, "Hero1");
 		Manager.SceneManager.OnClickContinue();
@@ -496,7 +502,7 @@ public class MenuJobsTests
 		Begin();
 		Host.RegisterScene("CoreGame", LayOutBattle);
 		StartIn(Scene.PlayGame, "Hero1");
-		Assert.Equal(Localization.instance.Get("txt_Stage") + " 1", GameObject.Find("stageLabel").GetComponent<UILabel>().text + " " + GameObject.Find("stageNum").GetComponent<UILabel>().text);
+		Assert.Equal(Localization.instance.Get("txt_Stage") + " 1", Text("stageLabel") + " " + Text("stageNum"));
 
 		// The first stage sends two waves of two goblins.
 		GameObject goblin = new GameObject("Goblin");
@@ -515,13 +521,12 @@ public class MenuJobsTests
 		List<UIFilledButton> group = new List<UIFilledButton>();
 		for (int i = 0; i < 2; i++)
 		{
-			UIFilledButton button = Add<UIFilledButton>(null, "Slot" + i);
-			Add<UISprite>(button.gameObject, "Icon");
-			Add<UIFilledSprite>(button.gameObject, "Fill");
-			button.normalSprite = "slot";
-			button.disabledSprite = "slot_off";
-			button.FillDuration = 2f;
-			group.Add(button);
+			group.Add(Add<UIFilledButton>(null, "Slot" + i));
+			Add<UISprite>(group[i].gameObject, "Icon");
+			Add<UIFilledSprite>(group[i].gameObject, "Fill");
+			group[i].normalSprite = "slot";
+			group[i].disabledSprite = "slot_off";
+			group[i].FillDuration = 2f;
 		}
 		Host.EndLayout();
 		group[0].CoolDownGroup = group;
@@ -530,7 +535,7 @@ public class MenuJobsTests
 		Host.Run(1f);
 		Tap(group[1]);
 		foreach (UIFilledButton button in group)
-			Assert.Equal(new object[] { true, "slot_off", 0.5f }, new object[] { button.filling, button.target.spriteName, (float)System.Math.Round(button.fillTarget.fillAmount, 2) });
+			Assert.Equal(new object[] { true, "slot_off", 0.5 }, new object[] { button.filling, button.target.spriteName, System.Math.Round(button.fillTarget.fillAmount, 2) });
 		Host.Run(1.1f);
 		foreach (UIFilledButton button in group)
 			Assert.Equal(new object[] { false, "slot", 0f }, new object[] { button.filling, button.target.spriteName, button.fillTarget.fillAmount });
