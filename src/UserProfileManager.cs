@@ -219,6 +219,7 @@ public class UserProfileManager : MonoBehaviour
 					profileList[i].SaveUserProfile();
 				}
 				PlayerPrefs.SetInt(updateRewardKey, 1);
+				GetSelectedProfile().ReloadUserProfile();
 			}
 			
 		}
@@ -571,7 +572,7 @@ public class UserProfileManager : MonoBehaviour
 	
 
 
-	private float sfxVolume = 0.25f;
+	private float sfxVolume = 1f;
 	private float bgmVolume = 0.25f;
 	private bool autoLogin = true;
 	private GameLanguage currentLang;
