@@ -44,14 +44,16 @@ public class ProfileJobsTests
 	}
 
 	/// <summary>
-	/// A first start's saved data (the heroes' default profiles), then a scene: its objects
+	/// A first start's saved data (the heroes' default profiles) and what play saves after it, then a scene: its objects
 	/// and prefabs, with the Manager prefab that scenes hold, woken together.
 	/// </summary>
-	private static void Open(System.Action layout)
+	private static void Open(System.Action layout, System.Action play = null)
 	{
 		Layout.Start();
 		Application.LoadLevel("InitScene");
 		Host.Step(0.02f);
+		if (play != null)
+			play();
 		Object.Destroy(GameObject.Find("Manager"));
 		Host.Step(0.02f);
 		Host.BeginLayout();
@@ -239,6 +241,60 @@ public class ProfileJobsTests
 		Assert.Equal(100, hero3.Coins);
 		Assert.Equal(2, hero3.InGameItemQty["CI07_MPPotion"]);
 		Assert.Equal("140", profiles.GetKeyPairConfig("Hero1_CoinTotal"));
+		Assert.Empty(Host.Exceptions);
+	}
+
+	private static MapPanel LayOutMap()
+	{
+		MapPanel map = Add<MapPanel>(null, "MapPanel");
+		UIEnhancedImageButton point = Add<UIEnhancedImageButton>(null, "Point");
+		point.target = Add<UISprite>(point.gameObject, "Sprite");
+		point.lable = Add<UILabel>(point.gameObject, "Label");
+		point.gameObject.AddComponent<BoxCollider>();
+		Host.RegisterPrefab("Point", point.gameObject);
+		map.pointPrefabs = point.gameObject;
+		map.linePrefabs = Add<UISprite>(null, "Line").gameObject;
+		Host.RegisterPrefab("Line", map.linePrefabs);
+		map.pointGroup = new GameObject("Points");
+		map.lineGroup = new GameObject("Lines");
+		Set(map, "draggablePanel", Add<UIDraggablePanel>(null, "Draggable"));
+		Set(map, "rewardButton", Add<UIButtonEventDispatcher>(null, "RewardButton"));
+		PVPAlert alert = Add<PVPAlert>(null, "PVPAlert");
+		Set(alert, "arrow", Add<UISprite>(alert.gameObject, "AlertArrow"));
+		Set(map, "pvpAlert", alert);
+		Set(map, "pvpArrow", Add<UISprite>(null, "Arrow"));
+		MessagePopup message = Popup<MessagePopup>();
+		Set(message, "message", Add<UILabel>(message.gameObject, "Message"));
+		Popups(message);
+		return map;
+	}
+
+	[Fact]
+	public void TheMapDrawsTheReachedStagesAndTellsOfTheArenaOnce()
+	{
+		// Four wins: the fifth stage of the first dungeon is current.
+		Open(delegate { LayOutMap(); }, delegate
+		{
+			UserProfile played = Manager.UserProfileManager.GetSelectedProfile();
+			for (int i = 0; i < 4; i++)
+				played.Advance();
+			played.SaveUserProfile();
+		});
+		Host.Step(0.02f);
+
+		List<string> points = new List<string>();
+		foreach (UIEnhancedImageButton point in GameObject.Find("Points").GetComponentsInChildren<UIEnhancedImageButton>())
+			if (point.lable.text != "")
+				points.Add(point.lable.text + ":" + point.target.spriteName);
+		Assert.Equal(new List<string> { "1:point_gray", "2:point_gray", "3:point_gray", "4:point_gray", "5:point_blue" }, points);
+		Assert.Equal(4, GameObject.Find("Lines").GetComponentsInChildren<UISprite>().Length);
+		Assert.True(GameObject.Find("RewardButton").active);
+
+		// Once the new point has faded in, the arena is told of, once.
+		Host.Run(2.5f);
+		Assert.Equal(Text("txt_RemindPVP"), Shown<MessagePopup>().transform.Find("Message").GetComponent<UILabel>().text);
+		Assert.True(GameObject.Find("Arrow").GetComponent<UISprite>().enabled);
+		Assert.Equal("1", Manager.UserProfileManager.GetKeyPairConfig("Hero1_UnlockNotificationDungeon"));
 		Assert.Empty(Host.Exceptions);
 	}
 
