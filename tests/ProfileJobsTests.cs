@@ -1,7 +1,11 @@
 // Tests of the jobs of the profile, upgrade, shop and social screens, each through the game's own code on
 // the scene objects a scene or prefab would hold.
+using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+using ExitGames.Client.Photon.LoadBalancing;
+using HutongGames.PlayMaker;
+using HutongGames.PlayMaker.Actions;
 using UnityEngine;
 using Xunit;
 
@@ -47,22 +51,26 @@ public class ProfileJobsTests
 	/// A first start's saved data (the heroes' default profiles) and what play saves after it, then a scene: its objects
 	/// and prefabs, with the Manager prefab that scenes hold, woken together.
 	/// </summary>
-	private static void Open(System.Action layout, System.Action play = null)
+	private static void Open(string scene, System.Action layout, System.Action play = null)
 	{
 		Layout.Start();
 		Application.LoadLevel("InitScene");
-		Host.Step(0.02f);
 		if (play != null)
 			play();
-		Object.Destroy(GameObject.Find("Manager"));
+		// That Manager goes before it starts anything, so the scene's own Manager starts the services.
+		GameObject first = GameObject.Find("Manager");
+		first.SetActiveRecursively(false);
+		Object.Destroy(first);
 		Host.Step(0.02f);
-		Host.BeginLayout();
-		Object.Instantiate(Resources.Load("Prefabs/Core/Manager")).name = "Manager";
-		SoundControl sound = Add<SoundControl>(null, "SoundControl");
-		Set(sound, "CommonSFXList", new AudioClip[0]);
-		Set(sound, "SFXList", new AudioClip[0]);
-		layout();
-		Host.EndLayout();
+		Host.RegisterScene(scene, delegate
+		{
+			Object.Instantiate(Resources.Load("Prefabs/Core/Manager")).name = "Manager";
+			SoundControl sound = Add<SoundControl>(null, "SoundControl");
+			Set(sound, "CommonSFXList", new AudioClip[0]);
+			Set(sound, "SFXList", new AudioClip[0]);
+			layout();
+		});
+		Application.LoadLevel(scene);
 	}
 
 	// A popup prefab: its panel, screen plane and bouncing body with an OK button.
@@ -189,7 +197,7 @@ public class ProfileJobsTests
 	[Fact]
 	public void WinsAdvanceTheSavedProgressIntoTheNextDungeon()
 	{
-		Open(delegate { });
+		Open("CoreGame", delegate { });
 		UserProfileManager profiles = Manager.UserProfileManager;
 		UserProfile profile = profiles.GetSelectedProfile();
 
@@ -221,7 +229,7 @@ public class ProfileJobsTests
 	[Fact]
 	public void AnUpdatesRewardReachesEveryHeroOnceAndStays()
 	{
-		Open(delegate { });
+		Open("MainMenu", delegate { });
 		UserProfileManager profiles = Manager.UserProfileManager;
 		MunerisHost.Reset();
 		MunerisHost.Cargo = "{\"forceUpdate\": {\"version\": \"v1.1.0 (O)\", \"value\": false, \"msg\": \"txt_Update\", "
@@ -273,7 +281,7 @@ public class ProfileJobsTests
 	public void TheMapDrawsTheReachedStagesAndTellsOfTheArenaOnce()
 	{
 		// Four wins: the fifth stage of the first dungeon is current.
-		Open(delegate { LayOutMap(); }, delegate
+		Open("MapSelection", delegate { LayOutMap(); }, delegate
 		{
 			UserProfile played = Manager.UserProfileManager.GetSelectedProfile();
 			for (int i = 0; i < 4; i++)
@@ -295,6 +303,155 @@ public class ProfileJobsTests
 		Assert.Equal(Text("txt_RemindPVP"), Shown<MessagePopup>().transform.Find("Message").GetComponent<UILabel>().text);
 		Assert.True(GameObject.Find("Arrow").GetComponent<UISprite>().enabled);
 		Assert.Equal("1", Manager.UserProfileManager.GetKeyPairConfig("Hero1_UnlockNotificationDungeon"));
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void TheFacebookButtonLogsInAndHidesOrStaysAfterAFailure()
+	{
+		LoginFacebookButton button = null;
+		Open("Lobby", delegate
+		{
+			button = Add<LoginFacebookButton>(null, "LoginFacebookButton");
+			Set(button, "facebookIcon", Add<UISprite>(button.gameObject, "Icon"));
+			Set(button, "labelText", Add<UILabel>(button.gameObject, "Label"));
+			Set(button, "fbMessageObject", new GameObject("FBMessage"));
+		});
+		FacebookHost.Reset();
+		Host.Step(0.02f);
+		Assert.Equal(Text("txt_LoginFacebook"), button.transform.Find("Label").GetComponent<UILabel>().text);
+
+		// No one signed in on the device: the login fails and the button stays.
+		Tap(button);
+		Host.Step(0.02f);
+		GameObject message = GameObject.Find("FBMessage");
+		Assert.True(button.gameObject.active);
+		Assert.True(message.active);
+		Assert.False(Manager.FacebookWrapper.IsSessionValid());
+
+		FacebookHost.SetUser("1001", "Kim", null);
+		Tap(button);
+		Host.Step(0.02f);
+		Assert.True(Manager.FacebookWrapper.IsSessionValid());
+		Assert.False(button.gameObject.active);
+		Assert.False(message.active);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void AFriendsOpenRoomIsListedWithItsJoinButton()
+	{
+		FriendList friends = null;
+		Open("Lobby", delegate
+		{
+			friends = Add<FriendList>(null, "FriendList");
+			Set(friends, "table", friends.gameObject.AddComponent<UITable>());
+			FriendListItem item = Add<FriendListItem>(null, "FriendListItem");
+			Set(item, "playerName", Add<UILabel>(item.gameObject, "Name"));
+			Set(item, "profilePicture", Add<UITexture>(item.gameObject, "Picture"));
+			JoinButton join = Add<JoinButton>(item.gameObject, "Join");
+			Set(join, "backgoundImage", Add<UISprite>(join.gameObject, "Background"));
+			Set(join, "labelText", Add<UILabel>(join.gameObject, "Label"));
+			Set(item, "button", join);
+			Host.RegisterPrefab("FriendListItem", item.gameObject);
+			Set(friends, "friendListItemObject", item.gameObject);
+		});
+		FacebookHost.Reset();
+		FacebookHost.SetUser("1001", "Kim", new Dictionary<string, string> { { "1002", "Lee" }, { "1003", "Park" } });
+		Host.Step(0.02f);
+
+		// The player's friends who use the game, as the lobby asks for them once logged in.
+		Manager.FacebookWrapper.LoginWithRequestedPermissions(new string[] { "user_games_activity" });
+		Host.Step(0.02f);
+		FacebookManager.graphRequestCompletedEvent += friends.ParseFriendList;
+		try
+		{
+			Manager.FacebookWrapper.GraphRequest("fql", "GET", new Dictionary<string, string>());
+			Host.Step(0.02f);
+		}
+		finally
+		{
+			FacebookManager.graphRequestCompletedEvent -= friends.ParseFriendList;
+		}
+
+		// The lobby's room list: Lee waits in his open room, a stranger in another.
+		Manager.PhotonNetworkManager.Rooms = new Dictionary<string, Room>
+		{
+			{ "room_001", new Room("room_001", new Hashtable { { "HostPlayer", "Lee" }, { "HostPlayerID", "1002" }, { "AllowJoins", true } }, true, true, 2, null) },
+			{ "room_002", new Room("room_002", new Hashtable { { "HostPlayer", "Choi" }, { "HostPlayerID", "1009" }, { "AllowJoins", true } }, true, true, 2, null) },
+		};
+		friends.UpdateRoomList();
+		FriendListItem[] items = friends.GetComponentsInChildren<FriendListItem>();
+		Assert.Single(items);
+		Assert.Equal("Lee", items[0].transform.Find("Name").GetComponent<UILabel>().text);
+		Assert.Equal(Text("txt_Join"), items[0].transform.Find("Join/Label").GetComponent<UILabel>().text);
+		Assert.True(items[0].transform.Find("Picture").GetComponent<UITexture>().enabled);
+		Host.Step(0.02f);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void ASlotItemIsUsedOnTheHeroAndTheSlotsCoolDownTogether()
+	{
+		Open("CoreGame", delegate
+		{
+			// The battle's core with its item manager and an FSM state that sets the slots up and runs them.
+			GameObject core = new GameObject("GameCore");
+			core.AddComponent<UnitManager>().enabled = false;
+			core.AddComponent<ItemManager>();
+			ItemControl control = new ItemControl();
+			control.itemMgrObject = new FsmOwnerDefault { GameObject = core };
+			core.AddComponent<PlayMakerFSM>().Fsm.AddState("Play", new ItemSetup(), control);
+			GameObject slots = new GameObject("ItemControl");
+			for (int i = 0; i < 4; i++)
+			{
+				UIFilledButton filled = Add<UIFilledButton>(slots, "Slot" + i);
+				filled.target = Add<UISprite>(filled.gameObject, "Icon");
+				filled.fillTarget = Add<UIFilledSprite>(filled.gameObject, "Fill");
+				Add<UILabel>(filled.gameObject, "Qty");
+				filled.gameObject.AddComponent<SlotItemButton>().buttonIndex = i;
+			}
+			GameObject hero = new GameObject("Hero");
+			hero.AddComponent<exSprite>();
+			hero.AddComponent<BoxCollider>();
+			hero.AddComponent<Hero>();
+			exSpriteAnimation barrier = Add<exSpriteAnimation>(null, "Barrier");
+			barrier.animations.Add(new exSpriteAnimClip("start", 5, 0.1f, WrapMode.Default));
+			Host.RegisterPrefab("Effect/Item/Barrier/Barrier", barrier.gameObject);
+		}, delegate
+		{
+			UserProfile played = Manager.UserProfileManager.GetSelectedProfile();
+			played.InGameItemQty["CI06_SuperArmorPotion"] = 2;
+			played.InGameItemQty["CI07_MPPotion"] = 1;
+			played.SaveInGameQty();
+		});
+		GameObject.Find("GameCore").GetComponent<UnitManager>().SummonedHero = GameObject.Find("Hero").GetComponent<Hero>();
+		Host.Step(0.02f);
+
+		// PVE slots: shared then PVE items; the fourth slot has none and is locked.
+		SlotItemButton[] buttons = GameObject.Find("ItemControl").GetComponentsInChildren<SlotItemButton>();
+		Assert.Equal(3, buttons.Length);
+		Assert.Equal("CI06_SuperArmorPotion", buttons[1].ItemKey);
+		Assert.Equal("2", buttons[1].FilledButton.Label.text);
+		Assert.Equal("0", buttons[2].FilledButton.Label.text);
+
+		Tap(buttons[1]);
+		UserProfile profile = Manager.UserProfileManager.GetSelectedProfile();
+		Assert.NotNull(GameObject.Find("Hero").GetComponent<InvincibleBuff>());
+		Assert.Equal(1, profile.InGameItemQty["CI06_SuperArmorPotion"]);
+		Assert.Equal("1", buttons[1].FilledButton.Label.text);
+		Assert.True(buttons[0].FilledButton.filling);
+		Assert.False(buttons[2].FilledButton.filling);
+
+		// During the shared cooldown another use is refused; after it the last potion goes and the slot dims.
+		Host.Run(1f);
+		Tap(buttons[1]);
+		Assert.Equal(1, profile.InGameItemQty["CI06_SuperArmorPotion"]);
+		Host.Run(6f);
+		Tap(buttons[1]);
+		Assert.Equal(0, profile.InGameItemQty["CI06_SuperArmorPotion"]);
+		Assert.Equal("0", buttons[1].FilledButton.Label.text);
+		Assert.Equal(buttons[1].ButtonOffColor, buttons[1].FilledButton.target.color);
 		Assert.Empty(Host.Exceptions);
 	}
 
@@ -329,7 +486,7 @@ public class ProfileJobsTests
 	public void TheHeroScreenGivesTheWelcomeGiftAndTheServicesGemsAndSwitchesHeroes()
 	{
 		UserProfilePanel panel = null;
-		Open(delegate { panel = LayOutHeroSelect(); });
+		Open("UserProfile", delegate { panel = LayOutHeroSelect(); });
 		MunerisHost.Reset();
 		MunerisHost.AddMessage("gift", 20);
 		// As the scene change to this screen does.
@@ -361,7 +518,7 @@ public class ProfileJobsTests
 	[Fact]
 	public void AGemPackageTheStoreLeavesUnpaidGivesNothingWhileAnOfferPaysGems()
 	{
-		Open(LayOutShop);
+		Open("UpgradeMenu", LayOutShop);
 		Olleh.packages.Clear();
 		Olleh.packages["gem_pack_1"] = "DI0001";
 		MunerisHost.Reset();
@@ -393,7 +550,7 @@ public class ProfileJobsTests
 	[Fact]
 	public void AGemPackagePaidInTheStoreCreditsItsGems()
 	{
-		Open(LayOutShop);
+		Open("UpgradeMenu", LayOutShop);
 		Olleh.packages.Clear();
 		Olleh.packages["gem_pack_1"] = "DI0001";
 		OllehHost.PurchasesSucceed = true;
@@ -416,7 +573,7 @@ public class ProfileJobsTests
 	[Fact]
 	public void AnUpgradeShortOfCoinsOpensTheTransferWhereGemsBuyCoins()
 	{
-		Open(delegate
+		Open("UpgradeMenu", delegate
 		{
 			GameObject tab = Add<UIPanel>(null, "HeroTab").gameObject;
 			UpgradeHero hero = Add<UpgradeHero>(tab, "Table");
