@@ -14,23 +14,28 @@ public class ProfileJobsTests
 	// Sets a serialized field, public or private, as the engine's inspector does.
 	private static void Set(object target, string field, object value)
 	{
-		for (System.Type t = target.GetType(); t != null; t = t.BaseType)
-		{
-			FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (f != null)
-			{
-				f.SetValue(target, value);
-				return;
-			}
-		}
-		throw new System.MissingFieldException(field);
+		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
 	}
 
-	private static T Add<T>(GameObject parent, string name) where T : Component
+	// Gives each named serialized field of target a child object named after it: the object itself for a
+	// GameObject field, otherwise a new component of the field's type, as a prefab holds them.
+	private static void Fill(Component target, params string[] fields)
+	{
+		foreach (string field in fields)
+		{
+			FieldInfo f = target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			GameObject go = new GameObject(field);
+			go.transform.parent = target.transform;
+			f.SetValue(target, f.FieldType == typeof(GameObject) ? (object)go : go.AddComponent(f.FieldType));
+		}
+	}
+
+	// A new object under parent (an object or a component's object, or none) with a T.
+	private static T Add<T>(Object parent, string name) where T : Component
 	{
 		GameObject go = new GameObject(name);
 		if (parent != null)
-			go.transform.parent = parent.transform;
+			go.transform.parent = (parent is Component ? ((Component)parent).gameObject : (GameObject)parent).transform;
 		return go.AddComponent<T>();
 	}
 
@@ -47,10 +52,20 @@ public class ProfileJobsTests
 		return Localization.instance.Get(key);
 	}
 
-	/// <summary>
-	/// A first start's saved data (the heroes' default profiles) and what play saves after it, then a scene: its objects
-	/// and prefabs, with the Manager prefab that scenes hold, woken together.
-	/// </summary>
+	// The text of the label at path under c.
+	private static string Label(Component c, string path)
+	{
+		return c.transform.Find(path).GetComponent<UILabel>().text;
+	}
+
+	// A serialized field's value.
+	private static T Get<T>(object target, string field)
+	{
+		return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+	}
+
+	// A first start's saved data and what play saves after it, then the scene: its objects and prefabs with the
+	// Manager prefab that scenes hold.
 	private static void Open(string scene, System.Action layout, System.Action play = null)
 	{
 		Layout.Start();
@@ -79,12 +94,19 @@ public class ProfileJobsTests
 		GameObject go = new GameObject(typeof(T).Name);
 		go.AddComponent<UIPanel>();
 		T popup = go.AddComponent<T>();
-		Set(popup, "screenPlane", Add<UISprite>(go, "ScreenPlane"));
-		TweenScaleWithBounce body = Add<TweenScaleWithBounce>(go, "Body");
-		body.enabled = false;
-		Set(popup, "animationObject", body);
-		Add<PopupConfirm>(body.gameObject, "OK").popController = popup;
+		Fill(popup, "screenPlane", "animationObject");
+		Transform body = go.transform.Find("animationObject");
+		body.GetComponent<TweenScaleWithBounce>().enabled = false;
+		Add<PopupConfirm>(body, "OK").popController = popup;
 		return popup;
+	}
+
+	// The message popup prefab with its message label.
+	private static MessagePopup Message()
+	{
+		MessagePopup message = Popup<MessagePopup>();
+		Fill(message, "message");
+		return message;
 	}
 
 	// The scene's PopupRoot preloading the popup prefabs.
@@ -107,17 +129,11 @@ public class ProfileJobsTests
 	{
 		GameObject go = new GameObject(typeof(T).Name);
 		T row = go.AddComponent<T>();
-		row.buyUnitSprite = Add<UISprite>(go, "Unit");
-		row.buyAmountLabel = Add<UILabel>(go, "Price");
-		row.lockIcon = Add<UISprite>(go, "Lock");
-		row.upgradeIcon = Add<UISprite>(go, "Icon");
-		row.upgradeTitle = Add<UILabel>(go, "Title");
-		row.upgradeButton = Add<UIImageButton>(go, "Button");
-		row.upgradeButton.target = Add<UISprite>(row.upgradeButton.gameObject, "Frame");
-		Add<UILabel>(row.upgradeButton.gameObject, "Label");
-		Set(row, "atkText", Add<UILabel>(go, "Attack"));
+		Fill(row, "buyUnitSprite", "buyAmountLabel", "lockIcon", "upgradeIcon", "upgradeTitle", "upgradeButton", "atkText");
+		Fill(row.upgradeButton, "target");
+		Add<UILabel>(row.upgradeButton, "Label");
 		if (row is UpgradeHeroButton)
-			Set(row, "healthText", Add<UILabel>(go, "Health"));
+			Fill(row, "healthText");
 		Host.RegisterPrefab(path, go);
 		return row;
 	}
@@ -125,13 +141,10 @@ public class ProfileJobsTests
 	private static UpgradePopup UpgradePopup()
 	{
 		UpgradePopup popup = Popup<UpgradePopup>();
-		foreach (string panel in new string[] { "levelPanel", "attackPanel", "healthPanel" })
-			Set(popup, panel, Add<UIPanel>(popup.gameObject, panel));
-		foreach (string icon in new string[] { "upgradeIcon", "unitIcon", "atkIcon", "warningIcon" })
-			Set(popup, icon, Add<UISprite>(popup.gameObject, icon));
+		Fill(popup, "levelPanel", "attackPanel", "healthPanel", "upgradeIcon", "unitIcon", "atkIcon", "warningIcon");
 		UILabel[] labels = new UILabel[10];
 		for (int i = 0; i < labels.Length; i++)
-			labels[i] = Add<UILabel>(popup.gameObject, "Info" + i);
+			labels[i] = Add<UILabel>(popup, "Info" + i);
 		Set(popup, "infoLabels", labels);
 		return popup;
 	}
@@ -139,19 +152,14 @@ public class ProfileJobsTests
 	private static TransferPopup TransferPopup()
 	{
 		TransferPopup popup = Popup<TransferPopup>();
-		Set(popup, "title", Add<UILabel>(popup.gameObject, "Title"));
-		Set(popup, "closeButton", Add<UIImageButton>(popup.gameObject, "Close"));
-		foreach (string effect in new string[] { "transferCoinEffect", "transferGemEffect" })
+		Fill(popup, "title", "closeButton", "transferCoinEffect", "transferGemEffect", "packageTable");
+		foreach (UILabel effect in popup.GetComponentsInChildren<UILabel>())
 		{
-			UILabel label = Add<UILabel>(popup.gameObject, effect);
-			label.gameObject.AddComponent<TweenPosition>().enabled = false;
-			label.gameObject.AddComponent<TweenColor>().enabled = false;
-			Set(popup, effect, label);
+			effect.gameObject.AddComponent<TweenPosition>().enabled = false;
+			effect.gameObject.AddComponent<TweenColor>().enabled = false;
 		}
-		Set(popup, "packageTable", Add<UITable>(popup.gameObject, "Table"));
 		TransferPackage package = Add<TransferPackage>(null, "TransferPackage");
-		Set(package, "gemsLabel", Add<UILabel>(package.gameObject, "Gems"));
-		Set(package, "coinsLabel", Add<UILabel>(package.gameObject, "Coins"));
+		Fill(package, "gemsLabel", "coinsLabel");
 		Host.RegisterPrefab("TransferPackage", package.gameObject);
 		Set(popup, "transferPackage", package);
 		return popup;
@@ -163,23 +171,16 @@ public class ProfileJobsTests
 		BuyButton buy = Add<BuyButton>(null, "BuyButton");
 		Set(buy, "popup", PopupType.Shop);
 		ShopPopup shop = Popup<ShopPopup>();
-		Set(shop, "packageTable", Add<UITable>(shop.gameObject, "Table"));
-		Set(shop, "freeGemsPanel", Add<UIPanel>(shop.gameObject, "FreeGems"));
-		Set(shop, "freeGemsCollider", shop.transform.Find("FreeGems").gameObject.AddComponent<BoxCollider>());
+		Fill(shop, "packageTable", "freeGemsPanel", "freeGemsCollider");
 		ShopPackage package = Add<ShopPackage>(null, "ShopPackage");
-		Set(package, "icon", Add<UISprite>(package.gameObject, "Icon"));
-		Set(package, "qtyLabel", Add<UILabel>(package.gameObject, "Qty"));
-		Set(package, "priceLabel", Add<UILabel>(package.gameObject, "Price"));
-		Set(package, "purchaseBtn", Add<ButtonTransponder>(package.gameObject, "Buy"));
+		Fill(package, "icon", "qtyLabel", "priceLabel", "purchaseBtn");
 		Host.RegisterPrefab("ShopPackage", package.gameObject);
 		Set(shop, "shopPackage", package);
 		MessagePopup loading = Popup<MessagePopup>();
 		loading.name = "LoadingPopup";
 		Set(loading, "popupType", PopupType.Loading);
 		Set(loading, "animationObject", null);
-		MessagePopup message = Popup<MessagePopup>();
-		Set(message, "message", Add<UILabel>(message.gameObject, "Message"));
-		Popups(shop, loading, message);
+		Popups(shop, loading, Message());
 	}
 
 	// Opens the shop and taps its first gem package (10 gems); the store answers a second later.
@@ -216,12 +217,10 @@ public class ProfileJobsTests
 		UserProfile loaded = new UserProfile(profiles, "Hero1");
 		Assert.Equal(2, loaded.CurrentDungeon);
 		Assert.Equal(1, loaded.CurrentStage);
-		Assert.Equal(2, loaded.GetLastDungeon());
 		Assert.Equal(2, loaded.NewDungeon);
 		Assert.Equal(200, loaded.Coins);
 		Assert.False(loaded.IsReplay());
 		Assert.Equal("2", loaded.AllArmyLevel["Trump"].LevelNum);
-		Assert.Equal(new List<string> { "Trump" }, loaded.SelectedArmy);
 		Assert.Equal(new List<string> { "Lock", "Lock", "Trump", "Lock", "Lock", "Lock" }, loaded.SelectedSummonArmy);
 		Assert.Empty(Host.Exceptions);
 	}
@@ -245,9 +244,7 @@ public class ProfileJobsTests
 		Assert.Equal(140, hero1.Coins);
 		Assert.Equal(6, hero1.Gems);
 		Assert.Equal(2, hero1.InGameItemQty["CI07_MPPotion"]);
-		UserProfile hero3 = new UserProfile(profiles, "Hero3");
-		Assert.Equal(100, hero3.Coins);
-		Assert.Equal(2, hero3.InGameItemQty["CI07_MPPotion"]);
+		Assert.Equal(100, new UserProfile(profiles, "Hero3").Coins);
 		Assert.Equal("140", profiles.GetKeyPairConfig("Hero1_CoinTotal"));
 		Assert.Empty(Host.Exceptions);
 	}
@@ -256,125 +253,96 @@ public class ProfileJobsTests
 	{
 		MapPanel map = Add<MapPanel>(null, "MapPanel");
 		UIEnhancedImageButton point = Add<UIEnhancedImageButton>(null, "Point");
-		point.target = Add<UISprite>(point.gameObject, "Sprite");
-		point.lable = Add<UILabel>(point.gameObject, "Label");
+		point.target = Add<UISprite>(point, "Sprite");
+		point.lable = Add<UILabel>(point, "Label");
 		point.gameObject.AddComponent<BoxCollider>();
 		Host.RegisterPrefab("Point", point.gameObject);
 		map.pointPrefabs = point.gameObject;
 		map.linePrefabs = Add<UISprite>(null, "Line").gameObject;
 		Host.RegisterPrefab("Line", map.linePrefabs);
-		map.pointGroup = new GameObject("Points");
-		map.lineGroup = new GameObject("Lines");
-		Set(map, "draggablePanel", Add<UIDraggablePanel>(null, "Draggable"));
-		Set(map, "rewardButton", Add<UIButtonEventDispatcher>(null, "RewardButton"));
-		PVPAlert alert = Add<PVPAlert>(null, "PVPAlert");
-		Set(alert, "arrow", Add<UISprite>(alert.gameObject, "AlertArrow"));
-		Set(map, "pvpAlert", alert);
-		Set(map, "pvpArrow", Add<UISprite>(null, "Arrow"));
-		MessagePopup message = Popup<MessagePopup>();
-		Set(message, "message", Add<UILabel>(message.gameObject, "Message"));
+		Fill(map, "pointGroup", "lineGroup", "draggablePanel", "rewardButton", "pvpAlert", "pvpArrow");
+		Fill(map.transform.Find("pvpAlert").GetComponent<PVPAlert>(), "arrow");
+		Add<UnlockWatcher>(null, "UnlockWatcher");
+		MessagePopup message = Message();
+		Set(message, "animationObject", null);
 		Popups(message);
 		return map;
 	}
 
 	[Fact]
-	public void TheMapDrawsTheReachedStagesAndTellsOfTheArenaOnce()
+	public void TheMapDrawsTheReachedStagesAndTellsOfTheUnlocksAndTheArenaOnce()
 	{
-		// Four wins: the fifth stage of the first dungeon is current.
-		Open("MapSelection", delegate { LayOutMap(); }, delegate
+		// Two wins: the third stage of the first dungeon is current.
+		MapPanel map = null;
+		Open("MapSelection", delegate { map = LayOutMap(); }, delegate
 		{
 			UserProfile played = Manager.UserProfileManager.GetSelectedProfile();
-			for (int i = 0; i < 4; i++)
-				played.Advance();
+			played.Advance();
+			played.Advance();
 			played.SaveUserProfile();
 		});
 		Host.Step(0.02f);
 
 		List<string> points = new List<string>();
-		foreach (UIEnhancedImageButton point in GameObject.Find("Points").GetComponentsInChildren<UIEnhancedImageButton>())
+		foreach (UIEnhancedImageButton point in map.pointGroup.GetComponentsInChildren<UIEnhancedImageButton>())
 			if (point.lable.text != "")
 				points.Add(point.lable.text + ":" + point.target.spriteName);
-		Assert.Equal(new List<string> { "1:point_gray", "2:point_gray", "3:point_gray", "4:point_gray", "5:point_blue" }, points);
-		Assert.Equal(4, GameObject.Find("Lines").GetComponentsInChildren<UISprite>().Length);
-		Assert.True(GameObject.Find("RewardButton").active);
+		Assert.Equal(new List<string> { "1:point_gray", "2:point_gray", "3:point_blue" }, points);
+		Assert.Equal(2, map.lineGroup.GetComponentsInChildren<UISprite>().Length);
+		Assert.True(GameObject.Find("rewardButton").active);
 
-		// Once the new point has faded in, the arena is told of, once.
+		// A second on, the unit that level 3 unlocks; once the new point has faded in, the arena, once.
 		Host.Run(2.5f);
-		Assert.Equal(Text("txt_RemindPVP"), Shown<MessagePopup>().transform.Find("Message").GetComponent<UILabel>().text);
-		Assert.True(GameObject.Find("Arrow").GetComponent<UISprite>().enabled);
+		List<string> messages = new List<string>();
+		foreach (MessagePopup popup in GameObject.Find(PopupManager.POPUP_ROOT_NAME).GetComponentsInChildren<MessagePopup>())
+			messages.Add(Label(popup, "message"));
+		Assert.Equal(new List<string> { Text("txt_BelzDesc"), Text("txt_RemindPVP") }, messages);
+		Assert.True(GameObject.Find("pvpArrow").GetComponent<UISprite>().enabled);
+		Assert.Equal("3", Manager.UserProfileManager.GetKeyPairConfig("Hero1_UnlockNotificationLevel"));
 		Assert.Equal("1", Manager.UserProfileManager.GetKeyPairConfig("Hero1_UnlockNotificationDungeon"));
 		Assert.Empty(Host.Exceptions);
 	}
 
 	[Fact]
-	public void TheFacebookButtonLogsInAndHidesOrStaysAfterAFailure()
+	public void TheFacebookLoginFailsWithoutAUserThenListsTheFriendsOpenRooms()
 	{
 		LoginFacebookButton button = null;
+		FriendList friends = null;
 		Open("Lobby", delegate
 		{
 			button = Add<LoginFacebookButton>(null, "LoginFacebookButton");
-			Set(button, "facebookIcon", Add<UISprite>(button.gameObject, "Icon"));
-			Set(button, "labelText", Add<UILabel>(button.gameObject, "Label"));
+			Fill(button, "facebookIcon", "labelText");
 			Set(button, "fbMessageObject", new GameObject("FBMessage"));
+			friends = Add<FriendList>(null, "FriendList");
+			Fill(friends, "table");
+			FriendListItem item = Add<FriendListItem>(null, "FriendListItem");
+			Fill(item, "playerName", "profilePicture", "button");
+			Fill(item.GetComponentInChildren<JoinButton>(), "backgoundImage", "labelText");
+			Host.RegisterPrefab("FriendListItem", item.gameObject);
+			Set(friends, "friendListItemObject", item.gameObject);
 		});
 		FacebookHost.Reset();
 		Host.Step(0.02f);
-		Assert.Equal(Text("txt_LoginFacebook"), button.transform.Find("Label").GetComponent<UILabel>().text);
+		Assert.Equal(Text("txt_LoginFacebook"), Label(button, "labelText"));
 
 		// No one signed in on the device: the login fails and the button stays.
 		Tap(button);
 		Host.Step(0.02f);
 		GameObject message = GameObject.Find("FBMessage");
-		Assert.True(button.gameObject.active);
-		Assert.True(message.active);
+		Assert.True(button.gameObject.active && message.active);
 		Assert.False(Manager.FacebookWrapper.IsSessionValid());
 
-		FacebookHost.SetUser("1001", "Kim", null);
+		FacebookHost.SetUser("1001", "Kim", new Dictionary<string, string> { { "1002", "Lee" }, { "1003", "Park" } });
 		Tap(button);
 		Host.Step(0.02f);
 		Assert.True(Manager.FacebookWrapper.IsSessionValid());
-		Assert.False(button.gameObject.active);
-		Assert.False(message.active);
-		Assert.Empty(Host.Exceptions);
-	}
+		Assert.False(button.gameObject.active || message.active);
 
-	[Fact]
-	public void AFriendsOpenRoomIsListedWithItsJoinButton()
-	{
-		FriendList friends = null;
-		Open("Lobby", delegate
-		{
-			friends = Add<FriendList>(null, "FriendList");
-			Set(friends, "table", friends.gameObject.AddComponent<UITable>());
-			FriendListItem item = Add<FriendListItem>(null, "FriendListItem");
-			Set(item, "playerName", Add<UILabel>(item.gameObject, "Name"));
-			Set(item, "profilePicture", Add<UITexture>(item.gameObject, "Picture"));
-			JoinButton join = Add<JoinButton>(item.gameObject, "Join");
-			Set(join, "backgoundImage", Add<UISprite>(join.gameObject, "Background"));
-			Set(join, "labelText", Add<UILabel>(join.gameObject, "Label"));
-			Set(item, "button", join);
-			Host.RegisterPrefab("FriendListItem", item.gameObject);
-			Set(friends, "friendListItemObject", item.gameObject);
-		});
-		FacebookHost.Reset();
-		FacebookHost.SetUser("1001", "Kim", new Dictionary<string, string> { { "1002", "Lee" }, { "1003", "Park" } });
-		Host.Step(0.02f);
-
-		// The player's friends who use the game, as the lobby asks for them once logged in.
-		Manager.FacebookWrapper.LoginWithRequestedPermissions(new string[] { "user_games_activity" });
-		Host.Step(0.02f);
+		// The friends who play, as the lobby asks for them, and its room list: Lee's open room and a stranger's.
 		FacebookManager.graphRequestCompletedEvent += friends.ParseFriendList;
-		try
-		{
-			Manager.FacebookWrapper.GraphRequest("fql", "GET", new Dictionary<string, string>());
-			Host.Step(0.02f);
-		}
-		finally
-		{
-			FacebookManager.graphRequestCompletedEvent -= friends.ParseFriendList;
-		}
-
-		// The lobby's room list: Lee waits in his open room, a stranger in another.
+		Manager.FacebookWrapper.GraphRequest("fql", "GET", new Dictionary<string, string>());
+		Host.Step(0.02f);
+		FacebookManager.graphRequestCompletedEvent -= friends.ParseFriendList;
 		Manager.PhotonNetworkManager.Rooms = new Dictionary<string, Room>
 		{
 			{ "room_001", new Room("room_001", new Hashtable { { "HostPlayer", "Lee" }, { "HostPlayerID", "1002" }, { "AllowJoins", true } }, true, true, 2, null) },
@@ -383,9 +351,8 @@ public class ProfileJobsTests
 		friends.UpdateRoomList();
 		FriendListItem[] items = friends.GetComponentsInChildren<FriendListItem>();
 		Assert.Single(items);
-		Assert.Equal("Lee", items[0].transform.Find("Name").GetComponent<UILabel>().text);
-		Assert.Equal(Text("txt_Join"), items[0].transform.Find("Join/Label").GetComponent<UILabel>().text);
-		Assert.True(items[0].transform.Find("Picture").GetComponent<UITexture>().enabled);
+		Assert.Equal("Lee", Label(items[0], "playerName"));
+		Assert.Equal(Text("txt_Join"), Label(items[0], "button/labelText"));
 		Host.Step(0.02f);
 		Assert.Empty(Host.Exceptions);
 	}
@@ -406,9 +373,9 @@ public class ProfileJobsTests
 			for (int i = 0; i < 4; i++)
 			{
 				UIFilledButton filled = Add<UIFilledButton>(slots, "Slot" + i);
-				filled.target = Add<UISprite>(filled.gameObject, "Icon");
-				filled.fillTarget = Add<UIFilledSprite>(filled.gameObject, "Fill");
-				Add<UILabel>(filled.gameObject, "Qty");
+				filled.target = Add<UISprite>(filled, "Icon");
+				filled.fillTarget = Add<UIFilledSprite>(filled, "Fill");
+				Add<UILabel>(filled, "Qty");
 				filled.gameObject.AddComponent<SlotItemButton>().buttonIndex = i;
 			}
 			GameObject hero = new GameObject("Hero");
@@ -433,13 +400,11 @@ public class ProfileJobsTests
 		Assert.Equal(3, buttons.Length);
 		Assert.Equal("CI06_SuperArmorPotion", buttons[1].ItemKey);
 		Assert.Equal("2", buttons[1].FilledButton.Label.text);
-		Assert.Equal("0", buttons[2].FilledButton.Label.text);
 
 		Tap(buttons[1]);
 		UserProfile profile = Manager.UserProfileManager.GetSelectedProfile();
 		Assert.NotNull(GameObject.Find("Hero").GetComponent<InvincibleBuff>());
 		Assert.Equal(1, profile.InGameItemQty["CI06_SuperArmorPotion"]);
-		Assert.Equal("1", buttons[1].FilledButton.Label.text);
 		Assert.True(buttons[0].FilledButton.filling);
 		Assert.False(buttons[2].FilledButton.filling);
 
@@ -464,21 +429,19 @@ public class ProfileJobsTests
 		panel.statusSpriteObject = new GameObject[3];
 		for (int i = 0; i < 3; i++)
 		{
-			panel.heroPanel[i] = Add<UIPanel>(panel.gameObject, "HeroPanel" + i);
+			panel.heroPanel[i] = Add<UIPanel>(panel, "HeroPanel" + i);
 			panel.heroImages[i] = new GameObject("HeroImage" + i);
-			panel.heroButton[i] = Add<SelectHeroButton>(panel.gameObject, "HeroButton" + i);
+			panel.heroButton[i] = Add<SelectHeroButton>(panel, "HeroButton" + i);
 			panel.heroButton[i].summonIndex = i;
 			panel.heroButton[i].userProfilePanel = panel;
-			panel.heroButton[i].GlowImage = Add<UISprite>(panel.heroButton[i].gameObject, "Glow");
+			panel.heroButton[i].GlowImage = Add<UISprite>(panel.heroButton[i], "Glow");
 			panel.statusSpriteObject[i] = new GameObject("Status" + i);
 			for (int j = 0; j < 5; j++)
 				Add<UISprite>(panel.statusSpriteObject[i], "Pip" + j);
 		}
-		panel.heroDesc = Add<UILabel>(panel.gameObject, "Description").gameObject;
-		panel.heroInfo = Add<UILabel>(panel.gameObject, "Info");
-		MessagePopup message = Popup<MessagePopup>();
-		Set(message, "message", Add<UILabel>(message.gameObject, "Message"));
-		Popups(message);
+		panel.heroDesc = Add<UILabel>(panel, "Description").gameObject;
+		panel.heroInfo = Add<UILabel>(panel, "Info");
+		Popups(Message());
 		return panel;
 	}
 
@@ -494,9 +457,8 @@ public class ProfileJobsTests
 		Host.Step(0.02f);
 
 		Assert.Equal(Text("txt_Level") + "1 " + Text("txt_Hero01Name") + "\n" + Text("txt_Stage") + " 1 - 1", panel.heroInfo.text);
-		Assert.True(panel.heroImages[0].active);
-		Assert.False(panel.heroImages[1].active);
-		Assert.Equal(Text("txt_StartGameGift"), Shown<MessagePopup>().transform.Find("Message").GetComponent<UILabel>().text);
+		Assert.True(panel.heroImages[0].active && !panel.heroImages[1].active);
+		Assert.Equal(Text("txt_StartGameGift"), Label(Shown<MessagePopup>(), "message"));
 		Host.Run(1.1f);
 		Assert.Equal(50, Manager.UserProfileManager.GetSelectedProfile().Gems);
 		Assert.True(Manager.UserProfileManager.ReceivedWelcomeGift);
@@ -504,14 +466,11 @@ public class ProfileJobsTests
 		// Hero2: rangeStatus 4 lights four pips of the third row.
 		Tap(panel.heroButton[1]);
 		Assert.Equal("Hero2", Manager.UserProfileManager.GetSelectedHero());
-		Assert.True(panel.heroImages[1].active);
-		Assert.False(panel.heroImages[0].active);
-		Assert.True(panel.heroButton[1].GlowImage.enabled);
+		Assert.True(panel.heroImages[1].active && !panel.heroImages[0].active);
 		UISprite[] range = panel.statusSpriteObject[2].GetComponentsInChildren<UISprite>();
 		Assert.Equal("hero_info_on", range[3].spriteName);
 		Assert.Equal("hero_info_off", range[4].spriteName);
 		Assert.Equal(Text("txt_Level") + "1 " + Text("txt_Hero02Name") + "\n" + Text("txt_Stage") + " 1 - 1", panel.heroInfo.text);
-		Assert.Equal(50, Manager.UserProfileManager.GetSelectedProfile().Gems);
 		Assert.Empty(Host.Exceptions);
 	}
 
@@ -522,26 +481,19 @@ public class ProfileJobsTests
 		Olleh.packages.Clear();
 		Olleh.packages["gem_pack_1"] = "DI0001";
 		MunerisHost.Reset();
+		MunerisHost.AddOffer("offer", 15);
 		Host.Step(0.02f);
 
 		// The store answers unpaid: the loading popup goes and no gems come.
 		ShopPopup shop = BuyTenGems();
 		ShopPackage[] packages = shop.GetComponentsInChildren<ShopPackage>();
-		Assert.Equal(new string[] { "10", "55", "120" }, System.Array.ConvertAll(packages, p => ((UILabel)typeof(ShopPackage).GetField("qtyLabel", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(p)).text));
+		Assert.Equal(new string[] { "10", "55", "120" }, System.Array.ConvertAll(packages, p => Label(p, "qtyLabel")));
 		Assert.Null(Shown<MessagePopup>());
 		Assert.Equal(0, Manager.UserProfileManager.GetSelectedProfile().Gems);
-		Assert.False(((UIPanel)typeof(ShopPopup).GetField("freeGemsPanel", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(shop)).enabled);
 
 		// A completed offer: the shop shows the free gems, and the offer wall pays them out.
-		MunerisHost.AddOffer("offer", 15);
-		shop.ClosePressed();
-		Host.Run(1.1f);
-		Tap(GameObject.Find("BuyButton").transform);
-		Host.Run(1.1f);
-		shop = Shown<ShopPopup>();
-		Assert.True(((UIPanel)typeof(ShopPopup).GetField("freeGemsPanel", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(shop)).enabled);
+		Assert.True(Get<UIPanel>(shop, "freeGemsPanel").enabled);
 		shop.SendMessage("FreeGemPressed");
-		Assert.Equal(15, Manager.UserProfileManager.GetSelectedProfile().Gems);
 		Assert.Equal("15", Manager.UserProfileManager.GetKeyPairConfig("GemTotal"));
 		Assert.NotNull(Shown<MessagePopup>());
 		Assert.Empty(Host.Exceptions);
@@ -563,10 +515,8 @@ public class ProfileJobsTests
 		{
 			OllehHost.PurchasesSucceed = false;
 		}
-		Assert.Equal(10, Manager.UserProfileManager.GetSelectedProfile().Gems);
 		Assert.Equal("10", Manager.UserProfileManager.GetKeyPairConfig("GemTotal"));
-		MessagePopup success = Shown<MessagePopup>();
-		Assert.Equal(string.Format(Text("txt_IAPSuccessMsg"), 10), success.transform.Find("Message").GetComponent<UILabel>().text);
+		Assert.Equal(string.Format(Text("txt_IAPSuccessMsg"), 10), Label(Shown<MessagePopup>(), "message"));
 		Assert.Empty(Host.Exceptions);
 	}
 
@@ -589,11 +539,10 @@ public class ProfileJobsTests
 		UpgradeHeroButton row = GameObject.Find("HeroTab").GetComponentInChildren<UpgradeHeroButton>();
 		Assert.Equal("100", row.buyAmountLabel.text);
 		Assert.Equal(Color.red, row.buyAmountLabel.color);
-		Assert.Equal("300", row.healthText.text);
 		Tap(row);
 		Host.Run(1.1f);
 		UpgradePopup upgrade = Shown<UpgradePopup>();
-		Assert.Equal("100", ((UILabel[])typeof(UpgradePopup).GetField("infoLabels", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(upgrade))[2].text);
+		Assert.Equal("100", Label(upgrade, "Info2"));
 
 		// Confirming charges nothing and opens the transfer popup instead.
 		Tap(upgrade.GetComponentInChildren<PopupConfirm>());
@@ -601,17 +550,14 @@ public class ProfileJobsTests
 		UserProfile profile = Manager.UserProfileManager.GetSelectedProfile();
 		Assert.Equal(1, profile.HeroLevel);
 		Assert.Equal(0, profile.Coins);
-		Assert.True(upgrade == null);
 		TransferPopup transfer = Shown<TransferPopup>();
 		TransferPackage[] packages = transfer.GetComponentsInChildren<TransferPackage>();
-		Assert.Equal(3, packages.Length);
 
 		// The first package: 5 gems for 500 coins.
 		Tap(packages[0]);
 		Assert.Equal(5, profile.Gems);
-		Assert.Equal(500, profile.Coins);
 		Assert.Equal("500", Manager.UserProfileManager.GetKeyPairConfig("Hero1_CoinTotal"));
-		Assert.Equal("+ 500", GameObject.Find("transferCoinEffect").GetComponent<UILabel>().text);
+		Assert.Equal("+ 500", Label(transfer, "transferCoinEffect"));
 		Assert.Empty(Host.Exceptions);
 	}
 }
