@@ -15,8 +15,8 @@ public class CoinInfo : MonoBehaviour {
 	
 	// Update is called once per frame
 	public void Update () {
-		// If no profile was selected at Start the labels are left as they are; the profile is
-		// never fetched again.
+		// Read again each frame: a switch of hero shows that hero's coins.
+		userProfile = Manager.UserProfileManager.GetSelectedProfile();
 		if(userProfile != null) {
 			GemText.text = userProfile.Gems.ToString();
 			CoinText.text = userProfile.Coins.ToString();

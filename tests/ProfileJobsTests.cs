@@ -441,6 +441,7 @@ public class ProfileJobsTests
 		}
 		panel.heroDesc = Add<UILabel>(panel, "Description").gameObject;
 		panel.heroInfo = Add<UILabel>(panel, "Info");
+		Fill(Add<CoinInfo>(null, "CoinInfo"), "GemText", "CoinText");
 		Popups(Message());
 		return panel;
 	}
@@ -449,7 +450,8 @@ public class ProfileJobsTests
 	public void TheHeroScreenGivesTheWelcomeGiftAndTheServicesGemsAndSwitchesHeroes()
 	{
 		UserProfilePanel panel = null;
-		Open("UserProfile", delegate { panel = LayOutHeroSelect(); });
+		// Hero1 has earned 70 coins; Hero2 none.
+		Open("UserProfile", delegate { panel = LayOutHeroSelect(); }, delegate { Manager.UpgradeManager.Purchase(BuyUnit.Coins, -70); });
 		MunerisHost.Reset();
 		MunerisHost.AddMessage("gift", 20);
 		// As the scene change to this screen does.
@@ -462,6 +464,7 @@ public class ProfileJobsTests
 		Host.Run(1.1f);
 		Assert.Equal(50, Manager.UserProfileManager.GetSelectedProfile().Gems);
 		Assert.True(Manager.UserProfileManager.ReceivedWelcomeGift);
+		Assert.Equal("70", Label(GameObject.Find("CoinInfo").transform, "CoinText"));
 
 		// Hero2: rangeStatus 4 lights four pips of the third row.
 		Tap(panel.heroButton[1]);
@@ -471,6 +474,9 @@ public class ProfileJobsTests
 		Assert.Equal("hero_info_on", range[3].spriteName);
 		Assert.Equal("hero_info_off", range[4].spriteName);
 		Assert.Equal(Text("txt_Level") + "1 " + Text("txt_Hero02Name") + "\n" + Text("txt_Stage") + " 1 - 1", panel.heroInfo.text);
+		Host.Step(0.02f);
+		Assert.Equal("0", Label(GameObject.Find("CoinInfo").transform, "CoinText"));
+		Assert.Equal("50", Label(GameObject.Find("CoinInfo").transform, "GemText"));
 		Assert.Empty(Host.Exceptions);
 	}
 
