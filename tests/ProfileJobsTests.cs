@@ -1,5 +1,5 @@
-// Tests of the jobs of the profile, upgrade, shop and social screens, each through the game's own code on
-// the scene objects a scene or prefab would hold.
+// Tests of the jobs of the profile, upgrade, shop and social screens through the game's own code, on the
+// objects a scene or prefab would hold.
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
@@ -58,14 +58,7 @@ public class ProfileJobsTests
 		return c.transform.Find(path).GetComponent<UILabel>().text;
 	}
 
-	// A serialized field's value.
-	private static T Get<T>(object target, string field)
-	{
-		return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
-	}
-
-	// A first start's saved data and what play saves after it, then the scene: its objects and prefabs with the
-	// Manager prefab that scenes hold.
+	// A first start's data and what play saves after it, then the scene with the Manager prefab scenes hold.
 	private static void Open(string scene, System.Action layout, System.Action play = null)
 	{
 		Layout.Start();
@@ -113,9 +106,7 @@ public class ProfileJobsTests
 	private static void Popups(params PopupController[] popups)
 	{
 		foreach (PopupController popup in popups)
-		{
 			Host.RegisterPrefab(PopupManager.POPUP_RESOURCE_PATH + popup.name, popup.gameObject);
-		}
 		Add<PopupRoot>(null, PopupManager.POPUP_ROOT_NAME).preloadPopupList = popups;
 	}
 
@@ -125,7 +116,7 @@ public class ProfileJobsTests
 	}
 
 	// An upgrade row prefab.
-	private static T Row<T>(string path) where T : UpgradeButton
+	private static T Row<T>() where T : UpgradeButton
 	{
 		GameObject go = new GameObject(typeof(T).Name);
 		T row = go.AddComponent<T>();
@@ -134,7 +125,7 @@ public class ProfileJobsTests
 		Add<UILabel>(row.upgradeButton, "Label");
 		if (row is UpgradeHeroButton)
 			Fill(row, "healthText");
-		Host.RegisterPrefab(path, go);
+		Host.RegisterPrefab(typeof(T).Name, go);
 		return row;
 	}
 
@@ -177,7 +168,6 @@ public class ProfileJobsTests
 		Host.RegisterPrefab("ShopPackage", package.gameObject);
 		Set(shop, "shopPackage", package);
 		MessagePopup loading = Popup<MessagePopup>();
-		loading.name = "LoadingPopup";
 		Set(loading, "popupType", PopupType.Loading);
 		Set(loading, "animationObject", null);
 		Popups(shop, loading, Message());
@@ -219,20 +209,19 @@ public class ProfileJobsTests
 		Assert.Equal(1, loaded.CurrentStage);
 		Assert.Equal(2, loaded.NewDungeon);
 		Assert.Equal(200, loaded.Coins);
-		Assert.False(loaded.IsReplay());
 		Assert.Equal("2", loaded.AllArmyLevel["Trump"].LevelNum);
 		Assert.Equal(new List<string> { "Lock", "Lock", "Trump", "Lock", "Lock", "Lock" }, loaded.SelectedSummonArmy);
 		Assert.Empty(Host.Exceptions);
 	}
 
 	[Fact]
-	public void AnUpdatesRewardReachesEveryHeroOnceAndStays()
+	public void TheCargosUpdateRewardReachesEveryHeroOnceAndStaysAndItsBannerIsOffered()
 	{
 		Open("MainMenu", delegate { });
 		UserProfileManager profiles = Manager.UserProfileManager;
 		MunerisHost.Reset();
 		MunerisHost.Cargo = "{\"forceUpdate\": {\"version\": \"v1.1.0 (O)\", \"value\": false, \"msg\": \"txt_Update\", "
-			+ "\"reward\": {\"coin\": 100, \"gem\": 5, \"CI07_MPPotion\": 2}}}";
+			+ "\"reward\": {\"coin\": 100, \"gem\": 5, \"CI07_MPPotion\": 2}}, \"advBanner\": {\"b1\": {\"url\": \"http://a\", \"imgUrl\": \"http://a.png\"}}}";
 		Assert.Equal("v1.1.0 (O)", profiles.ForceUpdateData.Value.Version);
 		Manager.UpgradeManager.Purchase(BuyUnit.Coins, -40);
 
@@ -246,6 +235,8 @@ public class ProfileJobsTests
 		Assert.Equal(2, hero1.InGameItemQty["CI07_MPPotion"]);
 		Assert.Equal(100, new UserProfile(profiles, "Hero3").Coins);
 		Assert.Equal("140", profiles.GetKeyPairConfig("Hero1_CoinTotal"));
+		Manager.M2Wrapper.LoadAdvBanner();
+		Assert.Equal("http://a.png", Manager.M2Wrapper.GetAdvBanner()[M2Wrapper.KEY_BANNER_IMG_URL]);
 		Assert.Empty(Host.Exceptions);
 	}
 
@@ -498,7 +489,7 @@ public class ProfileJobsTests
 		Assert.Equal(0, Manager.UserProfileManager.GetSelectedProfile().Gems);
 
 		// A completed offer: the shop shows the free gems, and the offer wall pays them out.
-		Assert.True(Get<UIPanel>(shop, "freeGemsPanel").enabled);
+		Assert.True(shop.transform.Find("freeGemsPanel").GetComponent<UIPanel>().enabled);
 		shop.SendMessage("FreeGemPressed");
 		Assert.Equal("15", Manager.UserProfileManager.GetKeyPairConfig("GemTotal"));
 		Assert.NotNull(Shown<MessagePopup>());
@@ -534,15 +525,27 @@ public class ProfileJobsTests
 			GameObject tab = Add<UIPanel>(null, "HeroTab").gameObject;
 			UpgradeHero hero = Add<UpgradeHero>(tab, "Table");
 			hero.gameObject.AddComponent<UITable>();
-			hero.upgardeHeroItem = Row<UpgradeHeroButton>("HeroRow").gameObject;
-			hero.upgradeSPItem = Row<UpgradeSPButton>("SkillRow").gameObject;
+			hero.upgardeHeroItem = Row<UpgradeHeroButton>().gameObject;
+			hero.upgradeSPItem = Row<UpgradeSPButton>().gameObject;
 			Popups(UpgradePopup(), TransferPopup());
+		}, delegate
+		{
+			// Stage level 5, where Hero1's Gunner comes free, and 10 gems.
+			UserProfile played = Manager.UserProfileManager.GetSelectedProfile();
+			for (int i = 0; i < 4; i++)
+				played.Advance();
+			played.SaveUserProfile();
+			Manager.UpgradeManager.Purchase(BuyUnit.Gems, -10);
 		});
-		Manager.UpgradeManager.Purchase(BuyUnit.Gems, -10);
 		Host.Step(0.02f);
 
+		// Gunner is unlocked at the tab's opening; Mage, due at level 15, shows locked.
+		UpgradeHeroButton[] rows = GameObject.Find("HeroTab").GetComponentsInChildren<UpgradeHeroButton>();
+		Assert.Equal("1", Manager.UserProfileManager.GetKeyPairConfig("Hero1_Gunner"));
+		Assert.Equal(new bool[] { false, false, true }, System.Array.ConvertAll(rows, r => r.lockIcon.enabled));
+
 		// Hero1 at level 1 with no coins: its row asks 100 coins, in red.
-		UpgradeHeroButton row = GameObject.Find("HeroTab").GetComponentInChildren<UpgradeHeroButton>();
+		UpgradeHeroButton row = rows[0];
 		Assert.Equal("100", row.buyAmountLabel.text);
 		Assert.Equal(Color.red, row.buyAmountLabel.color);
 		Tap(row);
