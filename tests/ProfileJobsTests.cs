@@ -211,6 +211,16 @@ public class ProfileJobsTests
 		Assert.Equal(200, loaded.Coins);
 		Assert.Equal("2", loaded.AllArmyLevel["Trump"].LevelNum);
 		Assert.Equal(new List<string> { "Lock", "Lock", "Trump", "Lock", "Lock", "Lock" }, loaded.SelectedSummonArmy);
+
+		// An earlier stage is a replay; past the last stage of the last dungeon the game ends there.
+		loaded.CurrentDungeon = 1;
+		Assert.True(loaded.IsReplay());
+		loaded.CurrentDungeon = 2;
+		for (int i = 0; i < 20; i++)
+			loaded.Advance();
+		Assert.True(loaded.IsGameEnded);
+		Assert.Equal(20, loaded.CurrentStage);
+		Assert.Equal(20, loaded.LevelProgress[2]);
 		Assert.Empty(Host.Exceptions);
 	}
 
