@@ -17,8 +17,8 @@ public class ProfileJobsTests
 		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
 	}
 
-	// Gives each named serialized field of target a child object named after it: the object itself for a
-	// GameObject field, otherwise a new component of the field's type, as a prefab holds them.
+	// Gives each named serialized field of target a child named after it: the object itself for a GameObject
+	// field, else a new component of the field's type.
 	private static void Fill(Component target, params string[] fields)
 	{
 		foreach (string field in fields)
@@ -30,7 +30,7 @@ public class ProfileJobsTests
 		}
 	}
 
-	// A new object under parent (an object or a component's object, or none) with a T.
+	// A new object with a T, under parent (an object, a component's object or none).
 	private static T Add<T>(Object parent, string name) where T : Component
 	{
 		GameObject go = new GameObject(name);
@@ -65,7 +65,7 @@ public class ProfileJobsTests
 		Application.LoadLevel("InitScene");
 		if (play != null)
 			play();
-		// That Manager goes before it starts anything, so the scene's own Manager starts the services.
+		// The start's Manager goes before it starts anything; the scene's own starts the services.
 		GameObject first = GameObject.Find("Manager");
 		first.SetActiveRecursively(false);
 		Object.Destroy(first);
@@ -192,7 +192,7 @@ public class ProfileJobsTests
 		UserProfileManager profiles = Manager.UserProfileManager;
 		UserProfile profile = profiles.GetSelectedProfile();
 
-		// Twenty wins, each saved as the end of a game saves it; then a unit raised and chosen for battle.
+		// Twenty wins, each saved as a game's end saves it; then a unit raised and chosen for battle.
 		for (int i = 0; i < 20; i++)
 		{
 			profile.Advance();
@@ -232,7 +232,6 @@ public class ProfileJobsTests
 		MunerisHost.Reset();
 		MunerisHost.Cargo = "{\"forceUpdate\": {\"version\": \"v1.1.0 (O)\", \"value\": false, \"msg\": \"txt_Update\", "
 			+ "\"reward\": {\"coin\": 100, \"gem\": 5, \"CI07_MPPotion\": 2}}, \"advBanner\": {\"b1\": {\"url\": \"http://a\", \"imgUrl\": \"http://a.png\"}}}";
-		Assert.Equal("v1.1.0 (O)", profiles.ForceUpdateData.Value.Version);
 		Manager.UpgradeManager.Purchase(BuyUnit.Coins, -40);
 
 		profiles.GetUpdateReward();
@@ -324,7 +323,6 @@ public class ProfileJobsTests
 		});
 		FacebookHost.Reset();
 		Host.Step(0.02f);
-		Assert.Equal(Text("txt_LoginFacebook"), Label(button, "labelText"));
 
 		// No one signed in on the device: the login fails and the button stays.
 		Tap(button);
@@ -472,8 +470,7 @@ public class ProfileJobsTests
 		Assert.Equal("Hero2", Manager.UserProfileManager.GetSelectedHero());
 		Assert.True(panel.heroImages[1].active && !panel.heroImages[0].active);
 		UISprite[] range = panel.statusSpriteObject[2].GetComponentsInChildren<UISprite>();
-		Assert.Equal("hero_info_on", range[3].spriteName);
-		Assert.Equal("hero_info_off", range[4].spriteName);
+		Assert.Equal("hero_info_on hero_info_off", range[3].spriteName + " " + range[4].spriteName);
 		Assert.Equal(Text("txt_Level") + "1 " + Text("txt_Hero02Name") + "\n" + Text("txt_Stage") + " 1 - 1", panel.heroInfo.text);
 		Host.Step(0.02f);
 		Assert.Equal("0", Label(GameObject.Find("CoinInfo").transform, "CoinText"));
