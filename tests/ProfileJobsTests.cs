@@ -62,6 +62,9 @@ public class ProfileJobsTests
 	private static void Open(string scene, System.Action layout, System.Action play = null)
 	{
 		Layout.Start();
+		MunerisHost.Reset();
+		FacebookHost.Reset();
+		Olleh.packages.Clear();
 		Application.LoadLevel("InitScene");
 		if (play != null)
 			play();
@@ -229,7 +232,6 @@ public class ProfileJobsTests
 	{
 		Open("MainMenu", delegate { });
 		UserProfileManager profiles = Manager.UserProfileManager;
-		MunerisHost.Reset();
 		MunerisHost.Cargo = "{\"forceUpdate\": {\"version\": \"v1.1.0 (O)\", \"value\": false, \"msg\": \"txt_Update\", "
 			+ "\"reward\": {\"coin\": 100, \"gem\": 5, \"CI07_MPPotion\": 2}}, \"advBanner\": {\"b1\": {\"url\": \"http://a\", \"imgUrl\": \"http://a.png\"}}}";
 		Manager.UpgradeManager.Purchase(BuyUnit.Coins, -40);
@@ -246,6 +248,7 @@ public class ProfileJobsTests
 		Assert.Equal("140", profiles.GetKeyPairConfig("Hero1_CoinTotal"));
 		Manager.M2Wrapper.LoadAdvBanner();
 		Assert.Equal("http://a.png", Manager.M2Wrapper.GetAdvBanner()[M2Wrapper.KEY_BANNER_IMG_URL]);
+		MunerisHost.Reset();
 		Assert.Empty(Host.Exceptions);
 	}
 
@@ -321,7 +324,6 @@ public class ProfileJobsTests
 			Host.RegisterPrefab("FriendListItem", item.gameObject);
 			Set(friends, "friendListItemObject", item.gameObject);
 		});
-		FacebookHost.Reset();
 		Host.Step(0.02f);
 
 		// No one signed in on the device: the login fails and the button stays.
@@ -353,6 +355,7 @@ public class ProfileJobsTests
 		Assert.Equal("Lee", Label(items[0], "playerName"));
 		Assert.Equal(Text("txt_Join"), Label(items[0], "button/labelText"));
 		Host.Step(0.02f);
+		FacebookHost.Reset();
 		Assert.Empty(Host.Exceptions);
 	}
 
@@ -451,7 +454,6 @@ public class ProfileJobsTests
 		UserProfilePanel panel = null;
 		// Hero1 has earned 70 coins; Hero2 none.
 		Open("UserProfile", delegate { panel = LayOutHeroSelect(); }, delegate { Manager.UpgradeManager.Purchase(BuyUnit.Coins, -70); });
-		MunerisHost.Reset();
 		MunerisHost.AddMessage("gift", 20);
 		// As the scene change to this screen does.
 		Manager.M2Wrapper.LoadAdsWithScene(Scene.UserProfile);
@@ -482,9 +484,7 @@ public class ProfileJobsTests
 	public void AGemPackageTheStoreLeavesUnpaidGivesNothingWhileAnOfferPaysGems()
 	{
 		Open("UpgradeMenu", LayOutShop);
-		Olleh.packages.Clear();
 		Olleh.packages["gem_pack_1"] = "DI0001";
-		MunerisHost.Reset();
 		MunerisHost.AddOffer("offer", 15);
 		Host.Step(0.02f);
 
@@ -507,7 +507,6 @@ public class ProfileJobsTests
 	public void AGemPackagePaidInTheStoreCreditsItsGems()
 	{
 		Open("UpgradeMenu", LayOutShop);
-		Olleh.packages.Clear();
 		Olleh.packages["gem_pack_1"] = "DI0001";
 		OllehHost.PurchasesSucceed = true;
 		try
