@@ -218,8 +218,6 @@ public class UserProfileManager : MonoBehaviour
 				{
 					profileList[i].SaveUserProfile();
 				}
-				// The selected profile is read again, with the reward, at its next use.
-				userProfile = null;
 				PlayerPrefs.SetInt(updateRewardKey, 1);
 				GetSelectedProfile().ReloadUserProfile();
 			}
