@@ -290,4 +290,246 @@ public class FsmJobsTests
 			profile.SlotItemKey[1]);
 		Assert.Empty(Host.Exceptions);
 	}
+
+	// A HUD button: an NGUI filled button with its icon, cooldown fill and label.
+	private static GameObject Button(GameObject parent, string name)
+	{
+		GameObject go = Child(parent, name);
+		go.AddComponent<BoxCollider>();
+		Child(go, "Icon").AddComponent<UISprite>();
+		Child(go, "Fill").AddComponent<UIFilledSprite>();
+		Child(go, "Label").AddComponent<UILabel>();
+		go.AddComponent<UIFilledButton>();
+		return go;
+	}
+
+	// The battle scene's HUD: four item slots under "ItemControl" and three skill buttons under "SkillControl", and
+	// the GameCore FSM that waits for the stage, then sets them up and runs the item slots.
+	private static PlayMakerFSM Hud()
+	{
+		GameObject items = new GameObject("ItemControl");
+		for (int i = 3; i >= 0; i--)
+			Button(items, "Item" + i).AddComponent<SlotItemButton>().buttonIndex = i;
+		GameObject skills = new GameObject("SkillControl");
+		for (int i = 2; i >= 0; i--)
+			Button(skills, "Skill" + i).AddComponent<SkillButton>().buttonIndex = i;
+		PlayMakerFSM core = BattleScene();
+		core.Fsm.AddState("Load", new LoadStage { sendEvent = E("READY") });
+		core.Fsm.AddState("Play", new ItemSetup(), new SkillSetup(), new ItemControl());
+		core.Fsm.AddTransition("Load", "READY", "Play");
+		return core;
+	}
+
+	private static T Find<T>(string name) where T : Component
+	{
+		return GameObject.Find(name).GetComponent<T>();
+	}
+
+	// The HUD: the PVE item slots and the hero's skills come from the profile; slots beyond them are locked.
+	[Fact]
+	public void TheHudFillsTheItemSlotsAndSkillsFromTheProfileAndLocksTheRest()
+	{
+		Battle();
+		Manager.UserProfileManager.GetSelectedProfile().InGameItemQty["CI06_SuperArmorPotion"] = 2;
+		Host.BeginLayout();
+		PlayMakerFSM core = Hud();
+		Host.EndLayout();
+		SlotItemButton[] items = GameObject.Find("ItemControl").GetComponentsInChildren<SlotItemButton>();
+		SkillButton[] skills = GameObject.Find("SkillControl").GetComponentsInChildren<SkillButton>();
+		Host.Run(0.1f);
+
+		Assert.Equal("Play", core.ActiveStateName);
+		string[] keys = { "CI07_MPPotion", "CI06_SuperArmorPotion", "CI17_RevivePotion" };
+		string[] labels = { "0", "2", "0" };
+		for (int i = 0; i < 3; i++)
+		{
+			SlotItemButton item = items[3 - i];
+			Assert.Equal(keys[i], item.ItemKey);
+			Assert.Equal(labels[i], item.FilledButton.Label.text);
+		}
+		Assert.Equal("icon_mppotion_off", Find<UISprite>("Item0/Icon").spriteName);
+		Assert.Equal("icon_superarmorpotion", Find<UISprite>("Item1/Icon").spriteName);
+		Assert.False(items[0].gameObject.active);
+		Assert.Equal("icon_sp01_off", Find<UISprite>("Skill0/Icon").spriteName);
+		Assert.Equal(0, Find<SkillButton>("Skill0").spIndex);
+		Assert.False(skills[0].gameObject.active);
+		Assert.False(skills[1].gameObject.active);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	// Tapping an item slot uses the item, counts it down and cools every slot for 3 s; the last one dims its slot.
+	[Fact]
+	public void TappingAnItemUsesItCountsItDownAndCoolsTheSlots()
+	{
+		Battle();
+		Manager.UserProfileManager.GetSelectedProfile().InGameItemQty["CI07_MPPotion"] = 2;
+		Manager.UserProfileManager.GetSelectedProfile().InGameItemQty["CI06_SuperArmorPotion"] = 1;
+		Host.BeginLayout();
+		Hud();
+		Host.EndLayout();
+		Host.Run(0.1f);
+		SlotItemButton potion = Find<SlotItemButton>("Item0");
+
+		Tap(potion.gameObject);
+		Assert.Equal(5, MPGenerator.PlayerMP);
+		Assert.Equal("1", potion.FilledButton.Label.text);
+		Host.Run(2.5f);
+		Tap(potion.gameObject);
+		Assert.Equal(5, MPGenerator.PlayerMP);
+		Assert.True(Find<UIFilledButton>("Item1").filling);
+
+		Host.Run(0.6f);
+		Tap(potion.gameObject);
+		Assert.Equal(10, MPGenerator.PlayerMP);
+		Assert.Equal("0", potion.FilledButton.Label.text);
+		Assert.Equal(0, Manager.UserProfileManager.GetSelectedProfile().InGameItemQty["CI07_MPPotion"]);
+		Assert.Equal("icon_mppotion_off", Find<UISprite>("Item0/Icon").spriteName);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	// Units march along their lane toward the other side, each kept inside the stage.
+	[Fact]
+	public void UnitsMarchTowardTheOtherSideAndStayOnTheStage()
+	{
+		Battle();
+		Host.BeginLayout();
+		BattleScene();
+		Character goblin = Unit<Character>("Goblin", UnitOwner.Player, 40);
+		Character orc = Unit<Character>("Orc", UnitOwner.Enemy, 10);
+		Graph(goblin).AddState("Walk", new MoveCharacter());
+		Graph(orc).AddState("Walk", new MoveCharacter());
+		Host.EndLayout();
+
+		Host.Run(1);
+		Assert.Equal(40.5f, goblin.transform.position.x, 3);
+		Assert.Equal(10 - 50 * 2 * 0.006f, orc.transform.position.x, 3);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	// The hero walks while the player holds a direction, facing it, and stands facing front again when released.
+	[Fact]
+	public void TheHeroWalksFacingTheHeldDirectionAndStandsOnRelease()
+	{
+		Battle();
+		Host.BeginLayout();
+		BattleScene();
+		Hero hero = Unit<Hero>("Walker", UnitOwner.Player, 10);
+		Fsm fsm = Graph(hero);
+		fsm.AddState("Idle", new CheckNeedMove { yesOrNo = true, sendEvent = E("MOVE") });
+		fsm.AddState("Walk", new MoveCharacter(), new RefreshCharacterDirection { resetOnExit = true },
+			new CheckNeedMove { yesOrNo = false, sendEvent = E("STOP") });
+		fsm.AddTransition("Idle", "MOVE", "Walk");
+		fsm.AddTransition("Walk", "STOP", "Idle");
+		Host.EndLayout();
+		Host.Run(0.5f);
+		Assert.Equal(10, hero.transform.position.x);
+
+		// What the move pad's HeroControl sets while the left button is held.
+		hero.MoveDirection = Character.Direction.Left;
+		Host.Run(1);
+		Assert.Equal(-1, hero.Sprite.scale.x);
+		Assert.Equal(10 - 50 * 2 * 0.006f, hero.transform.position.x, 1);
+		hero.MoveDirection = Character.Direction.None;
+		Host.Run(0.1f);
+		Assert.Equal("Idle", hero.Fsm.ActiveStateName);
+		Assert.Equal(1, hero.Sprite.scale.x);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	// A heavy hit knocks a unit back by the hit's distance, inside the stage, until its knockdown clip ends.
+	[Fact]
+	public void AHeavyHitKnocksAUnitBackInsideTheStage()
+	{
+		Battle();
+		Host.BeginLayout();
+		BattleScene();
+		Character orc = Unit<Character>("Orc", UnitOwner.Enemy, 10, Clip("Knockdown", 0.6f, WrapMode.ClampForever));
+		Character goblin = Unit<Character>("Goblin", UnitOwner.Player, -4.5f, Clip("Knockdown", 0.6f, WrapMode.ClampForever));
+		foreach (Character unit in new Character[] { orc, goblin })
+		{
+			Fsm fsm = Graph(unit);
+			fsm.AddState("Stand");
+			fsm.AddState("Knockback", new Knockback(), new PlaySpriteAnimation { animName = "Knockdown", finishEvent = E("DONE") });
+			fsm.AddGlobalTransition("START_KNOCKDOWN", "Knockback");
+			fsm.AddTransition("Knockback", "DONE", "Stand");
+		}
+		Host.EndLayout();
+		Host.Step(0.02f);
+
+		orc.DealDamage(10, 0, 2);
+		goblin.DealDamage(10, 0, 2);
+		Host.Run(0.5f);
+		Assert.Equal("Knockback", orc.Fsm.ActiveStateName);
+		Host.Run(0.2f);
+		Assert.Equal("Stand", orc.Fsm.ActiveStateName);
+		Assert.Equal(12, orc.transform.position.x, 1);
+		Assert.Equal(-5.5f, goblin.transform.position.x, 3);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	// A killed unit reports its death at once, greys and fades out, and is gone after two seconds.
+	[Fact]
+	public void AKilledUnitReportsItsDeathFadesAndIsRemoved()
+	{
+		Battle();
+		Host.BeginLayout();
+		BattleScene();
+		Character orc = Unit<Character>("Orc", UnitOwner.Enemy, 10);
+		Graph(orc).AddState("Stand");
+		Graph(orc).AddState("Dead", new GoToHell());
+		Graph(orc).AddGlobalTransition(global::Unit.DEATH_EVENT_NAME, "Dead");
+		Host.EndLayout();
+		Host.Step(0.02f);
+		int deaths = 0;
+		orc.unitDeadEvent += delegate { deaths++; };
+
+		orc.DealDamage(100);
+		Assert.Equal(1, deaths);
+		Host.Run(1.5f);
+		Assert.True(orc.Sprite.color.a < 1);
+		Host.Run(0.6f);
+		Assert.True(orc == null);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	// At the match's end every unit still standing stops and idles; a dying one keeps its death clip.
+	[Fact]
+	public void AtTheEndUnitsStillStandingStopAndIdle()
+	{
+		Battle();
+		Host.BeginLayout();
+		PlayMakerFSM core = BattleScene();
+		Character goblin = Unit<Character>("Goblin", UnitOwner.Player, 5, Clip("Idle", 1, WrapMode.Loop), Clip("Walk", 1, WrapMode.Loop));
+		Character orc = Unit<Character>("Orc", UnitOwner.Enemy, 10, Clip("Walk", 1, WrapMode.Loop), Clip("Die", 1, WrapMode.ClampForever));
+		foreach (Character unit in new Character[] { orc, goblin })
+		{
+			Fsm fsm = Graph(unit);
+			fsm.AddState("Walk", new MoveCharacter(), new PlaySpriteAnimation { animName = "Walk" });
+			fsm.AddState("Dead", new PlaySpriteAnimation { animName = "Die" });
+			fsm.AddState("Over", new SetMoveDirection(), new Defeat());
+			fsm.AddGlobalTransition(global::Unit.DEATH_EVENT_NAME, "Dead");
+			fsm.AddGlobalTransition("GAME_OVER", "Over");
+		}
+		Host.EndLayout();
+		Host.Run(0.5f);
+		orc.DealDamage(100);
+		Host.Step(0.02f);
+		float x = goblin.transform.position.x;
+
+		core.GetComponent<UnitManager>().GameFinish();
+		Host.Run(0.5f);
+		Assert.Equal(Character.Direction.None, goblin.MoveDirection);
+		Assert.Equal("Idle", goblin.SpriteAnimation.GetCurrentAnimation().name);
+		Assert.Equal(x, goblin.transform.position.x);
+		Assert.Equal("Die", orc.SpriteAnimation.GetCurrentAnimation().name);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void Scratch()
+	{
+		Battle();
+		UserProfile profile = Manager.UserProfileManager.GetSelectedProfile();
+		System.Console.WriteLine("EXC " + string.Join(",", profile.SlotItemKey[0]) + " | " + string.Join(",", profile.SelectedSP));
+	}
 }
