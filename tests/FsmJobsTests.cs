@@ -525,6 +525,59 @@ public class FsmJobsTests
 		Assert.Empty(Host.Exceptions);
 	}
 
+	// The tutorial FSM on "TutorialCore": it locks the HUD and resets MP, waits for the stage, asks the hero to walk
+	// right with the left pad off, and at its end marks the tutorial passed and goes back to the main menu it came
+	// from (the scene manager's last scene here).
+	[Fact]
+	public void TheTutorialLocksTheHudWaitsForTheStageWatchesTheWalkAndEnds()
+	{
+		Battle();
+		Host.BeginLayout();
+		PlayMakerFSM core = Hud();
+		GameObject summons = new GameObject("SummonControl");
+		SummonButton summon = Button(summons, "Summon0").AddComponent<SummonButton>();
+		AutoHeroSummonButton auto = Button(new GameObject("AutoHero"), "Auto0").AddComponent<AutoHeroSummonButton>();
+		auto.readyImage = Child(auto.gameObject, "Ready").AddComponent<UISprite>();
+		GameObject tutorial = new GameObject("TutorialCore");
+		TutorialObjectCollector collector = tutorial.AddComponent<TutorialObjectCollector>();
+		collector.tutorialManager = new GameObject("TutorialManager").AddComponent<TutorialManager>();
+		collector.gameCoreObject = core.gameObject;
+		collector.unitManager = core.GetComponent<UnitManager>();
+		collector.mpGenerator = core.GetComponent<MPGenerator>();
+		collector.moveLeft = Button(summons, "Left").AddComponent<HeroControlButton>();
+		collector.moveRight = Button(summons, "Right").AddComponent<HeroControlButton>();
+		collector.mpButton = Button(summons, "MP").AddComponent<MPButton>();
+		collector.mpButton.mpBar = Find<UIFilledSprite>("MP/Fill");
+		collector.mpButton.info = Find<UILabel>("MP/Label");
+		collector.mpButton.readyImage = Find<UISprite>("MP/Icon");
+		collector.mpButton.blueBar = new UISprite[] { collector.mpButton.readyImage };
+		PlayMakerFSM fsm = tutorial.AddComponent<PlayMakerFSM>();
+		fsm.Fsm.AddState("Setup", new TutorialSetup(), new LoadTutorialStage { gameCoreObject = Owner("GameCore"), sendEvent = E("READY") });
+		fsm.Fsm.AddState("Walk", new TutorialCheckingControl { tutorialChecking = TutorialManager.TutorialChecking.HERO_MOVE, sendEvent = E("DONE") });
+		fsm.Fsm.AddState("End", new EndTutorial());
+		fsm.Fsm.AddTransition("Setup", "READY", "Walk");
+		fsm.Fsm.AddTransition("Walk", "DONE", "End");
+		Host.EndLayout();
+		Host.Run(0.1f);
+
+		Assert.False(summon.gameObject.active);
+		Assert.False(auto.gameObject.active);
+		Assert.Equal(-1, summon.summonIndex);
+		Assert.Equal(30, collector.mpGenerator.RequireMP);
+		Assert.Equal("Walk", fsm.ActiveStateName);
+		Assert.False(collector.moveLeft.collider.enabled);
+		Assert.Equal(1000, collector.unitManager.SummonedHero.Defense);
+
+		collector.unitManager.SummonedHero.transform.position = new Vector3(6.1f, 0, 0);
+		Host.Run(0.1f);
+		Assert.True(Manager.UserProfileManager.isPassedTutorial);
+		Assert.True(PlayerPrefs.HasKey("FinishedTutorial"));
+		Assert.True(collector.tutorialManager == null);
+		Host.Run(4);
+		Assert.Equal("MainMenu", Application.loadedLevelName);
+		Assert.Empty(Host.Exceptions);
+	}
+
 	[Fact]
 	public void Scratch()
 	{
