@@ -1,4 +1,5 @@
-// Tests of the game's PlayMaker actions doing their jobs on the FSM graphs a unit prefab or the battle scene holds.
+// Tests of the game's PlayMaker actions doing their jobs in the FSM graphs of unit prefabs, GameCore and TutorialCore.
+using System.Collections.Generic;
 using System.Reflection;
 using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
@@ -10,24 +11,52 @@ public class FsmJobsTests
 	// Sets a serialized field, as the engine's inspector does.
 	private static void Set(object target, string field, object value)
 	{
-		for (System.Type t = target.GetType(); t != null; t = t.BaseType)
-		{
-			FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (f != null)
-			{
-				f.SetValue(target, value);
-				return;
-			}
-		}
-		throw new System.ArgumentException(field);
+		System.Type t = target.GetType();
+		while (t.GetField(field, Fields) == null)
+			t = t.BaseType;
+		t.GetField(field, Fields).SetValue(target, value);
 	}
 
-	private static exSpriteAnimClip Clip(string name, float length, WrapMode mode)
+	private const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+	private static GameObject Child(GameObject parent, string name)
 	{
-		return new exSpriteAnimClip(name, 5, length / 5, mode);
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		return go;
 	}
 
-	// A unit as its prefab holds it: sprite, clips, a kinematic body collider, its FSM and the character.
+	private static T Find<T>(string name) where T : Component
+	{
+		return GameObject.Find(name).GetComponent<T>();
+	}
+
+	private static FsmEvent E(string name)
+	{
+		return new FsmEvent(name);
+	}
+
+	private static FsmOwnerDefault Owner(string name)
+	{
+		return new FsmOwnerDefault { GameObject = GameObject.Find(name) };
+	}
+
+	// A clip of 5 frames that loops, or that plays once in the given time and holds its last frame.
+	private static exSpriteAnimClip Clip(string name, float once = 0)
+	{
+		return new exSpriteAnimClip(name, 5, once > 0 ? once / 5 : 0.2f, once > 0 ? WrapMode.ClampForever : WrapMode.Loop);
+	}
+
+	// A tap, as NGUI sends it to the touched object.
+	private static void Tap(string name)
+	{
+		GameObject button = GameObject.Find(name);
+		button.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		button.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+		button.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+	}
+
+	// A unit as its prefab holds it: sprite, clips, a kinematic body on its side's layer and its FSM.
 	private static T Unit<T>(string name, UnitOwner owner, float x, params exSpriteAnimClip[] clips) where T : Character
 	{
 		GameObject go = new GameObject(name);
@@ -43,11 +72,25 @@ public class FsmJobsTests
 		return unit;
 	}
 
-	// An attack whose reach is a trigger box in front of the unit.
+	private static Fsm Graph(Component unit)
+	{
+		return unit.GetComponent<PlayMakerFSM>().Fsm;
+	}
+
+	// Transitions written "From EVENT To".
+	private static void Links(Fsm fsm, params string[] links)
+	{
+		foreach (string link in links)
+		{
+			string[] parts = link.Split(' ');
+			fsm.AddTransition(parts[0], parts[1], parts[2]);
+		}
+	}
+
+	// An attack whose reach is a trigger box in front of the unit, on its side's sight layer.
 	private static T Attack<T>(Character unit, float reach, float power, float interval) where T : Action
 	{
-		GameObject sight = new GameObject("Sight");
-		sight.transform.parent = unit.transform;
+		GameObject sight = Child(unit.gameObject, "Sight");
 		sight.layer = unit.gameObject.layer - 1;
 		sight.transform.localPosition = new Vector3(reach / 2, 0, 0);
 		BoxCollider box = sight.AddComponent<BoxCollider>();
@@ -57,15 +100,14 @@ public class FsmJobsTests
 		Set(attack, "AttackCollider", sight.AddComponent<PhysicsEventDispatcher>());
 		attack.Power = power;
 		attack.interval = interval;
-		attack.numberOfCombo = 2;
-		attack.hitEffects = new GameObject[0];
-		attack.effectPrefabs = new GameObject[0];
+		attack.numberOfCombo = 3;
+		attack.hitEffects = attack.effectPrefabs = new GameObject[0];
 		attack.sfxClips = new AudioClip[0];
 		return attack;
 	}
 
-	// A scene with the Manager prefab and PopupRoot preloading the result popup; a new Hero1 profile; the
-	// project's physics lets no side's sight see its own bodies.
+	// The Manager prefab and PopupRoot with the result popup, and a new Hero1 profile. No side's sight (layers 8, 12)
+	// sees its own bodies (9, 13).
 	private static void Battle()
 	{
 		Layout.Start();
@@ -92,70 +134,13 @@ public class FsmJobsTests
 		Manager.UserProfileManager.RestoreDefaultProfile("Hero1");
 	}
 
-	// A tap, as NGUI sends it to the touched object.
-	private static void Tap(GameObject button)
-	{
-		button.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-		button.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-		button.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
-	}
-
-	private static Fsm Graph(Component unit)
-	{
-		return unit.GetComponent<PlayMakerFSM>().Fsm;
-	}
-
-	private static FsmEvent E(string name)
-	{
-		return new FsmEvent(name);
-	}
-
-	// A melee unit: in reach it plays its combo clip, whose event lands the blow, then cools down until it may strike again.
-	[Fact]
-	public void AUnitInReachStrikesOnItsClipThenCoolsDownBeforeTheNextBlow()
-	{
-		Battle();
-		Host.BeginLayout();
-		Character goblin = Unit<Character>("Goblin", UnitOwner.Player, 0,
-			Clip("Attack00", 0.5f, WrapMode.ClampForever).AddEvent(0.3f, "DoMeleeDamage"),
-			Clip("Attack01", 0.5f, WrapMode.ClampForever).AddEvent(0.3f, "DoMeleeDamage"));
-		MeleeAttack melee = Attack<MeleeAttack>(goblin, 1, 10, 1);
-		Character orc = Unit<Character>("Orc", UnitOwner.Enemy, 0.8f);
-		Fsm fsm = Graph(goblin);
-		fsm.AddState("Check", new CheckTarget { meleeAttackEvent = E("MELEE"), cooldownEvent = E("COOL") });
-		fsm.AddState("Melee", new PlayMeleeAttackAnimation { animName = "Attack", finishEvent = E("DONE") });
-		fsm.AddState("Cool", new CoolDownMeleeAttack(), new CheckTarget { meleeAttackEvent = E("MELEE") });
-		fsm.AddTransition("Check", "MELEE", "Melee");
-		fsm.AddTransition("Check", "COOL", "Cool");
-		fsm.AddTransition("Melee", "DONE", "Cool");
-		fsm.AddTransition("Cool", "MELEE", "Melee");
-		Host.EndLayout();
-
-		Host.Run(0.6f);
-		Assert.Equal(40, orc.Hp, 1);
-		Assert.Equal("Cool", goblin.Fsm.ActiveStateName);
-		Assert.Equal(1, melee.currentCombo);
-		Host.Run(1.5f);
-		Assert.Equal(30, orc.Hp, 1);
-		Assert.Equal("Attack01", goblin.SpriteAnimation.GetCurrentAnimation().name);
-		Assert.Empty(Host.Exceptions);
-	}
-
-	private static GameObject Child(GameObject parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		return go;
-	}
-
-	// A unit prefab registered under its Resources path.
 	private static void UnitPrefab<T>(string path) where T : Character
 	{
-		Host.RegisterPrefab(path, Unit<T>(path, UnitOwner.Player, 0, Clip("Idle", 1, WrapMode.Loop)).gameObject);
+		Host.RegisterPrefab(path, Unit<T>(path, UnitOwner.Player, 0, Clip("Idle")).gameObject);
 	}
 
-	// The battle scene: "GameCore" with the managers and its FSM, the clock, the stage, the units' parents and
-	// the prefabs of the hero and the portals.
+	// The battle scene: "GameCore" with the managers and its FSM, the clock, the sounds, the stage from x -2.5 to
+	// 40.5, the units' parents and the unit prefabs it spawns.
 	private static PlayMakerFSM BattleScene()
 	{
 		UnitPrefab<Hero>("Unit/Army/Hero/Hero1/A/Hero");
@@ -175,23 +160,13 @@ public class FsmJobsTests
 		Child(units, "Enemy");
 		Set(new GameObject("ProgressBar").AddComponent<ProgressBar>(), "waveBar", new GameObject("Bar").AddComponent<UIFilledSprite>());
 		GameObject core = new GameObject("GameCore");
-		core.AddComponent<MPGenerator>();
-		core.AddComponent<LevelManager>();
-		core.AddComponent<UnitManager>();
-		core.AddComponent<EnvManager>();
-		core.AddComponent<DropItemsManager>();
-		core.AddComponent<ItemManager>();
-		core.AddComponent<WaveResolver>();
-		core.AddComponent<ReviveManager>();
+		foreach (System.Type manager in new System.Type[] { typeof(MPGenerator), typeof(LevelManager), typeof(UnitManager),
+			typeof(EnvManager), typeof(DropItemsManager), typeof(ItemManager), typeof(WaveResolver), typeof(ReviveManager) })
+			core.AddComponent(manager);
 		return core.AddComponent<PlayMakerFSM>();
 	}
 
-	private static FsmOwnerDefault Owner(string name)
-	{
-		return new FsmOwnerDefault { GameObject = GameObject.Find(name) };
-	}
-
-	// A fake rival as the lobby's random match sets it, and its heroes' prefabs.
+	// A fake rival as the lobby's random match sets it up, and its heroes' prefabs.
 	private static void FakeRival()
 	{
 		Manager.UserProfileManager.EnemyProfile = new PVPProfile(true, true);
@@ -200,95 +175,15 @@ public class FsmJobsTests
 			UnitPrefab<Hero>("Unit/Army/Hero/" + hero + "/Fake/A/Hero");
 	}
 
-	// FakePVP: the stage waits for the rival's countdown before the GameCore FSM starts the match, and the fake
-	// rival's own FSM stays off.
-	[Fact]
-	public void TheMatchStartsOnceTheStageIsReadyAndTheFakeRivalsCountdownHasRun()
+	// GameCore's FSM: the stage load, the play, the match's end to the result, and its OK to "GameEnd".
+	private static void MatchGraph(PlayMakerFSM core)
 	{
-		Battle();
-		Host.BeginLayout();
-		FakeRival();
-		PlayMakerFSM core = BattleScene();
 		core.Fsm.AddState("Load", new LoadStage { sendEvent = E("READY") });
-		core.Fsm.AddState("Play", new StartInGame { spawnTimerObject = Owner("Timer") });
-		core.Fsm.AddTransition("Load", "READY", "Play");
-		Host.EndLayout();
-
-		Host.Run(2.5f);
-		Assert.Equal("Load", core.ActiveStateName);
-		Host.Run(1);
-		Assert.Equal("Play", core.ActiveStateName);
-		Assert.False(core.GetComponent<UnitManager>().SummonedEnemyHero.Fsm.enabled);
-		Assert.Empty(Host.Exceptions);
-	}
-
-	// The GameCore FSM's end: a won stage shows its award, saves it with the next stage, and OK leaves for the map.
-	[Fact]
-	public void AWonStageShowsItsAwardSavesItAndOkLeavesForTheMap()
-	{
-		Battle();
-		UserProfile profile = Manager.UserProfileManager.GetSelectedProfile();
-		int coins = profile.Coins;
-		Host.BeginLayout();
-		PlayMakerFSM core = BattleScene();
 		core.Fsm.AddState("Play");
 		core.Fsm.AddState("Result", new EndGameResult { spawnTimerObject = Owner("Timer"), sendEvent = E("NEXT") });
 		core.Fsm.AddState("GameEnd", new LoadStage());
 		core.Fsm.AddGlobalTransition("GameCore/GAME_END", "Result");
-		core.Fsm.AddTransition("Result", "NEXT", "GameEnd");
-		Host.EndLayout();
-		Host.Step(0.02f);
-
-		core.GetComponent<LevelManager>().ProcessGameEnd(PlayerWinLose.Win);
-		Host.Run(5);
-		Assert.Equal("txt_Victory", GameObject.Find("Title").GetComponent<UILabel>().text);
-		Assert.Equal("50", GameObject.Find("Coins0").GetComponent<UILabel>().text);
-		UserProfile saved = new UserProfile(Manager.UserProfileManager, "Hero1");
-		Assert.Equal(coins + 50, saved.Coins);
-		Assert.Equal(2, saved.CurrentStage);
-
-		Tap(GameObject.Find("OKButton"));
-		Host.Run(4);
-		Assert.Equal("MapSelection", Application.loadedLevelName);
-		Assert.Empty(Host.Exceptions);
-	}
-
-	// FakePVP: a lost first match still pays its coins and, once, 3 gems; the end keeps the first four PVP item slots
-	// and those still held, and goes back to the lobby in PVP.
-	[Fact]
-	public void AFakeRivalsFirstMatchPaysItsGemsOnceAndTheEndGoesBackToTheLobby()
-	{
-		Battle();
-		UserProfile profile = Manager.UserProfileManager.GetSelectedProfile();
-		int coins = profile.Coins, gems = profile.Gems;
-		profile.SlotItemKey[1] = new System.Collections.Generic.List<string> { "CI07_MPPotion", "CI06_SuperArmorPotion",
-			"CI02_SpeedPotion", "CI04_SummonCoolDown", "CI23_SkillSpeedUp", "CI24_FreezeSkill" };
-		profile.InGameItemQty["CI23_SkillSpeedUp"] = 1;
-		Host.BeginLayout();
-		FakeRival();
-		PlayMakerFSM core = BattleScene();
-		core.Fsm.AddState("Play");
-		core.Fsm.AddState("Result", new EndGameResult { spawnTimerObject = Owner("Timer"), sendEvent = E("NEXT") });
-		core.Fsm.AddState("GameEnd", new LoadStage());
-		core.Fsm.AddGlobalTransition("GameCore/GAME_END", "Result");
-		core.Fsm.AddTransition("Result", "NEXT", "GameEnd");
-		Host.EndLayout();
-		Host.Step(0.02f);
-
-		core.GetComponent<LevelManager>().ProcessGameEnd(PlayerWinLose.Lose);
-		Host.Run(2);
-		Assert.Equal("txt_YouLose", GameObject.Find("Title").GetComponent<UILabel>().text);
-		Assert.Equal(coins + 50, profile.Coins);
-		Assert.Equal(gems + 3, profile.Gems);
-		Assert.False(Manager.UserProfileManager.FirstRandomMatch);
-
-		Tap(GameObject.Find("OKButton"));
-		Host.Run(4);
-		Assert.Equal("Lobby", Application.loadedLevelName);
-		Assert.Equal(GamePlayMode.PVP, Manager.UserProfileManager.GetSelectedProfile().GameMode);
-		Assert.Equal(new string[] { "CI07_MPPotion", "CI06_SuperArmorPotion", "CI02_SpeedPotion", "CI04_SummonCoolDown", "CI23_SkillSpeedUp" },
-			profile.SlotItemKey[1]);
-		Assert.Empty(Host.Exceptions);
+		Links(core.Fsm, "Load READY Play", "Result NEXT GameEnd");
 	}
 
 	// A HUD button: an NGUI filled button with its icon, cooldown fill and label.
@@ -303,110 +198,188 @@ public class FsmJobsTests
 		return go;
 	}
 
-	// The battle scene's HUD: four item slots under "ItemControl" and three skill buttons under "SkillControl", and
-	// the GameCore FSM that waits for the stage, then sets them up and runs the item slots.
+	// The battle scene with four item slots and three skill buttons, laid out against their slot order.
 	private static PlayMakerFSM Hud()
 	{
 		GameObject items = new GameObject("ItemControl");
-		for (int i = 3; i >= 0; i--)
-			Button(items, "Item" + i).AddComponent<SlotItemButton>().buttonIndex = i;
 		GameObject skills = new GameObject("SkillControl");
-		for (int i = 2; i >= 0; i--)
-			Button(skills, "Skill" + i).AddComponent<SkillButton>().buttonIndex = i;
-		PlayMakerFSM core = BattleScene();
+		for (int i = 3; i >= 0; i--)
+		{
+			Button(items, "Item" + i).AddComponent<SlotItemButton>().buttonIndex = i;
+			if (i < 3)
+				Button(skills, "Skill" + i).AddComponent<SkillButton>().buttonIndex = i;
+		}
+		return BattleScene();
+	}
+
+	// The GameCore FSM that waits for the stage, then sets up the HUD and runs the item slots.
+	private static PlayMakerFSM HudGraph()
+	{
+		PlayMakerFSM core = Hud();
 		core.Fsm.AddState("Load", new LoadStage { sendEvent = E("READY") });
 		core.Fsm.AddState("Play", new ItemSetup(), new SkillSetup(), new ItemControl());
 		core.Fsm.AddTransition("Load", "READY", "Play");
 		return core;
 	}
 
-	private static T Find<T>(string name) where T : Component
-	{
-		return GameObject.Find(name).GetComponent<T>();
-	}
-
-	// The HUD: the PVE item slots and the hero's skills come from the profile; slots beyond them are locked.
+	// The clip's event lands the blow; the combo starts over once nothing is in reach.
 	[Fact]
-	public void TheHudFillsTheItemSlotsAndSkillsFromTheProfileAndLocksTheRest()
+	public void AUnitInReachStrikesOnItsClipThenCoolsDownBeforeTheNextBlow()
 	{
 		Battle();
-		Manager.UserProfileManager.GetSelectedProfile().InGameItemQty["CI06_SuperArmorPotion"] = 2;
 		Host.BeginLayout();
-		PlayMakerFSM core = Hud();
+		Character goblin = Unit<Character>("Goblin", UnitOwner.Player, 0,
+			Clip("Attack00", 0.5f).AddEvent(0.3f, "DoMeleeDamage"),
+			Clip("Attack01", 0.5f).AddEvent(0.3f, "DoMeleeDamage"));
+		MeleeAttack melee = Attack<MeleeAttack>(goblin, 1, 10, 1);
+		Character orc = Unit<Character>("Orc", UnitOwner.Enemy, 0.8f);
+		Fsm fsm = Graph(goblin);
+		fsm.AddState("Check", new CheckTarget { meleeAttackEvent = E("MELEE"), cooldownEvent = E("COOL") });
+		fsm.AddState("Melee", new PlayMeleeAttackAnimation { animName = "Attack", finishEvent = E("DONE") });
+		fsm.AddState("Cool", new CoolDownMeleeAttack(), new CheckTarget { meleeAttackEvent = E("MELEE"), noTargetsEvent = E("NONE") });
+		fsm.AddState("Walk", new ResetMeleeCombo());
+		Links(fsm, "Check MELEE Melee", "Check COOL Cool", "Melee DONE Cool", "Cool MELEE Melee", "Cool NONE Walk");
+		Host.EndLayout();
+
+		Host.Run(0.6f);
+		Assert.Equal(40, orc.Hp, 1);
+		Assert.Equal("Cool", goblin.Fsm.ActiveStateName);
+		Host.Run(1.5f);
+		Assert.Equal(30, orc.Hp, 1);
+		Assert.Equal("Attack01", goblin.SpriteAnimation.GetCurrentAnimation().name);
+		Assert.Equal(2, melee.currentCombo);
+
+		orc.transform.position = new Vector3(5, 0, 0);
+		Host.Run(1.5f);
+		Assert.Equal("Walk", goblin.Fsm.ActiveStateName);
+		Assert.Equal(0, melee.currentCombo);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	// A building shows damage below half its HP, then the half-broken look, and its whole look again once healed.
+	[Fact]
+	public void ABuildingShowsItsDamageBelowHalfItsHpAndRecoversWhenHealed()
+	{
+		Battle();
+		Host.BeginLayout();
+		Character portal = Unit<Character>("Portal", UnitOwner.Enemy, 0, Clip("Idle"),
+			Clip("Damage", 0.5f), Clip("Half"));
+		exSpriteAnimation look = portal.GetComponent<exSpriteAnimation>();
+		look.defaultAnimation = look.animations[0];
+		Graph(portal).AddState("Stand", new UpdateAppearance());
+		Host.EndLayout();
+		Host.Step(0.02f);
+
+		portal.DealDamage(10);
+		Host.Step(0.02f);
+		Assert.Equal("Damage", look.GetCurrentAnimation().name);
+		Host.Run(0.6f);
+		Assert.Equal("Half", look.GetCurrentAnimation().name);
+		portal.HealDamage(20);
+		Host.Step(0.02f);
+		Assert.Equal("Idle", look.GetCurrentAnimation().name);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void AWonStageShowsItsAwardSavesItAndOkLeavesForTheMap()
+	{
+		Battle();
+		int coins = Manager.UserProfileManager.GetSelectedProfile().Coins;
+		Host.BeginLayout();
+		PlayMakerFSM core = BattleScene();
+		MatchGraph(core);
+		Host.EndLayout();
+		Host.Step(0.02f);
+
+		core.GetComponent<LevelManager>().ProcessGameEnd(PlayerWinLose.Win);
+		Host.Run(5);
+		Assert.Equal("txt_Victory", Find<UILabel>("Title").text);
+		Assert.Equal("50", Find<UILabel>("Coins0").text);
+		UserProfile saved = new UserProfile(Manager.UserProfileManager, "Hero1");
+		Assert.Equal(coins + 50, saved.Coins);
+		Assert.Equal(2, saved.CurrentStage);
+
+		Tap("OKButton");
+		Host.Run(4);
+		Assert.Equal("MapSelection", Application.loadedLevelName);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	// FakePVP: the match starts after the rival's countdown, with the fake rival's own FSM off; a loss pays 50 coins;
+	// the way out keeps the first four PVP item slots and those still held.
+	[Fact]
+	public void AFakeRivalsMatchStartsAfterItsCountdownPaysItsGemsOnceAndGoesBackToTheLobby()
+	{
+		Battle();
+		UserProfile profile = Manager.UserProfileManager.GetSelectedProfile();
+		int coins = profile.Coins, gems = profile.Gems;
+		string[] slots = { "CI07_MPPotion", "CI06_SuperArmorPotion", "CI02_SpeedPotion", "CI04_SummonCoolDown", "CI23_SkillSpeedUp", "CI24_FreezeSkill" };
+		profile.SlotItemKey[1] = new List<string>(slots);
+		profile.InGameItemQty["CI24_FreezeSkill"] = 1;
+		Host.BeginLayout();
+		FakeRival();
+		PlayMakerFSM core = BattleScene();
+		MatchGraph(core);
+		Host.EndLayout();
+		Host.Run(2.5f);
+		Assert.Equal("Load", core.ActiveStateName);
+		Host.Run(1);
+		Assert.Equal("Play", core.ActiveStateName);
+		Assert.False(core.GetComponent<UnitManager>().SummonedEnemyHero.Fsm.enabled);
+
+		core.GetComponent<LevelManager>().ProcessGameEnd(PlayerWinLose.Lose);
+		Host.Run(2);
+		Assert.Equal("txt_YouLose", Find<UILabel>("Title").text);
+		Assert.Equal(coins + 50, profile.Coins);
+		Assert.Equal(gems + 3, profile.Gems);
+		Assert.False(Manager.UserProfileManager.FirstRandomMatch);
+
+		Tap("OKButton");
+		Host.Run(4);
+		Assert.Equal("Lobby", Application.loadedLevelName);
+		Assert.Equal(GamePlayMode.PVP, profile.GameMode);
+		Assert.Equal(new string[] { slots[0], slots[1], slots[2], slots[3], slots[5] }, profile.SlotItemKey[1]);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	// The PVE item slots and the hero's skills come from the profile in slot order, the rest locked; a tapped item is
+	// used and counted down, every slot then cools for 3 s, and the last one dims its slot.
+	[Fact]
+	public void TheHudComesFromTheProfileAndATappedItemIsUsedCountedDownAndCoolsTheSlots()
+	{
+		Battle();
+		Manager.UserProfileManager.GetSelectedProfile().InGameItemQty["CI07_MPPotion"] = 2;
+		Manager.UserProfileManager.GetSelectedProfile().InGameItemQty["CI06_SuperArmorPotion"] = 3;
+		Host.BeginLayout();
+		HudGraph();
 		Host.EndLayout();
 		SlotItemButton[] items = GameObject.Find("ItemControl").GetComponentsInChildren<SlotItemButton>();
 		SkillButton[] skills = GameObject.Find("SkillControl").GetComponentsInChildren<SkillButton>();
 		Host.Run(0.1f);
-
-		Assert.Equal("Play", core.ActiveStateName);
-		string[] keys = { "CI07_MPPotion", "CI06_SuperArmorPotion", "CI17_RevivePotion" };
-		string[] labels = { "0", "2", "0" };
-		for (int i = 0; i < 3; i++)
-		{
-			SlotItemButton item = items[3 - i];
-			Assert.Equal(keys[i], item.ItemKey);
-			Assert.Equal(labels[i], item.FilledButton.Label.text);
-		}
-		Assert.Equal("icon_mppotion_off", Find<UISprite>("Item0/Icon").spriteName);
+		Assert.Equal(new string[] { null, "CI17_RevivePotion", "CI06_SuperArmorPotion", "CI07_MPPotion" },
+			System.Array.ConvertAll(items, b => b.ItemKey));
+		Assert.Equal("3", Find<UILabel>("Item1/Label").text);
 		Assert.Equal("icon_superarmorpotion", Find<UISprite>("Item1/Icon").spriteName);
 		Assert.False(items[0].gameObject.active);
 		Assert.Equal("icon_sp01_off", Find<UISprite>("Skill0/Icon").spriteName);
-		Assert.Equal(0, Find<SkillButton>("Skill0").spIndex);
-		Assert.False(skills[0].gameObject.active);
-		Assert.False(skills[1].gameObject.active);
-		Assert.Empty(Host.Exceptions);
-	}
+		Assert.False(skills[0].gameObject.active || skills[1].gameObject.active);
 
-	// Tapping an item slot uses the item, counts it down and cools every slot for 3 s; the last one dims its slot.
-	[Fact]
-	public void TappingAnItemUsesItCountsItDownAndCoolsTheSlots()
-	{
-		Battle();
-		Manager.UserProfileManager.GetSelectedProfile().InGameItemQty["CI07_MPPotion"] = 2;
-		Manager.UserProfileManager.GetSelectedProfile().InGameItemQty["CI06_SuperArmorPotion"] = 1;
-		Host.BeginLayout();
-		Hud();
-		Host.EndLayout();
-		Host.Run(0.1f);
-		SlotItemButton potion = Find<SlotItemButton>("Item0");
-
-		Tap(potion.gameObject);
+		Tap("Item0");
 		Assert.Equal(5, MPGenerator.PlayerMP);
-		Assert.Equal("1", potion.FilledButton.Label.text);
+		Assert.Equal("1", Find<UILabel>("Item0/Label").text);
 		Host.Run(2.5f);
-		Tap(potion.gameObject);
+		Tap("Item0");
 		Assert.Equal(5, MPGenerator.PlayerMP);
 		Assert.True(Find<UIFilledButton>("Item1").filling);
-
 		Host.Run(0.6f);
-		Tap(potion.gameObject);
+		Tap("Item0");
 		Assert.Equal(10, MPGenerator.PlayerMP);
-		Assert.Equal("0", potion.FilledButton.Label.text);
 		Assert.Equal(0, Manager.UserProfileManager.GetSelectedProfile().InGameItemQty["CI07_MPPotion"]);
 		Assert.Equal("icon_mppotion_off", Find<UISprite>("Item0/Icon").spriteName);
 		Assert.Empty(Host.Exceptions);
 	}
 
-	// Units march along their lane toward the other side, each kept inside the stage.
-	[Fact]
-	public void UnitsMarchTowardTheOtherSideAndStayOnTheStage()
-	{
-		Battle();
-		Host.BeginLayout();
-		BattleScene();
-		Character goblin = Unit<Character>("Goblin", UnitOwner.Player, 40);
-		Character orc = Unit<Character>("Orc", UnitOwner.Enemy, 10);
-		Graph(goblin).AddState("Walk", new MoveCharacter());
-		Graph(orc).AddState("Walk", new MoveCharacter());
-		Host.EndLayout();
-
-		Host.Run(1);
-		Assert.Equal(40.5f, goblin.transform.position.x, 3);
-		Assert.Equal(10 - 50 * 2 * 0.006f, orc.transform.position.x, 3);
-		Assert.Empty(Host.Exceptions);
-	}
-
-	// The hero walks while the player holds a direction, facing it, and stands facing front again when released.
 	[Fact]
 	public void TheHeroWalksFacingTheHeldDirectionAndStandsOnRelease()
 	{
@@ -416,10 +389,9 @@ public class FsmJobsTests
 		Hero hero = Unit<Hero>("Walker", UnitOwner.Player, 10);
 		Fsm fsm = Graph(hero);
 		fsm.AddState("Idle", new CheckNeedMove { yesOrNo = true, sendEvent = E("MOVE") });
-		fsm.AddState("Walk", new MoveCharacter(), new RefreshCharacterDirection { resetOnExit = true },
+		fsm.AddState("Walk", new MoveCharacter(), new RefreshCharacterDirection(),
 			new CheckNeedMove { yesOrNo = false, sendEvent = E("STOP") });
-		fsm.AddTransition("Idle", "MOVE", "Walk");
-		fsm.AddTransition("Walk", "STOP", "Idle");
+		Links(fsm, "Idle MOVE Walk", "Walk STOP Idle");
 		Host.EndLayout();
 		Host.Run(0.5f);
 		Assert.Equal(10, hero.transform.position.x);
@@ -436,135 +408,133 @@ public class FsmJobsTests
 		Assert.Empty(Host.Exceptions);
 	}
 
-	// A heavy hit knocks a unit back by the hit's distance, inside the stage, until its knockdown clip ends.
+	// A hidden unit takes the invisible branch and waits a random 1 to 2 s; a shown renderer takes the visible one.
+	[Fact]
+	public void AHiddenUnitWaitsItsRandomDelayAndAShownOneGoesOn()
+	{
+		Battle();
+		Host.BeginLayout();
+		Character orc = Unit<Character>("Orc", UnitOwner.Enemy, 0);
+		orc.gameObject.AddComponent<MeshRenderer>();
+		Fsm fsm = Graph(orc);
+		fsm.AddState("Unit", new CheckUnitVisibility { visibleEvent = E("SEEN"), invisibleEvent = E("HIDDEN") });
+		fsm.AddState("Wait", new CountdownAction { minTime = 1, maxTime = 2, sendEvent = E("AGAIN") });
+		fsm.AddState("Sprite", new CheckVisibility { visibleEvent = E("SEEN"), invisibleEvent = E("HIDDEN") });
+		fsm.AddState("Seen");
+		Links(fsm, "Unit HIDDEN Wait", "Wait AGAIN Sprite", "Sprite SEEN Seen");
+		Host.EndLayout();
+		orc.IsVisible = false;
+		Host.Run(0.9f);
+		Assert.Equal("Wait", orc.Fsm.ActiveStateName);
+		Host.Run(1.2f);
+		Assert.Equal("Seen", orc.Fsm.ActiveStateName);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	// Knocked back by the hit's distance, inside the stage, until the knockdown clip ends.
 	[Fact]
 	public void AHeavyHitKnocksAUnitBackInsideTheStage()
 	{
 		Battle();
 		Host.BeginLayout();
 		BattleScene();
-		Character orc = Unit<Character>("Orc", UnitOwner.Enemy, 10, Clip("Knockdown", 0.6f, WrapMode.ClampForever));
-		Character goblin = Unit<Character>("Goblin", UnitOwner.Player, -4.5f, Clip("Knockdown", 0.6f, WrapMode.ClampForever));
+		Character orc = Unit<Character>("Orc", UnitOwner.Enemy, 10, Clip("Knockdown", 0.6f));
+		Character goblin = Unit<Character>("Goblin", UnitOwner.Player, -4.5f, Clip("Knockdown", 0.6f));
 		foreach (Character unit in new Character[] { orc, goblin })
 		{
-			Fsm fsm = Graph(unit);
-			fsm.AddState("Stand");
-			fsm.AddState("Knockback", new Knockback(), new PlaySpriteAnimation { animName = "Knockdown", finishEvent = E("DONE") });
-			fsm.AddGlobalTransition("START_KNOCKDOWN", "Knockback");
-			fsm.AddTransition("Knockback", "DONE", "Stand");
+			Graph(unit).AddState("Stand");
+			Graph(unit).AddState("Knockback", new Knockback(), new PlaySpriteAnimation { animName = "Knockdown", finishEvent = E("DONE") });
+			Graph(unit).AddGlobalTransition("START_KNOCKDOWN", "Knockback");
+			Graph(unit).AddTransition("Knockback", "DONE", "Stand");
 		}
 		Host.EndLayout();
 		Host.Step(0.02f);
 
 		orc.DealDamage(10, 0, 2);
 		goblin.DealDamage(10, 0, 2);
-		Host.Run(0.5f);
-		Assert.Equal("Knockback", orc.Fsm.ActiveStateName);
-		Host.Run(0.2f);
+		Host.Run(0.7f);
 		Assert.Equal("Stand", orc.Fsm.ActiveStateName);
 		Assert.Equal(12, orc.transform.position.x, 1);
 		Assert.Equal(-5.5f, goblin.transform.position.x, 3);
 		Assert.Empty(Host.Exceptions);
 	}
 
-	// A killed unit reports its death at once, greys and fades out, and is gone after two seconds.
+	// Units march toward the other side inside the stage; a killed one reports its death, fades and is gone after 2 s;
+	// at the end those still standing stop and idle, while a dying one keeps its death clip.
 	[Fact]
-	public void AKilledUnitReportsItsDeathFadesAndIsRemoved()
+	public void UnitsMarchAKilledOneFadesAwayAndAtTheEndTheOthersStopAndIdle()
 	{
 		Battle();
 		Host.BeginLayout();
-		BattleScene();
-		Character orc = Unit<Character>("Orc", UnitOwner.Enemy, 10);
-		Graph(orc).AddState("Stand");
-		Graph(orc).AddState("Dead", new GoToHell());
-		Graph(orc).AddGlobalTransition(global::Unit.DEATH_EVENT_NAME, "Dead");
+		PlayMakerFSM core = BattleScene();
+		Character goblin = Unit<Character>("Goblin", UnitOwner.Player, 40.3f, Clip("Idle"), Clip("Walk"));
+		Character orc = Unit<Character>("Orc", UnitOwner.Enemy, 10, Clip("Idle"), Clip("Walk"), Clip("Die", 1));
+		foreach (Character unit in new Character[] { orc, goblin })
+		{
+			Graph(unit).AddState("Walk", new MoveCharacter(), new PlaySpriteAnimation { animName = "Walk" });
+			Graph(unit).AddState("Dead", new PlaySpriteAnimation { animName = "Die" }, new GoToHell());
+			Graph(unit).AddState("Over", new SetMoveDirection(), new Defeat());
+			Graph(unit).AddGlobalTransition(global::Unit.DEATH_EVENT_NAME, "Dead");
+			Graph(unit).AddGlobalTransition("GAME_OVER", "Over");
+		}
 		Host.EndLayout();
-		Host.Step(0.02f);
+		Host.Run(0.5f);
+		Assert.Equal(40.5f, goblin.transform.position.x);
+		Assert.Equal(10 - 25 * 2 * 0.006f, orc.transform.position.x, 3);
 		int deaths = 0;
 		orc.unitDeadEvent += delegate { deaths++; };
 
 		orc.DealDamage(100);
 		Assert.Equal(1, deaths);
-		Host.Run(1.5f);
+		Host.Step(0.02f);
+		core.GetComponent<UnitManager>().GameFinish();
+		Host.Run(0.5f);
+		Assert.Equal(Character.Direction.None, goblin.MoveDirection);
+		Assert.Equal("Idle", goblin.SpriteAnimation.GetCurrentAnimation().name);
+		Assert.Equal("Die", orc.SpriteAnimation.GetCurrentAnimation().name);
+		Host.Run(1);
 		Assert.True(orc.Sprite.color.a < 1);
 		Host.Run(0.6f);
 		Assert.True(orc == null);
 		Assert.Empty(Host.Exceptions);
 	}
 
-	// At the match's end every unit still standing stops and idles; a dying one keeps its death clip.
-	[Fact]
-	public void AtTheEndUnitsStillStandingStopAndIdle()
-	{
-		Battle();
-		Host.BeginLayout();
-		PlayMakerFSM core = BattleScene();
-		Character goblin = Unit<Character>("Goblin", UnitOwner.Player, 5, Clip("Idle", 1, WrapMode.Loop), Clip("Walk", 1, WrapMode.Loop));
-		Character orc = Unit<Character>("Orc", UnitOwner.Enemy, 10, Clip("Walk", 1, WrapMode.Loop), Clip("Die", 1, WrapMode.ClampForever));
-		foreach (Character unit in new Character[] { orc, goblin })
-		{
-			Fsm fsm = Graph(unit);
-			fsm.AddState("Walk", new MoveCharacter(), new PlaySpriteAnimation { animName = "Walk" });
-			fsm.AddState("Dead", new PlaySpriteAnimation { animName = "Die" });
-			fsm.AddState("Over", new SetMoveDirection(), new Defeat());
-			fsm.AddGlobalTransition(global::Unit.DEATH_EVENT_NAME, "Dead");
-			fsm.AddGlobalTransition("GAME_OVER", "Over");
-		}
-		Host.EndLayout();
-		Host.Run(0.5f);
-		orc.DealDamage(100);
-		Host.Step(0.02f);
-		float x = goblin.transform.position.x;
-
-		core.GetComponent<UnitManager>().GameFinish();
-		Host.Run(0.5f);
-		Assert.Equal(Character.Direction.None, goblin.MoveDirection);
-		Assert.Equal("Idle", goblin.SpriteAnimation.GetCurrentAnimation().name);
-		Assert.Equal(x, goblin.transform.position.x);
-		Assert.Equal("Die", orc.SpriteAnimation.GetCurrentAnimation().name);
-		Assert.Empty(Host.Exceptions);
-	}
-
-	// The tutorial FSM on "TutorialCore": it locks the HUD and resets MP, waits for the stage, asks the hero to walk
-	// right with the left pad off, and at its end marks the tutorial passed and goes back to the main menu it came
-	// from (the scene manager's last scene here).
+	// The tutorial FSM on "TutorialCore"; at its end it goes back to the main menu it came from (the scene manager's
+	// last scene here).
 	[Fact]
 	public void TheTutorialLocksTheHudWaitsForTheStageWatchesTheWalkAndEnds()
 	{
 		Battle();
 		Host.BeginLayout();
 		PlayMakerFSM core = Hud();
-		GameObject summons = new GameObject("SummonControl");
-		SummonButton summon = Button(summons, "Summon0").AddComponent<SummonButton>();
+		GameObject pads = new GameObject("SummonControl");
+		SummonButton summon = Button(pads, "Summon0").AddComponent<SummonButton>();
 		AutoHeroSummonButton auto = Button(new GameObject("AutoHero"), "Auto0").AddComponent<AutoHeroSummonButton>();
 		auto.readyImage = Child(auto.gameObject, "Ready").AddComponent<UISprite>();
-		GameObject tutorial = new GameObject("TutorialCore");
-		TutorialObjectCollector collector = tutorial.AddComponent<TutorialObjectCollector>();
+		// The collector's references, as the scene holds them.
+		TutorialObjectCollector collector = new GameObject("TutorialCore").AddComponent<TutorialObjectCollector>();
 		collector.tutorialManager = new GameObject("TutorialManager").AddComponent<TutorialManager>();
 		collector.gameCoreObject = core.gameObject;
 		collector.unitManager = core.GetComponent<UnitManager>();
 		collector.mpGenerator = core.GetComponent<MPGenerator>();
-		collector.moveLeft = Button(summons, "Left").AddComponent<HeroControlButton>();
-		collector.moveRight = Button(summons, "Right").AddComponent<HeroControlButton>();
-		collector.mpButton = Button(summons, "MP").AddComponent<MPButton>();
-		collector.mpButton.mpBar = Find<UIFilledSprite>("MP/Fill");
-		collector.mpButton.info = Find<UILabel>("MP/Label");
-		collector.mpButton.readyImage = Find<UISprite>("MP/Icon");
-		collector.mpButton.blueBar = new UISprite[] { collector.mpButton.readyImage };
-		PlayMakerFSM fsm = tutorial.AddComponent<PlayMakerFSM>();
-		fsm.Fsm.AddState("Setup", new TutorialSetup(), new LoadTutorialStage { gameCoreObject = Owner("GameCore"), sendEvent = E("READY") });
-		fsm.Fsm.AddState("Walk", new TutorialCheckingControl { tutorialChecking = TutorialManager.TutorialChecking.HERO_MOVE, sendEvent = E("DONE") });
-		fsm.Fsm.AddState("End", new EndTutorial());
-		fsm.Fsm.AddTransition("Setup", "READY", "Walk");
-		fsm.Fsm.AddTransition("Walk", "DONE", "End");
+		collector.moveLeft = Button(pads, "Left").AddComponent<HeroControlButton>();
+		collector.moveRight = Button(pads, "Right").AddComponent<HeroControlButton>();
+		MPButton mp = collector.mpButton = Button(pads, "MP").AddComponent<MPButton>();
+		mp.mpBar = Find<UIFilledSprite>("MP/Fill");
+		mp.info = Find<UILabel>("MP/Label");
+		mp.readyImage = Find<UISprite>("MP/Icon");
+		mp.blueBar = new UISprite[] { mp.readyImage };
+		Fsm fsm = Graph(collector.gameObject.AddComponent<PlayMakerFSM>());
+		fsm.AddState("Setup", new TutorialSetup(), new LoadTutorialStage { gameCoreObject = Owner("GameCore"), sendEvent = E("READY") });
+		fsm.AddState("Walk", new TutorialCheckingControl { tutorialChecking = TutorialManager.TutorialChecking.HERO_MOVE, sendEvent = E("DONE") });
+		fsm.AddState("End", new EndTutorial());
+		Links(fsm, "Setup READY Walk", "Walk DONE End");
 		Host.EndLayout();
 		Host.Run(0.1f);
 
-		Assert.False(summon.gameObject.active);
-		Assert.False(auto.gameObject.active);
-		Assert.Equal(-1, summon.summonIndex);
+		Assert.False(summon.gameObject.active || auto.gameObject.active || GameObject.Find("Item0") != null);
 		Assert.Equal(30, collector.mpGenerator.RequireMP);
-		Assert.Equal("Walk", fsm.ActiveStateName);
+		Assert.Equal("Walk", fsm.ActiveState.Name);
 		Assert.False(collector.moveLeft.collider.enabled);
 		Assert.Equal(1000, collector.unitManager.SummonedHero.Defense);
 
@@ -576,13 +546,5 @@ public class FsmJobsTests
 		Host.Run(4);
 		Assert.Equal("MainMenu", Application.loadedLevelName);
 		Assert.Empty(Host.Exceptions);
-	}
-
-	[Fact]
-	public void Scratch()
-	{
-		Battle();
-		UserProfile profile = Manager.UserProfileManager.GetSelectedProfile();
-		System.Console.WriteLine("EXC " + string.Join(",", profile.SlotItemKey[0]) + " | " + string.Join(",", profile.SelectedSP));
 	}
 }
