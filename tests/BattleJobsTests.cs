@@ -6,6 +6,7 @@ using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
 using UnityEngine;
 using Xunit;
+using static Layout;
 
 public class BattleJobsTests
 {
@@ -19,32 +20,6 @@ public class BattleJobsTests
 		{
 			Fsm.GetOwnerDefaultTarget(null).GetComponent<Item>().FadeOut();
 		}
-	}
-
-	private static GameObject Child(GameObject parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		return go;
-	}
-
-	private static T Add<T>(GameObject parent, string name) where T : Component
-	{
-		return Child(parent, name).AddComponent<T>();
-	}
-
-	// Sets a serialized field, as the engine's inspector does.
-	private static void Set(object target, string field, object value)
-	{
-		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
-	}
-
-	// A tap, as NGUI sends it to the touched object.
-	private static void Tap(Component button)
-	{
-		button.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-		button.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-		button.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
 	}
 
 	// A prefab with its sprite, body box and kinematic body on its layer, and its FSM: its start state, and

@@ -1,30 +1,13 @@
 // Tests of the game's PlayMaker actions doing their jobs in the FSM graphs of unit prefabs, GameCore and TutorialCore.
 using System.Collections.Generic;
-using System.Reflection;
 using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
 using UnityEngine;
 using Xunit;
+using static Layout;
 
 public class FsmJobsTests
 {
-	// Sets a serialized field, as the engine's inspector does.
-	private static void Set(object target, string field, object value)
-	{
-		System.Type t = target.GetType();
-		while (t.GetField(field, Fields) == null)
-			t = t.BaseType;
-		t.GetField(field, Fields).SetValue(target, value);
-	}
-
-	private const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-
-	private static GameObject Child(GameObject parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		return go;
-	}
 
 	private static T Find<T>(string name) where T : Component
 	{
@@ -45,15 +28,6 @@ public class FsmJobsTests
 	private static exSpriteAnimClip Clip(string name, float once = 0)
 	{
 		return new exSpriteAnimClip(name, 5, once > 0 ? once / 5 : 0.2f, once > 0 ? WrapMode.ClampForever : WrapMode.Loop);
-	}
-
-	// A tap, as NGUI sends it to the touched object.
-	private static void Tap(string name)
-	{
-		GameObject button = GameObject.Find(name);
-		button.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-		button.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-		button.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
 	}
 
 	// A unit as its prefab holds it: sprite, clips, a kinematic body on its side's layer and its FSM.

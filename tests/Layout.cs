@@ -1,7 +1,10 @@
 // The host's part that the tests share: the Manager object as the example lays out its prefab, on a fresh engine
 // and game server.
+using System;
+using System.Reflection;
 using ExitGames.Client.Photon.LoadBalancing;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 public static class Layout
 {
@@ -25,5 +28,53 @@ public static class Layout
 		Host.BeginLayout();
 		Object.Instantiate(Resources.Load("Prefabs/Core/Manager")).name = "Manager";
 		Host.EndLayout();
+	}
+
+	/// <summary>
+	/// A new object under the parent (a root without one).
+	/// </summary>
+	public static GameObject Child(GameObject parent, string name)
+	{
+		GameObject go = new GameObject(name);
+		if (parent != null)
+			go.transform.parent = parent.transform;
+		return go;
+	}
+
+	public static T Add<T>(GameObject parent, string name) where T : Component
+	{
+		return Child(parent, name).AddComponent<T>();
+	}
+
+	/// <summary>
+	/// Sets a serialized field, declared on the class or a base class, as the engine's inspector does.
+	/// </summary>
+	public static void Set(object target, string field, object value)
+	{
+		const BindingFlags fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+		Type type = target.GetType();
+		while (type.GetField(field, fields) == null)
+			type = type.BaseType;
+		type.GetField(field, fields).SetValue(target, value);
+	}
+
+	/// <summary>
+	/// A tap, as NGUI sends it to the touched object.
+	/// </summary>
+	public static void Tap(GameObject button)
+	{
+		button.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		button.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+		button.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+	}
+
+	public static void Tap(Component button)
+	{
+		Tap(button.gameObject);
+	}
+
+	public static void Tap(string name)
+	{
+		Tap(GameObject.Find(name));
 	}
 }

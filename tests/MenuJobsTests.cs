@@ -1,40 +1,13 @@
 // Tests of the menus' jobs as a player meets them: the title screen, the options, the popups, the scene
 // flow buttons, the pause menu, the opening and ending, the profile reset and the in-game HUD bits.
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static Layout;
 
 public class MenuJobsTests
 {
 	private static readonly List<PopupResponse> answers = new List<PopupResponse>();
-
-	private static T Add<T>(GameObject parent, string name) where T : Component
-	{
-		GameObject go = new GameObject(name);
-		if (parent != null)
-			go.transform.parent = parent.transform;
-		return go.AddComponent<T>();
-	}
-
-	// Sets a serialized field, as the engine's inspector does.
-	private static void Set(object target, string field, object value)
-	{
-		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
-	}
-
-	private static void Tap(string name)
-	{
-		Tap(GameObject.Find(name).transform);
-	}
-
-	// A tap, as NGUI sends it to the touched object.
-	private static void Tap(Component button)
-	{
-		foreach (object arg in new object[] { true, false })
-			button.SendMessage("OnPress", arg, SendMessageOptions.DontRequireReceiver);
-		button.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
-	}
 
 	// A popup prefab: the controller on a panel, with its screen plane and its button routers.
 	private static T Popup<T>() where T : PopupController

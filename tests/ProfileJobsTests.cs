@@ -8,15 +8,10 @@ using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
 using UnityEngine;
 using Xunit;
+using static Layout;
 
 public class ProfileJobsTests
 {
-	// Sets a serialized field, public or private, as the engine's inspector does.
-	private static void Set(object target, string field, object value)
-	{
-		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
-	}
-
 	// Gives each named serialized field of target a child named after it: the object itself for a GameObject
 	// field, else a new component of the field's type.
 	private static void Fill(Component target, params string[] fields)
@@ -37,14 +32,6 @@ public class ProfileJobsTests
 		if (parent != null)
 			go.transform.parent = (parent is Component ? ((Component)parent).gameObject : (GameObject)parent).transform;
 		return go.AddComponent<T>();
-	}
-
-	// A tap, as NGUI sends it to the touched object.
-	private static void Tap(Component button)
-	{
-		button.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-		button.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-		button.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
 	}
 
 	private static string Text(string key)

@@ -3,10 +3,10 @@
 // other player's game would, sending the game's own messages.
 using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 using ExitGames.Client.Photon.LoadBalancing;
 using UnityEngine;
 using Xunit;
+using static Layout;
 
 public class PvpJobsTests
 {
@@ -151,27 +151,11 @@ public class PvpJobsTests
 		return card;
 	}
 
-	private static T Add<T>(GameObject parent, string name) where T : Component
-	{
-		GameObject go = new GameObject(name);
-		if (parent != null)
-			go.transform.parent = parent.transform;
-		return go.AddComponent<T>();
-	}
-
-	// Sets a serialized field, as the engine's inspector does.
-	private static void Set(object target, string field, object value)
-	{
-		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
-	}
-
 	// A tap, as NGUI sends it to the touched object.
 	private static void Tap(Component button)
 	{
 		Assert.True(button.gameObject.active && button.collider.enabled, button.name + " can be touched");
-		button.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-		button.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-		button.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+		Layout.Tap(button);
 	}
 
 	// Frames of the player's game; the rival's game services its client each frame too.

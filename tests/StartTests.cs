@@ -1,8 +1,8 @@
 // Tests of the start: the first scene, the policy's agreement through the Loading scene, and the popup stack.
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static Layout;
 
 public class StartTests
 {
@@ -37,27 +37,6 @@ public class StartTests
 		manager.AddComponent<Manager>();
 		manager.AddComponent<PopupManager>();
 		Host.EndLayout();
-	}
-
-	private static GameObject Child(GameObject parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		return go;
-	}
-
-	// Sets a serialized field, as the engine's inspector does.
-	private static void Set(object target, string field, object value)
-	{
-		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
-	}
-
-	// A tap, as NGUI sends it to the touched object.
-	private static void Tap(GameObject button)
-	{
-		button.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-		button.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-		button.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
 	}
 
 	private static Definition Message()
