@@ -1,8 +1,6 @@
-// Stand-in for MiniJSON: Json.Deserialize / Json.Serialize handed on to System.Text.Json.
+// Stand-in for MiniJSON: Json.Deserialize handed on to System.Text.Json.
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
-using System.Text;
 using System.Text.Json;
 
 namespace MiniJSON
@@ -65,69 +63,6 @@ namespace MiniJSON
                     return false;
                 default:
                     return null;
-            }
-        }
-
-        /// <summary>
-        /// Writes dictionaries as objects (keys as text), other collections as arrays, strings,
-        /// bools and numbers as themselves, null as null and anything else as its ToString() text.
-        /// </summary>
-        public static string Serialize(object obj)
-        {
-            using (MemoryStream stream = new MemoryStream())
-            {
-                using (Utf8JsonWriter writer = new Utf8JsonWriter(stream))
-                {
-                    Write(writer, obj);
-                }
-                return Encoding.UTF8.GetString(stream.ToArray());
-            }
-        }
-
-        static void Write(Utf8JsonWriter writer, object obj)
-        {
-            if (obj == null)
-            {
-                writer.WriteNullValue();
-            }
-            else if (obj is string)
-            {
-                writer.WriteStringValue((string)obj);
-            }
-            else if (obj is bool)
-            {
-                writer.WriteBooleanValue((bool)obj);
-            }
-            else if (obj is IDictionary)
-            {
-                writer.WriteStartObject();
-                foreach (DictionaryEntry entry in (IDictionary)obj)
-                {
-                    writer.WritePropertyName(entry.Key.ToString());
-                    Write(writer, entry.Value);
-                }
-                writer.WriteEndObject();
-            }
-            else if (obj is IEnumerable)
-            {
-                writer.WriteStartArray();
-                foreach (object item in (IEnumerable)obj)
-                {
-                    Write(writer, item);
-                }
-                writer.WriteEndArray();
-            }
-            else if (obj is float || obj is double || obj is decimal)
-            {
-                writer.WriteNumberValue(System.Convert.ToDouble(obj));
-            }
-            else if (obj is sbyte || obj is byte || obj is short || obj is ushort || obj is int || obj is uint || obj is long)
-            {
-                writer.WriteNumberValue(System.Convert.ToInt64(obj));
-            }
-            else
-            {
-                writer.WriteStringValue(obj.ToString());
             }
         }
     }
