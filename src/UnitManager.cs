@@ -564,9 +564,7 @@ public class UnitManager : MonoBehaviour
 			
 			if (playMode == GamePlayMode.PVP && owner == UnitOwner.Enemy) {
 				int level = Manager.UserProfileManager.EnemyProfile.SelectedSummonArmyLevel[unitDef.Key];
-				// Enemy level indexes LevelArray directly, unlike the hero case above, which
-				// subtracts one.
-				unitLevelDef = (ObjectLevelDefinition)unitDef.LevelArray[level];
+				unitLevelDef = (ObjectLevelDefinition)unitDef.LevelArray[level-1];
 			}
 			
 			if(unitLevelDef.HasAttribute("heroSpriteType"))
