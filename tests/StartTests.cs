@@ -98,6 +98,30 @@ public class StartTests
 	}
 
 	[Fact]
+	public void AStartAfterThePolicyWasAgreedKeepsTheSavedProfilesAndOpensTheMainMenu()
+	{
+		string saved = System.IO.Path.GetTempFileName();
+		Layout.Start();
+		Host.PrefsFile = saved;
+		Application.LoadLevel("InitScene");
+		Host.Run(1f);
+		Manager.UserProfileManager.ArgeePolicy = true;
+		Manager.UpgradeManager.Purchase(BuyUnit.Coins, -50);
+		int coins = Manager.UserProfileManager.GetSelectedProfile().Coins;
+
+		// The next start reads what the first one saved.
+		Layout.Start();
+		Host.PrefsFile = saved;
+		Application.LoadLevel("InitScene");
+		Host.Run(1f);
+		System.IO.File.Delete(saved);
+
+		Assert.Equal("MainMenu", Application.loadedLevelName);
+		Assert.Equal(coins, Manager.UserProfileManager.GetSelectedProfile().Coins);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
 	public void AMessagePopupAnswersConfirmToItsHandlerAndCloses()
 	{
 		LayOutPopups();
