@@ -157,11 +157,6 @@ namespace HutongGames.PlayMaker.Actions
 			{
 				return;
 			}
-			if (!evData.Contains((int)ParamKeyHeroMove.Direction) || !evData.Contains((int)ParamKeyHeroMove.Position))
-			{
-				Debug.Log("Require ParamKeyHeroMove not found");
-				return;
-			}
 			Hero enemyHero = unitManager.SummonedEnemyHero;
 			enemyHero.MoveDirection = enemyHero.FlipDirection((Character.Direction)(int)evData[(int)ParamKeyHeroMove.Direction]);
 			enemyHero.transform.position = (Vector3)evData[(int)ParamKeyHeroMove.Position];
@@ -190,11 +185,6 @@ namespace HutongGames.PlayMaker.Actions
 				return;
 			}
 			waitingResponse = false;
-			if (!evData.Contains((int)ParamKeySPAttack.SPIndex) || !evData.Contains((int)ParamKeySPAttack.Position))
-			{
-				Debug.Log("Require ParamKeySPAttack not found");
-				return;
-			}
 			int spIndex = (int)evData[(int)ParamKeySPAttack.SPIndex];
 			unitManager.SummonedHero.transform.position = envManager.ConvertPositionToOtherSide(UnitOwner.Enemy, (Vector3)evData[(int)ParamKeySPAttack.Position]);
 			CastSkill(spIndex);

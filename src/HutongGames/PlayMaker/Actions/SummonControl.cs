@@ -214,7 +214,7 @@ namespace HutongGames.PlayMaker.Actions
 				return;
 			}
 			waitingResponse = false;
-			if (!evData.Contains((int)ParamKeySummonEvent.AllowSummon) || !(bool)evData[(int)ParamKeySummonEvent.AllowSummon])
+			if (!(bool)evData[(int)ParamKeySummonEvent.AllowSummon])
 			{
 				return;
 			}
