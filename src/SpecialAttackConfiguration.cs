@@ -10,7 +10,6 @@ using UnityEngine;
 /// </summary>
 public class SpecialAttackConfiguration : Configuration, IConfiguration {
 	private const string KEY_OWNER = "owner";
-	private const string KEY_DEFAULT = "Default";
 	private const string KEY_UNLOCK_LEVEL = "unlockLevel";
 
 	public readonly string[] KEY_ATTACK_DAMAGE = { "damage" };
@@ -81,19 +80,9 @@ public class SpecialAttackConfiguration : Configuration, IConfiguration {
 	}
 
 	/// <summary>
-	/// A hero gets its default skills; any other character is returned as it is.
+	/// A skill sets no unit values: UnitManager equips a hero through SetupConfig(heroDef, hero, spKeys).
 	/// </summary>
 	public Character SetupConfig(Definition unitDef, Character paramChar, int level) {
-		Hero hero = paramChar as Hero;
-		if(hero != null) {
-			List<string> spKeys = new List<string>();
-			foreach(Definition def in GetHeroSPList(unitDef.Key)) {
-				if(def.GetAttributeValue(KEY_DEFAULT) == "1") {
-					spKeys.Add(def.Key);
-				}
-			}
-			SetupConfig(unitDef, hero, spKeys);
-		}
 		return paramChar;
 	}
 }
