@@ -20,10 +20,8 @@ public class DefinitionParser {
 		XmlDocument document = new XmlDocument();
 		document.LoadXml(xml);
 		definitions.Clear();
-		foreach(XmlNode node in document.DocumentElement.ChildNodes) {
-			if(node.Name == "object") {
-				definitions.Add(ParseObject((XmlElement)node));
-			}
+		foreach(XmlElement element in document.DocumentElement.ChildNodes) {
+			definitions.Add(ParseObject(element));
 		}
 	}
 
@@ -33,18 +31,13 @@ public class DefinitionParser {
 
 	private static Definition ParseObject(XmlElement element) {
 		Definition def = new Definition(element.GetAttribute("name"));
-		string id = element.GetAttribute("id");
-		def.Id = id.Length == 0 ? 0 : int.Parse(id);
+		def.Id = int.Parse(element.GetAttribute("id"));
 		ReadContent(element, def);
 		return def;
 	}
 
 	private static void ReadContent(XmlElement element, Definition def) {
-		foreach(XmlNode node in element.ChildNodes) {
-			XmlElement child = node as XmlElement;
-			if(child == null) {
-				continue;
-			}
+		foreach(XmlElement child in element.ChildNodes) {
 			if(child.Name == "attribute") {
 				def.AttributeMap[child.GetAttribute("name")] = child.GetAttribute("value");
 			} else if(child.Name == "object") {
