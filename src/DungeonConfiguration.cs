@@ -62,8 +62,7 @@ public class DungeonConfiguration : Configuration {
 	}
 
 	public Definition GetStagePointDefinition(int dungeonId) {
-		Definition dungeon = getDungeonSetting(dungeonId);
-		return dungeon == null ? null : (Definition)dungeon.ChildObjectMap[KEY_POINT_POSITIONS];
+		return (Definition)getDungeonSetting(dungeonId).ChildObjectMap[KEY_POINT_POSITIONS];
 	}
 
 	private Definition GetLevelConfig(int dungeonId) {

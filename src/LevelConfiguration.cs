@@ -60,7 +60,7 @@ public class LevelConfiguration : Configuration {
 			Definition waveDef = (Definition)def.ChildObjectMap[KEY_WAVE + i];
 			WaveDefinition wave = new WaveDefinition(waveDef.GetAttributeValue(KEY_CRITICAL_WAVE) == "1", float.Parse(waveDef.GetAttributeValue(KEY_WAVE_INTERVAL)));
 			foreach(string unitKey in waveDef.GetAttributeValue(KEY_ARMIES).Split(',')) {
-				wave.ArmyList.Add(Manager.ArmyUnitConfig.GetDefinitionByInternalKey(unitKey.Trim()));
+				wave.ArmyList.Add(Manager.ArmyUnitConfig.GetDefinitionByInternalKey(unitKey));
 			}
 			levelDef.WaveList.Add(wave);
 		}
@@ -70,10 +70,8 @@ public class LevelConfiguration : Configuration {
 	private static Dictionary<string, string> ToDictionary(Definition def, string childName) {
 		Dictionary<string, string> result = new Dictionary<string, string>();
 		Definition child = (Definition)def.ChildObjectMap[childName];
-		if(child != null) {
-			foreach(string key in child.AttributeMap.Keys) {
-				result.Add(key, child.GetAttributeValue(key));
-			}
+		foreach(string key in child.AttributeMap.Keys) {
+			result.Add(key, child.GetAttributeValue(key));
 		}
 		return result;
 	}
