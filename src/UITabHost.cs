@@ -21,13 +21,10 @@ public class UITabHost : MonoBehaviour
 	/// </summary>
 	void Awake()
 	{
-		if (tabs.Length > 0)
+		currentTab = tabs[0];
+		foreach (UITab tab in tabs)
 		{
-			currentTab = tabs[0];
-			foreach (UITab tab in tabs)
-			{
-				tab.Panel.enabled = tab == currentTab;
-			}
+			tab.Panel.enabled = tab == currentTab;
 		}
 	}
 
@@ -46,10 +43,7 @@ public class UITabHost : MonoBehaviour
 	/// </summary>
 	public void RefreshCurrentTab()
 	{
-		if (currentTab != null)
-		{
-			RefreshRows(currentTab);
-		}
+		RefreshRows(currentTab);
 	}
 
 	void RefreshRows(UITab tab)
