@@ -39,7 +39,7 @@ public class UISpriteAnimationAdvanced : MonoBehaviour
 		elapsed += now - lastReal;
 		lastReal = now;
 
-		int pass = mode == AnimationMode.PingPong ? Mathf.Max(1, 2 * frames.Length - 2) : frames.Length;
+		int pass = mode == AnimationMode.PingPong ? 2 * frames.Length - 2 : frames.Length;
 		float frameTime = 1f / framesPerSecond;
 		while (elapsed >= frameTime)
 		{
@@ -63,9 +63,6 @@ public class UISpriteAnimationAdvanced : MonoBehaviour
 
 	void ShowFrame()
 	{
-		if (frames.Length > 0)
-		{
-			sprite.spriteName = frames[step < frames.Length ? step : 2 * frames.Length - 2 - step];
-		}
+		sprite.spriteName = frames[step < frames.Length ? step : 2 * frames.Length - 2 - step];
 	}
 }
