@@ -69,7 +69,6 @@ public class TutorialObjectCollector : MonoBehaviour
 
 	private static T FindFirst<T>() where T : Object
 	{
-		Object[] found = FindObjectsOfType(typeof(T));
-		return found.Length > 0 ? (T)found[0] : null;
+		return (T)FindObjectsOfType(typeof(T))[0];
 	}
 }
