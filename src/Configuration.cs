@@ -79,16 +79,12 @@ public class Configuration : MonoBehaviour {
 
 	/// <summary>
 	/// LevelArray[level - 1]. A level below 1 (-1: not owned) gives a placeholder whose LevelNum is
-	/// that level, also for keys without levels; past the last level it gives null.
+	/// that level, also for keys without levels.
 	/// </summary>
 	public ObjectLevelDefinition GetSpecificLevel(string key, int level) {
 		if(level < 1) {
 			return new ObjectLevelDefinition(level.ToString());
 		}
-		Definition def = GetDefinitionByInternalKey(key);
-		if(def == null || level > def.LevelArray.Count) {
-			return null;
-		}
-		return (ObjectLevelDefinition)def.LevelArray[level - 1];
+		return (ObjectLevelDefinition)GetDefinitionByInternalKey(key).LevelArray[level - 1];
 	}
 }
