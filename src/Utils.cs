@@ -9,7 +9,7 @@ public static class Utils
 	public static Hashtable Hash(params object[] keyValuePairs)
 	{
 		Hashtable table = new Hashtable();
-		for (int i = 0; i + 1 < keyValuePairs.Length; i += 2)
+		for (int i = 0; i < keyValuePairs.Length; i += 2)
 		{
 			table.Add(keyValuePairs[i], keyValuePairs[i + 1]);
 		}
