@@ -105,7 +105,6 @@ namespace UnityEngine
 
     public enum iPhoneNetworkReachability
     {
-        NotReachable = 0,
         ReachableViaCarrierDataNetwork = 1,
         ReachableViaWiFiNetwork = 2
     }

@@ -55,15 +55,5 @@ namespace UnityEngine
         {
             Engine.CancelInvokes(this, methodName);
         }
-
-        public bool IsInvoking()
-        {
-            return Engine.IsInvoking(this, null);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return Engine.IsInvoking(this, methodName);
-        }
     }
 }
