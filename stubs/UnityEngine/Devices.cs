@@ -132,7 +132,7 @@ namespace UnityEngine
 
         public Texture2D texture
         {
-            get { return new Texture2D(0, 0); }
+            get { return new Texture2D(); }
         }
 
         public void Dispose()

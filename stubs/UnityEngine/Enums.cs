@@ -20,11 +20,6 @@ namespace UnityEngine
         ClampForever = 8
     }
 
-    public enum TextureFormat
-    {
-        RGB24 = 3
-    }
-
     /// <summary>The project's layer names: the engine's built-in ones and the two the game names
     /// (numbered after 10 and 11, which the game sets by number for the two sides' shots).</summary>
     public static class LayerMask
