@@ -30,35 +30,6 @@ namespace UnityEngine
 
         public static Quaternion Euler(Vector3 e) { return Euler(e.x, e.y, e.z); }
 
-        public Vector3 eulerAngles
-        {
-            get
-            {
-                // rows of the rotation matrix that the Z-X-Y order needs
-                float sinX = 2f * (w * x - y * z);
-                sinX = Mathf.Clamp(sinX, -1f, 1f);
-                float ex = (float)Math.Asin(sinX);
-                float ey, ez;
-                if (Math.Abs(sinX) < 0.9999f)
-                {
-                    ey = (float)Math.Atan2(2f * (x * z + w * y), 1f - 2f * (x * x + y * y));
-                    ez = (float)Math.Atan2(2f * (x * y + w * z), 1f - 2f * (x * x + z * z));
-                }
-                else
-                {
-                    ey = (float)Math.Atan2(-2f * (x * z - w * y), 1f - 2f * (y * y + z * z));
-                    ez = 0f;
-                }
-                return new Vector3(Wrap(ex * Mathf.Rad2Deg), Wrap(ey * Mathf.Rad2Deg), Wrap(ez * Mathf.Rad2Deg));
-            }
-        }
-
-        static float Wrap(float deg)
-        {
-            deg %= 360f;
-            return deg < 0f ? deg + 360f : deg;
-        }
-
         static Quaternion Mul(Quaternion a, Quaternion b)
         {
             return new Quaternion(

@@ -3,18 +3,12 @@ namespace UnityEngine
 {
     public static class Random
     {
-        static int currentSeed = System.Environment.TickCount;
-        static System.Random generator = new System.Random(currentSeed);
+        static System.Random generator = new System.Random();
 
         /// <summary>Setting the seed restarts the sequence, so equal seeds give equal rolls.</summary>
         public static int seed
         {
-            get { return currentSeed; }
-            set
-            {
-                currentSeed = value;
-                generator = new System.Random(value);
-            }
+            set { generator = new System.Random(value); }
         }
 
         /// <summary>An int from min up to, not including, max (min when max is not above it).</summary>

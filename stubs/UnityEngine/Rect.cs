@@ -24,7 +24,6 @@ namespace UnityEngine
         /// <summary>Setting the centre moves the rectangle and keeps its size.</summary>
         public Vector2 center
         {
-            get { return new Vector2(x + width / 2f, y + height / 2f); }
             set
             {
                 x = value.x - width / 2f;

@@ -16,12 +16,10 @@ namespace UnityEngine
         public Quaternion rotation
         {
             get { return localRotation; }
-            set { localRotation = value; }
         }
 
         public Vector3 eulerAngles
         {
-            get { return localRotation.eulerAngles; }
             set { localRotation = Quaternion.Euler(value); }
         }
 
