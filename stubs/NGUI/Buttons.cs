@@ -1,5 +1,5 @@
 // Stand-in for NGUI's UIButton, UIImageButton, UISlider and UIEventListener: the input components
-// that react to the OnHover / OnPress messages a touch sends.
+// that react to the OnPress messages a touch sends.
 using UnityEngine;
 
 /// <summary>Base of the game's own buttons; it adds nothing that they use.</summary>
@@ -7,7 +7,7 @@ public class UIButton : MonoBehaviour
 {
 }
 
-/// <summary>Shows normalSprite, hoverSprite or pressedSprite on its target as the touch moves.</summary>
+/// <summary>Shows normalSprite or pressedSprite on its target as the touch goes down and up (no pointer hovers).</summary>
 public class UIImageButton : MonoBehaviour
 {
     public UISprite target;
@@ -21,11 +21,6 @@ public class UIImageButton : MonoBehaviour
         {
             target = GetComponentInChildren<UISprite>();
         }
-    }
-
-    void OnHover(bool isOver)
-    {
-        Show(isOver ? hoverSprite : normalSprite);
     }
 
     void OnPress(bool pressed)

@@ -6,15 +6,8 @@ public class UIWidget : MonoBehaviour
 {
     public enum Pivot
     {
-        TopLeft,
-        Top,
-        TopRight,
         Left,
         Center,
-        Right,
-        BottomLeft,
-        Bottom,
-        BottomRight,
     }
 
     public Color color = Color.white;
@@ -23,7 +16,6 @@ public class UIWidget : MonoBehaviour
 
     public float alpha
     {
-        get { return color.a; }
         set { color.a = value; }
     }
 
