@@ -83,11 +83,10 @@ namespace UnityEngine
     public class Animation : Behaviour, IEnumerable
     {
         internal readonly List<AnimationState> states = new List<AnimationState>();
-        internal bool playing = true;
 
+        /// <summary>Nothing plays here: no clip runs without the engine's animation system.</summary>
         public void Stop()
         {
-            playing = false;
         }
 
         public IEnumerator GetEnumerator()
