@@ -105,7 +105,6 @@ namespace UnityEngine
 
     public enum iPhoneNetworkReachability
     {
-        NotReachable = 0,
         ReachableViaCarrierDataNetwork = 1,
         ReachableViaWiFiNetwork = 2
     }
@@ -133,7 +132,7 @@ namespace UnityEngine
 
         public Texture2D texture
         {
-            get { return new Texture2D(0, 0); }
+            get { return new Texture2D(); }
         }
 
         public void Dispose()
