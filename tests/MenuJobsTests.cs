@@ -459,6 +459,13 @@ public class MenuJobsTests
 		Assert.Equal(1f, Time.timeScale);
 		Assert.True(music.isPlaying);
 
+		// Sent to the background, the game pauses the same way.
+		Host.Pause(true);
+		Host.Run(0.5f);
+		Assert.Equal(0f, Time.timeScale);
+		Shown(PopupType.Pause).SendMessage("ResumeGame");
+		Host.Run(0.5f);
+
 		// Escape pauses too; the first exit asks nothing and marks the tutorial passed.
 		Host.PressKey(KeyCode.Escape);
 		Host.Run(0.5f);

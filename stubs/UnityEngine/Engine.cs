@@ -556,6 +556,11 @@ namespace UnityEngine
             invokes.RemoveAll(delegate (Invocation inv) { return (object)inv.target == (object)target && (method == null || inv.method == method); });
         }
 
+        internal static bool IsInvoking(MonoBehaviour target, string method)
+        {
+            return invokes.Exists(delegate (Invocation inv) { return (object)inv.target == (object)target && (method == null || inv.method == method); });
+        }
+
         static void RunInvokes()
         {
             foreach (Invocation inv in invokes.ToArray())
@@ -611,7 +616,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Sends a message to every live behaviour of the scene (OnLevelWasLoaded).</summary>
+        /// <summary>Sends a message to every live behaviour of the scene (OnLevelWasLoaded, OnApplicationPause).</summary>
         internal static void SendToScene(string message, object arg)
         {
             foreach (MonoBehaviour mb in LiveBehaviours())

@@ -75,6 +75,12 @@ namespace UnityEngine
             Input.pressedNext.Add(key);
         }
 
+        /// <summary>Sends OnApplicationPause(paused) to every object, as when the app goes to or from the background.</summary>
+        public static void Pause(bool paused)
+        {
+            Engine.SendToScene("OnApplicationPause", paused);
+        }
+
         /// <summary>The project's layer collision settings: colliders on these two layers never meet.</summary>
         public static void IgnoreLayerCollision(int layer1, int layer2)
         {
