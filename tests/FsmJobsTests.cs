@@ -9,11 +9,6 @@ using static Layout;
 public class FsmJobsTests
 {
 
-	private static T Find<T>(string name) where T : Component
-	{
-		return GameObject.Find(name).GetComponent<T>();
-	}
-
 	private static FsmEvent E(string name)
 	{
 		return new FsmEvent(name);

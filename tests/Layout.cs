@@ -73,6 +73,14 @@ public static class Layout
 		Tap(button.gameObject);
 	}
 
+	/// <summary>
+	/// The component on the active object of that name.
+	/// </summary>
+	public static T Find<T>(string name) where T : Component
+	{
+		return GameObject.Find(name).GetComponent<T>();
+	}
+
 	public static void Tap(string name)
 	{
 		Tap(GameObject.Find(name));

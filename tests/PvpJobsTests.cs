@@ -183,11 +183,6 @@ public class PvpJobsTests
 		return received.FindLast(data => Equals(data[(int)ParamKeyBasic.EventCode], code));
 	}
 
-	private static T Find<T>(string name) where T : Component
-	{
-		return GameObject.Find(name).GetComponent<T>();
-	}
-
 	// The name on the ready page's opponent card.
 	private static string EnemyName()
 	{
