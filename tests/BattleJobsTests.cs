@@ -13,15 +13,6 @@ public class BattleJobsTests
 	private GameObject gameCore;
 	private UnitManager units;
 
-	// What a coin's FSM does on "Item/HERO_PICKED": the picked item fades out.
-	private class FadeOutItem : FsmStateAction
-	{
-		public override void OnEnter()
-		{
-			Fsm.GetOwnerDefaultTarget(null).GetComponent<Item>().FadeOut();
-		}
-	}
-
 	// A prefab with its sprite, body box and kinematic body on its layer, and its FSM: its start state, and
 	// GO_TO_HELL from any state.
 	private static GameObject Prefab(string path, int layer, params FsmStateAction[] goToHell)

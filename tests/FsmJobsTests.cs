@@ -468,52 +468,203 @@ public class FsmJobsTests
 		Assert.Empty(Host.Exceptions);
 	}
 
-	// The tutorial FSM on "TutorialCore"; at its end it goes back to the main menu it came from (the scene manager's
-	// last scene here).
-	[Fact]
-	public void TheTutorialLocksTheHudWaitsForTheStageWatchesTheWalkAndEnds()
+	// A fighter's prefab: it walks its MoveDirection (a hero's is the move pad's, others march) and strikes what comes
+	// in its reach.
+	private static T Fighter<T>(string path, UnitOwner owner) where T : Character
 	{
-		Battle();
-		Host.BeginLayout();
-		PlayMakerFSM core = Hud();
-		GameObject pads = new GameObject("SummonControl");
-		SummonButton summon = Button(pads, "Summon0").AddComponent<SummonButton>();
+		T unit = Unit<T>(path, owner, 0, Clip("Idle"), Clip("Die", 0.5f));
+		for (int i = 0; i < 3; i++)
+			unit.GetComponent<exSpriteAnimation>().animations.Add(Clip("Attack0" + i, 0.4f).AddEvent(0.2f, "DoMeleeDamage"));
+		Attack<MeleeAttack>(unit, 1.5f, 10, 0.5f);
+		Fsm fsm = Graph(unit);
+		fsm.AddState("Idle", new MoveCharacter(), new CheckTarget { meleeAttackEvent = E("MELEE"), cooldownEvent = E("COOL") });
+		fsm.AddState("Melee", new PlayMeleeAttackAnimation { animName = "Attack", finishEvent = E("DONE") });
+		fsm.AddState("Cool", new CoolDownMeleeAttack(), new CheckTarget { meleeAttackEvent = E("MELEE"), noTargetsEvent = E("NONE") });
+		fsm.AddState("Dead", new PlaySpriteAnimation { animName = "Die" }, new GoToHell());
+		fsm.AddGlobalTransition(global::Unit.DEATH_EVENT_NAME, "Dead");
+		Links(fsm, "Idle MELEE Melee", "Idle COOL Cool", "Melee DONE Cool", "Cool MELEE Melee", "Cool NONE Idle");
+		Host.RegisterPrefab(path, unit.gameObject);
+		return unit;
+	}
+
+	// An item's prefab: its sprite and count, a trigger box, and its FSM, which fades it out once the hero picks it.
+	private static void ItemPrefab<T>(string path) where T : Item
+	{
+		GameObject go = new GameObject(path);
+		go.AddComponent<exSprite>();
+		go.AddComponent<BoxCollider>().isTrigger = true;
+		go.AddComponent<Rigidbody>().isKinematic = true;
+		Child(go, "Count").AddComponent<exSpriteFont>();
+		Fsm fsm = go.AddComponent<PlayMakerFSM>().Fsm;
+		fsm.AddState("Idle");
+		fsm.AddState("Picked", new FadeOutItem());
+		fsm.AddGlobalTransition("Item/HERO_PICKED", "Picked");
+		go.AddComponent<T>();
+		Host.RegisterPrefab(path, go);
+	}
+
+	// The tutorial manager's prefab: its panel, camera, arrow and pointer, and its dialog popup.
+	private static TutorialManager TutorialPrefab()
+	{
+		TutorialManager tutorial = Add<TutorialManager>(null, "TutorialManager");
+		Set(tutorial, "tutorialPanel", Add<UIPanel>(tutorial.gameObject, "Panel"));
+		Set(tutorial, "tutorialObjects", new GameObject[0]);
+		Set(tutorial, "arrow", Add<UISprite>(tutorial.gameObject, "Arrow"));
+		Set(tutorial, "pointer", Add<UISprite>(tutorial.gameObject, "Pointer"));
+		Add<Camera>(tutorial.gameObject, "Camera");
+		DialogPopup dialog = Add<UIPanel>(tutorial.gameObject, "DialogPopup").gameObject.AddComponent<DialogPopup>();
+		foreach (string sprite in new string[] { "screenPlane", "tutorSprite" })
+			Set(dialog, sprite, Add<UISprite>(dialog.gameObject, sprite));
+		Set(dialog, "message", Add<UILabel>(dialog.gameObject, "Message"));
+		UIImageButton next = Add<UIImageButton>(dialog.gameObject, "Next");
+		next.target = next.gameObject.AddComponent<UISprite>();
+		Set(dialog, "nextButton", next);
+		Set(dialog, "nextButtonLabel", Add<UILabel>(next.gameObject, "Label"));
+		Set(dialog, "dialogBox", Add<TweenPosition>(dialog.gameObject, "Box"));
+		tutorial.dialogPopup = dialog;
+		Host.RegisterPrefab("Prefabs/TutorialManager", tutorial.gameObject);
+		return tutorial;
+	}
+
+	// The battle scene as the tutorial plays it: the HUD, the move pad, the MP button, and "TutorialCore" whose graph
+	// runs the setup and the stage wait, then each section's dialog before its step, and the end.
+	private static void TutorialScene()
+	{
+		Hud();
+		Fighter<Hero>("Unit/Army/Hero/Hero1/A/Hero", UnitOwner.Player);
+		Fighter<Character>("Unit/Enemy/Goblin/Goblin", UnitOwner.Enemy);
+		Fighter<Character>("Unit/Enemy/Hilgave/Hilgave", UnitOwner.Enemy);
+		Fighter<Character>("Unit/Army/Creature/Trump/Trump", UnitOwner.Player);
+		Character portal = Unit<Character>("PortalB", UnitOwner.Enemy, 0);
+		portal.GetComponent<BoxCollider>().size = new Vector3(1, 6, 4);
+		Graph(portal).AddState("Stand");
+		Graph(portal).AddState("Dead", new GoToHell());
+		Graph(portal).AddGlobalTransition(global::Unit.DEATH_EVENT_NAME, "Dead");
+		Host.RegisterPrefab("Unit/Enemy/PortalB/PortalB", portal.gameObject);
+		ItemPrefab<Coins>("Item/Coins");
+		ItemPrefab<MPPotion>("Item/CI07");
+		exSpriteAnimation skill = Add<exSpriteAnimation>(null, "SP01");
+		skill.animations.Add(skill.defaultAnimation = Clip("SP01", 0.5f));
+		Host.RegisterPrefab("Unit/Army/Hero/Hero1/A/SP01", skill.gameObject.AddComponent<SpecialAttack>().gameObject);
+		Button(new GameObject("SummonControl"), "Summon0").AddComponent<SummonButton>().label = Find<UILabel>("Summon0/Label");
 		AutoHeroSummonButton auto = Button(new GameObject("AutoHero"), "Auto0").AddComponent<AutoHeroSummonButton>();
 		auto.readyImage = Child(auto.gameObject, "Ready").AddComponent<UISprite>();
-		// The collector's references, as the scene holds them.
-		TutorialObjectCollector collector = new GameObject("TutorialCore").AddComponent<TutorialObjectCollector>();
-		collector.tutorialManager = new GameObject("TutorialManager").AddComponent<TutorialManager>();
-		collector.gameCoreObject = core.gameObject;
-		collector.unitManager = core.GetComponent<UnitManager>();
-		collector.mpGenerator = core.GetComponent<MPGenerator>();
-		collector.moveLeft = Button(pads, "Left").AddComponent<HeroControlButton>();
-		collector.moveRight = Button(pads, "Right").AddComponent<HeroControlButton>();
-		MPButton mp = collector.mpButton = Button(pads, "MP").AddComponent<MPButton>();
+		GameObject pads = new GameObject("Pads");
+		Button(pads, "Left").AddComponent<HeroControlButton>();
+		Button(pads, "Right").AddComponent<HeroControlButton>().isLeftButton = false;
+		MPButton mp = Button(pads, "MP").AddComponent<MPButton>();
 		mp.mpBar = Find<UIFilledSprite>("MP/Fill");
 		mp.info = Find<UILabel>("MP/Label");
 		mp.readyImage = Find<UISprite>("MP/Icon");
-		mp.blueBar = new UISprite[] { mp.readyImage };
+		mp.blueBar = new UISprite[] { mp.readyImage, mp.readyImage };
+		Set(Add<PauseButton>(pads, "Pause"), "pauseImage", Add<UISprite>(pads, "PauseImage"));
+		InGameSwitchButton swap = Add<InGameSwitchButton>(pads, "Switch");
+		Set(swap, "skillsTween", Add<TweenPosition>(swap.gameObject, "Skills"));
+		Set(swap, "summonTween", Add<TweenPosition>(swap.gameObject, "Summons"));
+		Set(Add<ItemPanel>(pads, "ItemPanel"), "panelTweenPosition", Add<TweenPosition>(pads, "ItemPanelTween"));
+		Add<CameraMove>(null, "MainCamera");
+		TutorialObjectCollector collector = Add<TutorialObjectCollector>(null, "TutorialCore");
 		Fsm fsm = Graph(collector.gameObject.AddComponent<PlayMakerFSM>());
 		fsm.AddState("Setup", new TutorialSetup(), new LoadTutorialStage { gameCoreObject = Owner("GameCore"), sendEvent = E("READY") });
-		fsm.AddState("Walk", new TutorialCheckingControl { tutorialChecking = TutorialManager.TutorialChecking.HERO_MOVE, sendEvent = E("DONE") });
+		string last = "Setup READY";
+		TutorialManager.TutorialChecking[] steps = (TutorialManager.TutorialChecking[])System.Enum.GetValues(typeof(TutorialManager.TutorialChecking));
+		for (int section = 1; section < steps.Length; section++)
+		{
+			fsm.AddState("Dialog" + section, new TutorialDialog { tutorialSection = section, sendEvent = E("CLOSED") });
+			fsm.AddState("Step" + section, new TutorialCheckingControl { tutorialChecking = steps[section], sendEvent = E("PASSED") },
+				new HeroControl { unitMgrObject = Owner("GameCore") }, new SummonControl { unitMgrObject = Owner("GameCore") });
+			Links(fsm, last + " Dialog" + section, "Dialog" + section + " CLOSED Step" + section);
+			last = "Step" + section + " PASSED";
+		}
 		fsm.AddState("End", new EndTutorial());
-		Links(fsm, "Setup READY Walk", "Walk DONE End");
+		Links(fsm, last + " End");
+	}
+
+	// A first play of the tutorial, from the opening's end: each section's dialog, then its step passed by the
+	// player's own input, and at the end the map.
+	[Fact]
+	public void AFirstPlayGoesThroughEachTutorialStepByThePlayersInputAndThenToTheMap()
+	{
+		Battle();
+		Host.BeginLayout();
+		TutorialManager prefab = TutorialPrefab();
 		Host.EndLayout();
-		Host.Run(0.1f);
-
-		Assert.False(summon.gameObject.active || auto.gameObject.active || GameObject.Find("Item0") != null);
-		Assert.Equal(30, collector.mpGenerator.RequireMP);
-		Assert.Equal("Walk", fsm.ActiveState.Name);
-		Assert.False(collector.moveLeft.collider.enabled);
-		Assert.Equal(1000, collector.unitManager.SummonedHero.Defense);
-
-		collector.unitManager.SummonedHero.transform.position = new Vector3(6.1f, 0, 0);
-		Host.Run(0.1f);
-		Assert.True(Manager.UserProfileManager.isPassedTutorial);
-		Assert.True(PlayerPrefs.HasKey("FinishedTutorial"));
-		Assert.True(collector.tutorialManager == null);
+		Host.RegisterScene("OP_slayer", delegate { Add<SoundControl>(null, "SoundControl"); });
+		Host.RegisterScene("CoreGame", TutorialScene);
+		Manager.SceneManager.LoadScene(Scene.OP_Slayer);
+		Host.Run(1.5f);
+		// The opening, once its scene's sounds have started.
+		Host.BeginLayout();
+		Add<Animation>(null, "Opening").gameObject.AddComponent<OpeningEventListener>().tutorialManager = prefab.gameObject;
+		Host.EndLayout();
+		GameObject.Find("Opening").SendMessage("AnimationEnd");
 		Host.Run(4);
-		Assert.Equal("MainMenu", Application.loadedLevelName);
+		Assert.Empty(Host.Exceptions);
+		Assert.Equal("CoreGame", Application.loadedLevelName);
+		PlayMakerFSM tutorial = Find<PlayMakerFSM>("TutorialCore");
+		UnitManager units = Find<UnitManager>("GameCore");
+		DropItemsManager drops = Find<DropItemsManager>("GameCore");
+		Localization text = Localization.instance;
+		// Each section's dialog, once the step before it is passed (within 40 s): its text (the first greets the hero
+		// by name), then Next closes it and its step begins.
+		System.Action<int> dialog = delegate (int section)
+		{
+			for (float t = 0; t < 40 && tutorial.ActiveStateName != "Dialog" + section; t += 0.1f)
+				Host.Run(0.1f);
+			Host.Run(0.2f);
+			Assert.Equal("Dialog" + section, tutorial.ActiveStateName);
+			PopupController popup = Manager.PopupManager.GetPopupByType(PopupType.Tutorial);
+			string message = text.Get("txt_Tutorial" + section.ToString("00"));
+			Assert.Equal(section == 1 ? string.Format(message, text.Get("txt_Hero01Name")) : message, popup.transform.Find("Message").GetComponent<UILabel>().text);
+			popup.SendMessage("NextPressed");
+			Host.Run(0.1f);
+		};
+		// The right pad held until the step is passed.
+		System.Action walk = delegate
+		{
+			string step = tutorial.ActiveStateName;
+			GameObject.Find("Right").SendMessage("OnPress", true);
+			for (float t = 0; t < 40 && tutorial.ActiveStateName == step; t += 0.1f)
+				Host.Run(0.1f);
+			GameObject.Find("Right").SendMessage("OnPress", false);
+		};
+		dialog(1);
+		TutorialManager manager = tutorial.GetComponent<TutorialObjectCollector>().tutorialManager;
+		Assert.True(manager.transform.Find("Pointer").GetComponent<UISprite>().enabled);
+		walk();
+		dialog(2);
+		Assert.Equal("T2_T01_Goblin", manager.enemy.name);
+		dialog(3);
+		walk();
+		dialog(4);
+		Assert.Equal("T4_T02_Hilgave", manager.enemy.name);
+		dialog(5);
+		Assert.True(units.SummonedHero.Hp < units.SummonedHero.MaxHp);
+		Tap("Skill0");
+		dialog(6);
+		// The hero fells the rival where it stands and takes its coins.
+		dialog(7);
+		Assert.Equal("T6_T01_Goblin", manager.enemy.name);
+		Assert.Equal(1, drops.CollectedCoins);
+		Tap("Summon0");
+		dialog(8);
+		Assert.Equal("Trump", manager.ally.SummonKey);
+		// The ally fells the goblin, which drops an MP potion.
+		dialog(9);
+		walk();
+		dialog(10);
+		Assert.Equal(new string[] { "CI07_MPPotion" }, drops.PickedList.ToArray());
+		Tap("Item0");
+		dialog(11);
+		Tap("MP");
+		dialog(12);
+		Assert.Equal(1, Find<MPGenerator>("GameCore").CurrentMPLevel);
+		Assert.True(manager.transform.Find("Arrow").GetComponent<UISprite>().enabled);
+		walk();
+		Assert.True(manager == null);
+		Host.Run(6);
+		Assert.True(Manager.UserProfileManager.isPassedTutorial);
+		Assert.Equal("MapSelection", Application.loadedLevelName);
 		Assert.Empty(Host.Exceptions);
 	}
 }

@@ -3,11 +3,23 @@
 using System;
 using System.Reflection;
 using ExitGames.Client.Photon.LoadBalancing;
+using HutongGames.PlayMaker;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
 public static class Layout
 {
+	/// <summary>
+	/// What an item's FSM does on "Item/HERO_PICKED": the picked item fades out.
+	/// </summary>
+	public class FadeOutItem : FsmStateAction
+	{
+		public override void OnEnter()
+		{
+			Fsm.GetOwnerDefaultTarget(null).GetComponent<Item>().FadeOut();
+		}
+	}
+
 	/// <summary>
 	/// The Manager prefab and the start's scenes as the example lays them out, on a fresh engine and game server.
 	/// </summary>

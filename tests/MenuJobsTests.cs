@@ -7,8 +7,6 @@ using static Layout;
 
 public class MenuJobsTests
 {
-	private static readonly List<PopupResponse> answers = new List<PopupResponse>();
-
 	// A popup prefab: the controller on a panel, with its screen plane and its button routers.
 	private static T Popup<T>() where T : PopupController
 	{
@@ -41,7 +39,6 @@ public class MenuJobsTests
 		// As on a first start.
 		foreach (string hero in new string[] { "Hero1", "Hero2", "Hero3" })
 			Manager.UserProfileManager.RestoreDefaultProfile(hero);
-		answers.Clear();
 	}
 
 	// The message popup prefab, with its message label and its cancel and close buttons.
@@ -328,36 +325,6 @@ public class MenuJobsTests
 	}
 
 	[Fact]
-	public void AtTheOpeningsEndANewPlayerIsTakenToTheTutorialWhoseManagerLastsIntoTheBattle()
-	{
-		Begin();
-		TutorialManager tutorial = Add<TutorialManager>(null, "TutorialManager");
-		Set(tutorial, "tutorialPanel", Add<UIPanel>(tutorial.gameObject, "Panel"));
-		Set(tutorial, "tutorialObjects", new GameObject[0]);
-		Add<Camera>(tutorial.gameObject, "Camera");
-		Host.RegisterPrefab("Prefabs/TutorialManager", tutorial.gameObject);
-		Host.RegisterScene("UserProfile", delegate { Sounds(); });
-		Host.RegisterScene("OP_slayer", delegate
-		{
-			Sounds();
-			Add<Animation>(null, "Opening").gameObject.AddComponent<OpeningEventListener>().tutorialManager = tutorial.gameObject;
-		});
-		StartIn(Scene.UserProfile, "Hero1");
-		Manager.SceneManager.OnClickContinue();
-		Host.Run(3f);
-		Assert.Equal("OP_slayer", Application.loadedLevelName);
-
-		GameObject.Find("Opening").SendMessage("AnimationEnd");
-		Assert.Equal(new string[] { "OP_slayer", "Loading", "CoreGame" }, Scenes(3f).ToArray());
-		Assert.True(Manager.UserProfileManager.isWatchedOpening);
-		// The tutorial's director came through the Loading scene and set itself up in the battle.
-		TutorialManager manager = (TutorialManager)Object.FindObjectsOfType(typeof(TutorialManager))[0];
-		Assert.True(manager.GetComponentInChildren<UIPanel>().enabled);
-		Assert.NotNull(manager.TutorialPointsObject);
-		Assert.Empty(Host.Exceptions);
-	}
-
-	[Fact]
 	public void TheProfileResetAsksAndThenRestoresTheHerosDefaultProfile()
 	{
 		Begin();
@@ -372,40 +339,6 @@ public class MenuJobsTests
 		Tap(Shown(PopupType.Massage).transform.Find("OK"));
 		Assert.Equal(0, Manager.UserProfileManager.GetSelectedProfile().Coins);
 		Assert.Equal("0", PlayerPrefs.GetString("Hero2_" + UserProfileManager.KEY_COIN_TOTAL));
-		Assert.Empty(Host.Exceptions);
-	}
-
-	[Fact]
-	public void TheTutorialDialogGreetsTheHeroByNameAndAnswersEachNextUntilItCloses()
-	{
-		Begin();
-		DialogPopup dialog = Popup<DialogPopup>();
-		GameObject go = dialog.gameObject;
-		Set(dialog, "message", Add<UILabel>(go, "message"));
-		UIImageButton next = Add<UIImageButton>(go, "Next");
-		Add<UISprite>(next.gameObject, "Sprite");
-		Set(dialog, "nextButton", next);
-		Set(dialog, "nextButtonLabel", Add<UILabel>(next.gameObject, "Label"));
-		Set(dialog, "tutorSprite", Add<UISprite>(go, "Tutor"));
-		Set(dialog, "dialogBox", Add<TweenPosition>(go, "Box"));
-		StartIn(Scene.PlayGame, "Hero1", dialog);
-
-		Definition def = new Definition(((int)PopupType.Tutorial).ToString());
-		def.AttributeMap["tutorialType"] = ((int)TutorialType.InGame).ToString();
-		def.AttributeMap["Section"] = "1";
-		PopupController shown = Manager.PopupManager.ShowPopup(answers.Add, def);
-		Host.Run(0.5f);
-		Localization text = Localization.instance;
-		Assert.Equal(string.Format(text.Get("txt_Tutorial01"), text.Get("txt_Hero01Name")), Text(PopupType.Tutorial, "message"));
-		Assert.Equal(text.Get("txt_Next"), Text(PopupType.Tutorial, "Next/Label"));
-
-		shown.SendMessage("NextPressed");
-		Host.Run(0.5f);
-		Assert.Equal(text.Get("txt_Tutorial02"), Text(PopupType.Tutorial, "message"));
-		shown.SendMessage("NextPressed");
-		Host.Run(0.5f);
-		Assert.Equal(new PopupResponse[] { PopupResponse.FinishShow, PopupResponse.Confirm, PopupResponse.Close, PopupResponse.FinishHide }, answers);
-		Assert.Equal(0, Manager.PopupManager.NumOfPopupOnTop());
 		Assert.Empty(Host.Exceptions);
 	}
 

@@ -46,6 +46,12 @@ namespace HutongGames.PlayMaker.Actions
 			gameCoreFsm = gameCore.GetComponent<PlayMakerFSM>();
 			userProfile = Manager.UserProfileManager.GetSelectedProfile();
 			summonKeys = userProfile.SelectedSummonArmy;
+			// The tutorial's summon button (TutorialManager.setupSummon) brings a Trump from slot 2.
+			if (unitManager.tutorialMode)
+			{
+				summonKeys = new List<string>(summonKeys);
+				summonKeys[2] = "Trump";
+			}
 			coolDownTimer = new float[summonKeys.Count];
 
 			summonButtons = new List<SummonButton>(GameObject.Find("AutoHero").GetComponentsInChildren<AutoHeroSummonButton>());

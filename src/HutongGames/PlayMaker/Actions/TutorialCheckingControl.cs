@@ -129,6 +129,7 @@ namespace HutongGames.PlayMaker.Actions
 				collector.tutorialManager.enemy.Defense = 1000;
 				break;
 			case TutorialChecking.SKILL_ATTACK: 
+				collector.tutorialManager.setupSkill ();
 				collector.skillButton.skillActivedHandler = StartSkill;
 				collector.skillButton.FilledButton.fillTarget.enabled = false;
 				collector.tutorialManager.enemy.TriggerFreezeUnit (false);
@@ -141,6 +142,7 @@ namespace HutongGames.PlayMaker.Actions
 				enemyTransform = collector.tutorialManager.enemy.transform;
 				break;
 			case TutorialChecking.SUMMON_ALLY: 
+				collector.tutorialManager.setupSummon ();
 				collector.summonButton.summonHandler = StartSummon;
 				break;
 			case TutorialChecking.DROP_MP: 
