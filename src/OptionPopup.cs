@@ -310,6 +310,7 @@ public class OptionPopup : PopupController {
 		// The tutorial manager is created before the scene load; the load must keep it alive for
 		// the tutorial to run.
 		GameObject.Instantiate(tutorialManager); // Tutorial Mode
+		Manager.PopupManager.HidePopup( showTicket );
 		
 		Manager.SceneManager.LoadSceneWithLoadingScreen( Scene.PlayGame );
 	}

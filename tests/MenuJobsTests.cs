@@ -65,6 +65,7 @@ public class MenuJobsTests
 		OptionPopup option = Popup<OptionPopup>();
 		GameObject go = option.gameObject;
 		Set(option, "tutorialButton", Add<UIEnhancedImageButton>(go, "Tutorial"));
+		Set(option, "tutorialManager", Resources.Load("Prefabs/TutorialManager"));
 		Set(option, "autoLoginThumb", Add<UIButtonEventDispatcher>(go, "AutoLogin").gameObject.AddComponent<UIImageButton>());
 		foreach (string name in new string[] { "sfx", "bgm" })
 		{
@@ -198,6 +199,14 @@ public class MenuJobsTests
 		Assert.Equal("English", Localization.instance.currentLanguage);
 		tk2dSprite logo = GameObject.Find("Logo").GetComponent<tk2dSprite>();
 		Assert.Equal(logo.GetSpriteIdByName("logo_DNF_EN"), logo.spriteId);
+
+		// Past the tutorial, its replay leaves the options for the battle with no popup showing there.
+		Manager.UserProfileManager.isPassedTutorial = true;
+		Tap("optionBt");
+		Host.Run(1f);
+		Shown(PopupType.Option).SendMessage("TutorialPressed");
+		Assert.Equal(new string[] { "MainMenu", "Loading", "CoreGame" }, Scenes(3f).ToArray());
+		Assert.Equal(0, Manager.PopupManager.NumOfPopupOnTop());
 		Assert.Empty(Host.Exceptions);
 	}
 
