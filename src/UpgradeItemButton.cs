@@ -31,7 +31,7 @@ public class UpgradeItemButton : UpgradeButton
 		int price = (def.AttributeMap[KEY_UPGRADE_PRICE] == null) ? 0 : int.Parse(def.AttributeMap[KEY_UPGRADE_PRICE].ToString());
         int stageX_X = (def.AttributeMap[KEY_UNLOCK_LEVEL] == null) ? 0 : int.Parse(def.AttributeMap[KEY_UNLOCK_LEVEL].ToString());
 				
-		BuyUnit buyUnit = (BuyUnit)System.Enum.Parse(typeof(BuyUnit), buyUnitKey);
+		buyUnit = (BuyUnit)System.Enum.Parse(typeof(BuyUnit), buyUnitKey);
 		buyUnitSprite.spriteName = ((int)buyUnit == 0)? "icon_gold" : "icon_gem";
 		buyUnitSprite.MakePixelPerfect();
 		buyAmountLabel.text = price.ToString();

@@ -110,7 +110,7 @@ public class ProfileJobsTests
 	{
 		GameObject go = new GameObject(typeof(T).Name);
 		T row = go.AddComponent<T>();
-		Fill(row, "buyUnitSprite", "buyAmountLabel", "lockIcon", "upgradeIcon", "upgradeTitle", "upgradeButton", "atkText");
+		Fill(row, "buyUnitSprite", "buyAmountLabel", "lockIcon", "upgradeIcon", "upgradeTitle", "upgradeButton", row is UpgradeItemButton ? "qtyText" : "atkText");
 		Fill(row.upgradeButton, "target");
 		Add<UILabel>(row.upgradeButton, "Label");
 		if (row is UpgradeHeroButton)
@@ -146,17 +146,24 @@ public class ProfileJobsTests
 		return popup;
 	}
 
-	// The upgrade screen's buy button with the shop popup and its package prefab, and the loading popup.
-	private static void LayOutShop()
+	// The shop popup prefab with its package prefab.
+	private static ShopPopup ShopPopup()
 	{
-		BuyButton buy = Add<BuyButton>(null, "BuyButton");
-		Set(buy, "popup", PopupType.Shop);
 		ShopPopup shop = Popup<ShopPopup>();
 		Fill(shop, "packageTable", "freeGemsPanel", "freeGemsCollider");
 		ShopPackage package = Add<ShopPackage>(null, "ShopPackage");
 		Fill(package, "icon", "qtyLabel", "priceLabel", "purchaseBtn");
 		Host.RegisterPrefab("ShopPackage", package.gameObject);
 		Set(shop, "shopPackage", package);
+		return shop;
+	}
+
+	// The upgrade screen's buy button with the shop popup, and the loading popup.
+	private static void LayOutShop()
+	{
+		BuyButton buy = Add<BuyButton>(null, "BuyButton");
+		Set(buy, "popup", PopupType.Shop);
+		ShopPopup shop = ShopPopup();
 		MessagePopup loading = Popup<MessagePopup>();
 		Set(loading, "popupType", PopupType.Loading);
 		Set(loading, "animationObject", null);
@@ -520,7 +527,10 @@ public class ProfileJobsTests
 			hero.gameObject.AddComponent<UITable>();
 			hero.upgardeHeroItem = Row<UpgradeHeroButton>().gameObject;
 			hero.upgradeSPItem = Row<UpgradeSPButton>().gameObject;
-			Popups(UpgradePopup(), TransferPopup());
+			UpgradeItem items = Add<UpgradeItem>(Add<UIPanel>(null, "ItemTab"), "Table");
+			items.gameObject.AddComponent<UITable>();
+			items.upgradeItem = Row<UpgradeItemButton>().gameObject;
+			Popups(UpgradePopup(), TransferPopup(), ShopPopup());
 		}, delegate
 		{
 			// Stage level 5, where Hero1's Gunner comes free, and 10 gems.
@@ -560,6 +570,16 @@ public class ProfileJobsTests
 		Assert.Equal(5, profile.Gems);
 		Assert.Equal("500", Manager.UserProfileManager.GetKeyPairConfig("Hero1_CoinTotal"));
 		Assert.Equal("+ 500", Label(transfer, "transferCoinEffect"));
+
+		// With the last 5 gems traded too, the revive potion (5 gems) sends the player to the shop for gems.
+		Tap(packages[0]);
+		Tap(transfer.GetComponentInChildren<PopupConfirm>());
+		Host.Run(1.1f);
+		Tap(System.Array.Find(GameObject.Find("ItemTab").GetComponentsInChildren<UpgradeItemButton>(), r => r.upgradeIcon.spriteName == "icon_revivepotion"));
+		Host.Run(1.1f);
+		Tap(Shown<UpgradePopup>().GetComponentInChildren<PopupConfirm>());
+		Host.Run(1.1f);
+		Assert.Equal(new bool[] { true, false }, new bool[] { Shown<ShopPopup>() != null, Shown<TransferPopup>() != null });
 		Assert.Empty(Host.Exceptions);
 	}
 }
