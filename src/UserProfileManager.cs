@@ -171,7 +171,7 @@ public class UserProfileManager : MonoBehaviour
 			// The claimed flag is stored per version string, so each new forced-update version
 			// grants its reward once. The flag is written only after all three profiles are saved.
 			string updateRewardKey = "UpdateReward_" + data.Version;
-			if (!PlayerPrefs.HasKey(updateRewardKey))
+			if (!PlayerPrefs.HasKey(updateRewardKey) && data.Reward != null)
 			{
 				// The reward goes to all three hero profiles, whichever hero is selected, so
 				// switching heroes keeps the bonus.

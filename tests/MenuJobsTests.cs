@@ -221,14 +221,17 @@ public class MenuJobsTests
 		Host.Run(0.5f);
 		Assert.Equal("Update!", Text(PopupType.Massage, "Message"));
 
-		for (int i = 0; i < 2; i++)
+		for (int i = 0; i < 3; i++)
 		{
+			// The third prompt is for an update without a reward: it grants nothing.
+			if (i == 2)
+				MunerisHost.Cargo = "{\"forceUpdate\": {\"version\": \"1.2\", \"value\": true, \"msg\": \"Update!\"}}";
 			Tap(Shown(PopupType.Massage).transform.Find("OK"));
 			Host.Run(0.5f);
 			Assert.Equal(coins + 100, Manager.UserProfileManager.GetSelectedProfile().Coins);
 			Assert.Equal(1, Manager.PopupManager.NumOfPopupOnTop());
 		}
-		Assert.Equal("http://market.olleh.com/appDetail?ptype=C&pid=OLLEH_APP_ID", Host.OpenedUrls[1]);
+		Assert.Equal("http://market.olleh.com/appDetail?ptype=C&pid=OLLEH_APP_ID", Host.OpenedUrls[2]);
 		MunerisHost.Reset();
 		Assert.Empty(Host.Exceptions);
 	}
