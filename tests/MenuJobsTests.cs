@@ -62,6 +62,7 @@ public class MenuJobsTests
 		OptionPopup option = Popup<OptionPopup>();
 		GameObject go = option.gameObject;
 		Set(option, "tutorialButton", Add<UIEnhancedImageButton>(go, "Tutorial"));
+		Set(option, "tutorialManager", Resources.Load("Prefabs/TutorialManager"));
 		Set(option, "autoLoginThumb", Add<UIButtonEventDispatcher>(go, "AutoLogin").gameObject.AddComponent<UIImageButton>());
 		foreach (string name in new string[] { "sfx", "bgm" })
 		{
@@ -195,6 +196,14 @@ public class MenuJobsTests
 		Assert.Equal("English", Localization.instance.currentLanguage);
 		tk2dSprite logo = GameObject.Find("Logo").GetComponent<tk2dSprite>();
 		Assert.Equal(logo.GetSpriteIdByName("logo_DNF_EN"), logo.spriteId);
+
+		// Past the tutorial, its replay leaves the options for the battle with no popup showing there.
+		Manager.UserProfileManager.isPassedTutorial = true;
+		Tap("optionBt");
+		Host.Run(1f);
+		Shown(PopupType.Option).SendMessage("TutorialPressed");
+		Assert.Equal(new string[] { "MainMenu", "Loading", "CoreGame" }, Scenes(3f).ToArray());
+		Assert.Equal(0, Manager.PopupManager.NumOfPopupOnTop());
 		Assert.Empty(Host.Exceptions);
 	}
 
@@ -209,14 +218,17 @@ public class MenuJobsTests
 		Host.Run(0.5f);
 		Assert.Equal("Update!", Text(PopupType.Massage, "Message"));
 
-		for (int i = 0; i < 2; i++)
+		for (int i = 0; i < 3; i++)
 		{
+			// The third prompt is for an update without a reward: it grants nothing.
+			if (i == 2)
+				MunerisHost.Cargo = "{\"forceUpdate\": {\"version\": \"1.2\", \"value\": true, \"msg\": \"Update!\"}}";
 			Tap(Shown(PopupType.Massage).transform.Find("OK"));
 			Host.Run(0.5f);
 			Assert.Equal(coins + 100, Manager.UserProfileManager.GetSelectedProfile().Coins);
 			Assert.Equal(1, Manager.PopupManager.NumOfPopupOnTop());
 		}
-		Assert.Equal("http://market.olleh.com/appDetail?ptype=C&pid=OLLEH_APP_ID", Host.OpenedUrls[1]);
+		Assert.Equal("http://market.olleh.com/appDetail?ptype=C&pid=OLLEH_APP_ID", Host.OpenedUrls[2]);
 		MunerisHost.Reset();
 		Assert.Empty(Host.Exceptions);
 	}
