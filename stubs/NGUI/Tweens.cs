@@ -8,15 +8,12 @@ public abstract class UITweener : MonoBehaviour
     public enum Method
     {
         Linear,
-        EaseIn,
-        EaseOut,
         EaseInOut,
     }
 
     public enum Style
     {
         Once,
-        Loop,
         PingPong,
     }
 
@@ -69,11 +66,7 @@ public abstract class UITweener : MonoBehaviour
             }
             return;
         }
-        if (style == Style.Loop)
-        {
-            f -= Mathf.Floor(f);
-        }
-        else if (style == Style.PingPong)
+        if (style == Style.PingPong)
         {
             f %= 2f;
             if (f > 1f)
@@ -86,14 +79,9 @@ public abstract class UITweener : MonoBehaviour
 
     float Ease(float f)
     {
-        switch (method)
+        if (method == Method.EaseInOut)
         {
-            case Method.EaseIn:
-                return 1f - (float)Math.Cos(f * Math.PI * 0.5);
-            case Method.EaseOut:
-                return (float)Math.Sin(f * Math.PI * 0.5);
-            case Method.EaseInOut:
-                return f - (float)(Math.Sin(f * Math.PI * 2.0) / (Math.PI * 2.0));
+            return f - (float)(Math.Sin(f * Math.PI * 2.0) / (Math.PI * 2.0));
         }
         return f;
     }

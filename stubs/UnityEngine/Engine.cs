@@ -1,4 +1,4 @@
-// Stand-in for the engine's player loop: object registry, messages by reflection, coroutines, delayed calls,
+// Stand-in for the engine's player loop: object registry, messages by reflection, coroutines,
 // instantiation, destruction and the frame. The host drives it through Host.
 using System;
 using System.Collections;
@@ -19,17 +19,8 @@ namespace UnityEngine
         internal static readonly List<Exception> exceptions = new List<Exception>();
         static readonly List<GameObject> objects = new List<GameObject>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        static readonly List<Invocation> invokes = new List<Invocation>();
         static readonly List<KeyValuePair<Object, float>> pendingDestroys = new List<KeyValuePair<Object, float>>();
         static readonly Dictionary<Type, Dictionary<string, MethodInfo[]>> methodCache = new Dictionary<Type, Dictionary<string, MethodInfo[]>>();
-
-        sealed class Invocation
-        {
-            public MonoBehaviour target;
-            public string method;
-            public float time;
-            public float repeat;
-        }
 
         internal static void Reset()
         {
@@ -37,7 +28,6 @@ namespace UnityEngine
                 DestroyNow(go);
             objects.Clear();
             coroutines.Clear();
-            invokes.Clear();
             pendingDestroys.Clear();
             exceptions.Clear();
             PhysicsWorld.Reset();
@@ -142,17 +132,11 @@ namespace UnityEngine
         /// <summary>SendMessage: every behaviour of an active object that has the method, enabled or not.</summary>
         internal static void Send(GameObject go, string name, object arg, bool hasArg, SendMessageOptions options)
         {
-            if (!SendOne(go, name, arg, hasArg, false) && options == SendMessageOptions.RequireReceiver)
+            if (!SendOne(go, name, arg, hasArg) && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + name + " has no receiver!");
         }
 
-        internal static void Broadcast(GameObject go, string name, object arg, bool hasArg, SendMessageOptions options)
-        {
-            if (!SendOne(go, name, arg, hasArg, true) && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("BroadcastMessage " + name + " has no receiver!");
-        }
-
-        static bool SendOne(GameObject go, string name, object arg, bool hasArg, bool deep)
+        static bool SendOne(GameObject go, string name, object arg, bool hasArg)
         {
             bool received = false;
             if (go.destroyed || !go.activeInHierarchy)
@@ -168,11 +152,6 @@ namespace UnityEngine
                     if (routine != null)
                         StartCoroutine(mb, routine, null);
                 }
-            }
-            if (deep)
-            {
-                foreach (Transform child in go.transform.children.ToArray())
-                    received |= SendOne(child.gameObject, name, arg, hasArg, true);
             }
             return received;
         }
@@ -412,7 +391,6 @@ namespace UnityEngine
                 if (mb.awoken)
                     Call(mb, "OnDestroy", null, false);
                 StopCoroutines(mb, null);
-                CancelInvokes(mb, null);
             }
             obj.destroyed = true;
             if (obj is Component)
@@ -429,7 +407,7 @@ namespace UnityEngine
             }
         }
 
-        // ---------------------------------------------------------------- coroutines and delayed calls
+        // ---------------------------------------------------------------- coroutines
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string name)
         {
@@ -541,42 +519,6 @@ namespace UnityEngine
             }
         }
 
-        internal static void AddInvoke(MonoBehaviour target, string method, float time, float repeat)
-        {
-            Invocation inv = new Invocation();
-            inv.target = target;
-            inv.method = method;
-            inv.time = Time.time + time;
-            inv.repeat = repeat;
-            invokes.Add(inv);
-        }
-
-        internal static void CancelInvokes(MonoBehaviour target, string method)
-        {
-            invokes.RemoveAll(delegate (Invocation inv) { return (object)inv.target == (object)target && (method == null || inv.method == method); });
-        }
-
-        internal static bool IsInvoking(MonoBehaviour target, string method)
-        {
-            return invokes.Exists(delegate (Invocation inv) { return (object)inv.target == (object)target && (method == null || inv.method == method); });
-        }
-
-        static void RunInvokes()
-        {
-            foreach (Invocation inv in invokes.ToArray())
-            {
-                if (inv.target.destroyed)
-                    invokes.Remove(inv);
-                if (inv.time > Time.time || !invokes.Contains(inv))
-                    continue;
-                if (inv.repeat > 0f)
-                    inv.time += inv.repeat;
-                else
-                    invokes.Remove(inv);
-                Call(inv.target, inv.method, null, false);
-            }
-        }
-
         // ---------------------------------------------------------------- frame loop
 
         static List<MonoBehaviour> LiveBehaviours()
@@ -627,7 +569,7 @@ namespace UnityEngine
         }
 
         /// <summary>One frame: Start where due, fixed steps (FixedUpdate, physics, WaitForFixedUpdate), Update,
-        /// delayed calls, coroutines, LateUpdate, end of frame, destroys, then a scene load the game asked for.</summary>
+        /// coroutines, LateUpdate, end of frame, destroys, then a scene load the game asked for.</summary>
         internal static void Step(float seconds)
         {
             inFrame = true;
@@ -646,7 +588,6 @@ namespace UnityEngine
             }
             RunStarts();
             SendToStarted("Update");
-            RunInvokes();
             ResumeCoroutines(null);
             SendToStarted("LateUpdate");
             ResumeCoroutines(typeof(WaitForEndOfFrame));

@@ -152,16 +152,6 @@ namespace UnityEngine
             Engine.Send(this, methodName, value, true, options);
         }
 
-        public void BroadcastMessage(string methodName)
-        {
-            Engine.Broadcast(this, methodName, null, false, SendMessageOptions.RequireReceiver);
-        }
-
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-        {
-            Engine.Broadcast(this, methodName, parameter, true, options);
-        }
-
         public Collider collider { get { return GetComponent<Collider>(); } }
         public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
         public Renderer renderer { get { return GetComponent<Renderer>(); } }

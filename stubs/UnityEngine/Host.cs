@@ -48,7 +48,7 @@ namespace UnityEngine
                 Application.levels.Add(name);
         }
 
-        /// <summary>One frame: fixed steps, Update, delayed calls, coroutines, LateUpdate, end of frame, destroys.</summary>
+        /// <summary>One frame: fixed steps, Update, coroutines, LateUpdate, end of frame, destroys.</summary>
         public static void Step(float seconds)
         {
             Engine.Step(seconds);

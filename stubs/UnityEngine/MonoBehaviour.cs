@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.MonoBehaviour: the game's scripts, with coroutines and delayed calls run by the frame loop.
+// Stand-in for UnityEngine.MonoBehaviour: the game's scripts, with coroutines run by the frame loop.
 using System.Collections;
 
 namespace UnityEngine
@@ -34,26 +34,6 @@ namespace UnityEngine
         public void StopAllCoroutines()
         {
             Engine.StopCoroutines(this, null);
-        }
-
-        public void Invoke(string methodName, float time)
-        {
-            Engine.AddInvoke(this, methodName, time, -1f);
-        }
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            Engine.AddInvoke(this, methodName, time, repeatRate);
-        }
-
-        public void CancelInvoke()
-        {
-            Engine.CancelInvokes(this, null);
-        }
-
-        public void CancelInvoke(string methodName)
-        {
-            Engine.CancelInvokes(this, methodName);
         }
     }
 }
