@@ -10,7 +10,7 @@ public class BuyButton:MonoBehaviour
 
 	public virtual void OnClick()
 	{		
-		Manager.PopupManager.ShowPopup(popup, OnShopPopupClose);
+		Manager.PopupManager.ShowPopup(popup, OnShopPopupClose, null, null);
 	}
 
 	/// <summary>

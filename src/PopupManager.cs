@@ -181,11 +181,6 @@ public class PopupManager : MonoBehaviour
 		return null;
     }
     
-    public PopupController ShowPopup(PopupType pType, PopupController.PopupHandler receiver)
-    {
-		return ShowPopup(pType, receiver, null, null);
-    }
-    
     /// <summary>
     /// Returns a ticket that includes the popup type, ex. LoadingPopup z-order : 0 -> ticket = 32, popupType =0, lastTicket=0 
     /// </summary>

@@ -8,7 +8,7 @@ public class TransferButton : MonoBehaviour {
 	
 	public virtual void OnClick()
 	{
-		Manager.PopupManager.ShowPopup(PopupType.Transfer, OnShopPopupClose);
+		Manager.PopupManager.ShowPopup(PopupType.Transfer, OnShopPopupClose, null, null);
 	}
 	
 	/// <summary>
