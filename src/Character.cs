@@ -137,7 +137,7 @@ public class Character : Unit
 
 	public override void SendDeathEvent()
 	{
-		// In roguelike mode, a main unit that may still be revived only raises beforeDeadEvent.
+		// In PVE mode, a main unit that may still be revived only raises beforeDeadEvent.
 		// The death event is sent later by ProcessRevive(false). On every other path, the event
 		// fires only if fsm exists.
 		if (!donotRevive && isMainUnit && Manager.UserProfileManager.GetSelectedProfile().GameMode == GamePlayMode.PVE && beforeDeadEvent != null) { 

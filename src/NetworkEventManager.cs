@@ -200,7 +200,10 @@ public class NetworkEventManager : MonoBehaviour
 
     }
 
-    // A level's LevelManager clears every custom handler as it goes, so each new level subscribes them again.
+    /// <summary>
+    /// A level's LevelManager clears every custom handler as it goes, so each new level subscribes
+    /// them again.
+    /// </summary>
     public void OnLevelWasLoaded(int level)
     {
         RefreshHandler();
@@ -228,7 +231,7 @@ public class NetworkEventManager : MonoBehaviour
 
     public void Update()
     {
-        // The main client is pumped everywhere except inside a PlayGame scene in TutorialPVE mode.
+        // The main client is pumped everywhere except inside a PlayGame scene in PVE mode.
         // Tickets and bots are updated every frame regardless.
         if (Manager.UserProfileManager.GetSelectedProfile().GameMode != GamePlayMode.PVE ||
             Manager.SceneManager == null ||

@@ -447,7 +447,7 @@ public class Unit : MonoBehaviour
         {
             unitOwner = value;
 
-            // Only units owned by ME get the green bar; every other owner gets red.
+            // Only units owned by Player get the green bar; every other owner gets red.
             if (hpSprite != null)
             {
                 if (unitOwner == UnitOwner.Player)

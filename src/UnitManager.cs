@@ -768,7 +768,7 @@ public class UnitManager : MonoBehaviour
 		// The keys are copied first because DealDamage can remove entries while this loop runs.
 		List<string> enemyKey = new List<string>(unitCounter.EnemySpawnList.Keys); // there is chance that CallChildUnit in list will remove some element in spawnList
 		foreach (string key in enemyKey) {
-			// None-typed units, such as the portal, are left alone.
+			// Base-typed units, such as the portal, are left alone.
 			if (unitCounter.EnemySpawnList[key].UnitType != UnitType.Base)
 				unitCounter.EnemySpawnList[key].DealDamage(10000);
 		}
@@ -776,8 +776,8 @@ public class UnitManager : MonoBehaviour
 	
 	/// <summary>
 	/// Sends the end-of-match state to every unit on one side. Player-side ordinary units get
-	/// VICTORY on a win or draw, else DEFEAT; on a loss the hero and None-typed units get
-	/// GO_TO_HELL. Enemy-side None-typed units get GO_TO_HELL unless winLose is Win or Draw. Only
+	/// VICTORY on a win or draw, else DEFEAT; on a loss the hero and Base-typed units get
+	/// GO_TO_HELL. Enemy-side Base-typed units get GO_TO_HELL unless winLose is Win or Draw. Only
 	/// the player call sets playerWinLose.
 	/// </summary>
 	public void BroadcastWinLoseEvent(UnitOwner unitOwner, PlayerWinLose winLose) {
