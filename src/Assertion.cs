@@ -1,4 +1,3 @@
-// The game's check of a condition that must hold: a false one is logged as an error.
 using UnityEngine;
 
 public static class Assertion

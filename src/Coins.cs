@@ -1,4 +1,3 @@
-// The game's coin pickup: a hero that touches it collects its coins.
 using UnityEngine;
 
 /// <summary>

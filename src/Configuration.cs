@@ -1,4 +1,3 @@
-// The game's base of the XML configurations on the Manager object.
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,4 +1,3 @@
-// The game's registration of the types its Photon events carry (PVPProfile, Vector3, MPData).
 using System;
 using ExitGames.Client.Photon;
 using UnityEngine;

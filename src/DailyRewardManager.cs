@@ -1,5 +1,3 @@
-// The game's daily gift: one gift a day from GiftConfiguration's days "1".."7", kept in
-// UserProfileManager's visit and award records.
 using UnityEngine;
 using System;
 using System.Collections;

@@ -1,4 +1,3 @@
-// The game's client-side unit sync of a versus match.
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

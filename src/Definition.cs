@@ -1,4 +1,3 @@
-// The game's data record: one <object> of a definitions XML file, also the argument bag of popups.
 using System.Collections;
 
 /// <summary>

@@ -1,4 +1,3 @@
-// The game's reader of definitions XML files (System.Xml).
 using System.Collections;
 using System.Xml;
 

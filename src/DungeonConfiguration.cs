@@ -1,4 +1,3 @@
-// The game's dungeon data: one object per dungeon, its id numbered from 1.
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,3 @@
-// The game's environment unit data: the two bases (portals) and the units placed beside the base.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-// The game's extension methods.
 using System.Collections;
 using System.Collections.Generic;
 

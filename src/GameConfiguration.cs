@@ -1,4 +1,3 @@
-// The game's general data: the definition "game" and the supports the player upgrades.
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

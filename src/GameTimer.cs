@@ -1,4 +1,3 @@
-// The game's match clock (on the scene object "Timer"): the match's seconds on the engine's time.
 using UnityEngine;
 
 /// <summary>

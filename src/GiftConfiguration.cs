@@ -1,6 +1,8 @@
-// The game's daily gifts: one object per day "1" to "7" with its Cookies (coins) and Gems.
 using UnityEngine;
 
+/// <summary>
+/// The daily gifts: one object per day "1" to "7" with its Cookies (coins) and Gems.
+/// </summary>
 public class GiftConfiguration : Configuration {
 	public TextAsset giftDefinitionXmlName;
 

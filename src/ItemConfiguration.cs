@@ -1,4 +1,3 @@
-// The game's item data: coins, gems, MP and the potions with their item classes.
 using System;
 using System.Collections;
 using System.Collections.Generic;

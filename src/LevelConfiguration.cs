@@ -1,4 +1,3 @@
-// The game's level data: one object per level, numbered from 1.
 using System.Collections.Generic;
 using UnityEngine;
 

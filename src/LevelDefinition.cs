@@ -1,4 +1,3 @@
-// The game's record of one level (stage): its setting, item limits, enemy preview and waves.
 using System.Collections;
 using System.Collections.Generic;
 

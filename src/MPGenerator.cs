@@ -1,6 +1,3 @@
-// The game's MP generator (on "GameCore"): the player's MP grows at its rate up to its capacity while
-// its timer runs, by the levels of the support definition "mpGeneratorLevel"; in versus play it also
-// keeps both sides' MPData.
 using UnityEngine;
 using System.Collections;
 

@@ -1,4 +1,3 @@
-// The game's base of RequestManager and ResponseManager: the event-code checks of received messages.
 using System.Collections;
 using UnityEngine;
 

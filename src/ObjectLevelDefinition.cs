@@ -1,4 +1,3 @@
-// The game's data record for one <level num=".."> entry of a definition.
 /// <summary>
 /// LevelNum is the level as text; "-1" marks the placeholder of a level not owned yet.
 /// </summary>

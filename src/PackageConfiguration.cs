@@ -1,4 +1,3 @@
-// The game's shop packages: gem packages bought in the store and coin packages bought with gems.
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

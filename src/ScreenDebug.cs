@@ -1,4 +1,3 @@
-// The game's debug messages by key, which debug drawing code fills.
 using System.Collections.Generic;
 
 public static class ScreenDebug

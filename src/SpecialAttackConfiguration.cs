@@ -1,4 +1,3 @@
-// The game's special attack (hero skill) data: four skills per hero, each with levels.
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

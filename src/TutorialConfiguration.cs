@@ -1,4 +1,3 @@
-// The game's tutorial steps: "inGameTutorial01", "inGameTutorial02"... in order.
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

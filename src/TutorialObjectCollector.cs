@@ -1,4 +1,3 @@
-// The game's holder (on "TutorialCore") of the battle scene's objects that the tutorial drives.
 using UnityEngine;
 
 /// <summary>

@@ -1,7 +1,9 @@
-// The game's own popup tween: scales its object in from nothing with a bounce past full size, or
-// out again along the same curve when reversed.
 using UnityEngine;
 
+/// <summary>
+/// The popups' tween: scales its object in from nothing with a bounce past full size, or out again
+/// along the same curve when reversed.
+/// </summary>
 public class TweenScaleWithBounce : UITweener
 {
 	private const float OVERSHOOT = 1.70158f;	// about 10 % past full size at the top of the bounce

@@ -1,4 +1,3 @@
-// The game's own button events: hands NGUI's OnClick and OnPress on its object to C# handlers.
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,3 @@
-// The game's own image button: NGUI's UIImageButton with the label that shows on it.
 using UnityEngine;
 
 public class UIEnhancedImageButton : UIImageButton

@@ -1,4 +1,3 @@
-// The game's own panel group: an object holding NGUI panels that PanelManager shows and hides by name.
 using UnityEngine;
 
 public class UIPanelGroup : MonoBehaviour

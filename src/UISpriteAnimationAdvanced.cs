@@ -1,7 +1,8 @@
-// The game's own sprite animation: steps the UISprite on its object through its frames, forwards or
-// back and forth, once or looping.
 using UnityEngine;
 
+/// <summary>
+/// Steps the UISprite on its object through its frames, forwards or back and forth, once or looping.
+/// </summary>
 public class UISpriteAnimationAdvanced : MonoBehaviour
 {
 	public enum AnimationMode

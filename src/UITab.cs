@@ -1,4 +1,3 @@
-// The game's own tab button: a tap makes its panel the current one of the UITabHost above it.
 using UnityEngine;
 
 public class UITab : MonoBehaviour

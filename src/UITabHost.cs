@@ -1,4 +1,3 @@
-// The game's own tab host: of its tabs, one is current and only that tab's panel is shown.
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,3 @@
-// The game's small helpers.
 using System.Collections;
 
 public static class Utils

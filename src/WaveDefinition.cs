@@ -1,4 +1,3 @@
-// The game's record of one wave of a level: its interval, critical mark and armies.
 using System.Collections;
 
 /// <summary>

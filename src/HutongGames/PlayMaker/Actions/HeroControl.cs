@@ -1,6 +1,3 @@
-// The game's PlayMaker action that moves the player's hero from the move pad and casts its special
-// attacks from the skill buttons; in PVP each side tells the other, and the host decides the client's
-// special attacks.
 using UnityEngine;
 using System.Collections;
 

@@ -1,5 +1,3 @@
-// The game's PlayMaker action that summons the player's units from the summon buttons, with MP,
-// cooldowns and limits; in PVP the host decides every summon and the client waits for its answer.
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
