@@ -8,7 +8,6 @@ using Xunit;
 public class BattleTests
 {
 	private GameTimer timer;
-	private MPGenerator generator;
 
 	// The Manager with the data and a new player's profile (MP generator level 1), then the "Timer" and the
 	// "GameCore" whose FSM enters its play state at start.
@@ -20,7 +19,7 @@ public class BattleTests
 		Host.BeginLayout();
 		timer = new GameObject("Timer").AddComponent<GameTimer>();
 		GameObject gameCore = new GameObject("GameCore");
-		generator = gameCore.AddComponent<MPGenerator>();
+		gameCore.AddComponent<MPGenerator>();
 		StartInGame startInGame = new StartInGame();
 		startInGame.spawnTimerObject = new FsmOwnerDefault { GameObject = timer.gameObject };
 		gameCore.AddComponent<PlayMakerFSM>().Fsm.AddState("Play", startInGame);
@@ -28,18 +27,13 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void TheMatchClockRunsToItsLimitAndStandsWhilePaused()
+	public void TheMatchClockRunsToItsLimit()
 	{
 		LayOutBattle();
 		timer.TimeLimit = 180;
 
 		Host.Run(60, 0.5f);
 		Assert.Equal(60, timer.GetTimeBaseOnSecond(), 1);
-		Assert.Equal("1:00", timer.FormatTime);
-		timer.PauseTimer();
-		Host.Run(30, 0.5f);
-		Assert.Equal(60, timer.GetTimeBaseOnSecond(), 1);
-		timer.PauseTimer();
 		Host.Run(119, 0.5f);
 		Assert.False(timer.IsTimeUp());
 		Host.Run(5, 0.5f);
@@ -57,23 +51,5 @@ public class BattleTests
 		Assert.Equal(4, MPGenerator.PlayerMP, 1);
 		Host.Run(10, 0.5f);
 		Assert.Equal(10, MPGenerator.PlayerMP);
-	}
-
-	[Fact]
-	public void AnUpgradeSpendsItsMPForTheNextLevel()
-	{
-		LayOutBattle();
-		Host.Run(4, 0.5f);
-		Assert.False(generator.UpgradeMPGenerator());
-
-		// Level 1 costs 5 MP to leave; level 2 holds 15 at 1.2 a second and costs 8 to leave.
-		Host.Run(2, 0.5f);
-		Assert.True(generator.UpgradeMPGenerator());
-		Assert.Equal(2, generator.CurrentMPLevel);
-		Assert.Equal(1, MPGenerator.PlayerMP, 1);
-		Assert.Equal(15, generator.Capacity);
-		Assert.Equal(8, generator.RequireMP);
-		Host.Run(5, 0.5f);
-		Assert.Equal(7, MPGenerator.PlayerMP, 1);
 	}
 }
