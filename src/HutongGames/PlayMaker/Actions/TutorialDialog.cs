@@ -15,7 +15,6 @@ namespace HutongGames.PlayMaker.Actions
 		public FsmEvent sendEvent;
 
 		public int tutorialSection;
-		private TutorialObjectCollector collector;
 		
 		public override void Reset()
 		{
@@ -24,15 +23,15 @@ namespace HutongGames.PlayMaker.Actions
 		public override void OnEnter()
 		{
 			GameObject go = Fsm.GetOwnerDefaultTarget(ownerDefault);
-			collector = go.GetComponent<TutorialObjectCollector> ();
-			collector.tutorialManager.tutorialSection = tutorialSection;
+			TutorialManager tutorialManager = go.GetComponent<TutorialObjectCollector> ().tutorialManager;
+			tutorialManager.tutorialSection = tutorialSection;
 
 			Definition def = new Definition(((int)PopupType.Tutorial).ToString());
 			def.AttributeMap["tutorialType"] = ((int)TutorialType.InGame).ToString();
 			def.AttributeMap["Section"] = tutorialSection.ToString();
 			DialogPopup dialog = (DialogPopup)Manager.PopupManager.ShowPopup(DialogResponse, def);
-			collector.tutorialManager.tutorialID = dialog.tutorialID;
-			collector.tutorialManager.setArrowPoint(true);
+			tutorialManager.tutorialID = dialog.tutorialID;
+			tutorialManager.setArrowPoint(true);
 		}
 
 		private void DialogResponse(PopupResponse response){
