@@ -289,6 +289,12 @@ public class DungeonPopup : PopupController
 		{
 			Manager.UpgradeManager.Purchase(buyUnit, -unlockPrice);
 		}
+		// once paid, the dungeon is open from its first stage
+		else if(unlockPrice > 0)
+		{
+			userProfileMgr.GetSelectedProfile().LevelProgress.Add(dungeonID, 1);
+			userProfileMgr.GetSelectedProfile().SaveLevelProgress();
+		}
 	}
 	#endregion
 

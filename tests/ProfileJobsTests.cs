@@ -301,6 +301,36 @@ public class ProfileJobsTests
 	}
 
 	[Fact]
+	public void ConfirmingAPaidDungeonChargesItAndKeepsItUnlocked()
+	{
+		// The map's icon of the second dungeon (30 gems), its popup, and 40 gems.
+		DungeonIcon icon = null;
+		Open("MapSelection", delegate
+		{
+			DungeonPopup popup = Popup<DungeonPopup>();
+			Set(popup, "animationObject", null);
+			Fill(popup, "dungeonIcon", "unitIcon", "nameLabel", "descriptionLabel", "priceLabel", "messageLabel", "buyButton", "buyButtonLabel");
+			Popups(popup);
+			icon = Add<DungeonIcon>(null, "DungeonIcon");
+			icon.gameObject.AddComponent<UIImageButton>();
+			icon.gameObject.AddComponent<BoxCollider>();
+			Fill(icon, "iconImage", "glowImage", "lockImage", "nameLabel");
+		}, delegate { Manager.UpgradeManager.Purchase(BuyUnit.Gems, -40); });
+		Host.Step(0.02f);
+		icon.setupIcon(Manager.DungeonConfig.getDungeonSetting(2), 1);
+		icon.ChangeIcon(true, false);
+		Assert.True(icon.lockImage.enabled);
+
+		Tap(icon);
+		Tap(Shown<DungeonPopup>().GetComponentInChildren<PopupConfirm>());
+		Host.Step(0.02f);
+		Assert.Equal(10, Manager.UserProfileManager.GetSelectedProfile().Gems);
+		Assert.False(icon.lockImage.enabled);
+		Assert.True(new UserProfile(Manager.UserProfileManager, "Hero1").IsDungeonUnlocked(2));
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
 	public void TheFacebookLoginFailsWithoutAUserThenListsTheFriendsOpenRooms()
 	{
 		LoginFacebookButton button = null;
