@@ -308,9 +308,9 @@ public class UserProfile
 		int totalStages = Manager.DungeonConfig.GetTotalStages(currentLevel[MAP_INDEX]);
 		Debug.Log("totalStages :" + totalStages);
 		
-		// Progress above the stage count means the dungeon is cleared, e.g. 10 stages and progress
-		// 11.
-		if (levelProgress[currentLevel[MAP_INDEX]] > totalStages) 
+		// A stage above the stage count means the dungeon's last stage was just cleared, e.g. 10
+		// stages and stage 11.
+		if (currentLevel[STAGE_INDEX] > totalStages) 
 		{
 			currentLevel[MAP_INDEX]++;
 			int totalDungeons = Manager.DungeonConfig.GetTotalDungeons();

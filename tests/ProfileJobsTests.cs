@@ -209,10 +209,15 @@ public class ProfileJobsTests
 		Assert.Equal("2", loaded.AllArmyLevel["Trump"].LevelNum);
 		Assert.Equal(new List<string> { "Lock", "Lock", "Trump", "Lock", "Lock", "Lock" }, loaded.SelectedSummonArmy);
 
-		// An earlier stage is a replay; past the last stage of the last dungeon the game ends there.
+		// An earlier stage is a replay, and its win goes on to the next stage of that dungeon; past the last
+		// stage of the last dungeon the game ends there.
 		loaded.CurrentDungeon = 1;
+		loaded.CurrentStage = 5;
 		Assert.True(loaded.IsReplay());
+		loaded.Advance();
+		Assert.Equal(new int[] { 1, 6 }, new int[] { loaded.CurrentDungeon, loaded.CurrentStage });
 		loaded.CurrentDungeon = 2;
+		loaded.CurrentStage = 1;
 		for (int i = 0; i < 20; i++)
 			loaded.Advance();
 		Assert.True(loaded.IsGameEnded);
