@@ -206,7 +206,7 @@ public class UserProfileManager : MonoBehaviour
 							{						
 								profileList[i].InGameItemQty[rwdKey] += Convert.ToInt32(data.Reward[rwdKey]);
 							}
-							else if (GetSelectedProfile().BeforeGameItemQty.ContainsKey(rwdKey))
+							else if (profileList[i].BeforeGameItemQty.ContainsKey(rwdKey))
 							{
 								profileList[i].BeforeGameItemQty[rwdKey] += Convert.ToInt32(data.Reward[rwdKey]);
 							}
@@ -274,10 +274,10 @@ public class UserProfileManager : MonoBehaviour
             {
                 // On first read the award date is seeded 50 years in the past, so the first
                 // daily-award check always sees a day that is already over. Month and day are
-                // taken from today.
-                PlayerPrefs.SetInt(FirstAwardYearKey, today.Year - 50); // Swtich to previous for the first time
+                // taken from today (29 February becomes the 28th).
+                PlayerPrefs.SetInt(FirstAwardYearKey, today.AddYears(-50).Year); // Swtich to previous for the first time
                 PlayerPrefs.SetInt(FirstAwardMonthKey, today.Month);
-                PlayerPrefs.SetInt(FirstAwardDayKey, today.Day);
+                PlayerPrefs.SetInt(FirstAwardDayKey, today.AddYears(-50).Day);
             }
 
             return new DateTime(
