@@ -99,7 +99,7 @@ public class DungeonPopup : PopupController
 		unitIcon.spriteName = ((int)buyUnit == 0) ? "icon_gold" : "icon_gem";
 		nameLabel.text = Localization.instance.Get(def.GetAttributeValue("nameKey"));
 		dungeonIcon.spriteName = def.GetAttributeValue("icon_on");
-		descriptionLabel.text = def.GetAttributeValue("descKey");
+		descriptionLabel.text = Localization.instance.Get(def.GetAttributeValue("descKey"));
 		
 		// note there is no isPVP in single player, currently this only for LOGPVP
 		if(def.AttributeMap["isPVP"] != null)
@@ -111,7 +111,7 @@ public class DungeonPopup : PopupController
 			priceLabel.enabled = false;
 			unitIcon.enabled = false;
 			// show message
-			messageLabel.text = def.GetAttributeValue("descKey");
+			messageLabel.text = loc.Get(def.GetAttributeValue("descKey"));
 
 		}
 		else

@@ -695,6 +695,7 @@ public class MapPanel : MonoBehaviour
 				// in pointList.
 				if(string.IsNullOrEmpty(postionSetting))
 				{
+					Destroy(sp.gameObject);
 					continue;
 				}
 				
