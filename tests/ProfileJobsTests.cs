@@ -209,10 +209,15 @@ public class ProfileJobsTests
 		Assert.Equal("2", loaded.AllArmyLevel["Trump"].LevelNum);
 		Assert.Equal(new List<string> { "Lock", "Lock", "Trump", "Lock", "Lock", "Lock" }, loaded.SelectedSummonArmy);
 
-		// An earlier stage is a replay; past the last stage of the last dungeon the game ends there.
+		// An earlier stage is a replay, and its win goes on to the next stage of that dungeon; past the last
+		// stage of the last dungeon the game ends there.
 		loaded.CurrentDungeon = 1;
+		loaded.CurrentStage = 5;
 		Assert.True(loaded.IsReplay());
+		loaded.Advance();
+		Assert.Equal(new int[] { 1, 6 }, new int[] { loaded.CurrentDungeon, loaded.CurrentStage });
 		loaded.CurrentDungeon = 2;
+		loaded.CurrentStage = 1;
 		for (int i = 0; i < 20; i++)
 			loaded.Advance();
 		Assert.True(loaded.IsGameEnded);
@@ -297,6 +302,36 @@ public class ProfileJobsTests
 		Assert.True(GameObject.Find("pvpArrow").GetComponent<UISprite>().enabled);
 		Assert.Equal("3", Manager.UserProfileManager.GetKeyPairConfig("Hero1_UnlockNotificationLevel"));
 		Assert.Equal("1", Manager.UserProfileManager.GetKeyPairConfig("Hero1_UnlockNotificationDungeon"));
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void ConfirmingAPaidDungeonChargesItAndKeepsItUnlocked()
+	{
+		// The map's icon of the second dungeon (30 gems), its popup, and 40 gems.
+		DungeonIcon icon = null;
+		Open("MapSelection", delegate
+		{
+			DungeonPopup popup = Popup<DungeonPopup>();
+			Set(popup, "animationObject", null);
+			Fill(popup, "dungeonIcon", "unitIcon", "nameLabel", "descriptionLabel", "priceLabel", "messageLabel", "buyButton", "buyButtonLabel");
+			Popups(popup);
+			icon = Add<DungeonIcon>(null, "DungeonIcon");
+			icon.gameObject.AddComponent<UIImageButton>();
+			icon.gameObject.AddComponent<BoxCollider>();
+			Fill(icon, "iconImage", "glowImage", "lockImage", "nameLabel");
+		}, delegate { Manager.UpgradeManager.Purchase(BuyUnit.Gems, -40); });
+		Host.Step(0.02f);
+		icon.setupIcon(Manager.DungeonConfig.getDungeonSetting(2), 1);
+		icon.ChangeIcon(true, false);
+		Assert.True(icon.lockImage.enabled);
+
+		Tap(icon);
+		Tap(Shown<DungeonPopup>().GetComponentInChildren<PopupConfirm>());
+		Host.Step(0.02f);
+		Assert.Equal(10, Manager.UserProfileManager.GetSelectedProfile().Gems);
+		Assert.False(icon.lockImage.enabled);
+		Assert.True(new UserProfile(Manager.UserProfileManager, "Hero1").IsDungeonUnlocked(2));
 		Assert.Empty(Host.Exceptions);
 	}
 
