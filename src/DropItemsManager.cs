@@ -187,7 +187,7 @@ public class DropItemsManager : MonoBehaviour
 				
 				// The basic-or-not flag decides which counter is charged and whether the quantity
 				// is spawned as several copies.
-				StartDropItem(deadChar, dropItemKey, deadChar.BasicItemDict.ContainsKey(dropItemKey), false); 
+				StartDropItem(deadChar, dropItemKey, deadChar.BasicItemDict != null && deadChar.BasicItemDict.ContainsKey(dropItemKey), false); 
 				
 			}
 		}
@@ -400,6 +400,7 @@ public class DropItemsManager : MonoBehaviour
 		}
 		
 		//droppableItem
+		if (deadChar.ItemList != null)
 		foreach (KeyValuePair<string, float> item in deadChar.ItemList)
 		{
 			if (item.Value >= 1.0f)
