@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -93,7 +94,7 @@ public class DropItemsManager : MonoBehaviour
 		envManager = gameObject.GetComponent<EnvManager>();
 		LevelDefinition currentLevelDef = Manager.LevelConfig.GetLevel(LevelManager.CurrentLevel);
 		if (currentLevelDef.LevelSetting.ContainsKey("bonusRate"))
-			bonusRate = float.Parse(currentLevelDef.LevelSetting["bonusRate"]);
+			bonusRate = float.Parse(currentLevelDef.LevelSetting["bonusRate"], CultureInfo.InvariantCulture);
 		
 		if (hero == null) {
 			UnitManager unitManager = gameObject.GetComponent<UnitManager>();
@@ -113,10 +114,10 @@ public class DropItemsManager : MonoBehaviour
 		float itemsLimitFactor 	= 1f;		
 		Definition game = Manager.GameConfig.GetDefinitionByInternalKey("game");
 		if(Manager.UserProfileManager.GetSelectedProfile().IsReplay()){
-			coinsLimitFactor 	= float.Parse((string)game.AttributeMap["coinsLimitReplayFactor"]);
-			gemsLimitFactor 	= float.Parse((string)game.AttributeMap["gemsLimitReplayFactor"]);
-			mpLimitFactor		= float.Parse((string)game.AttributeMap["mpLimitReplayFactor"]);
-			itemsLimitFactor 	= float.Parse((string)game.AttributeMap["itemsLimitReplayFactor"]);
+			coinsLimitFactor 	= float.Parse((string)game.AttributeMap["coinsLimitReplayFactor"], CultureInfo.InvariantCulture);
+			gemsLimitFactor 	= float.Parse((string)game.AttributeMap["gemsLimitReplayFactor"], CultureInfo.InvariantCulture);
+			mpLimitFactor		= float.Parse((string)game.AttributeMap["mpLimitReplayFactor"], CultureInfo.InvariantCulture);
+			itemsLimitFactor 	= float.Parse((string)game.AttributeMap["itemsLimitReplayFactor"], CultureInfo.InvariantCulture);
 		}
 			
 		// Caps are truncated after scaling, for example a coinsLimit of 150 with a replay factor
@@ -359,7 +360,7 @@ public class DropItemsManager : MonoBehaviour
 			
 			string key = "appearDuration";	
 			if (itemDef.AttributeMap.ContainsKey(key)) {
-				item.SetAppearTime( float.Parse((string)itemDef.AttributeMap[key]) );
+				item.SetAppearTime( float.Parse((string)itemDef.AttributeMap[key], CultureInfo.InvariantCulture) );
 			}
 			
 			// Each instance subscribes on its own, including clones, so every copy reports its
@@ -393,7 +394,7 @@ public class DropItemsManager : MonoBehaviour
 		//basicItem
 		foreach (KeyValuePair<string, Dictionary<string,string>> item in deadChar.BasicItemDict)
 		{
-			if (float.Parse(item.Value[KEY_ITEM_PROB]) >= 1.0f)
+			if (float.Parse(item.Value[KEY_ITEM_PROB], CultureInfo.InvariantCulture) >= 1.0f)
 			{
 				forceDropItemlist.Add(item.Key);
 			}	
@@ -432,11 +433,11 @@ public class DropItemsManager : MonoBehaviour
 		// and 0.2, a roll of 0.4 picks the second item and a roll of 0.6 picks nothing.
 		foreach (KeyValuePair<string, Dictionary<string,string>> item in deadCharacter.BasicItemDict)
 		{
-			if (chance < previousChance + float.Parse(item.Value[KEY_ITEM_PROB])) {
+			if (chance < previousChance + float.Parse(item.Value[KEY_ITEM_PROB], CultureInfo.InvariantCulture)) {
 				return item.Key;
 			}
 			else {
-				previousChance += float.Parse(item.Value[KEY_ITEM_PROB]);
+				previousChance += float.Parse(item.Value[KEY_ITEM_PROB], CultureInfo.InvariantCulture);
 			}	
 		}
 		return null;

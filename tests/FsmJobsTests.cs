@@ -1,5 +1,6 @@
 // Tests of the game's PlayMaker actions doing their jobs in the FSM graphs of unit prefabs, GameCore and TutorialCore.
 using System.Collections.Generic;
+using System.Globalization;
 using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
 using UnityEngine;
@@ -273,6 +274,39 @@ public class FsmJobsTests
 		Host.Run(4);
 		Assert.Equal("MapSelection", Application.loadedLevelName);
 		Assert.Empty(Host.Exceptions);
+	}
+
+	// A replayed stage on a device whose numbers use a decimal comma: the award is scaled by the replay factor 0.5.
+	[Fact]
+	public void AReplayedStageWonOnADecimalCommaDeviceAwardsItsReplayShare()
+	{
+		CultureInfo device = CultureInfo.CurrentCulture;
+		CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+		comma.NumberFormat.NumberDecimalSeparator = ",";
+		comma.NumberFormat.NumberGroupSeparator = ".";
+		CultureInfo.CurrentCulture = comma;
+		try
+		{
+			Battle();
+			UserProfile profile = Manager.UserProfileManager.GetSelectedProfile();
+			profile.LevelProgress[1] = 2;
+			int coins = profile.Coins;
+			Host.BeginLayout();
+			PlayMakerFSM core = BattleScene();
+			MatchGraph(core);
+			Host.EndLayout();
+			Host.Step(0.02f);
+
+			core.GetComponent<LevelManager>().ProcessGameEnd(PlayerWinLose.Win);
+			Host.Run(5);
+			Assert.Equal("25", Find<UILabel>("Coins0").text);
+			Assert.Equal(coins + 25, new UserProfile(Manager.UserProfileManager, "Hero1").Coins);
+			Assert.Empty(Host.Exceptions);
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = device;
+		}
 	}
 
 	// FakePVP: the match starts after the rival's countdown, with the fake rival's own FSM off; a loss pays 50 coins;

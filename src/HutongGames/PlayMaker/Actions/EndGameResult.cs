@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using ExitGames.Client.Photon.LoadBalancing;
 
 namespace HutongGames.PlayMaker.Actions
@@ -72,8 +73,8 @@ namespace HutongGames.PlayMaker.Actions
 					// both values must parse as floats.
 					if(Manager.UserProfileManager.GetSelectedProfile().IsReplay())
 					{
-						returnCoinsFactor = float.Parse((string)gameConfig.AttributeMap["coinsAwardReplayFactor"]);
-						replayGemsFactor = float.Parse((string)gameConfig.AttributeMap["gemsAwardReplayFactor"]);
+						returnCoinsFactor = float.Parse((string)gameConfig.AttributeMap["coinsAwardReplayFactor"], CultureInfo.InvariantCulture);
+						replayGemsFactor = float.Parse((string)gameConfig.AttributeMap["gemsAwardReplayFactor"], CultureInfo.InvariantCulture);
 					}
 	
 					Definition levelSetting = Manager.LevelConfig.GetLevelSetting(Manager.DungeonConfig.GetStageLevel(userProfile.CurrentDungeon,userProfile.CurrentStage));
