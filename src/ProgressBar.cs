@@ -60,9 +60,9 @@ public class ProgressBar : MonoBehaviour
 	public void AddStageEnemies (int count)
 	{
 		stageEnemies += count;
-		// Spreads only the width still left over the new total; e.g. width 400, step 20, 5 killed,
-		// total raised to 30 gives 300 / 30 = 10 per step.
-		stepSize = (1.0f / (float)stageEnemies) * (waveBar.transform.localScale.x - (killedCounter*stepSize));
+		// Spreads only the width still left over the enemies still left; e.g. width 400, step 20,
+		// 5 killed, total raised to 30 gives 300 / 25 = 12 per step.
+		stepSize = (1.0f / (float)(stageEnemies - killedCounter)) * ((stageEnemies - count - killedCounter) * stepSize);
 	}
 	
 	
@@ -80,12 +80,12 @@ public class ProgressBar : MonoBehaviour
 		// then make progress bar localPosition.x to initial point
 		  Character character = (Character)sender;
 		
-			// A hero death sends the bar and marker back to the start, yet killedCounter is still
-			// increased.
+			// A hero death sends the bar, the marker and the kill count back to the start.
 			if (character.UnitType == UnitType.Hero)
 			{
 	            //change bar to first position to start restart progress
 	            waveBar.fillAmount = 0;
+				killedCounter = 0;
 				if(wavePoint != null)
 					wavePoint.gameObject.transform.localPosition = new Vector3(0, wavePoint.gameObject.transform.localPosition.y, wavePoint.gameObject.transform.localPosition.z);
 
@@ -95,9 +95,9 @@ public class ProgressBar : MonoBehaviour
 			{
 				if(wavePoint != null)
 					wavePoint.gameObject.transform.localPosition = new Vector3(wavePoint.gameObject.transform.localPosition.x + stepSize, wavePoint.gameObject.transform.localPosition.y, wavePoint.gameObject.transform.localPosition.z);
-				// The fill shows how many enemies remain; e.g. 20 enemies with 5 killed gives
-				// 0.75.
-				waveBar.fillAmount = (float)(stageEnemies - killedCounter)/ (float)stageEnemies;
+				// The fill shows how many enemies were killed; e.g. 20 enemies with 5 killed gives
+				// 0.25.
+				waveBar.fillAmount = (float)killedCounter/ (float)stageEnemies;
 			}
 
 	}

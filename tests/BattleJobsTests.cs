@@ -173,6 +173,40 @@ public class BattleJobsTests
 		Assert.Empty(Host.Exceptions);
 	}
 
+	// The wave bar fills with the kills and its marker steps on; a summoner's enemy spreads the width left over the
+	// enemies left, so the last kill brings both to the end.
+	[Fact]
+	public void TheWaveBarFillsWithTheKillsAndReachesItsEndWithASummonedEnemy()
+	{
+		LayOutStage(delegate { });
+		ProgressBar bar = Find<ProgressBar>("ProgressBar");
+		Transform marker = Add<UISprite>(bar.gameObject, "WavePoint").transform;
+		Set(bar, "wavePoint", marker.GetComponent<UISprite>());
+		Host.BeginLayout();
+		GameObject summoner = Child(GameObject.Find("Unit/Enemy"), "Summoner");
+		summoner.AddComponent<exSprite>();
+		Set(summoner.AddComponent<Unit>(), "unitOwner", UnitOwner.Enemy);
+		SummoningSpell spell = summoner.AddComponent<SummoningSpell>();
+		Set(spell, "markerTracker", summoner.AddComponent<PhysicsEventDispatcher>());
+		Set(spell, "summonKeys", new List<string> { "E_Goblin" });
+		Host.EndLayout();
+
+		// Two of stage 1-1's four goblins fall, then a fifth is summoned; with wave 2's two it takes the last half in
+		// three steps.
+		Host.Run(5f);
+		foreach (Character enemy in Enemies())
+			enemy.DealDamage(1000);
+		spell.StartCoroutine("Summon");
+		Host.Run(8f);
+		Assert.Equal(3, Enemies().Count);
+		foreach (Character enemy in Enemies())
+			enemy.DealDamage(1000);
+		Host.Step(0.02f);
+		Assert.Equal(1f, bar.GetComponent<UIFilledSprite>().fillAmount, 3);
+		Assert.Equal(1f, marker.localPosition.x, 3);
+		Assert.Empty(Host.Exceptions);
+	}
+
 	[Fact]
 	public void AFallenHeroIsRevivedWithAPotionOrGemsAndWithoutThemTheStageIsLost()
 	{

@@ -422,7 +422,7 @@ public class MenuJobsTests
 	}
 
 	[Fact]
-	public void TheBattleShowsItsStageAndTheWaveBarGoesDownAsEnemiesFall()
+	public void TheBattleShowsItsStageAndTheWaveBarFillsAsEnemiesFall()
 	{
 		Begin();
 		Host.RegisterScene("CoreGame", LayOutBattle);
@@ -434,7 +434,7 @@ public class MenuJobsTests
 		goblin.SetActive(false);
 		goblin.AddComponent<Character>().UnitType = UnitType.EnemyUnit;
 		GameObject.Find("ProgressBar").GetComponent<ProgressBar>().UnitDead(goblin.GetComponent<Character>());
-		Assert.Equal(0.75f, GameObject.Find("Bar").GetComponent<UIFilledSprite>().fillAmount);
+		Assert.Equal(0.25f, GameObject.Find("Bar").GetComponent<UIFilledSprite>().fillAmount);
 		Assert.Equal(100f, GameObject.Find("Point").transform.localPosition.x);
 		Assert.Empty(Host.Exceptions);
 	}
