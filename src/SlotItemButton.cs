@@ -119,11 +119,8 @@ public class SlotItemButton : MonoBehaviour, IComparable<SlotItemButton> {
 		else
 		{
 			filledButton.target.color = ButtonOnColor;
-		}
-			// Runs in both branches, so the off sprite set for a zero count is replaced right
-			// away; only the colour marks it as empty.
 			filledButton.normalSprite = buttonOnImageName;
-			
+		}
 		
 		filledButton.fillTarget.spriteName = filledButton.normalSprite;
 		filledButton.hoverSprite = filledButton.normalSprite;
