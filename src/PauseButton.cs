@@ -109,8 +109,8 @@ public class PauseButton : MonoBehaviour {
 		pausePopupDef.AttributeMap = data;
 		Manager.PopupManager.ShowPopup(PauseResponse, pausePopupDef);
 		
-		//if game is not paused then pause game
-		if (!levelManager.isGamePaused()) {
+		//if game is not paused then pause game (before Start there is no game to pause yet)
+		if (levelManager != null && !levelManager.isGamePaused()) {
 			Manager.Audio.StopBackgroundMusic ();
 			levelManager.PauseInGame();
 			if(pauseButtonHandler != null)
