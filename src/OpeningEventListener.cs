@@ -77,7 +77,8 @@ public class OpeningEventListener : MonoBehaviour {
 	        {
 	            state.speed = 0;
 	        }
-            LoadTutorialScene();
+            // Goes on as the opening's end does, so a player past the tutorial skips it.
+            AnimationEnd();
 
       	}
 

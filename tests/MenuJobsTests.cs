@@ -290,6 +290,23 @@ public class MenuJobsTests
 	}
 
 	[Fact]
+	public void EscapeInTheOpeningsSkipWindowLeadsAPlayerPastTheTutorialToTheProfile()
+	{
+		Begin();
+		Host.RegisterScene("OP_slayer", delegate { Sounds(); });
+		StartIn(Scene.OP_Slayer, "Hero1");
+		// The opening, once its scene's sounds have started.
+		Host.BeginLayout();
+		Add<Animation>(null, "Opening").gameObject.AddComponent<OpeningEventListener>().tutorialManager = new GameObject("TutorialManager");
+		Host.EndLayout();
+		Manager.UserProfileManager.isPassedTutorial = true;
+		GameObject.Find("Opening").SendMessage("EnableSkip");
+		Host.PressKey(KeyCode.Escape);
+		Assert.Equal(new string[] { "OP_slayer", "Loading", "UserProfile" }, Scenes(3f).ToArray());
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
 	public void TheEndingThanksTheChosenHeroAndItsContinueButtonGoesToTheMap()
 	{
 		Begin();
