@@ -136,8 +136,7 @@ public class SceneManager : MonoBehaviour
 			yield return true;
 		}
 		
-		// Loads nextScene, not a parameter, so LoadSceneWithLoadingScreen must have set it first.
-		async = Application.LoadLevelAsync(sceneName[nextScene]);
+		async = Application.LoadLevelAsync(sceneName[scene]);
 		loadStart = Time.time;
 		// Progress bar is time-based: it fills over 9 seconds and holds at 90% until the load is
 		// done, e.g. 4.5 s in shows 0.5.
