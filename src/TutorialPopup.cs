@@ -306,12 +306,12 @@ public class TutorialPopup : PopupController
 				// first target.
 				pointer.transform.localPosition = new Vector3(750,-360,0);
 			}			
-			// The pointer target is a world position, while the tween works in local space; both
-			// are compared as they are.
+			// The pointer target is a world position, while the tween works in local space, so the
+			// tween's end is the target in the pointer's parent space.
 			Vector3 pointerTarget = GetTargetPointFromString(stepDef.GetAttributeValue("pointerPosition"), pointer.cachedTransform.position);
 			if (stepDef.AttributeMap["pointerMovement"] != null) {
 				pointerTweener.from = pointerTweener.cachedTransform.localPosition;
-				pointerTweener.to = pointerTarget;
+				pointerTweener.to = pointerTweener.cachedTransform.parent.InverseTransformPoint(pointerTarget);
 				if (pointerTweener.to == pointerTweener.from) {
 					pointerMoveEnd();
 				} else {

@@ -39,7 +39,7 @@ namespace UnityEngine
             return position + Vector3.Scale(lossyScale, point);
         }
 
-        internal Vector3 InverseTransformPoint(Vector3 point)
+        public Vector3 InverseTransformPoint(Vector3 point)
         {
             Vector3 d = point - position;
             Vector3 s = lossyScale;
