@@ -47,12 +47,12 @@ public class ButtonTransponder : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A press down fires the release receiver and a release fires the press receiver, in both
+	/// A release fires the release receiver and a press down fires the press receiver, in both
 	/// modes.
 	/// </summary>
-	public void onPress( bool isPressed )
+	public void OnPress( bool isPressed )
 	{
-		if (isPressed)
+		if (!isPressed)
 		{
 			if (mode == ButtonMode.byDelegate)
 			{
