@@ -51,7 +51,7 @@ public class MessagePopup : PopupController {
 		this.responseHandler = pHandler;
 		def = pDef;
 		
-		if(pDef.AttributeMap["PopupPosition"]!=null) {
+		if(animationObject && pDef.AttributeMap["PopupPosition"]!=null) {
 			string[] triggerPos = pDef.GetAttributeValue("PopupPosition").Split(new char[] { ',' });
 			if(triggerPos.Length == 2) {
 				// The whole animated body moves, so every child widget follows the PopupPosition

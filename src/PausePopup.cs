@@ -39,7 +39,7 @@ public class PausePopup : PopupController
         def = pDef;
         // PopupPosition is "x,y"; any other number of parts leaves the position unchanged, and a
         // non-numeric part makes float.Parse throw.
-        if (pDef.AttributeMap["PopupPosition"] != null)
+        if (animationObject && pDef.AttributeMap["PopupPosition"] != null)
         {
             string[] pos = (pDef.GetAttributeValue("PopupPosition").Split(','));
             if (pos.Length == 2)

@@ -39,7 +39,7 @@ public class RewardPopup : PopupController
 		
 		// Each position attribute is "x,y" in local units. Any other count of parts is ignored,
 		// and a non-numeric part makes float.Parse throw.
-		if (pDef.AttributeMap["PopupPosition"] != null)
+		if (animationObject && pDef.AttributeMap["PopupPosition"] != null)
 		{
 			string[] pos = pDef.GetAttributeValue("PopupPosition").Split(',');
 			if (pos.Length == 2)
@@ -177,8 +177,8 @@ public class RewardPopup : PopupController
 				cancelButton.target.enabled = true;
 				cancelButton.gameObject.active = true;
 				cancelButtonLabel.text = pDef.GetAttributeValue("CancelButtonLabel");
-				// This assumes okButton is assigned whenever a cancel label is given.
-				okButton.transform.localPosition = new Vector3(120, 0, 0);
+				if (okButton != null)
+					okButton.transform.localPosition = new Vector3(120, 0, 0);
 				cancelButton.transform.localPosition = new Vector3(-120, 0, 0);
 			}
 			
