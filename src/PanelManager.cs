@@ -89,11 +89,11 @@ public class PanelManager : MonoBehaviour {
 			panelSequence.RemoveAt(panelSequence.Count - 1);
 		}
 		if (panelSequence.Count > 0) {
-			Vector3 pos = panelGroup[panelSequence[panelSequence.Count - 1]].transform.position;
-			// The newly exposed panel is moved to a world z equal to the remaining stack depth
-			// before being shown again.
-			pos.z = panelSequence.Count;
-			panelGroup[panelSequence[panelSequence.Count - 1]].transform.position = pos;
+			Vector3 pos = panelGroup[panelSequence[panelSequence.Count - 1]].transform.localPosition;
+			// The newly exposed panel is moved back to the local z ShowPanel gave it for the
+			// remaining stack depth before being shown again.
+			pos.z = -panelDiff * panelSequence.Count;
+			panelGroup[panelSequence[panelSequence.Count - 1]].transform.localPosition = pos;
 			panelGroup[panelSequence[panelSequence.Count - 1]].Show();
 			
 			pos = screenPlaneClone.transform.position;
