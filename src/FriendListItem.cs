@@ -57,17 +57,20 @@ public class FriendListItem : MonoBehaviour
     {
 	    var www  = new WWW(playerPic);
 	    yield return www;
+	    // A reused item replaces the picture of its last refresh.
+	    if (mTex != null)
+	        Destroy(mTex);
 	    mTex = www.texture;
         if (mTex != null)
         {
-            // Creates a new material rather than editing the shared one, so each item shows its
-            // own picture.
+            // Creates its own material once rather than editing the shared one, so each item shows
+            // its own picture.
             if (profilePicture.material == null)
             {
                 mMat = new Material(Shader.Find("Unlit/Transparent Colored"));
 
             }
-            else
+            else if (profilePicture.material != mMat)
             {
                 mMat = new Material(profilePicture.material);
             }

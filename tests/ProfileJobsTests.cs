@@ -349,6 +349,15 @@ public class ProfileJobsTests
 		Assert.Equal("Lee", Label(items[0], "playerName"));
 		Assert.Equal(Text("txt_Join"), Label(items[0], "button/labelText"));
 		Host.Step(0.02f);
+
+		// Refreshed, Lee's row is reused: its picture keeps the row's own material, and the last picture goes.
+		UITexture picture = items[0].transform.Find("profilePicture").GetComponent<UITexture>();
+		Material material = picture.material;
+		Texture last = material.mainTexture;
+		friends.UpdateRoomList();
+		Host.Step(0.02f);
+		Assert.Same(material, picture.material);
+		Assert.True(last == null && picture.material.mainTexture != null);
 		FacebookHost.Reset();
 		Assert.Empty(Host.Exceptions);
 	}
