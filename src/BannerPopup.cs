@@ -224,6 +224,11 @@ public class BannerPopup : PopupController
 		screenPlane.gameObject.active = false;
 		base.FinishHide();
 		
+		// the banner's own material and texture go with it
+		if( mMat != null )
+			Destroy(mMat);
+		if( mTex != null )
+			Destroy(mTex);
 		// clean up done. we get rid of this popup
 		Destroy(gameObject);
 	}
@@ -277,10 +282,10 @@ public class BannerPopup : PopupController
 		WWW www = new WWW(bannerUrl);
 		yield return www;
 
-		// On a failed request the texture may be null or a placeholder; only a non-null texture
-		// replaces the material.
+		// On a failed request the texture may be null or a placeholder; only the texture of a
+		// request without an error replaces the material.
 		mTex = www.texture;
-		if (mTex != null)
+		if (string.IsNullOrEmpty(www.error) && mTex != null)
 		{
 			// if there is no previous mat, create one
 			if(bannerImg.material == null)

@@ -135,6 +135,12 @@ namespace UnityEngine
             get { return new Texture2D(); }
         }
 
+        /// <summary>Why the download failed: there is no network.</summary>
+        public string error
+        {
+            get { return "No network"; }
+        }
+
         public void Dispose()
         {
         }
