@@ -122,7 +122,7 @@ public class AudioManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Makes a new object for each sound. Non-looping ones are destroyed after clip.length seconds.
+    /// Makes a new object for each sound. Non-looping ones are destroyed once the clip has played at its pitch.
     /// Looping ones live until the caller destroys them. A null clip throws on clip.name.
     /// </summary>
     public AudioSource Play(AudioClip clip, bool loop, Vector3 position, float volume, float pitch)
@@ -140,8 +140,8 @@ public class AudioManager : MonoBehaviour {
             source.loop = loop;
         }else
         {
-            // Timing uses clip.length and ignores pitch, so a pitch below 1 cuts the sound short.
-            GameObject.Destroy(aGameObject, clip.length);
+            // The clip plays for its length over the pitch, so a slowed sound is heard to its end.
+            GameObject.Destroy(aGameObject, clip.length / Mathf.Abs(pitch));
         }
 
         return source;

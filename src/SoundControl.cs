@@ -135,8 +135,8 @@ public class SoundControl : MonoBehaviour
 		}
 		catch(System.Exception e)
 		{
-			// clip.name is read inside the handler, so a null clip throws again from the catch.
-			Debug.Log("** EXCEPTION " + e.Message + "\n" + Manager.SceneManager.CurrentScene+" Fail to play SFX : "+clip.name);
+			// The clip itself is logged, so a null clip does not throw again from the catch.
+			Debug.Log("** EXCEPTION " + e.Message + "\n" + Manager.SceneManager.CurrentScene+" Fail to play SFX : "+clip);
 		}
 	}
 	
@@ -148,7 +148,7 @@ public class SoundControl : MonoBehaviour
 		}
 		catch(System.Exception e)
 		{
-			Debug.Log("** EXCEPTION " + e.Message + "\n" + Manager.SceneManager.CurrentScene+" Fail to play SFX : "+clip.name);
+			Debug.Log("** EXCEPTION " + e.Message + "\n" + Manager.SceneManager.CurrentScene+" Fail to play SFX : "+clip);
 		}
 	}
 	
