@@ -200,9 +200,7 @@ namespace HutongGames.PlayMaker.Actions
 		private void PortaDestroyHandler(object sender){
 			Character enemy = (Character)sender;
 			enemyPosX = enemy.transform.localPosition.x;
-			// This unsubscribes from beforeDeadEvent, but the subscription was made on
-			// unitDeadEvent.
-			enemy.beforeDeadEvent -= EnemyDeadHandler;
+			enemy.unitDeadEvent -= PortaDestroyHandler;
 			Fsm.Event(sendEvent);
 		}
 
