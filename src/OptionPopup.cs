@@ -232,8 +232,10 @@ public class OptionPopup : PopupController {
 			autoLoginThumb.transform.localPosition = new Vector3(0, 0, 0);
 		}
 		
-		// Handlers are added each time ResetUI runs, including after a data reset, so release
-		// sounds can play more than once.
+		// ResetUI runs again after a data reset, so the handlers are taken off before they are
+		// added, and a release plays its sound once.
+		UIEventListener.Get(sfxSlider.thumb.gameObject).onPress -= OnPressSFXThumb;
+		UIEventListener.Get(bgmSlider.thumb.gameObject).onPress -= OnPressBGMThumb;
 		UIEventListener.Get(sfxSlider.thumb.gameObject).onPress += OnPressSFXThumb;
 		UIEventListener.Get(bgmSlider.thumb.gameObject).onPress += OnPressBGMThumb;
 		

@@ -288,6 +288,7 @@ public class TitleEventListener : MonoBehaviour
 				if(exitPopupShowed == true)
 				{
 					Manager.PopupManager.HideLastPopup();
+					exitPopupShowed = false;
 				}
 				
 				showedForceUpdatePopup = true;
@@ -315,6 +316,7 @@ public class TitleEventListener : MonoBehaviour
 					if(exitPopupShowed == true)
 					{
 						Manager.PopupManager.HideLastPopup();
+						exitPopupShowed = false;
 					}
 					
 					showedForceUpdatePopup = true;
