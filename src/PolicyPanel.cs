@@ -16,12 +16,19 @@ public class PolicyPanel : MonoBehaviour {
 		argeeButton.ClickHandler += HandleArgeeButtonClick;
 		if (Manager.UserProfileManager.CurrentLanguage == GameLanguage.Korean) {
 			contentKorLable.enabled = true;
-			Destroy( contentEngLable.gameObject );
+			if (contentEngLable != null)
+				Destroy( contentEngLable.gameObject );
 		} else {
 			contentEngLable.enabled = true;
-			Destroy( contentKorLable.gameObject );
+			if (contentKorLable != null)
+				Destroy( contentKorLable.gameObject );
 		}
 		lableTable.Reposition ();
+	}
+
+	void OnDisable ()
+	{
+		argeeButton.ClickHandler -= HandleArgeeButtonClick;
 	}
 
 	void HandleArgeeButtonClick(GameObject sender) {
