@@ -41,13 +41,15 @@ public class HeroLife : MonoBehaviour {
       else
         name.text = string.Empty;
     } else {
-      // Outside PVP the enemy hero stays unset, and Update then reads it.
+      // Outside PVP there is no enemy hero, so the bar has nothing to follow and does not update.
       if( playerProfile.GameMode == GamePlayMode.PVP || playerProfile.GameMode == GamePlayMode.FakePVP ) {
         name.text = Manager.UserProfileManager.EnemyProfile.PlayerName;
         hero = unitManager.SummonedEnemyHero;
         base.gameObject.SetActiveRecursively( true );
-      } else
+      } else {
         name.text = string.Empty;
+        enabled = false;
+      }
     }
 
     FlashSprite();

@@ -355,6 +355,10 @@ public class BattleJobsTests
 		Host.BeginLayout();
 		HeroLife life = Widgets(new GameObject("HeroLife").AddComponent<HeroLife>());
 		life.transform.Find("lifeEffect0").gameObject.AddComponent<TweenScale>();
+		// The enemy's bar, which outside PVP has no hero to follow.
+		HeroLife enemyLife = Widgets(new GameObject("EnemyLife").AddComponent<HeroLife>());
+		enemyLife.transform.Find("lifeEffect0").gameObject.AddComponent<TweenScale>();
+		Set(enemyLife, "IsPlayer", false);
 		MPButton mp = Widgets(new GameObject("MPButton").AddComponent<MPButton>());
 		foreach (UISprite level in mp.blueBar)
 			level.enabled = false;
