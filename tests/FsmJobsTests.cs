@@ -225,6 +225,34 @@ public class FsmJobsTests
 		Assert.Empty(Host.Exceptions);
 	}
 
+	// Killed mid-swing, a fighter whose attack state stops its combo clip on exit lands no blow from that clip.
+	[Fact]
+	public void AFighterKilledMidSwingLandsNoBlow()
+	{
+		Battle();
+		Host.BeginLayout();
+		Character goblin = Unit<Character>("Goblin", UnitOwner.Player, 0, Clip("Attack00", 0.5f).AddEvent(0.3f, "DoMeleeDamage"));
+		Attack<MeleeAttack>(goblin, 2, 10, 1);
+		Character archer = Unit<Character>("Archer", UnitOwner.Player, 0, Clip("Shoot00", 0.5f).AddEvent(0.3f, "DoRangedDamage"));
+		Attack<RangedAttack>(archer, 2, 10, 1);
+		Character orc = Unit<Character>("Orc", UnitOwner.Enemy, 0.8f);
+		Graph(goblin).AddState("Melee", new PlayMeleeAttackAnimation { animName = "Attack", stopOnExit = true });
+		Graph(archer).AddState("Shoot", new PlayRangedAttackAnimation { animName = "Shoot", stopOnExit = true });
+		foreach (Character unit in new Character[] { goblin, archer })
+		{
+			Graph(unit).AddState("Dead", new GoToHell());
+			Graph(unit).AddGlobalTransition(global::Unit.DEATH_EVENT_NAME, "Dead");
+		}
+		Host.EndLayout();
+
+		Host.Run(0.1f);
+		goblin.DealDamage(1000);
+		archer.DealDamage(1000);
+		Host.Run(0.4f);
+		Assert.Equal(50, orc.Hp);
+		Assert.Empty(Host.Exceptions);
+	}
+
 	// A building shows damage below half its HP, then the half-broken look, and its whole look again once healed.
 	[Fact]
 	public void ABuildingShowsItsDamageBelowHalfItsHpAndRecoversWhenHealed()

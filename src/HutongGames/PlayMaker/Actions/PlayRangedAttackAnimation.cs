@@ -144,8 +144,8 @@ namespace HutongGames.PlayMaker.Actions
             if (go != null)
             {
                 exSpriteAnimation exSpriteAnimation = go.GetComponent<exSpriteAnimation>();
-                // Matches the base name, not the suffixed clip actually played.
-                if (exSpriteAnimation != null && exSpriteAnimation.IsPlaying(this.animName.Value))
+                // Stops the combo-suffixed clip that was played.
+                if (exSpriteAnimation != null && this.anim != null && exSpriteAnimation.IsPlaying(this.anim.name))
                 {
                     exSpriteAnimation.Stop();
                 }
