@@ -119,12 +119,12 @@ namespace HutongGames.PlayMaker.Actions
                 }
             }
 
-            // Sends loopEvent on the frame time first passes length. prevAnimTime is set only on
-            // enter, so the event can repeat while time stays past length.
-            if (this.anim.wrapMode != WrapMode.ClampForever && this.anim.time > this.anim.length && this.prevAnimTime < this.anim.length)
+            // Sends loopEvent once on each frame the time passes another multiple of length.
+            if (this.anim.wrapMode != WrapMode.ClampForever && Mathf.Floor(this.anim.time / this.anim.length) > Mathf.Floor(this.prevAnimTime / this.anim.length))
             {
                 this.Fsm.Event(this.loopEvent);
             }
+            this.prevAnimTime = this.anim.time;
         }
 
         public override void OnExit()

@@ -119,14 +119,13 @@ namespace HutongGames.PlayMaker.Actions
                 }
             }
 
-            // loopEvent fires when time passes length while the stored prevAnimTime was below it.
-            // prevAnimTime is only set on enter.
+            // loopEvent fires once each time the play time passes another multiple of length.
             if (this.anim.wrapMode != WrapMode.ClampForever &&
-                this.anim.time > this.anim.length &&
-                this.prevAnimTime < this.anim.length)
+                Mathf.Floor(this.anim.time / this.anim.length) > Mathf.Floor(this.prevAnimTime / this.anim.length))
             {
                 this.Fsm.Event(this.loopEvent);
             }
+            this.prevAnimTime = this.anim.time;
         }
 
         public override void OnExit()

@@ -107,14 +107,13 @@ namespace HutongGames.PlayMaker.Actions
                 }
             }
 
-            // loopEvent needs time past length and the stored start time below it. Since the start
-            // time never updates, the event can repeat.
+            // loopEvent is sent once each time the play time passes another multiple of length.
             if (this.anim.wrapMode != WrapMode.ClampForever && 
-                this.anim.time > this.anim.length && 
-                this.prevAnimTime < this.anim.length)
+                Mathf.Floor(this.anim.time / this.anim.length) > Mathf.Floor(this.prevAnimTime / this.anim.length))
             {
                 this.Fsm.Event(this.loopEvent);
             }
+            this.prevAnimTime = this.anim.time;
         }
 
         public override void OnExit()
