@@ -122,7 +122,7 @@ public class HealingSpell : Action
 
 		foreach(Unit unit in targets)
 		{
-			if(unit.Hp < unit.MaxHp)
+			if(unit.Hp > 0 && unit.Hp < unit.MaxHp)
 			{
 				unit.HealDamage(power, criticalRate);
 
@@ -146,7 +146,7 @@ public class HealingSpell : Action
 					Instantiate(hitEffects[currentCombo], effectPosition.Value, Quaternion.identity);
 				}
 
-				// Only the first wounded target in list order is healed per cast.
+				// Only the first wounded living target in list order is healed per cast.
 				return;
 			}
 		}

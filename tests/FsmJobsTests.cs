@@ -253,6 +253,30 @@ public class FsmJobsTests
 		Assert.Empty(Host.Exceptions);
 	}
 
+	// A healer's cast heals the first wounded ally in its reach that is alive, not one dying there. A player's healing
+	// reach is on the enemy's sight layer, so that it sees its own side's bodies.
+	[Fact]
+	public void AHealersCastPassesOverADyingAllyToHealAWoundedOne()
+	{
+		Battle();
+		Host.BeginLayout();
+		Character dying = Unit<Character>("Dying", UnitOwner.Player, 0.5f, Clip("Die", 1));
+		Character knight = Unit<Character>("Knight", UnitOwner.Player, 1);
+		Character healer = Unit<Character>("Healer", UnitOwner.Player, 0, Clip("Cast", 0.5f).AddEvent(0.3f, "Heal"));
+		Attack<HealingSpell>(healer, 2, 10, 1).transform.Find("Sight").gameObject.layer = 12;
+		Graph(healer).AddState("Cast", new PlaySpriteAnimation { animName = "Cast" });
+		Graph(dying).AddState("Stand");
+		Graph(dying).AddState("Dead", new PlaySpriteAnimation { animName = "Die" });
+		Graph(dying).AddGlobalTransition(global::Unit.DEATH_EVENT_NAME, "Dead");
+		Host.EndLayout();
+
+		Host.Run(0.1f);
+		dying.DealDamage(1000);
+		Host.Run(0.4f);
+		Assert.Equal(60, knight.Hp);
+		Assert.Empty(Host.Exceptions);
+	}
+
 	// A building shows damage below half its HP, then the half-broken look, and its whole look again once healed.
 	[Fact]
 	public void ABuildingShowsItsDamageBelowHalfItsHpAndRecoversWhenHealed()
