@@ -1,8 +1,11 @@
 using UnityEngine;
 using System.Collections;
+using System.Collections.Generic;
 
 public class SkillPower : Item
 {
+	private Dictionary<ObjectLevelDefinition, string> originalDamage = new Dictionary<ObjectLevelDefinition, string>();
+
 	public SkillPower()
 	{
 	}
@@ -11,11 +14,22 @@ public class SkillPower : Item
 	{
 		base.Awake();
 	}
+
+	/// <summary>
+	/// Puts back the damage values saved at the first use, so the next match starts from the loaded ones.
+	/// </summary>
+	private void OnDestroy()
+	{
+		foreach(var pair in originalDamage)
+		{
+			pair.Key.SetAttributeValue("damage", pair.Value);
+		}
+	}
 	
 	/// <summary>
 	/// Raises damage at every level of each skill of every Hero in args by affectedValue percent.
-	/// For example, 100 damage with 20 gives 120. The change is written into the shared definitions
-	/// and compounds on each use.
+	/// For example, 100 damage with 20 gives 120. The change is written into the shared definitions,
+	/// always from the damage they had before the first use, and OnDestroy puts it back.
 	/// </summary>
 	public override bool TriggerEffect(GameEventType eventType, Hashtable args)
 	{
@@ -32,7 +46,11 @@ public class SkillPower : Item
 					for(int i=0; i < levelArray.Count; ++i)
 					{
 						ObjectLevelDefinition levelDef = (ObjectLevelDefinition) levelArray[i];
-						float damage = float.Parse(levelDef.GetAttributeValue("damage"));
+						if(!originalDamage.ContainsKey(levelDef))
+						{
+							originalDamage.Add(levelDef, levelDef.GetAttributeValue("damage"));
+						}
+						float damage = float.Parse(originalDamage[levelDef]);
 						levelDef.SetAttributeValue("damage", (damage + damage * affectedValue * 0.01f).ToString());
 					}
 				}

@@ -249,6 +249,8 @@ public class BattleJobsTests
 		{
 			p.ActivatedItem.Add("CI01_LuckyPotion");
 			p.BeforeGameItemQty["CI01_LuckyPotion"] = 1;
+			p.ActivatedItem.Add("CI03_SkillPower");
+			p.BeforeGameItemQty["CI03_SkillPower"] = 1;
 			p.InGameItemQty["CI07_MPPotion"] = 2;
 		});
 		UserProfile profile = Manager.UserProfileManager.GetSelectedProfile();
@@ -267,6 +269,14 @@ public class BattleJobsTests
 		Host.Run(5f);
 		Assert.False(items.UseSlotItem("CI07_MPPotion"));
 		Assert.Equal(1, profile.InGameItemQty["CI07_MPPotion"]);
+
+		// The skill power potion raised the hero's skill damage by 10 % for this stage, and the next one starts from
+		// the skill's own damage.
+		ObjectLevelDefinition skill = (ObjectLevelDefinition)units.SummonedHero.SpDef[0].LevelArray[0];
+		Assert.Equal(33, float.Parse(skill.GetAttributeValue("damage")), 3);
+		Manager.SceneManager.LoadScene(Scene.MapSelection);
+		Host.Step(0.02f);
+		Assert.Equal("30", skill.GetAttributeValue("damage"));
 		Assert.Empty(Host.Exceptions);
 	}
 
