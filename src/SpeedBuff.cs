@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
-/// Scales the move speed of every unit in PlayerSpawnList, not only the unit this component is on.
+/// Scales the move speed of every unit in the spawn list of the side whose unit this component is on.
 /// </summary>
 public class SpeedBuff : Buff {
 	protected const string RESOURCE_EFFECT = "Effect/Item/moveup/moveup_effect";
@@ -18,9 +18,10 @@ public class SpeedBuff : Buff {
 	protected override void Awake() {
 		base.Awake();
 		unitManager = GameObject.Find("GameCore").GetComponent<UnitManager>();
+		character = GetComponent<Character>();
 		resetSpawnList = new Dictionary<string,float>();
 		// Saves base speeds per spawn key so the multiplier always applies to the unbuffed value.
-		foreach(KeyValuePair<string, Character> keyvalue in unitManager.UnitCounter.PlayerSpawnList) {
+		foreach(KeyValuePair<string, Character> keyvalue in SpawnList) {
 			resetSpawnList.Add(keyvalue.Key, keyvalue.Value.MoveSpeed);
 		}
 	}
@@ -36,7 +37,7 @@ public class SpeedBuff : Buff {
 	}
 	
 	protected override void Reset() {
-		foreach(KeyValuePair<string, Character> keyvalue in unitManager.UnitCounter.PlayerSpawnList) {
+		foreach(KeyValuePair<string, Character> keyvalue in SpawnList) {
 			if(resetSpawnList.ContainsKey(keyvalue.Key)) {
 				keyvalue.Value.MoveSpeed = resetSpawnList[keyvalue.Key];
 			}
@@ -48,7 +49,7 @@ public class SpeedBuff : Buff {
 	}
 	
 	protected override void UpdateValue(float value) {
-		Dictionary<string, Character> updateList = unitManager.UnitCounter.PlayerSpawnList;
+		Dictionary<string, Character> updateList = SpawnList;
 		foreach (KeyValuePair<string, Character> keyvalue in updateList) {
 			// Units spawned after Awake get their current speed saved as their base the first time
 			// they are updated.
@@ -57,6 +58,21 @@ public class SpeedBuff : Buff {
 			}
 			keyvalue.Value.MoveSpeed = resetSpawnList[keyvalue.Key] * value;
 		}
-		unitManager.UnitCounter.PlayerSpawnList = updateList;
+		SpawnList = updateList;
+	}
+
+	/// <summary>
+	/// The spawn list of the side that owns the unit carrying the buff.
+	/// </summary>
+	private Dictionary<string, Character> SpawnList {
+		get {
+			return character.UnitOwner == UnitOwner.Player ? unitManager.UnitCounter.PlayerSpawnList : unitManager.UnitCounter.EnemySpawnList;
+		}
+		set {
+			if(character.UnitOwner == UnitOwner.Player)
+				unitManager.UnitCounter.PlayerSpawnList = value;
+			else
+				unitManager.UnitCounter.EnemySpawnList = value;
+		}
 	}
 }

@@ -364,6 +364,28 @@ public class FsmJobsTests
 		Assert.Empty(Host.Exceptions);
 	}
 
+	// The rival's speed potion, as the host uses it when the rival's request arrives, speeds up the rival's side only.
+	[Fact]
+	public void TheRivalsSpeedPotionSpeedsUpTheRivalsSideAndNotThePlayers()
+	{
+		Battle();
+		Manager.UserProfileManager.GetSelectedProfile().InGameItemQty["CI02_SpeedPotion"] = 1;
+		Host.BeginLayout();
+		FakeRival();
+		PlayMakerFSM core = BattleScene();
+		MatchGraph(core);
+		Host.EndLayout();
+		Host.Run(3.5f);
+		UnitManager units = core.GetComponent<UnitManager>();
+		float speed = units.SummonedHero.MoveSpeed, rivalSpeed = units.SummonedEnemyHero.MoveSpeed;
+
+		Assert.True(core.GetComponent<ItemManager>().UseSlotItem("CI02_SpeedPotion", Utils.Hash(ItemArgsKey.EventSender, EventSender.Client)));
+		Host.Run(1);
+		Assert.Equal(speed, units.SummonedHero.MoveSpeed);
+		Assert.Equal(rivalSpeed * 1.5f, units.SummonedEnemyHero.MoveSpeed);
+		Assert.Empty(Host.Exceptions);
+	}
+
 	// The PVE item slots and the hero's skills come from the profile in slot order, the rest locked; a tapped item is
 	// used and counted down, every slot then cools for 3 s, and the last one dims its slot.
 	[Fact]
