@@ -54,8 +54,8 @@ public class Bullet : Ammo {
             if (!IsFlying) {
                 anim = spriteAnimation.GetCurrentAnimation();
 
-                // Destruction waits for the explode clip to run out.
-                if (anim.name.Equals(EXPLODE_ANIMATION_NAME) && anim.time > anim.length) {
+                // Destruction waits for the explode clip to run out, or comes once no clip is left.
+                if (anim == null || (anim.name.Equals(EXPLODE_ANIMATION_NAME) && anim.time > anim.length)) {
                     Destroy(gameObject);
                 }
             }
