@@ -17,14 +17,23 @@ public class Vision : MonoBehaviour
 
     #region properties
 
+    // A unit destroyed or deactivated inside a zone sends no exit, so it is dropped here.
     public bool HasLeftTarget
     {
-        get { return leftTargets.Count > 0; }
+        get
+        {
+            leftTargets.RemoveAll(unit => unit == null || !unit.gameObject.activeInHierarchy);
+            return leftTargets.Count > 0;
+        }
     }
 
     public bool HasRightTarget
     {
-        get { return rightTargets.Count > 0; }
+        get
+        {
+            rightTargets.RemoveAll(unit => unit == null || !unit.gameObject.activeInHierarchy);
+            return rightTargets.Count > 0;
+        }
     }
 
     #endregion
