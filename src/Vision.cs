@@ -22,7 +22,7 @@ public class Vision : MonoBehaviour
     {
         get
         {
-            leftTargets.RemoveAll(unit => unit == null || !unit.gameObject.activeInHierarchy);
+            leftTargets.RemoveAll(unit => unit == null || !unit.gameObject.active);
             return leftTargets.Count > 0;
         }
     }
@@ -31,7 +31,7 @@ public class Vision : MonoBehaviour
     {
         get
         {
-            rightTargets.RemoveAll(unit => unit == null || !unit.gameObject.activeInHierarchy);
+            rightTargets.RemoveAll(unit => unit == null || !unit.gameObject.active);
             return rightTargets.Count > 0;
         }
     }
