@@ -81,7 +81,8 @@ public abstract class Buff : MonoBehaviour {
 			float value = 0;
 			Dictionary<string, BuffData> buffsForUpdate = new Dictionary<string, BuffData>(buffs);
 			foreach (KeyValuePair<string, BuffData> keyValuePair in buffsForUpdate) {
-				value += keyValuePair.Value.value;
+				if (!keyValuePair.Value.effectOnly)
+					value += keyValuePair.Value.value;
 			}
 			UpdateValue(value);
 		}
