@@ -54,9 +54,13 @@ public class MPBuff : Buff {
 		if(buff.value == 0) {
 			PlayBuffEffect();
 			if(unit.UnitOwner == UnitOwner.Player) {
-				mpGenerator.ChangeMPBar(new Color(0.0f, 0.0f, 0.0f));
+				mpGenerator.ChangeMPBar(new Color(0.78431374f, 0.19607843f, 0.5882353f));
 			}
 		}
+	}
+
+	protected void OnDestroy() {
+		mpGenerator.genMPRateChangeEvent -= HandleOriginalValueChange;
 	}
 	
 	protected override void Reset() {
