@@ -226,6 +226,58 @@ public class FsmJobsTests
 		Assert.Empty(Host.Exceptions);
 	}
 
+	// Killed mid-swing, a fighter whose attack state stops its combo clip on exit lands no blow from that clip.
+	[Fact]
+	public void AFighterKilledMidSwingLandsNoBlow()
+	{
+		Battle();
+		Host.BeginLayout();
+		Character goblin = Unit<Character>("Goblin", UnitOwner.Player, 0, Clip("Attack00", 0.5f).AddEvent(0.3f, "DoMeleeDamage"));
+		Attack<MeleeAttack>(goblin, 2, 10, 1);
+		Character archer = Unit<Character>("Archer", UnitOwner.Player, 0, Clip("Shoot00", 0.5f).AddEvent(0.3f, "DoRangedDamage"));
+		Attack<RangedAttack>(archer, 2, 10, 1);
+		Character orc = Unit<Character>("Orc", UnitOwner.Enemy, 0.8f);
+		Graph(goblin).AddState("Melee", new PlayMeleeAttackAnimation { animName = "Attack", stopOnExit = true });
+		Graph(archer).AddState("Shoot", new PlayRangedAttackAnimation { animName = "Shoot", stopOnExit = true });
+		foreach (Character unit in new Character[] { goblin, archer })
+		{
+			Graph(unit).AddState("Dead", new GoToHell());
+			Graph(unit).AddGlobalTransition(global::Unit.DEATH_EVENT_NAME, "Dead");
+		}
+		Host.EndLayout();
+
+		Host.Run(0.1f);
+		goblin.DealDamage(1000);
+		archer.DealDamage(1000);
+		Host.Run(0.4f);
+		Assert.Equal(50, orc.Hp);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	// A healer's cast heals the first wounded ally in its reach that is alive, not one dying there. A player's healing
+	// reach is on the enemy's sight layer, so that it sees its own side's bodies.
+	[Fact]
+	public void AHealersCastPassesOverADyingAllyToHealAWoundedOne()
+	{
+		Battle();
+		Host.BeginLayout();
+		Character dying = Unit<Character>("Dying", UnitOwner.Player, 0.5f, Clip("Die", 1));
+		Character knight = Unit<Character>("Knight", UnitOwner.Player, 1);
+		Character healer = Unit<Character>("Healer", UnitOwner.Player, 0, Clip("Cast", 0.5f).AddEvent(0.3f, "Heal"));
+		Attack<HealingSpell>(healer, 2, 10, 1).transform.Find("Sight").gameObject.layer = 12;
+		Graph(healer).AddState("Cast", new PlaySpriteAnimation { animName = "Cast" });
+		Graph(dying).AddState("Stand");
+		Graph(dying).AddState("Dead", new PlaySpriteAnimation { animName = "Die" });
+		Graph(dying).AddGlobalTransition(global::Unit.DEATH_EVENT_NAME, "Dead");
+		Host.EndLayout();
+
+		Host.Run(0.1f);
+		dying.DealDamage(1000);
+		Host.Run(0.4f);
+		Assert.Equal(60, knight.Hp);
+		Assert.Empty(Host.Exceptions);
+	}
+
 	// A building shows damage below half its HP, then the half-broken look, and its whole look again once healed.
 	[Fact]
 	public void ABuildingShowsItsDamageBelowHalfItsHpAndRecoversWhenHealed()
@@ -343,6 +395,28 @@ public class FsmJobsTests
 		Assert.Equal("Lobby", Application.loadedLevelName);
 		Assert.Equal(GamePlayMode.PVP, profile.GameMode);
 		Assert.Equal(new string[] { slots[0], slots[1], slots[2], slots[3], slots[5] }, profile.SlotItemKey[1]);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	// The rival's speed potion, as the host uses it when the rival's request arrives, speeds up the rival's side only.
+	[Fact]
+	public void TheRivalsSpeedPotionSpeedsUpTheRivalsSideAndNotThePlayers()
+	{
+		Battle();
+		Manager.UserProfileManager.GetSelectedProfile().InGameItemQty["CI02_SpeedPotion"] = 1;
+		Host.BeginLayout();
+		FakeRival();
+		PlayMakerFSM core = BattleScene();
+		MatchGraph(core);
+		Host.EndLayout();
+		Host.Run(3.5f);
+		UnitManager units = core.GetComponent<UnitManager>();
+		float speed = units.SummonedHero.MoveSpeed, rivalSpeed = units.SummonedEnemyHero.MoveSpeed;
+
+		Assert.True(core.GetComponent<ItemManager>().UseSlotItem("CI02_SpeedPotion", Utils.Hash(ItemArgsKey.EventSender, EventSender.Client)));
+		Host.Run(1);
+		Assert.Equal(speed, units.SummonedHero.MoveSpeed);
+		Assert.Equal(rivalSpeed * 1.5f, units.SummonedEnemyHero.MoveSpeed);
 		Assert.Empty(Host.Exceptions);
 	}
 
