@@ -156,7 +156,8 @@ public class ChallengeButton : MonoBehaviour
     }
 
     /// <summary>
-    /// Confirm and Cancel do nothing here. Only Close and Timesup change state.
+    /// Confirm does nothing here. Cancel, the waiting popup's only button, leaves matchmaking as
+    /// Close does; Timesup starts the simulated match.
     /// </summary>
     void PressChallengePopup(PopupResponse response)
     {
@@ -165,7 +166,6 @@ public class ChallengeButton : MonoBehaviour
             case PopupResponse.Confirm:
                 break;
             case PopupResponse.Cancel:
-                break;
             case PopupResponse.Close:
                 Manager.PhotonNetworkManager.EventHandler -= HandleNetworkEvent;
 

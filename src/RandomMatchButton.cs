@@ -83,9 +83,7 @@ public class RandomMatchButton : MonoBehaviour {
 		case PopupResponse.Confirm:{
 			break;
 		}
-		case PopupResponse.Cancel:{
-			break;
-		}
+		case PopupResponse.Cancel:
 		case PopupResponse.Close:{
 			//user press cancel while searching for an enemy
 				if( Manager.PhotonNetworkManager.CurrentRoom != null ){

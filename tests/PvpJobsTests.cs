@@ -431,12 +431,7 @@ public class PvpJobsTests
 	[Fact]
 	public void AChallengeHostsARoomForRandomMatchesAndSendsTheProfileWhenARivalJoins()
 	{
-		StartGame();
-		FacebookHost.SetUser("100", "Hana", null);
-		Manager.FacebookWrapper.Login();
-		EnterLobby();
-		Tap(Find<ChallengeButton>("ChallengeButton"));
-		Run(2f);
+		Challenge();
 		rival.JoinRandomRoom(new Hashtable { { "AllowJoins", true }, { "Priority", 1 } }, 2);
 		Run(1f);
 		Send(CustomRequest.SendReady, ParamKeyLobby.ReturnBool, false, ParamKeyLobby.StartGameState, false, ParamKeyLobby.PVPProfile, rivalProfile);
@@ -450,6 +445,31 @@ public class PvpJobsTests
 		Assert.Equal("Rival", EnemyName());
 		Assert.True(Find<StartButton>("StartButton").Visible);
 		Assert.Equal(0, Manager.PopupManager.NumOfPopupOnTop());
+		Assert.Empty(Host.Exceptions);
+	}
+
+	// The signed-in player enters the lobby and takes the challenge button.
+	private void Challenge()
+	{
+		StartGame();
+		FacebookHost.SetUser("100", "Hana", null);
+		Manager.FacebookWrapper.Login();
+		EnterLobby();
+		Tap(Find<ChallengeButton>("ChallengeButton"));
+		Run(2f);
+	}
+
+	[Fact]
+	public void CancelOnTheChallengesWaitingPopupLeavesItsRoomSoALaterRivalGetsNoProfile()
+	{
+		Challenge();
+		Tap(Find<PopupCancel>("CancelButton"));
+		Run(3f);
+		rival.JoinRandomRoom(new Hashtable { { "AllowJoins", true }, { "Priority", 1 } }, 2);
+		Run(2f);
+
+		Assert.Null(Got((int)CustomRequest.PVPProfile));
+		Assert.True(Find<ChallengeButton>("ChallengeButton").Visible);
 		Assert.Empty(Host.Exceptions);
 	}
 
