@@ -253,7 +253,8 @@ public class LobbyPopup : PopupController {
 		// handle count down event
 		if ( isCompleteCountDown && responseHandler!=null ) {
 			// Timesup is sent only when the popup closed by running out of time, not when a button
-			// closed it.
+			// closed it, and only once, though the handler hides the popup again.
+			isCompleteCountDown = false;
 			responseHandler(PopupResponse.Timesup);
 		}
 		
@@ -268,11 +269,11 @@ public class LobbyPopup : PopupController {
 
 
 	public void CompleteCountDown() {
-		// Hide only starts the close animation; the flag set next is read once FinishHide runs, at
-		// the end of that animation.
-		this.Hide();
-
+		// The flag is set first: FinishHide reads it at the end of the close animation, or at once
+		// when there is no animation.
 		isCompleteCountDown = true;
+
+		this.Hide();
 	}
 
 

@@ -473,6 +473,23 @@ public class PvpJobsTests
 		Assert.Empty(Host.Exceptions);
 	}
 
+	// A lobby popup laid out without its close animation still reports the end of its countdown.
+	[Fact]
+	public void AChallengesCountdownWithoutACloseAnimationStillStartsTheComputerMatch()
+	{
+		StartGame();
+		Set(Find<PopupRoot>(PopupManager.POPUP_ROOT_NAME).preloadPopupList[1], "animationObject", null);
+		FacebookHost.SetUser("100", "Hana", null);
+		Manager.FacebookWrapper.Login();
+		EnterLobby();
+		Tap(Find<ChallengeButton>("ChallengeButton"));
+		Run(60f);
+
+		Assert.Equal(GamePlayMode.FakePVP, Manager.UserProfileManager.GetSelectedProfile().GameMode);
+		Assert.True(Find<StartButton>("StartButton").Visible);
+		Assert.Empty(Host.Exceptions);
+	}
+
 	[Fact]
 	public void TicketsRefillOneEveryThirtySecondsAndTheRoomTakesNoJoinsBelowAMatchsWorth()
 	{
