@@ -107,10 +107,11 @@ public class ReadyPage : MonoBehaviour {
 			}
 			
 			// The sound and the countdown start only on a hidden-to-shown change, so repeated
-			// Show(true) calls do not stack extra tweens.
+			// Show(true) calls do not stack extra tweens. The countdown shows only while waiting;
+			// with the enemy known its label stays hidden and its first update stops it.
 			if (visible != isVisible) {
 				Manager.Audio.SoundControl.PlaySFX(0);
-				countDownMessage.enabled = true;
+				countDownMessage.enabled = waitingText.enabled;
 				countDownMessage.text = COUNT_DOWN_LIMIT.ToString("0.");
 				// Runs linearly from 60 to 0 over 60 seconds, calling UpdateCountDown each frame
 				// and CompleteCountDown at the end.

@@ -490,6 +490,30 @@ public class PvpJobsTests
 		Assert.Empty(Host.Exceptions);
 	}
 
+	// The rival, whose room the player joined from the friend list, declines on its map: the player's lobby shows the
+	// computer rival with no countdown that would replace it later.
+	[Fact]
+	public void WhenTheJoinedHostDeclinesTheComputerRivalIsShownWithoutACountdown()
+	{
+		StartGame();
+		FacebookHost.SetUser("100", "Hana", new Dictionary<string, string> { { "200", "Rival" } });
+		Manager.FacebookWrapper.Login();
+		RivalHosts(0);
+		EnterLobby();
+		Run(2f);
+		Tap(Find<JoinButton>("JoinButton"));
+		Run(1f);
+		Send(CustomRequest.SendRejectPVP, ParamKeyLobby.RejectPVPAlert, true, ParamKeyBasic.GameServerIP, rival.GameServerAddress);
+		Run(1f);
+		Assert.Equal(GamePlayMode.FakePVP, Manager.UserProfileManager.GetSelectedProfile().GameMode);
+		PVPProfile computer = Manager.UserProfileManager.EnemyProfile;
+
+		Assert.False(Find<UILabel>("CountDown").enabled);
+		Run(61f);
+		Assert.Same(computer, Manager.UserProfileManager.EnemyProfile);
+		Assert.Empty(Host.Exceptions);
+	}
+
 	[Fact]
 	public void TicketsRefillOneEveryThirtySecondsAndTheRoomTakesNoJoinsBelowAMatchsWorth()
 	{
