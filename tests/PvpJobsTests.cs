@@ -13,6 +13,7 @@ public class PvpJobsTests
 	private PhotonNetworkManager rival;
 	private PVPProfile rivalProfile;
 	private readonly List<Hashtable> received = new List<Hashtable>();
+	private object joiner;
 
 	// The start with the popups the versus screens show (message and lobby popups, under the Manager's
 	// PopupRoot), the Lobby scene, and the rival connecting to the cloud.
@@ -215,6 +216,7 @@ public class PvpJobsTests
 	private void MeetInTheLobby()
 	{
 		StartGame();
+		Manager.PhotonNetworkManager.EventHandler += (pn, e, data) => { if (e == PhotonNetworkEvent.PlayerConnected) joiner = data; };
 		rival.JoinRoom(PlayersRoom().Name);
 		Run(1f);
 		Send(CustomRequest.SendReady, ParamKeyLobby.ReturnBool, false, ParamKeyLobby.StartGameState, false, ParamKeyLobby.PVPProfile, rivalProfile);
@@ -235,6 +237,7 @@ public class PvpJobsTests
 		Assert.Equal(true, ready[(int)ParamKeyLobby.ReturnBool]);
 		Assert.Equal("Player", ((PVPProfile)ready[(int)ParamKeyLobby.PVPProfile]).PlayerName);
 		Assert.NotNull(Got((int)CustomRequest.PVPProfile));
+		Assert.Equal(rival.PlayerId, joiner);
 		Assert.Equal("Lobby", Application.loadedLevelName);
 		Assert.Equal("Rival", EnemyName());
 		Assert.True(Find<StartButton>("StartButton").Visible);

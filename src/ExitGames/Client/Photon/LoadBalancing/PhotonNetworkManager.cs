@@ -832,7 +832,7 @@ public class PhotonNetworkManager : IPhotonPeerListener
                 }
                 if (EventHandler != null)
                 {
-                    EventHandler(this, PhotonNetworkEvent.PlayerConnected, this.PlayerId);
+                    EventHandler(this, PhotonNetworkEvent.PlayerConnected, playerId);
                 }
                 break;
             case EventCode.Leave:
