@@ -263,14 +263,20 @@ public class PhotonNetworkManager : IPhotonPeerListener
     public void CopyHandler(PhotonNetworkManager pnManager)
     {
         EventHandler = null;
-        foreach (PhotonEventHandler func in pnManager.EventHandler.GetInvocationList())
+        if (pnManager.EventHandler != null)
         {
-            EventHandler += func;
+            foreach (PhotonEventHandler func in pnManager.EventHandler.GetInvocationList())
+            {
+                EventHandler += func;
+            }
         }
         CustomEventHandler = null;
-        foreach (PhotonCustomEventHandler func in pnManager.CustomEventHandler.GetInvocationList())
+        if (pnManager.CustomEventHandler != null)
         {
-            CustomEventHandler += func;
+            foreach (PhotonCustomEventHandler func in pnManager.CustomEventHandler.GetInvocationList())
+            {
+                CustomEventHandler += func;
+            }
         }
     }
 
