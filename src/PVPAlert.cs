@@ -81,6 +81,7 @@ public class PVPAlert : MonoBehaviour {
 				Manager.SceneManager.CurrentScene != Scene.MapSelection){
 				this.pvpAlertSprite.color = new Color(1,1,1,0.3f);
 				this.pvpAlertSprite.enabled = false;
+				iTween.Stop(this.gameObject);
 			}
 			break;
 		}
@@ -94,6 +95,7 @@ public class PVPAlert : MonoBehaviour {
 				Manager.SceneManager.CurrentScene != Scene.MapSelection){
 				this.pvpAlertSprite.color = new Color(1,1,1,0.3f);
 				this.pvpAlertSprite.enabled = false;
+				iTween.Stop(this.gameObject);
 			}
 			break;
 		}
@@ -102,6 +104,7 @@ public class PVPAlert : MonoBehaviour {
 				Manager.SceneManager.CurrentScene != Scene.MapSelection){
 				this.pvpAlertSprite.color = new Color(1,1,1,0.3f);
 				this.pvpAlertSprite.enabled = false;
+				iTween.Stop(this.gameObject);
 			}
 			break;
 		}
@@ -120,7 +123,8 @@ public class PVPAlert : MonoBehaviour {
 			this.pvpAlertSprite.enabled = true;
 		}
 		
-		//from 0.3 to 1, 1sec, ping pong, all 1 sec
+		//from 0.3 to 1, 1sec, ping pong, all 1 sec; the flashing already running is stopped first
+		iTween.Stop(this.gameObject);
         iTween.ValueTo (this.gameObject, iTween.Hash ("from", 0.3, "to", 1, "time", 1f, "looptype", iTween.LoopType.pingPong, "easetype", iTween.EaseType.easeInOutQuint, "onupdate", "SetSpriteColor"));
 	}
 	

@@ -423,6 +423,11 @@ public class PvpJobsTests
 		float alpha = sprite.color.a;
 		Run(0.3f);
 		Assert.NotEqual(alpha, sprite.color.a);
+		rival.LeaveRoom();
+		Run(1f);
+		rival.JoinRoom(PlayersRoom().Name);
+		Run(0.5f);
+		Assert.Single(GameObject.Find("PVPAlert").GetComponents<iTween>());
 
 		Tap(Find<PVPAlert>("PVPAlert"));
 		Run(4f);
