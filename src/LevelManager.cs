@@ -277,6 +277,10 @@ public class LevelManager : MonoBehaviour
     public void OnDestroy()
     {
         Debug.Log("levelManager destroy");
+        if (Manager.PhotonNetworkManager != null)
+        {
+            Manager.PhotonNetworkManager.EventHandler -= this.HandleNetworkEvent;
+        }
     }
 
 	public void OnGUI2()

@@ -271,6 +271,12 @@ public class PvpJobsTests
 		Send(CustomResponse.StartGameReady);
 		Run(1f);
 		Assert.False(Find<LevelManager>("GameCore").PendingStartGame);
+
+		// The level left for the lobby, the rival's leaving reaches no level manager.
+		Manager.SceneManager.LoadScene(Scene.Lobby);
+		Run(2f);
+		rival.LeaveRoom();
+		Run(2f);
 		Assert.Empty(Host.Exceptions);
 	}
 
