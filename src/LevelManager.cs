@@ -200,7 +200,7 @@ public class LevelManager : MonoBehaviour
             }
             else
             {
-                unitManager.BroadcastWinLoseEvent(UnitOwner.Enemy, global::PlayerWinLose.Win);
+                unitManager.BroadcastWinLoseEvent(UnitOwner.Enemy, global::PlayerWinLose.Draw);
             }
 
             if (Manager.UserProfileManager.GetSelectedProfile().GameMode == GamePlayMode.PVP)
