@@ -54,7 +54,7 @@ public class Lobby : MonoBehaviour
 
     bool joinRandomMatch = false;
 
-    string joiningRoomName;
+    string joiningRoomName = string.Empty;
 
     public FriendList FriendList { get { return friendList; } set { friendList = value; } }
     public ReadyPage ReadyPage { get { return readyPage; } set { readyPage = value; } }
