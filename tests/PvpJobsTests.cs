@@ -4,6 +4,8 @@
 using System.Collections;
 using System.Collections.Generic;
 using ExitGames.Client.Photon.LoadBalancing;
+using HutongGames.PlayMaker;
+using HutongGames.PlayMaker.Actions;
 using UnityEngine;
 using Xunit;
 using static Layout;
@@ -373,6 +375,53 @@ public class PvpJobsTests
 
 		Assert.Equal("CoreGame", Application.loadedLevelName);
 		Assert.Equal(60, Manager.UserProfileManager.PvpPoint);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	// The client's battle as far as the item slots reach: their state, which a pause leaves and the game enters
+	// again, the item manager, the rival's hero and the sounds; the host's item use is played on the client once.
+	[Fact]
+	public void AnItemTheHostUsesIsPlayedOnceOnTheClientAfterTheSlotsCameBackFromAPause()
+	{
+		MatchAtRandom();
+		Host.RegisterScene("CoreGame", delegate
+		{
+			SoundControl sound = Add<SoundControl>(null, "SoundControl");
+			Set(sound, "CommonSFXList", new AudioClip[0]);
+			Set(sound, "SFXList", new AudioClip[0]);
+			GameObject core = new GameObject("GameCore");
+			UnitManager units = core.AddComponent<UnitManager>();
+			units.enabled = false;
+			GameObject hero = new GameObject("EnemyHero");
+			hero.AddComponent<exSprite>();
+			hero.AddComponent<BoxCollider>();
+			units.SummonedEnemyHero = hero.AddComponent<Hero>();
+			core.AddComponent<ItemManager>();
+			PlayMakerFSM fsm = core.AddComponent<PlayMakerFSM>();
+			fsm.Fsm.AddState("Play", new ItemSetup(), new ItemControl { itemMgrObject = new FsmOwnerDefault { GameObject = core } });
+			fsm.Fsm.AddState("Pause");
+			fsm.Fsm.AddTransition("Play", "PAUSE", "Pause");
+			fsm.Fsm.AddTransition("Pause", "RESUME", "Play");
+			GameObject slots = new GameObject("ItemControl");
+			for (int i = 0; i < 4; i++)
+			{
+				UIFilledButton filled = Add<UIFilledButton>(slots, "Slot" + i);
+				filled.target = Add<UISprite>(filled.gameObject, "Icon");
+				filled.fillTarget = Add<UIFilledSprite>(filled.gameObject, "Fill");
+				Add<UILabel>(filled.gameObject, "Qty");
+				filled.gameObject.AddComponent<SlotItemButton>().buttonIndex = i;
+			}
+		});
+		Manager.SceneManager.LoadScene(Scene.PlayGame);
+		Run(1f);
+		Find<PlayMakerFSM>("GameCore").SendEvent("PAUSE");
+		Run(0.5f);
+		Find<PlayMakerFSM>("GameCore").SendEvent("RESUME");
+		Run(0.5f);
+
+		Send(CustomRequest.UseItem, ParamKeyBasic.Sender, (int)EventSender.Host, ParamKeyUseItem.ItemKey, "CI07_MPPotion");
+		Run(0.5f);
+		Assert.Single(GameObject.Find("ActivitedItem").GetComponents<MPPotion>());
 		Assert.Empty(Host.Exceptions);
 	}
 

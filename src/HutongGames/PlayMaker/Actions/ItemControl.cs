@@ -78,7 +78,7 @@ namespace HutongGames.PlayMaker.Actions
 				itemButtons[i].FilledButton.AllowPress = false;
 			}
 			
-			// The handlers are subscribed only in PVP and are never unsubscribed in OnExit.
+			// The handlers are subscribed only in PVP; OnExit unsubscribes them.
 			if(userProfile.GameMode == GamePlayMode.PVP)
 			{
 				Manager.PhotonNetworkManager.CustomEventHandler += HandleRequestUseItem;
@@ -94,6 +94,8 @@ namespace HutongGames.PlayMaker.Actions
 				itemButtons[i].FilledButton.AllowPress = false;
 				itemButtons[i].FilledButton.TriggerButton(false);
 			}
+			Manager.PhotonNetworkManager.CustomEventHandler -= HandleRequestUseItem;
+			Manager.PhotonNetworkManager.CustomEventHandler -= HandleResponseUseItem;
 		}
 		
 		public bool ValidToUseItem(string itemKey)
