@@ -200,7 +200,7 @@ public class LevelManager : MonoBehaviour
             }
             else
             {
-                unitManager.BroadcastWinLoseEvent(UnitOwner.Enemy, global::PlayerWinLose.Win);
+                unitManager.BroadcastWinLoseEvent(UnitOwner.Enemy, global::PlayerWinLose.Draw);
             }
 
             if (Manager.UserProfileManager.GetSelectedProfile().GameMode == GamePlayMode.PVP)
@@ -277,6 +277,10 @@ public class LevelManager : MonoBehaviour
     public void OnDestroy()
     {
         Debug.Log("levelManager destroy");
+        if (Manager.PhotonNetworkManager != null)
+        {
+            Manager.PhotonNetworkManager.EventHandler -= this.HandleNetworkEvent;
+        }
     }
 
 	public void OnGUI2()

@@ -4,6 +4,8 @@
 using System.Collections;
 using System.Collections.Generic;
 using ExitGames.Client.Photon.LoadBalancing;
+using HutongGames.PlayMaker;
+using HutongGames.PlayMaker.Actions;
 using UnityEngine;
 using Xunit;
 using static Layout;
@@ -13,6 +15,7 @@ public class PvpJobsTests
 	private PhotonNetworkManager rival;
 	private PVPProfile rivalProfile;
 	private readonly List<Hashtable> received = new List<Hashtable>();
+	private object joiner;
 
 	// The start with the popups the versus screens show (message and lobby popups, under the Manager's
 	// PopupRoot), the Lobby scene, and the rival connecting to the cloud.
@@ -215,6 +218,7 @@ public class PvpJobsTests
 	private void MeetInTheLobby()
 	{
 		StartGame();
+		Manager.PhotonNetworkManager.EventHandler += (pn, e, data) => { if (e == PhotonNetworkEvent.PlayerConnected) joiner = data; };
 		rival.JoinRoom(PlayersRoom().Name);
 		Run(1f);
 		Send(CustomRequest.SendReady, ParamKeyLobby.ReturnBool, false, ParamKeyLobby.StartGameState, false, ParamKeyLobby.PVPProfile, rivalProfile);
@@ -235,6 +239,7 @@ public class PvpJobsTests
 		Assert.Equal(true, ready[(int)ParamKeyLobby.ReturnBool]);
 		Assert.Equal("Player", ((PVPProfile)ready[(int)ParamKeyLobby.PVPProfile]).PlayerName);
 		Assert.NotNull(Got((int)CustomRequest.PVPProfile));
+		Assert.Equal(rival.PlayerId, joiner);
 		Assert.Equal("Lobby", Application.loadedLevelName);
 		Assert.Equal("Rival", EnemyName());
 		Assert.True(Find<StartButton>("StartButton").Visible);
@@ -268,6 +273,12 @@ public class PvpJobsTests
 		Send(CustomResponse.StartGameReady);
 		Run(1f);
 		Assert.False(Find<LevelManager>("GameCore").PendingStartGame);
+
+		// The level left for the lobby, the rival's leaving reaches no level manager.
+		Manager.SceneManager.LoadScene(Scene.Lobby);
+		Run(2f);
+		rival.LeaveRoom();
+		Run(2f);
 		Assert.Empty(Host.Exceptions);
 	}
 
@@ -367,6 +378,53 @@ public class PvpJobsTests
 		Assert.Empty(Host.Exceptions);
 	}
 
+	// The client's battle as far as the item slots reach: their state, which a pause leaves and the game enters
+	// again, the item manager, the rival's hero and the sounds; the host's item use is played on the client once.
+	[Fact]
+	public void AnItemTheHostUsesIsPlayedOnceOnTheClientAfterTheSlotsCameBackFromAPause()
+	{
+		MatchAtRandom();
+		Host.RegisterScene("CoreGame", delegate
+		{
+			SoundControl sound = Add<SoundControl>(null, "SoundControl");
+			Set(sound, "CommonSFXList", new AudioClip[0]);
+			Set(sound, "SFXList", new AudioClip[0]);
+			GameObject core = new GameObject("GameCore");
+			UnitManager units = core.AddComponent<UnitManager>();
+			units.enabled = false;
+			GameObject hero = new GameObject("EnemyHero");
+			hero.AddComponent<exSprite>();
+			hero.AddComponent<BoxCollider>();
+			units.SummonedEnemyHero = hero.AddComponent<Hero>();
+			core.AddComponent<ItemManager>();
+			PlayMakerFSM fsm = core.AddComponent<PlayMakerFSM>();
+			fsm.Fsm.AddState("Play", new ItemSetup(), new ItemControl { itemMgrObject = new FsmOwnerDefault { GameObject = core } });
+			fsm.Fsm.AddState("Pause");
+			fsm.Fsm.AddTransition("Play", "PAUSE", "Pause");
+			fsm.Fsm.AddTransition("Pause", "RESUME", "Play");
+			GameObject slots = new GameObject("ItemControl");
+			for (int i = 0; i < 4; i++)
+			{
+				UIFilledButton filled = Add<UIFilledButton>(slots, "Slot" + i);
+				filled.target = Add<UISprite>(filled.gameObject, "Icon");
+				filled.fillTarget = Add<UIFilledSprite>(filled.gameObject, "Fill");
+				Add<UILabel>(filled.gameObject, "Qty");
+				filled.gameObject.AddComponent<SlotItemButton>().buttonIndex = i;
+			}
+		});
+		Manager.SceneManager.LoadScene(Scene.PlayGame);
+		Run(1f);
+		Find<PlayMakerFSM>("GameCore").SendEvent("PAUSE");
+		Run(0.5f);
+		Find<PlayMakerFSM>("GameCore").SendEvent("RESUME");
+		Run(0.5f);
+
+		Send(CustomRequest.UseItem, ParamKeyBasic.Sender, (int)EventSender.Host, ParamKeyUseItem.ItemKey, "CI07_MPPotion");
+		Run(0.5f);
+		Assert.Single(GameObject.Find("ActivitedItem").GetComponents<MPPotion>());
+		Assert.Empty(Host.Exceptions);
+	}
+
 	[Fact]
 	public void WhenTheRivalLeavesTheReadyPageThePlayerIsToldAndBackInTheOpenLobby()
 	{
@@ -420,6 +478,11 @@ public class PvpJobsTests
 		float alpha = sprite.color.a;
 		Run(0.3f);
 		Assert.NotEqual(alpha, sprite.color.a);
+		rival.LeaveRoom();
+		Run(1f);
+		rival.JoinRoom(PlayersRoom().Name);
+		Run(0.5f);
+		Assert.Single(GameObject.Find("PVPAlert").GetComponents<iTween>());
 
 		Tap(Find<PVPAlert>("PVPAlert"));
 		Run(4f);
@@ -431,12 +494,7 @@ public class PvpJobsTests
 	[Fact]
 	public void AChallengeHostsARoomForRandomMatchesAndSendsTheProfileWhenARivalJoins()
 	{
-		StartGame();
-		FacebookHost.SetUser("100", "Hana", null);
-		Manager.FacebookWrapper.Login();
-		EnterLobby();
-		Tap(Find<ChallengeButton>("ChallengeButton"));
-		Run(2f);
+		Challenge();
 		rival.JoinRandomRoom(new Hashtable { { "AllowJoins", true }, { "Priority", 1 } }, 2);
 		Run(1f);
 		Send(CustomRequest.SendReady, ParamKeyLobby.ReturnBool, false, ParamKeyLobby.StartGameState, false, ParamKeyLobby.PVPProfile, rivalProfile);
@@ -450,6 +508,72 @@ public class PvpJobsTests
 		Assert.Equal("Rival", EnemyName());
 		Assert.True(Find<StartButton>("StartButton").Visible);
 		Assert.Equal(0, Manager.PopupManager.NumOfPopupOnTop());
+		Assert.Empty(Host.Exceptions);
+	}
+
+	// The signed-in player enters the lobby and takes the challenge button.
+	private void Challenge()
+	{
+		StartGame();
+		FacebookHost.SetUser("100", "Hana", null);
+		Manager.FacebookWrapper.Login();
+		EnterLobby();
+		Tap(Find<ChallengeButton>("ChallengeButton"));
+		Run(2f);
+	}
+
+	[Fact]
+	public void CancelOnTheChallengesWaitingPopupLeavesItsRoomSoALaterRivalGetsNoProfile()
+	{
+		Challenge();
+		Tap(Find<PopupCancel>("CancelButton"));
+		Run(3f);
+		rival.JoinRandomRoom(new Hashtable { { "AllowJoins", true }, { "Priority", 1 } }, 2);
+		Run(2f);
+
+		Assert.Null(Got((int)CustomRequest.PVPProfile));
+		Assert.True(Find<ChallengeButton>("ChallengeButton").Visible);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	// A lobby popup laid out without its close animation still reports the end of its countdown.
+	[Fact]
+	public void AChallengesCountdownWithoutACloseAnimationStillStartsTheComputerMatch()
+	{
+		StartGame();
+		Set(Find<PopupRoot>(PopupManager.POPUP_ROOT_NAME).preloadPopupList[1], "animationObject", null);
+		FacebookHost.SetUser("100", "Hana", null);
+		Manager.FacebookWrapper.Login();
+		EnterLobby();
+		Tap(Find<ChallengeButton>("ChallengeButton"));
+		Run(60f);
+
+		Assert.Equal(GamePlayMode.FakePVP, Manager.UserProfileManager.GetSelectedProfile().GameMode);
+		Assert.True(Find<StartButton>("StartButton").Visible);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	// The rival, whose room the player joined from the friend list, declines on its map: the player's lobby shows the
+	// computer rival with no countdown that would replace it later.
+	[Fact]
+	public void WhenTheJoinedHostDeclinesTheComputerRivalIsShownWithoutACountdown()
+	{
+		StartGame();
+		FacebookHost.SetUser("100", "Hana", new Dictionary<string, string> { { "200", "Rival" } });
+		Manager.FacebookWrapper.Login();
+		RivalHosts(0);
+		EnterLobby();
+		Run(2f);
+		Tap(Find<JoinButton>("JoinButton"));
+		Run(1f);
+		Send(CustomRequest.SendRejectPVP, ParamKeyLobby.RejectPVPAlert, true, ParamKeyBasic.GameServerIP, rival.GameServerAddress);
+		Run(1f);
+		Assert.Equal(GamePlayMode.FakePVP, Manager.UserProfileManager.GetSelectedProfile().GameMode);
+		PVPProfile computer = Manager.UserProfileManager.EnemyProfile;
+
+		Assert.False(Find<UILabel>("CountDown").enabled);
+		Run(61f);
+		Assert.Same(computer, Manager.UserProfileManager.EnemyProfile);
 		Assert.Empty(Host.Exceptions);
 	}
 
