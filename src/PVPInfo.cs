@@ -107,13 +107,16 @@ public class PVPInfo : MonoBehaviour {
         WWW www = new WWW(playerPic);
         yield return www;
         
+        // A refresh replaces the picture of the last one.
+        if (this.mTex != null)
+            Destroy(this.mTex);
         this.mTex = www.texture;
         if (mTex != null) {
             if (this.profilePicture.material == null) {
-                // Every load makes its own material, so the shared atlas material is never
+                // The panel makes its own material once, so the shared atlas material is never
                 // changed.
                 this.mMat = new Material(Shader.Find("Unlit/Transparent Colored"));
-            }else{
+            }else if (this.profilePicture.material != this.mMat){
             	this.mMat = new Material(this.profilePicture.material);
             }
                 
