@@ -1,6 +1,7 @@
 using System.Collections;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -84,44 +85,44 @@ public class ArmyUnitConfiguration : Configuration, IConfiguration {
 			/* Melee attack */
 			if(meleeAttack != null) {
 				// Base
-				meleeAttack.Power = float.Parse(unitDef.GetAttributeValue("attackDamage"));
-				meleeAttack.CriticalRate = float.Parse(unitDef.GetAttributeValue("attackCritical"));
-				meleeAttack.interval = float.Parse(unitDef.GetAttributeValue("meleeIntervalTime"));
+				meleeAttack.Power = float.Parse(unitDef.GetAttributeValue("attackDamage"), CultureInfo.InvariantCulture);
+				meleeAttack.CriticalRate = float.Parse(unitDef.GetAttributeValue("attackCritical"), CultureInfo.InvariantCulture);
+				meleeAttack.interval = float.Parse(unitDef.GetAttributeValue("meleeIntervalTime"), CultureInfo.InvariantCulture);
 			}
 			
 			/* Ranged attack */
 			if(rangedAttack != null) {
 				// Base
-				rangedAttack.Power = float.Parse(unitDef.GetAttributeValue("rangeAtkDamage"));
-				rangedAttack.CriticalRate = float.Parse(unitDef.GetAttributeValue("rangeAtkCritical"));
-				rangedAttack.interval = float.Parse(unitDef.GetAttributeValue("rangeAtkIntervalTime"));
+				rangedAttack.Power = float.Parse(unitDef.GetAttributeValue("rangeAtkDamage"), CultureInfo.InvariantCulture);
+				rangedAttack.CriticalRate = float.Parse(unitDef.GetAttributeValue("rangeAtkCritical"), CultureInfo.InvariantCulture);
+				rangedAttack.interval = float.Parse(unitDef.GetAttributeValue("rangeAtkIntervalTime"), CultureInfo.InvariantCulture);
 			}
 			
 			/* Healing spell */
 			if(healingSpell != null) {
 				// Base
-				healingSpell.Power = float.Parse(unitDef.GetAttributeValue("rangeHeal"));
-				healingSpell.CriticalRate = float.Parse(unitDef.GetAttributeValue("rangeHealCritical"));
-				healingSpell.interval = float.Parse(unitDef.GetAttributeValue("rangeHealIntervalTime"));
+				healingSpell.Power = float.Parse(unitDef.GetAttributeValue("rangeHeal"), CultureInfo.InvariantCulture);
+				healingSpell.CriticalRate = float.Parse(unitDef.GetAttributeValue("rangeHealCritical"), CultureInfo.InvariantCulture);
+				healingSpell.interval = float.Parse(unitDef.GetAttributeValue("rangeHealIntervalTime"), CultureInfo.InvariantCulture);
 			}
 			
 			/* Power Attack */
 			if(powerAttack != null) {
-				powerAttack.Power = float.Parse(unitDef.GetAttributeValue("powerAtkDamage"));
-				powerAttack.CriticalRate = float.Parse(unitDef.GetAttributeValue("powerAtkCritical"));
-				powerAttack.interval = float.Parse(unitDef.GetAttributeValue("powerAtkIntervalTime"));
+				powerAttack.Power = float.Parse(unitDef.GetAttributeValue("powerAtkDamage"), CultureInfo.InvariantCulture);
+				powerAttack.CriticalRate = float.Parse(unitDef.GetAttributeValue("powerAtkCritical"), CultureInfo.InvariantCulture);
+				powerAttack.interval = float.Parse(unitDef.GetAttributeValue("powerAtkIntervalTime"), CultureInfo.InvariantCulture);
 			}
 			
 			// Life
-			unit.MaxHp = float.Parse(unitDef.GetAttributeValue("maxLife"));
+			unit.MaxHp = float.Parse(unitDef.GetAttributeValue("maxLife"), CultureInfo.InvariantCulture);
 			// Hp starts full. The level block sets it again after changing MaxHp.
 			unit.Hp = unit.MaxHp;
 			
-			unit.MoveSpeed = float.Parse(unitDef.GetAttributeValue("moveSpeed"));
+			unit.MoveSpeed = float.Parse(unitDef.GetAttributeValue("moveSpeed"), CultureInfo.InvariantCulture);
 			
 			// Skill
 			if(unitDef.AttributeMap["resistCritical"] != null) {
-				unit.ResistCritical = float.Parse(unitDef.GetAttributeValue("resistCritical"));
+				unit.ResistCritical = float.Parse(unitDef.GetAttributeValue("resistCritical"), CultureInfo.InvariantCulture);
 			}
 			
 			// Item drop rate
@@ -130,7 +131,7 @@ public class ArmyUnitConfiguration : Configuration, IConfiguration {
 				Definition dropItemDef = (Definition)unitDef.ChildObjectMap[KEY_DROP_ITEM_LIST];
 				foreach(String key in dropItemDef.AttributeMap.Keys) {
 					// Each DropList attribute maps an item key to its parsed drop rate.
-					itemList.Add(key, float.Parse((string)dropItemDef.AttributeMap[key]));
+					itemList.Add(key, float.Parse((string)dropItemDef.AttributeMap[key], CultureInfo.InvariantCulture));
 				}
 			}
 			unit.ItemList = itemList;
@@ -161,28 +162,28 @@ public class ArmyUnitConfiguration : Configuration, IConfiguration {
 				// The level entry is cast to ObjectLevelDefinition.
 				ObjectLevelDefinition unitLevelDef = (ObjectLevelDefinition)unitDef.LevelArray[level-1];
 				
-				unit.MaxHp = float.Parse(unitLevelDef.GetAttributeValue("maxLife"));
+				unit.MaxHp = float.Parse(unitLevelDef.GetAttributeValue("maxLife"), CultureInfo.InvariantCulture);
 				unit.Hp = unit.MaxHp;
 				
 				// moveSpeed, resistCritical and melee damage are optional per level; the ranged,
 				// healing and power values are parsed without a null check.
 				if(unitLevelDef.GetAttributeValue("moveSpeed") != null)
-					unit.MoveSpeed = float.Parse(unitLevelDef.GetAttributeValue("moveSpeed"));
+					unit.MoveSpeed = float.Parse(unitLevelDef.GetAttributeValue("moveSpeed"), CultureInfo.InvariantCulture);
 				
 				if(unitLevelDef.GetAttributeValue("resistCritical") != null)
-					unit.ResistCritical = float.Parse(unitLevelDef.GetAttributeValue("resistCritical"));
+					unit.ResistCritical = float.Parse(unitLevelDef.GetAttributeValue("resistCritical"), CultureInfo.InvariantCulture);
 				
 				if(meleeAttack != null && unitLevelDef.GetAttributeValue("attackDamage") != null)
-					meleeAttack.Power = float.Parse(unitLevelDef.GetAttributeValue("attackDamage"));
+					meleeAttack.Power = float.Parse(unitLevelDef.GetAttributeValue("attackDamage"), CultureInfo.InvariantCulture);
 				
 				if(rangedAttack != null)
-					rangedAttack.Power = float.Parse(unitLevelDef.GetAttributeValue("rangeAtkDamage"));
+					rangedAttack.Power = float.Parse(unitLevelDef.GetAttributeValue("rangeAtkDamage"), CultureInfo.InvariantCulture);
 				
 				if(healingSpell != null)
-					healingSpell.Power = float.Parse(unitLevelDef.GetAttributeValue("rangeHeal"));
+					healingSpell.Power = float.Parse(unitLevelDef.GetAttributeValue("rangeHeal"), CultureInfo.InvariantCulture);
 				
 				if(powerAttack != null)
-					powerAttack.Power = float.Parse(unitLevelDef.GetAttributeValue("powerAtkDamage"));
+					powerAttack.Power = float.Parse(unitLevelDef.GetAttributeValue("powerAtkDamage"), CultureInfo.InvariantCulture);
 			}//if(level != -1) {
 		} catch(ArgumentException e) {
 			Debug.Log(e.Message + "\nMissing attribute");

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -66,12 +67,12 @@ public class EnvUnitConfiguration : Configuration, IConfiguration {
 		if(level != -1) {
 			values = GetSpecificLevel(unitDef.Key, level);
 		}
-		paramChar.MaxHp = float.Parse(values.GetAttributeValue(KEY_MAX_LIFE));
+		paramChar.MaxHp = float.Parse(values.GetAttributeValue(KEY_MAX_LIFE), CultureInfo.InvariantCulture);
 		paramChar.Hp = paramChar.MaxHp;
 
 		RangedAttack rangedAttack = paramChar.GetComponent<RangedAttack>();
 		if(rangedAttack != null) {
-			rangedAttack.Power = float.Parse(values.GetAttributeValue(KEY_RANGE_ATTACK_DAMAGE));
+			rangedAttack.Power = float.Parse(values.GetAttributeValue(KEY_RANGE_ATTACK_DAMAGE), CultureInfo.InvariantCulture);
 		}
 		return paramChar;
 	}

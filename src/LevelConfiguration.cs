@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -57,7 +58,7 @@ public class LevelConfiguration : Configuration {
 
 		for(int i = 1; def.ChildObjectMap.ContainsKey(KEY_WAVE + i); i++) {
 			Definition waveDef = (Definition)def.ChildObjectMap[KEY_WAVE + i];
-			WaveDefinition wave = new WaveDefinition(waveDef.GetAttributeValue(KEY_CRITICAL_WAVE) == "1", float.Parse(waveDef.GetAttributeValue(KEY_WAVE_INTERVAL)));
+			WaveDefinition wave = new WaveDefinition(waveDef.GetAttributeValue(KEY_CRITICAL_WAVE) == "1", float.Parse(waveDef.GetAttributeValue(KEY_WAVE_INTERVAL), CultureInfo.InvariantCulture));
 			foreach(string unitKey in waveDef.GetAttributeValue(KEY_ARMIES).Split(',')) {
 				wave.ArmyList.Add(Manager.ArmyUnitConfig.GetDefinitionByInternalKey(unitKey));
 			}

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Globalization;
 
 /// <summary>
 /// Level N of "mpGeneratorLevel" gives genMPRate, capacity and requireMP, the MP that buys level
@@ -138,7 +139,7 @@ public class MPGenerator : MonoBehaviour
 		ArrayList levels = Manager.GameConfig.GetDefinitionByInternalKey(KEY_MP_GENERATOR_LEVEL).LevelArray;
 		for (int i = 0; i < levels.Count; i++)
 		{
-			if (float.Parse(((ObjectLevelDefinition)levels[i]).GetAttributeValue("capacity")) == mpData.Capacity)
+			if (float.Parse(((ObjectLevelDefinition)levels[i]).GetAttributeValue("capacity"), CultureInfo.InvariantCulture) == mpData.Capacity)
 			{
 				SetLevel(i + 1);
 			}
@@ -197,9 +198,9 @@ public class MPGenerator : MonoBehaviour
 	{
 		ObjectLevelDefinition levelDef = Manager.GameConfig.GetSpecificLevel(KEY_MP_GENERATOR_LEVEL, level);
 		currentMPLevel = level;
-		capacity = float.Parse(levelDef.GetAttributeValue("capacity"));
+		capacity = float.Parse(levelDef.GetAttributeValue("capacity"), CultureInfo.InvariantCulture);
 		requireMP = RequireMPOf(levelDef);
-		genMPRate = double.Parse(levelDef.GetAttributeValue("genMPRate"));
+		genMPRate = double.Parse(levelDef.GetAttributeValue("genMPRate"), CultureInfo.InvariantCulture);
 		if (genMPRateChangeEvent != null)
 		{
 			genMPRateChangeEvent(UnitOwner.Player, (float)genMPRate);
@@ -213,8 +214,8 @@ public class MPGenerator : MonoBehaviour
 		enemyRequireMP = RequireMPOf(levelDef);
 		MPData enemyData = new MPData();
 		enemyData.CurrentMP = currentMP;
-		enemyData.Capacity = float.Parse(levelDef.GetAttributeValue("capacity"));
-		enemyData.GenMPRate = double.Parse(levelDef.GetAttributeValue("genMPRate"));
+		enemyData.Capacity = float.Parse(levelDef.GetAttributeValue("capacity"), CultureInfo.InvariantCulture);
+		enemyData.GenMPRate = double.Parse(levelDef.GetAttributeValue("genMPRate"), CultureInfo.InvariantCulture);
 		Manager.UserProfileManager.EnemyProfile.MpData = enemyData;
 		if (genMPRateChangeEvent != null)
 		{
@@ -227,6 +228,6 @@ public class MPGenerator : MonoBehaviour
 	/// </summary>
 	private static float RequireMPOf(ObjectLevelDefinition levelDef)
 	{
-		return levelDef.HasAttribute("requireMP") ? float.Parse(levelDef.GetAttributeValue("requireMP")) : float.MaxValue;
+		return levelDef.HasAttribute("requireMP") ? float.Parse(levelDef.GetAttributeValue("requireMP"), CultureInfo.InvariantCulture) : float.MaxValue;
 	}
 }

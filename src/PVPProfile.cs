@@ -2,6 +2,7 @@ using System.Text.Json;
 using System;
 using System.Linq;
 using System.Collections.Generic;
+using System.Globalization;
 
 
 /// <summary>
@@ -44,7 +45,7 @@ public class PVPProfile {
 
     Definition gameDef = Manager.GameConfig.GetDefinitionByInternalKey( "game" );
     // float.Parse throws if the "summonCoolDownTime" attribute is missing or not a number.
-    summonInterval = float.Parse( (string)gameDef.AttributeMap[ "summonCoolDownTime" ] );
+    summonInterval = float.Parse( (string)gameDef.AttributeMap[ "summonCoolDownTime" ], CultureInfo.InvariantCulture );
 
     
     UserProfile userProfile = Manager.UserProfileManager.GetSelectedProfile();

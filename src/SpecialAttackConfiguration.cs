@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -57,7 +58,7 @@ public class SpecialAttackConfiguration : Configuration, IConfiguration {
 	/// </summary>
 	public Action SetupConfig(Definition spDef, Action action, int spLevel) {
 		ObjectLevelDefinition levelDef = GetSpecificLevel(spDef.Key, spLevel);
-		action.Power = float.Parse(levelDef.GetAttributeValue(KEY_ATTACK_DAMAGE[0]));
+		action.Power = float.Parse(levelDef.GetAttributeValue(KEY_ATTACK_DAMAGE[0]), CultureInfo.InvariantCulture);
 		return action;
 	}
 
