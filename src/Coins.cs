@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 /// <summary>
 /// A copy is worth its definition's affectedValue in coins; the pickup reports that amount through
@@ -8,7 +9,7 @@ public class Coins : Item
 {
 	public override void TriggerEffect(Collider collider)
 	{
-		affectedValue = float.Parse(itemDef.GetAttributeValue("affectedValue"));
+		affectedValue = float.Parse(itemDef.GetAttributeValue("affectedValue"), CultureInfo.InvariantCulture);
 		Manager.Audio.SoundControl.PlaySFX((int)SoundControl.InGameSFX.PickCoin);
 		AddToUserProfile((int)affectedValue);
 		PlayGetItemEffect();

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Globalization;
 
 public class LuckyPotion : Item
 {
@@ -24,7 +25,7 @@ public class LuckyPotion : Item
         Debug.Log(this.GetType() + " trigger Event");
 		// affectedValue must be a string in AttributeMap; a missing key gives null and Parse
 		// throws.
-		affectedValue = float.Parse((string) ItemDef.AttributeMap["affectedValue"]);
+		affectedValue = float.Parse((string) ItemDef.AttributeMap["affectedValue"], CultureInfo.InvariantCulture);
         dropItemManager.BonusRound = affectedValue;
         return true;
 	}

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Globalization;
 
 /// <summary>
 /// Offers a paused revive popup when the hero or home portal dies, paid with a revive potion or, if
@@ -213,7 +214,7 @@ public class ReviveManager : MonoBehaviour
 	void AddInvincibleBuff()
 	{
 		Definition labelDef = Manager.ItemConfig.GetDefinitionByInternalKey("CI06_SuperArmorPotion");
-		float affectedDuration = float.Parse( labelDef.GetAttributeValue("affectedDuration") );
+		float affectedDuration = float.Parse( labelDef.GetAttributeValue("affectedDuration"), CultureInfo.InvariantCulture );
 		BuffData bd = new BuffData();
 		bd.id = "Armor";
 		// A very large armor value so the buff acts as invincibility.

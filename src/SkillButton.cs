@@ -1,6 +1,7 @@
 using UnityEngine;
 
 using HutongGames.PlayMaker.Actions;
+using System.Globalization;
 
 /// <summary>
 /// Skill button class.
@@ -81,7 +82,7 @@ public class SkillButton : MonoBehaviour, System.IComparable<SkillButton>
 		{
 			// attackCoolDown is parsed as a float and throws if the text is not a number; without
 			// it the cooldown is one second.
-			filledButton.FillDuration = float.Parse((string)spDef.AttributeMap["attackCoolDown"]);
+			filledButton.FillDuration = float.Parse((string)spDef.AttributeMap["attackCoolDown"], CultureInfo.InvariantCulture);
 
 		}
 		else

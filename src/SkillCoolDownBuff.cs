@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using HutongGames.PlayMaker;
 
 /// <summary>
@@ -64,8 +65,8 @@ public class SkillCoolDownBuff : Buff {
 			if(atrMap.ContainsKey("attackCoolDown")) {
 				// For example, an original of 10 with a total of 30 gives 10 - 3 = 7; Mathf.Max
 				// keeps the result at 0 or above once the total passes 100.
-				float orginial = float.Parse(originalDefList[spDef.Key]);
-				atrMap["attackCoolDown"] = (Mathf.Max(0, orginial - (orginial * value * 0.01f))).ToString();
+				float orginial = float.Parse(originalDefList[spDef.Key], CultureInfo.InvariantCulture);
+				atrMap["attackCoolDown"] = (Mathf.Max(0, orginial - (orginial * value * 0.01f))).ToString(CultureInfo.InvariantCulture);
 			}
 		}
 	}

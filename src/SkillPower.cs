@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class SkillPower : Item
 {
@@ -39,7 +40,7 @@ public class SkillPower : Item
 			if(args[key] is Hero)
 			{
 				Hero hero = (Hero)args[key];
-				float affectedValue = float.Parse(itemDef.GetAttributeValue("affectedValue"));
+				float affectedValue = float.Parse(itemDef.GetAttributeValue("affectedValue"), CultureInfo.InvariantCulture);
 				foreach(var def in hero.SpDef)
 				{
 					var levelArray = def.LevelArray;
@@ -50,8 +51,8 @@ public class SkillPower : Item
 						{
 							originalDamage.Add(levelDef, levelDef.GetAttributeValue("damage"));
 						}
-						float damage = float.Parse(originalDamage[levelDef]);
-						levelDef.SetAttributeValue("damage", (damage + damage * affectedValue * 0.01f).ToString());
+						float damage = float.Parse(originalDamage[levelDef], CultureInfo.InvariantCulture);
+						levelDef.SetAttributeValue("damage", (damage + damage * affectedValue * 0.01f).ToString(CultureInfo.InvariantCulture));
 					}
 				}
 			}

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class SkillSpeedUp : Item
 {
@@ -41,7 +42,7 @@ public class SkillSpeedUp : Item
 				Hashtable table = def.AttributeMap;
 				if(table.ContainsKey("attackCoolDown") && originalCoolDownDict.ContainsKey(def.Key))
 				{
-					table["attackCoolDown"] = originalCoolDownDict[def.Key].ToString();
+					table["attackCoolDown"] = originalCoolDownDict[def.Key].ToString(CultureInfo.InvariantCulture);
 				}
 			}
 		}
@@ -61,15 +62,15 @@ public class SkillSpeedUp : Item
 				{
 					Hero hero = (Hero)args[key];
 					targetKey = hero.HeroKey;
-					float affectedValue = float.Parse(itemDef.GetAttributeValue("affectedValue"));
+					float affectedValue = float.Parse(itemDef.GetAttributeValue("affectedValue"), CultureInfo.InvariantCulture);
 					foreach(var def in hero.SpDef)
 					{
 						Hashtable table = def.AttributeMap;
 						if(table.ContainsKey("attackCoolDown"))
 						{
-							float coolDown = float.Parse((string) table["attackCoolDown"]);
+							float coolDown = float.Parse((string) table["attackCoolDown"], CultureInfo.InvariantCulture);
 							// Cuts the cooldown by affectedValue percent; 10 with 20 gives 8.
-							table["attackCoolDown"] = (coolDown - coolDown * affectedValue * 0.01f).ToString();
+							table["attackCoolDown"] = (coolDown - coolDown * affectedValue * 0.01f).ToString(CultureInfo.InvariantCulture);
 							originalCoolDownDict.Add(def.Key, coolDown);
 						}
 					}
@@ -78,8 +79,8 @@ public class SkillSpeedUp : Item
 		}else if(eventType == GameEventType.PlayerPressItem)
 		{
 			string affectedKey = itemDef.GetAttributeValue("affectedKey");
-			float affectedValue = float.Parse(itemDef.GetAttributeValue("affectedValue"));
-			float affectedDuration = float.Parse(itemDef.GetAttributeValue("affectedDuration"));
+			float affectedValue = float.Parse(itemDef.GetAttributeValue("affectedValue"), CultureInfo.InvariantCulture);
+			float affectedDuration = float.Parse(itemDef.GetAttributeValue("affectedDuration"), CultureInfo.InvariantCulture);
 			string target = itemDef.GetAttributeValue("target");
 			if(target == null || args[ItemArgsKey.EventSender] == null)
 				return false;

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Globalization;
 
 public class SpeedPotion : Item
 {
@@ -23,10 +24,10 @@ public class SpeedPotion : Item
         // The collider must have an exSpriteAnimation with a "Run" state, or this throws.
         exSpriteAnimation anim = collider.gameObject.GetComponent<exSpriteAnimation>();
 		exSpriteAnimState runState = anim.GetAnimation("Run");
-		runState.speed = Mathf.Min(2, runState.speed * float.Parse((string)itemDef.AttributeMap["affectedValue"]));
+		runState.speed = Mathf.Min(2, runState.speed * float.Parse((string)itemDef.AttributeMap["affectedValue"], CultureInfo.InvariantCulture));
 		
 		Hero hero = collider.GetComponent<Hero>();
-		hero.MoveSpeed = Mathf.Min(30, hero.MoveSpeed * float.Parse((string)itemDef.AttributeMap["affectedValue"]));
+		hero.MoveSpeed = Mathf.Min(30, hero.MoveSpeed * float.Parse((string)itemDef.AttributeMap["affectedValue"], CultureInfo.InvariantCulture));
 		SentDestoryEvent();
 	}
 
@@ -35,8 +36,8 @@ public class SpeedPotion : Item
 		if(eventType == GameEventType.PlayerPressItem)
 		{
 			string affectedKey = itemDef.GetAttributeValue("affectedKey");
-			float affectedValue = float.Parse(itemDef.GetAttributeValue("affectedValue"));
-			float affectedDuration = float.Parse(itemDef.GetAttributeValue("affectedDuration"));
+			float affectedValue = float.Parse(itemDef.GetAttributeValue("affectedValue"), CultureInfo.InvariantCulture);
+			float affectedDuration = float.Parse(itemDef.GetAttributeValue("affectedDuration"), CultureInfo.InvariantCulture);
 			
 			if(args[ItemArgsKey.EventSender] == null)
 			{

@@ -1,6 +1,7 @@
 using UnityEngine;
 
 using HutongGames.PlayMaker.Actions;
+using System.Globalization;
 
 /// <summary>
 /// Summon button class.
@@ -143,7 +144,7 @@ public class SummonButton : MonoBehaviour {
 		// The MP cost is shown as raw definition text, not parsed.
 		label.text = unitDef.GetAttributeValue("requireMP");
 		//cooldown time:
-		coolDownTime = float.Parse(unitDef.GetAttributeValue("coolDownTime"));
+		coolDownTime = float.Parse(unitDef.GetAttributeValue("coolDownTime"), CultureInfo.InvariantCulture);
 
 	}
 

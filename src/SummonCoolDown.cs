@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Globalization;
 
 public class SummonCoolDown : Item
 {
@@ -34,8 +35,8 @@ public class SummonCoolDown : Item
 	{
 		if(args[ItemArgsKey.EventSender] != null)
 		{
-			float duration = float.Parse(itemDef.GetAttributeValue("affectedValue"));
-			float length = float.Parse(itemDef.GetAttributeValue("affectedDuration"));
+			float duration = float.Parse(itemDef.GetAttributeValue("affectedValue"), CultureInfo.InvariantCulture);
+			float length = float.Parse(itemDef.GetAttributeValue("affectedDuration"), CultureInfo.InvariantCulture);
 			var buffData = new BuffData();
 			buffData.id = "SummonCoolDown";
 			buffData.value = duration;

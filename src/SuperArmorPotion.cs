@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Globalization;
 
 public class SuperArmorPotion : Item
 {
@@ -62,7 +63,7 @@ public class SuperArmorPotion : Item
     {
 		if(hero != null && hero.GetComponent<InvincibleBuff>() == null)
 		{
-			float duration = float.Parse(itemDef.GetAttributeValue("affectedDuration"));
+			float duration = float.Parse(itemDef.GetAttributeValue("affectedDuration"), CultureInfo.InvariantCulture);
 	        var buffData = new BuffData();
 	        buffData.id = "Armor";
 	        buffData.value = 100000;

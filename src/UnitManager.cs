@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// Process between element manager and player
@@ -199,8 +200,8 @@ public class UnitManager : MonoBehaviour
 						// A level of "-1" marks a portal the profile has not unlocked, so it is
 						// skipped.
 						if (userProfile.AllArmyLevel[portalDef.Key].LevelNum != "-1") {
-							float x = float.Parse(portalDef.GetAttributeValue("spawnPosX"));
-							float y = float.Parse(portalDef.GetAttributeValue("spawnPosY"));
+							float x = float.Parse(portalDef.GetAttributeValue("spawnPosX"), CultureInfo.InvariantCulture);
+							float y = float.Parse(portalDef.GetAttributeValue("spawnPosY"), CultureInfo.InvariantCulture);
 							// z is set to y so units higher up the lane are drawn further back.
 							Vector3 position = new Vector3( x, y, y);
 							UnitSpawn( GetNextSummonUnitName(UnitOwner.Player, portalDef.Key), portalDef, position, UnitOwner.Player);
@@ -458,10 +459,10 @@ public class UnitManager : MonoBehaviour
 		float currentMP = 0;
 		if (unitOwner == UnitOwner.Player) {
 			currentMP = MPGenerator.PlayerMP;
-			return (currentMP > float.Parse((string)unitDef.AttributeMap["requireMP"])) && unitCounter.IsValidSpwan(unitDef.Key);
+			return (currentMP > float.Parse((string)unitDef.AttributeMap["requireMP"], CultureInfo.InvariantCulture)) && unitCounter.IsValidSpwan(unitDef.Key);
 		} else {
 			currentMP = Manager.UserProfileManager.EnemyProfile.MpData.CurrentMP;
-			return (currentMP >= float.Parse((string)unitDef.AttributeMap["requireMP"]));
+			return (currentMP >= float.Parse((string)unitDef.AttributeMap["requireMP"], CultureInfo.InvariantCulture));
 		}
 	}
 	
@@ -874,7 +875,7 @@ public class UnitManager : MonoBehaviour
 			string spawnName = GetNextSummonUnitName(UnitOwner.Enemy, unitDef.Key);
 			Vector3 spawnPos = GetNextSpawnPosition(unitDef, UnitOwner.Enemy);
 			UnitSpawn(spawnName, unitDef, spawnPos, UnitOwner.Enemy);
-			enemyProfile.CoolDownTimer[timerIndex] = float.Parse(unitDef.GetAttributeValue("coolDownTime"));
+			enemyProfile.CoolDownTimer[timerIndex] = float.Parse(unitDef.GetAttributeValue("coolDownTime"), CultureInfo.InvariantCulture);
 			Manager.UserProfileManager.EnemyProfile = enemyProfile;
 			
 			response[ParamKeySummonEvent.AllowSummon] = true;

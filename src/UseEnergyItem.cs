@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Globalization;
 
 public class UseEnergyItem : MonoBehaviour {
 	public const string KEY_ENERGY = "CI20_EPPotion";
@@ -64,7 +65,7 @@ public class UseEnergyItem : MonoBehaviour {
 			case PopupResponse.Confirm:
 				// Only Confirm spends a potion: points rise by the item's affectedValue, one is
 				// removed from stock and saved, and the button hides so it cannot be used again.
-				Manager.UserProfileManager.PvpPoint += float.Parse(itemDef.GetAttributeValue("affectedValue"));
+				Manager.UserProfileManager.PvpPoint += float.Parse(itemDef.GetAttributeValue("affectedValue"), CultureInfo.InvariantCulture);
 				Manager.UserProfileManager.GetSelectedProfile().BeforeGameItemQty[itemDef.Key]--;
 				Manager.UserProfileManager.GetSelectedProfile().SaveBeforeGameItemQty();
 				Visible = false;

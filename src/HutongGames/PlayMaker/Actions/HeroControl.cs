@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Globalization;
 
 namespace HutongGames.PlayMaker.Actions
 {
@@ -125,7 +126,7 @@ namespace HutongGames.PlayMaker.Actions
 		{
 			Hero hero = unitManager.SummonedHero;
 			Definition spDef = hero.SpDef[spIndex];
-			spCoolDownTimer[spIndex] = spDef.GetAttributeValue("attackCoolDown") != null ? float.Parse(spDef.GetAttributeValue("attackCoolDown")) : 1.0f;
+			spCoolDownTimer[spIndex] = spDef.GetAttributeValue("attackCoolDown") != null ? float.Parse(spDef.GetAttributeValue("attackCoolDown"), CultureInfo.InvariantCulture) : 1.0f;
 			hero.DoHeroSPAttack(spIndex, int.Parse(userProfile.SPLevel[spDef.Key].LevelNum));
 		}
 

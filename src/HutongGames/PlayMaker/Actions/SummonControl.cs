@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace HutongGames.PlayMaker.Actions
 {
@@ -84,7 +85,7 @@ namespace HutongGames.PlayMaker.Actions
 			AutoHeroSummonButton autoButton = button as AutoHeroSummonButton;
 			if (autoButton != null)
 			{
-				autoButton.CoolDownTimerLimit = float.Parse(unitDef.GetAttributeValue("coolDownTime"));
+				autoButton.CoolDownTimerLimit = float.Parse(unitDef.GetAttributeValue("coolDownTime"), CultureInfo.InvariantCulture);
 			}
 		}
 
@@ -171,7 +172,7 @@ namespace HutongGames.PlayMaker.Actions
 			Definition unitDef = Manager.ArmyUnitConfig.GetDefinitionByInternalKey(summonKeys[summonIndex]);
 			GameObject unit = unitManager.UnitSpawn(unitManager.GetNextSummonUnitName(UnitOwner.Player, unitDef.Key), unitDef, position, UnitOwner.Player);
 			summonCoolDown = gameCoreFsm.FsmVariables.GetFsmFloat("summonInterval").Value;
-			coolDownTimer[coolDownTimerIndex] = float.Parse(unitDef.GetAttributeValue("coolDownTime"));
+			coolDownTimer[coolDownTimerIndex] = float.Parse(unitDef.GetAttributeValue("coolDownTime"), CultureInfo.InvariantCulture);
 
 			foreach (SummonButton button in summonButtons)
 			{
