@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections;
+using System.Globalization;
 
 /// <summary>
 /// show a tutorial dialog popup
@@ -163,13 +164,13 @@ public class DialogPopup : PopupController
 					{
 						// The first step slides in from x 1280 at the target height, and later
 						// steps move from the current position.
-						dialogBox.from = new Vector3(1280,float.Parse(toPosition[1]),0);
+						dialogBox.from = new Vector3(1280,float.Parse(toPosition[1], CultureInfo.InvariantCulture),0);
 					}
 					else
 					{
 						dialogBox.from = dialogBox.transform.localPosition;
 					}
-					dialogBox.to = new Vector3(float.Parse(toPosition[0]),float.Parse(toPosition[1]),0);
+					dialogBox.to = new Vector3(float.Parse(toPosition[0], CultureInfo.InvariantCulture),float.Parse(toPosition[1], CultureInfo.InvariantCulture),0);
 				}
 				else
 				{

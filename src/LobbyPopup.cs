@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 
 /// <summary>
 /// Popup showing a lobby notice built from a Definition's attributes, with an optional countdown
@@ -91,7 +92,7 @@ public class LobbyPopup : PopupController {
 				// non-numeric part makes float.Parse throw and stops the setup.
 				string[] localPos = pDef.GetAttributeValue("MessagePosition").Split(new char[] { ',' });
 				if(localPos.Length == 2) {
-					message.transform.localPosition = new Vector3(float.Parse(localPos[0]),float.Parse(localPos[1]),-1);
+					message.transform.localPosition = new Vector3(float.Parse(localPos[0], CultureInfo.InvariantCulture),float.Parse(localPos[1], CultureInfo.InvariantCulture),-1);
 				}
 			}
 			if(pDef.AttributeMap["MessageLineWidth"]!=null) {
@@ -147,7 +148,7 @@ public class LobbyPopup : PopupController {
 			if(pDef.AttributeMap["OKButtonPosition"]!=null) {
 					string[] localPos = pDef.GetAttributeValue("OKButtonPosition").Split(new char[] { ',' });
 					if(localPos.Length == 2) {
-						okButton.transform.localPosition = new Vector3(float.Parse(localPos[0]),float.Parse(localPos[1]),0);
+						okButton.transform.localPosition = new Vector3(float.Parse(localPos[0], CultureInfo.InvariantCulture),float.Parse(localPos[1], CultureInfo.InvariantCulture),0);
 					}
 			}
 		}

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic; // List<>
+using System.Globalization;
 
 public class MapPanel : MonoBehaviour
 {
@@ -705,7 +706,7 @@ public class MapPanel : MonoBehaviour
 				// prefab position, but the point is still added.
 				if(x_AND_y.Length == 2)
 				{
-					sp.transform.localPosition = new Vector3(float.Parse(x_AND_y[0]), float.Parse(x_AND_y[1]), 0 );
+					sp.transform.localPosition = new Vector3(float.Parse(x_AND_y[0], CultureInfo.InvariantCulture), float.Parse(x_AND_y[1], CultureInfo.InvariantCulture), 0 );
 				}
 				
 				// the number on sp, alway one level.

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 
 /// <summary>
 /// Configurable popup with title, message, image and up to three buttons, all driven by Definition
@@ -56,7 +57,7 @@ public class MessagePopup : PopupController {
 			if(triggerPos.Length == 2) {
 				// The whole animated body moves, so every child widget follows the PopupPosition
 				// offset.
-				animationObject.transform.localPosition = new Vector3(float.Parse(triggerPos[0]),float.Parse(triggerPos[1]),-1);
+				animationObject.transform.localPosition = new Vector3(float.Parse(triggerPos[0], CultureInfo.InvariantCulture),float.Parse(triggerPos[1], CultureInfo.InvariantCulture),-1);
 			}
 		}
 		
@@ -73,7 +74,7 @@ public class MessagePopup : PopupController {
     		if(pDef.AttributeMap["PopupIconPosition"]!=null) {
     			string[] triggerPos = pDef.GetAttributeValue("PopupIconPosition").Split(new char[] { ',' });
     			if(triggerPos.Length == 2) {
-    				icon.transform.localPosition = new Vector3(float.Parse(triggerPos[0]),float.Parse(triggerPos[1]),-1);
+    				icon.transform.localPosition = new Vector3(float.Parse(triggerPos[0], CultureInfo.InvariantCulture),float.Parse(triggerPos[1], CultureInfo.InvariantCulture),-1);
     			}
     		}
         }
@@ -88,7 +89,7 @@ public class MessagePopup : PopupController {
 				if(triggerPos.Length == 2) {
 					// Text widgets are placed at z -3 so they draw in front of the panel
 					// background at z -1.
-					title.transform.localPosition = new Vector3(float.Parse(triggerPos[0]),float.Parse(triggerPos[1]),-3);
+					title.transform.localPosition = new Vector3(float.Parse(triggerPos[0], CultureInfo.InvariantCulture),float.Parse(triggerPos[1], CultureInfo.InvariantCulture),-3);
 				}
 			}
 		}
@@ -100,14 +101,14 @@ public class MessagePopup : PopupController {
 			if(pDef.AttributeMap["MessagePosition"]!=null) {
 				string[] triggerPos = pDef.GetAttributeValue("MessagePosition").Split(new char[] { ',' });
 				if(triggerPos.Length == 2) {
-					message.transform.localPosition = new Vector3(float.Parse(triggerPos[0]),float.Parse(triggerPos[1]),-3);
+					message.transform.localPosition = new Vector3(float.Parse(triggerPos[0], CultureInfo.InvariantCulture),float.Parse(triggerPos[1], CultureInfo.InvariantCulture),-3);
 				}
 			}
 			if(pDef.AttributeMap["MessageScale"]!=null) {
 				string[] triggerPos = pDef.GetAttributeValue("MessageScale").Split(new char[] { ',' });
 				if(triggerPos.Length == 2) {
 					// MessageScale is "x,y"; z scale stays 1 so the label keeps its depth.
-					message.transform.localScale = new Vector3(float.Parse(triggerPos[0]),float.Parse(triggerPos[1]),1);
+					message.transform.localScale = new Vector3(float.Parse(triggerPos[0], CultureInfo.InvariantCulture),float.Parse(triggerPos[1], CultureInfo.InvariantCulture),1);
 				}
 			}
 			if(pDef.AttributeMap["MessageLineWidth"]!=null) {
@@ -132,7 +133,7 @@ public class MessagePopup : PopupController {
 			if(pDef.AttributeMap["ImagePosition"]!=null) {
 				string[] triggerPos = pDef.GetAttributeValue("ImagePosition").Split(new char[] { ',' });
 				if(triggerPos.Length == 2) {
-					image.transform.localPosition = new Vector3(float.Parse(triggerPos[0]),float.Parse(triggerPos[1]),-3);
+					image.transform.localPosition = new Vector3(float.Parse(triggerPos[0], CultureInfo.InvariantCulture),float.Parse(triggerPos[1], CultureInfo.InvariantCulture),-3);
 				}
 			}
 			if ( pDef.AttributeMap["ImageText"]!=null ) {
@@ -142,7 +143,7 @@ public class MessagePopup : PopupController {
 			if(pDef.AttributeMap["ImageTextPosition"]!=null) {
 				string[] triggerPos = pDef.GetAttributeValue("ImageTextPosition").Split(new char[] { ',' });
 				if(triggerPos.Length == 2) {
-					imageText.transform.localPosition = new Vector3(float.Parse(triggerPos[0]),float.Parse(triggerPos[1]),-3);
+					imageText.transform.localPosition = new Vector3(float.Parse(triggerPos[0], CultureInfo.InvariantCulture),float.Parse(triggerPos[1], CultureInfo.InvariantCulture),-3);
 				}
 			}
 		}
@@ -162,7 +163,7 @@ public class MessagePopup : PopupController {
 			if(pDef.AttributeMap["OKButtonPosition"]!=null) {
 					string[] localPos = pDef.GetAttributeValue("OKButtonPosition").Split(new char[] { ',' });
 					if(localPos.Length == 2) {
-						okButton.transform.localPosition = new Vector3(float.Parse(localPos[0]),float.Parse(localPos[1]),0);
+						okButton.transform.localPosition = new Vector3(float.Parse(localPos[0], CultureInfo.InvariantCulture),float.Parse(localPos[1], CultureInfo.InvariantCulture),0);
 					}
 			}
 		}

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using System.Collections;
+using System.Globalization;
 
 /// <summary>
 /// Pause dialog offering resume, restart and exit, each gated on the popup being fully shown.
@@ -44,7 +45,7 @@ public class PausePopup : PopupController
             string[] pos = (pDef.GetAttributeValue("PopupPosition").Split(','));
             if (pos.Length == 2)
             {
-                animationObject.transform.localPosition = new Vector3(float.Parse(pos[0]), float.Parse(pos[1]), -1);
+                animationObject.transform.localPosition = new Vector3(float.Parse(pos[0], CultureInfo.InvariantCulture), float.Parse(pos[1], CultureInfo.InvariantCulture), -1);
             }
         }
 

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 
 public class RewardPopup : PopupController
 {
@@ -44,7 +45,7 @@ public class RewardPopup : PopupController
 			string[] pos = pDef.GetAttributeValue("PopupPosition").Split(',');
 			if (pos.Length == 2)
 			{
-				animationObject.transform.localPosition = new Vector3(float.Parse(pos[0]), float.Parse(pos[1]), -1);
+				animationObject.transform.localPosition = new Vector3(float.Parse(pos[0], CultureInfo.InvariantCulture), float.Parse(pos[1], CultureInfo.InvariantCulture), -1);
 			}
 		}
 		
@@ -65,7 +66,7 @@ public class RewardPopup : PopupController
 				string[] pos = pDef.GetAttributeValue("PopupIconPosition").Split(',');
 				if (pos.Length == 2)
 				{
-					icon.transform.localPosition = new Vector3(float.Parse(pos[0]), float.Parse(pos[1]), -1);
+					icon.transform.localPosition = new Vector3(float.Parse(pos[0], CultureInfo.InvariantCulture), float.Parse(pos[1], CultureInfo.InvariantCulture), -1);
 				}
 			}
 		}
@@ -82,7 +83,7 @@ public class RewardPopup : PopupController
 				string[] pos = pDef.GetAttributeValue("TitlePosition").Split(',');
 				if (pos.Length == 2)
 				{
-					title.transform.localPosition = new Vector3(float.Parse(pos[0]), float.Parse(pos[1]), -3);
+					title.transform.localPosition = new Vector3(float.Parse(pos[0], CultureInfo.InvariantCulture), float.Parse(pos[1], CultureInfo.InvariantCulture), -3);
 				}
 			}
 		}
@@ -99,7 +100,7 @@ public class RewardPopup : PopupController
 				string[] pos = pDef.GetAttributeValue("MessagePosition").Split(',');
 				if (pos.Length == 2)
 				{
-					message.transform.localPosition = new Vector3(float.Parse(pos[0]), float.Parse(pos[1]), -3);
+					message.transform.localPosition = new Vector3(float.Parse(pos[0], CultureInfo.InvariantCulture), float.Parse(pos[1], CultureInfo.InvariantCulture), -3);
 				}
 			}
 			
@@ -108,7 +109,7 @@ public class RewardPopup : PopupController
 				string[] scale = pDef.GetAttributeValue("MessageScale").Split(',');
 				if (scale.Length == 2)
 				{
-					message.transform.localScale = new Vector3(float.Parse(scale[0]), float.Parse(scale[1]), 1);
+					message.transform.localScale = new Vector3(float.Parse(scale[0], CultureInfo.InvariantCulture), float.Parse(scale[1], CultureInfo.InvariantCulture), 1);
 				}
 			}
 			
@@ -165,7 +166,7 @@ public class RewardPopup : PopupController
 				string[] pos = pDef.GetAttributeValue("OKButtonPosition").Split(',');
 				if (pos.Length == 2)
 				{
-					okButton.transform.localPosition = new Vector3(float.Parse(pos[0]), float.Parse(pos[1]), 0);
+					okButton.transform.localPosition = new Vector3(float.Parse(pos[0], CultureInfo.InvariantCulture), float.Parse(pos[1], CultureInfo.InvariantCulture), 0);
 				}
 			}
 		}

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class TutorialManager : MonoBehaviour {
 
@@ -155,7 +156,7 @@ public class TutorialManager : MonoBehaviour {
         if (def.AttributeMap["arrowDirection"] != null)
         {
             // float.Parse throws on a non-numeric value. The angle is in degrees about Z.
-            float angle = float.Parse(def.GetAttributeValue("arrowDirection"));
+            float angle = float.Parse(def.GetAttributeValue("arrowDirection"), CultureInfo.InvariantCulture);
             arrow.transform.eulerAngles = new Vector3(0,0,angle);
         }
         if (def.AttributeMap["pointerPosition"] != null)
@@ -217,7 +218,7 @@ public class TutorialManager : MonoBehaviour {
             else if (pointer[0] == "Point")
             {
                 string[] point = pointer[1].Split(',');
-                return new Vector3(float.Parse(point[0]), float.Parse(point[1]), 0);
+                return new Vector3(float.Parse(point[0], CultureInfo.InvariantCulture), float.Parse(point[1], CultureInfo.InvariantCulture), 0);
             }
             else
                 return def;

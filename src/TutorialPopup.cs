@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System;
+using System.Globalization;
 
 public class TutorialPopup : PopupController 
 {
@@ -177,7 +178,7 @@ public class TutorialPopup : PopupController
 			// Focus camera
 			if (stepDef.AttributeMap["cameraXPosition"] != null) {
 				cameraTweener.from = cameraTweener.transform.localPosition;
-				float cameraX = float.Parse(stepDef.GetAttributeValue("cameraXPosition"));
+				float cameraX = float.Parse(stepDef.GetAttributeValue("cameraXPosition"), CultureInfo.InvariantCulture);
 				cameraTweener.to = new Vector3(cameraX, cameraTweener.transform.localPosition.y, cameraTweener.transform.localPosition.z);
 				// When the camera is already at the target, the tween would send no finish
 				// callback, so the chain continues directly with CameraMove left on.
@@ -247,11 +248,11 @@ public class TutorialPopup : PopupController
 				// On the first step the dialog slides in from x = 1280 at the target height; later
 				// steps move from where it is now.
 				if (tutorialIndex == 0) {
-					dialogBox.from = new Vector3(1280,float.Parse(dialogPositions[1]),0);
+					dialogBox.from = new Vector3(1280,float.Parse(dialogPositions[1], CultureInfo.InvariantCulture),0);
 				} else {
 					dialogBox.from = dialogBox.transform.localPosition;	
 				}
-				dialogBox.to = new Vector3(float.Parse(dialogPositions[0]), float.Parse(dialogPositions[1]), 0);
+				dialogBox.to = new Vector3(float.Parse(dialogPositions[0], CultureInfo.InvariantCulture), float.Parse(dialogPositions[1], CultureInfo.InvariantCulture), 0);
 			} else {
 				dialogBox.from = dialogBox.transform.localPosition;
 				dialogBox.to = dialogBox.from;
@@ -333,7 +334,7 @@ public class TutorialPopup : PopupController
 			arrow.enabled = true;
 			arrow.transform.position = GetTargetPointFromString(stepDef.GetAttributeValue("arrowPosition"), arrow.cachedTransform.position);
 			if (stepDef.AttributeMap["arrowDirection"] != null) {
-				float zRot = float.Parse(stepDef.GetAttributeValue("arrowDirection"));
+				float zRot = float.Parse(stepDef.GetAttributeValue("arrowDirection"), CultureInfo.InvariantCulture);
 				arrow.transform.eulerAngles = new Vector3(0,0,zRot);
 			}
 		} else {			
@@ -363,7 +364,7 @@ public class TutorialPopup : PopupController
 				return manager.TutorialPointsObject[targetComponents[1]].position;
 			} else if (targetComponents[0] == "Point") {
 				string[] pos = targetComponents[1].Split(',');
-				return new Vector3(float.Parse(pos[0]), float.Parse(pos[1]), 0);
+				return new Vector3(float.Parse(pos[0], CultureInfo.InvariantCulture), float.Parse(pos[1], CultureInfo.InvariantCulture), 0);
 			} else {
 				return def;
 			}

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 
 public class UpgradePopup : PopupController
 {
@@ -190,7 +191,7 @@ public class UpgradePopup : PopupController
 		int qty = (int)unitType == 0 ? Manager.UserProfileManager.GetSelectedProfile ().Coins : Manager.UserProfileManager.GetSelectedProfile ().Gems;
 		// The price label text has to parse as a number, whether it came from the level
 		// definition, the unlock attributes, or the "0" default.
-		if (qty < float.Parse (infoLabels [(int)InfoLabel.Price].text)) {
+		if (qty < float.Parse (infoLabels [(int)InfoLabel.Price].text, CultureInfo.InvariantCulture)) {
 			// The warning icon stays hidden either way; only the red price color marks coins or
 			// gems that are too few.
 			warningIcon.enabled = false;			
@@ -215,8 +216,8 @@ public class UpgradePopup : PopupController
 			// pair. For example, 10 x 3 + 25 x 1 gives 55.
 			for (int i=0; i<Manager.SpConfig.KEY_ATTACK_DAMAGE.Length; ++i) {
 				if (levelDef.HasAttribute (Manager.SpConfig.KEY_ATTACK_DAMAGE[i])) {
-					damage += float.Parse (levelDef.GetAttributeValue (Manager.SpConfig.KEY_ATTACK_DAMAGE[i])) 
-						* float.Parse (def.GetAttributeValue(Manager.SpConfig.KEY_ATTACK_HIT_COUNT[i]));
+					damage += float.Parse (levelDef.GetAttributeValue (Manager.SpConfig.KEY_ATTACK_DAMAGE[i]), CultureInfo.InvariantCulture) 
+						* float.Parse (def.GetAttributeValue(Manager.SpConfig.KEY_ATTACK_HIT_COUNT[i]), CultureInfo.InvariantCulture);
 				}
 			}
 			infoLabels [(int)labelIndex].text = damage.ToString();

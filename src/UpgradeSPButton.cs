@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 /// <summary>
 /// Shows the total attack of a special skill at its current level, or the base definition when it
@@ -24,12 +25,12 @@ public class UpgradeSPButton : UpgradeButton
 				// Each damage entry is multiplied by the hit count at the same index; e.g. 20
 				// damage and 3 hits add 60.
 				if(levelDef.HasAttribute(Manager.SpConfig.KEY_ATTACK_DAMAGE[i]))
-					atkMax +=float.Parse(levelDef.GetAttributeValue(Manager.SpConfig.KEY_ATTACK_DAMAGE[i])) * float.Parse(def.GetAttributeValue(Manager.SpConfig.KEY_ATTACK_HIT_COUNT[i])); 
+					atkMax +=float.Parse(levelDef.GetAttributeValue(Manager.SpConfig.KEY_ATTACK_DAMAGE[i]), CultureInfo.InvariantCulture) * float.Parse(def.GetAttributeValue(Manager.SpConfig.KEY_ATTACK_HIT_COUNT[i]), CultureInfo.InvariantCulture); 
 			}
 		} else {
 			for(int i=0; i< Manager.SpConfig.KEY_ATTACK_DAMAGE.Length;i++){
 				if ( def.AttributeMap[Manager.SpConfig.KEY_ATTACK_DAMAGE[i]] != null )
-					atkMax +=float.Parse(def.GetAttributeValue(Manager.SpConfig.KEY_ATTACK_DAMAGE[i])) * float.Parse(def.GetAttributeValue(Manager.SpConfig.KEY_ATTACK_HIT_COUNT[i])); 
+					atkMax +=float.Parse(def.GetAttributeValue(Manager.SpConfig.KEY_ATTACK_DAMAGE[i]), CultureInfo.InvariantCulture) * float.Parse(def.GetAttributeValue(Manager.SpConfig.KEY_ATTACK_HIT_COUNT[i]), CultureInfo.InvariantCulture); 
 			}
 		}
 		atkText.text = atkMax.ToString();
