@@ -312,6 +312,19 @@ public class PvpJobsTests
 		rival.CreateRoom("Rival000", true, true, 2, props, new string[] { "HostPlayer", "ClientPlayer", "AllowJoins", "HostPlayerID", "ClientPlayerID", "Priority" });
 	}
 
+	// The player, signed in with the rival as a friend, enters the lobby and joins the room the rival hosts.
+	private void JoinTheFriendsRoom()
+	{
+		StartGame();
+		FacebookHost.SetUser("100", "Hana", new Dictionary<string, string> { { "200", "Rival" } });
+		Manager.FacebookWrapper.Login();
+		RivalHosts(0);
+		EnterLobby();
+		Run(2f);
+		Tap(Find<JoinButton>("JoinButton"));
+		Run(1f);
+	}
+
 	// A player joined the rival's room: the rival's game takes the challenge and, in its lobby, sends its profile.
 	private void TakeTheChallenge()
 	{
@@ -558,14 +571,7 @@ public class PvpJobsTests
 	[Fact]
 	public void WhenTheJoinedHostDeclinesTheComputerRivalIsShownWithoutACountdown()
 	{
-		StartGame();
-		FacebookHost.SetUser("100", "Hana", new Dictionary<string, string> { { "200", "Rival" } });
-		Manager.FacebookWrapper.Login();
-		RivalHosts(0);
-		EnterLobby();
-		Run(2f);
-		Tap(Find<JoinButton>("JoinButton"));
-		Run(1f);
+		JoinTheFriendsRoom();
 		Send(CustomRequest.SendRejectPVP, ParamKeyLobby.RejectPVPAlert, true, ParamKeyBasic.GameServerIP, rival.GameServerAddress);
 		Run(1f);
 		Assert.Equal(GamePlayMode.FakePVP, Manager.UserProfileManager.GetSelectedProfile().GameMode);
@@ -611,14 +617,7 @@ public class PvpJobsTests
 	[Fact]
 	public void AFriendsRoomIsListedAndJoiningItBringsBothToTheReadyPage()
 	{
-		StartGame();
-		FacebookHost.SetUser("100", "Hana", new Dictionary<string, string> { { "200", "Rival" } });
-		Manager.FacebookWrapper.Login();
-		RivalHosts(0);
-		EnterLobby();
-		Run(2f);
-		Tap(Find<JoinButton>("JoinButton"));
-		Run(1f);
+		JoinTheFriendsRoom();
 		Assert.Equal("Hana", ((PVPProfile)Got((int)CustomRequest.SendReady)[(int)ParamKeyLobby.PVPProfile]).PlayerName);
 		TakeTheChallenge();
 
