@@ -17,32 +17,32 @@ public class RequestManager : NetworkManager {
   public void SendCustomRequest( CustomRequest customRequest, Hashtable evData ) {
     Debug.Log( "Send" + customRequest );
     evData.Add( ParamKeyBasic.EventCode, customRequest );
-    Manager.PhotonNetworkManager.RaiseEvent( 100, evData );
+    Manager.PhotonNetworkManager.RaiseEvent( (byte)EventCode.CustomEvent, evData );
   }
 
   public void SendRequestPVPAlert( Hashtable evData ) {
     Debug.Log( "SendRequestPVPAlert" );
     // This alert goes out under the SendRejectPVP code.
     evData.Add( ParamKeyBasic.EventCode, CustomRequest.SendRejectPVP );
-    Manager.PhotonNetworkManager.RaiseEvent( 100, evData );
+    Manager.PhotonNetworkManager.RaiseEvent( (byte)EventCode.CustomEvent, evData );
   }
   
   public void SendRequestClientReady( Hashtable evData ) {
     Debug.Log( "SendRequestClientReady" );
     evData.Add( ParamKeyBasic.EventCode, CustomRequest.SendReady );
-    Manager.PhotonNetworkManager.RaiseEvent( 100, evData );
+    Manager.PhotonNetworkManager.RaiseEvent( (byte)EventCode.CustomEvent, evData );
   }
 
   public void SendRequestStartSetup( Hashtable evData ) {
     Debug.Log( "SendRequestStartSetup" );
     evData.Add( ParamKeyBasic.EventCode, CustomRequest.SendStartSetup );
-    Manager.PhotonNetworkManager.RaiseEvent( 100, evData );
+    Manager.PhotonNetworkManager.RaiseEvent( (byte)EventCode.CustomEvent, evData );
   }
 
   public void SendRequestStartGame( Hashtable evData ) {
     Debug.Log( "SendRequestStartGame" );
     evData.Add( ParamKeyBasic.EventCode, CustomRequest.SendStartGame );
-    Manager.PhotonNetworkManager.RaiseEvent( 100, evData );
+    Manager.PhotonNetworkManager.RaiseEvent( (byte)EventCode.CustomEvent, evData );
   }
 
   /// <summary>
@@ -52,60 +52,60 @@ public class RequestManager : NetworkManager {
   /// <param name="evData"></param>
   public void SendRequestDataSync( Hashtable evData ) {
     evData.Add( ParamKeyBasic.EventCode, CustomRequest.DataSync );
-    Manager.PhotonNetworkManager.RaiseEvent( 100, evData );
+    Manager.PhotonNetworkManager.RaiseEvent( (byte)EventCode.CustomEvent, evData );
   }
 
   public void SendRequestHeroMove( Hashtable evData ) {
     evData.Add( ParamKeyBasic.EventCode, CustomRequest.HeroMove );
-    Manager.PhotonNetworkManager.RaiseEvent( 100, evData );
+    Manager.PhotonNetworkManager.RaiseEvent( (byte)EventCode.CustomEvent, evData );
   }
 
   public void SendRequestSummon( Hashtable evData ) {
     Debug.Log( "SendRequestSummon" );
     evData.Add( ParamKeyBasic.EventCode, CustomRequest.SummonUnit );
-    Manager.PhotonNetworkManager.RaiseEvent( 100, evData );
+    Manager.PhotonNetworkManager.RaiseEvent( (byte)EventCode.CustomEvent, evData );
   }
 
   public void SendRequestSpecialAttack( Hashtable evData ) {
     Debug.Log( "SendRequestSpecialAttack" );
     evData.Add( ParamKeyBasic.EventCode, CustomRequest.SpecialAttack );
-    Manager.PhotonNetworkManager.RaiseEvent( 100, evData );
+    Manager.PhotonNetworkManager.RaiseEvent( (byte)EventCode.CustomEvent, evData );
   }
 
   public void SendRequestUseItem( Hashtable evData ) {
     Debug.Log( "SendRequestUseItem" );
     evData.Add( ParamKeyBasic.EventCode, CustomRequest.UseItem );
-    Manager.PhotonNetworkManager.RaiseEvent( 100, evData );
+    Manager.PhotonNetworkManager.RaiseEvent( (byte)EventCode.CustomEvent, evData );
   }
 
   public void SendRequestUpgradeMP( Hashtable evData ) {
     Debug.Log( "SendRequestUpgradeMP" );
     evData.Add( ParamKeyBasic.EventCode, CustomRequest.UpgradeMP );
-    Manager.PhotonNetworkManager.RaiseEvent( 100, evData );
+    Manager.PhotonNetworkManager.RaiseEvent( (byte)EventCode.CustomEvent, evData );
   }
 
   public void SendRequestPVPProfile( Hashtable evData ) {
     Debug.Log( "SendRequestPVPProfile" );
     evData.Add( ParamKeyBasic.EventCode, CustomRequest.PVPProfile );
-    Manager.PhotonNetworkManager.RaiseEvent( 100, evData );
+    Manager.PhotonNetworkManager.RaiseEvent( (byte)EventCode.CustomEvent, evData );
   }
 
   public void SendStartGameReady( Hashtable evData ) {
     Debug.Log( "SendRequestStartGame" );
     // The log text says StartGame, but the code sent is StartGameReady.
     evData.Add( ParamKeyBasic.EventCode, CustomRequest.StartGameReady );
-    Manager.PhotonNetworkManager.RaiseEvent( 100, evData );
+    Manager.PhotonNetworkManager.RaiseEvent( (byte)EventCode.CustomEvent, evData );
   }
 
   public void SendRequestGameEnd( Hashtable evData ) {
     Debug.Log( "SendRequestGameEnd" );
     evData.Add( ParamKeyBasic.EventCode, CustomRequest.GameEnd );
-    Manager.PhotonNetworkManager.RaiseEvent( 100, evData );
+    Manager.PhotonNetworkManager.RaiseEvent( (byte)EventCode.CustomEvent, evData );
   }
 
   public void SendRequestRetryResult( Hashtable evData ) {
     Debug.Log( "SendRequestRetryResult" );
     evData.Add( ParamKeyBasic.EventCode, CustomRequest.Retry );
-    Manager.PhotonNetworkManager.RaiseEvent( 100, evData );
+    Manager.PhotonNetworkManager.RaiseEvent( (byte)EventCode.CustomEvent, evData );
   }
 }

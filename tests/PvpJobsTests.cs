@@ -177,7 +177,7 @@ public class PvpJobsTests
 		Hashtable data = new Hashtable { { ParamKeyBasic.EventCode, code } };
 		for (int i = 0; i < keysAndValues.Length; i += 2)
 			data.Add(keysAndValues[i], keysAndValues[i + 1]);
-		rival.RaiseEvent(100, data);
+		rival.RaiseEvent((byte)EventCode.CustomEvent, data);
 	}
 
 	// The last message the rival got with that code (a request code as int, a response code as byte).
