@@ -431,8 +431,8 @@ public class PhotonNetworkManager : IPhotonPeerListener
                     switch (operationResponse.ReturnCode)
                     {
                         case 0:
-                            this.GameServerAddress = (string)operationResponse[(byte)230];
-                            string gameID = operationResponse[(byte)255] as string;
+                            this.GameServerAddress = (string)operationResponse[ParameterCode.Address];
+                            string gameID = operationResponse[ParameterCode.RoomName] as string;
                             if (!String.IsNullOrEmpty(gameID))
                             {
                                 this.CurrentRoom.Name = gameID;
@@ -467,8 +467,8 @@ public class PhotonNetworkManager : IPhotonPeerListener
                     {
                         this.State = ClientState.Joined;
                         this.PlayerId = (int)operationResponse[(byte)ParamKeyPlayer.ACTOR];
-                        gameProperties = (Hashtable)operationResponse[(byte)248];
-                        actorProperties = (Hashtable)operationResponse[(byte)249];
+                        gameProperties = (Hashtable)operationResponse[ParameterCode.GameProperties];
+                        actorProperties = (Hashtable)operationResponse[ParameterCode.PlayerProperties];
                         string[] propsListedInLobby = gameProperties[(byte)GameProperties.PropsListedInLobby] as string[];
                         this.CacheGameProperties(gameProperties);
                         this.CacheActorProperties(actorProperties);
@@ -493,8 +493,8 @@ public class PhotonNetworkManager : IPhotonPeerListener
                     switch (operationResponse.ReturnCode)
                     {
                         case 0:
-                            this.GameServerAddress = (string)operationResponse[(byte)230];
-                            string gameID = operationResponse[(byte)255] as string;
+                            this.GameServerAddress = (string)operationResponse[ParameterCode.Address];
+                            string gameID = operationResponse[ParameterCode.RoomName] as string;
                             if (!String.IsNullOrEmpty(gameID))
                             {
                                 this.CurrentRoom.Name = gameID;
@@ -533,8 +533,8 @@ public class PhotonNetworkManager : IPhotonPeerListener
                             Debug.Log("Game Server Game Joined");
                             State = ClientState.Joined;
                             PlayerId = (int)operationResponse[(byte)ParamKeyPlayer.ACTOR];
-                            gameProperties = (Hashtable)operationResponse[(byte)248];
-                            actorProperties = (Hashtable)operationResponse[(byte)249];
+                            gameProperties = (Hashtable)operationResponse[ParameterCode.GameProperties];
+                            actorProperties = (Hashtable)operationResponse[ParameterCode.PlayerProperties];
 
                             this.CacheGameProperties(gameProperties);
                             this.CacheActorProperties(actorProperties);
@@ -567,8 +567,8 @@ public class PhotonNetworkManager : IPhotonPeerListener
                     switch (operationResponse.ReturnCode)
                     {
                         case 0:
-                            this.GameServerAddress = (string)operationResponse[(byte)230];
-                            string gameID = operationResponse[(byte)255] as string;
+                            this.GameServerAddress = (string)operationResponse[ParameterCode.Address];
+                            string gameID = operationResponse[ParameterCode.RoomName] as string;
                             if (!String.IsNullOrEmpty(gameID))
                             {
                                 this.CurrentRoom.Name = gameID;
@@ -875,7 +875,7 @@ public class PhotonNetworkManager : IPhotonPeerListener
             default:
                 if (this.CustomEventHandler != null)
                 {
-                    this.CustomEventHandler(photonEvent.Code, photonEvent[(byte)245] as Hashtable);
+                    this.CustomEventHandler(photonEvent.Code, photonEvent[ParameterCode.Data] as Hashtable);
                 }
                 break;
         }
