@@ -93,7 +93,7 @@ public class ChallengeButton : MonoBehaviour
                 // 58 seconds.
                 attributeMap.Add("CountDownSecond", Random.Range(30, 59).ToString());
 
-                string popUpKey = 5.ToString();
+                string popUpKey = ((int)PopupType.Lobby).ToString();
                 Definition def = new Definition(popUpKey);
                 def.AttributeMap = attributeMap;
 
@@ -125,7 +125,7 @@ public class ChallengeButton : MonoBehaviour
             attributeMap.Add("OKButtonLabel", loc.Get("txt_OK"));
             attributeMap.Add("CloseButtonVisible", "false");
 
-            string popUpKey = 5.ToString();
+            string popUpKey = ((int)PopupType.Lobby).ToString();
             Definition def = new Definition(popUpKey);
             def.AttributeMap = attributeMap;
             isWarning = true;

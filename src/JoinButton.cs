@@ -99,7 +99,7 @@ public class JoinButton : MonoBehaviour
             attributeMap.Add("CloseButtonVisible", "True");
             attributeMap.Add("CancelButtonVisible", "False");
 
-            string popUpKey = 5.ToString();
+            string popUpKey = ((int)PopupType.Lobby).ToString();
             Definition def = new Definition(popUpKey);
             def.AttributeMap = attributeMap;
 

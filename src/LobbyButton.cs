@@ -35,7 +35,7 @@ public class LobbyButton : MonoBehaviour {
 				data.Add("Message", local.Get("txt_NetworkSlowMsg"));
 			}
 			data.Add("OKButtonLabel", local.Get("txt_OK"));
-			string alretKey = 1.ToString();
+			string alretKey = ((int)PopupType.Massage).ToString();
 			
 			Definition alertDef = new Definition(alretKey);
 			alertDef.AttributeMap = data;

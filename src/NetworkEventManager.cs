@@ -478,7 +478,7 @@ public class NetworkEventManager : MonoBehaviour
                     hashDef.Add("Message", loc.Get("txt_ReadyForChallenge"));
                     hashDef.Add("OKButtonLabel", loc.Get("txt_Yes"));
                     hashDef.Add("CancelButtonLabel", loc.Get("txt_No"));
-                    string popupId = "1";
+                    string popupId = ((int)PopupType.Massage).ToString();
                     Definition popupDef = new Definition(popupId);
                     popupDef.AttributeMap = hashDef;
                     // The ticket is kept so a later PlayerConnected can hide this particular

@@ -53,7 +53,7 @@ public class PVPAlert : MonoBehaviour {
 		        attributeMap.Add("OKButtonLabel", loc.Get("txt_Yes"));
 		        attributeMap.Add("CancelButtonLabel", loc.Get("txt_No"));
 				
-				string popupKey = 1.ToString();
+				string popupKey = ((int)PopupType.Massage).ToString();
 				Definition def = new Definition(popupKey);
 		        def.AttributeMap = attributeMap;
 		           
@@ -163,7 +163,7 @@ public class PVPAlert : MonoBehaviour {
         	
         	attributeMap.Add("OKButtonLabel", loc.Get("txt_OK"));
 			
-			string popupKey = 1.ToString();
+			string popupKey = ((int)PopupType.Massage).ToString();
 			Definition def = new Definition(popupKey);
 	        def.AttributeMap = attributeMap;
 	            

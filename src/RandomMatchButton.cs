@@ -54,7 +54,7 @@ public class RandomMatchButton : MonoBehaviour {
 				attributeMap.Add("CountDownSecond",  UnityEngine.Random.Range(30,59).ToString());
 			}
 			
-			string popupKey = 5.ToString();
+			string popupKey = ((int)PopupType.Lobby).ToString();
 			Definition def = new Definition(popupKey);
 		    def.AttributeMap = attributeMap;
 		    
