@@ -78,8 +78,8 @@ public class ReadyPage : MonoBehaviour {
 			// The hero key's first four characters are skipped and the rest parsed as a 1-based
 			// number, so a key ending in "1" selects index 0; a key shorter than four characters
 			// or with a non-numeric tail throws here.
-			int heroKey = int.Parse(profile.HeroKey.Substring(4)) - 1;
-			playerCharList[heroKey].gameObject.renderer.enabled = true;
+			int heroIndex = int.Parse(profile.HeroKey.Substring(4)) - 1;
+			playerCharList[heroIndex].gameObject.renderer.enabled = true;
 			
 			// The enemy is known when playing the computer opponent, when this side hosts, or when
 			// the host is already in the lobby; otherwise a black silhouette of the player's own
@@ -87,20 +87,20 @@ public class ReadyPage : MonoBehaviour {
 			if (Manager.UserProfileManager.GetSelectedProfile().GameMode == GamePlayMode.FakePVP 
 				|| Manager.PhotonNetworkManager.IsHost() || Manager.NetworkEventManager.HostInLobby) {
 				PVPProfile enemy = Manager.UserProfileManager.EnemyProfile;
-				heroKey = int.Parse(enemy.HeroKey.Substring(4)) - 1;
+				heroIndex = int.Parse(enemy.HeroKey.Substring(4)) - 1;
 				
-				enemyCharList[heroKey].gameObject.renderer.enabled = true;
-				enemyCharList[heroKey].color = Color.white;
+				enemyCharList[heroIndex].gameObject.renderer.enabled = true;
+				enemyCharList[heroIndex].color = Color.white;
 				enemyInfo.gameObject.SetActiveRecursively(true);
 				enemyInfo.RefreshInfo();
 				waitingBG.enabled = false;
 				waitingText.enabled = false;
 				countDownMessage.enabled = false;
 			} else {
-				// heroKey still holds the player's index here, so the placeholder silhouette
+				// heroIndex still holds the player's index here, so the placeholder silhouette
 				// mirrors the player's hero.
-				enemyCharList[heroKey].gameObject.renderer.enabled = true;
-		        enemyCharList[heroKey].color = Color.black;
+				enemyCharList[heroIndex].gameObject.renderer.enabled = true;
+		        enemyCharList[heroIndex].color = Color.black;
 				enemyInfo.gameObject.SetActiveRecursively(false);
 				waitingBG.enabled = true;
 				waitingText.enabled = true;
