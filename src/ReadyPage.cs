@@ -110,7 +110,7 @@ public class ReadyPage : MonoBehaviour {
 			// Show(true) calls do not stack extra tweens. The countdown shows only while waiting;
 			// with the enemy known its label stays hidden and its first update stops it.
 			if (visible != isVisible) {
-				Manager.Audio.SoundControl.PlaySFX(0);
+				Manager.Audio.SoundControl.PlaySFX((int)SoundControl.LobbySFX.Ready);
 				countDownMessage.enabled = waitingText.enabled;
 				countDownMessage.text = COUNT_DOWN_LIMIT.ToString("0.");
 				// Runs linearly from 60 to 0 over 60 seconds, calling UpdateCountDown each frame
