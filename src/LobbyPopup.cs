@@ -96,15 +96,13 @@ public class LobbyPopup : PopupController {
 				}
 			}
 			if(pDef.AttributeMap["MessageLineWidth"]!=null) {
-				int size= int.Parse(pDef.GetAttributeValue("MessageLineWidth"));
-				message.lineWidth = size;
+				message.lineWidth = int.Parse(pDef.GetAttributeValue("MessageLineWidth"));
 			}
 
 			if(pDef.AttributeMap["MessagePivot"]!=null) {
 				// Pivot names are matched ignoring case, so "center" and "Center" both map to the
 				// same UIWidget.Pivot value.
-				UIWidget.Pivot pivot= (UIWidget.Pivot) System.Enum.Parse( typeof(UIWidget.Pivot),  pDef.GetAttributeValue("MessagePivot"), true);
-				message.pivot = pivot;
+				message.pivot = (UIWidget.Pivot) System.Enum.Parse( typeof(UIWidget.Pivot),  pDef.GetAttributeValue("MessagePivot"), true);
 			}
 		
 		

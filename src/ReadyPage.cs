@@ -136,8 +136,7 @@ public class ReadyPage : MonoBehaviour {
 		// destroying the iTween component so CompleteCountDown never fires.
 		if (!countDownMessage.enabled || Manager.PhotonNetworkManager.IsHost() || Manager.NetworkEventManager.HostInLobby) {
 			countDownMessage.enabled = false;
-			Component iTween = GetComponent("iTween");
-			Destroy(iTween);
+			Destroy(GetComponent("iTween"));
 		}
 	}
 	
