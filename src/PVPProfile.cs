@@ -155,10 +155,10 @@ public class PVPProfile {
       // SP
       selectedSP = userProfile.SelectedSP;
       selectedSPLevel = new Dictionary<string, int>();
-      foreach( string armyKey in selectedSP ) {
+      foreach( string spKey in selectedSP ) {
         // Every selected skill must have an SPLevel entry, or the indexer throws.
-        ObjectLevelDefinition lvlDef = userProfile.SPLevel[armyKey];
-        selectedSPLevel.Add( armyKey, int.Parse( lvlDef.LevelNum ) );
+        ObjectLevelDefinition lvlDef = userProfile.SPLevel[spKey];
+        selectedSPLevel.Add( spKey, int.Parse( lvlDef.LevelNum ) );
       }
 
     }
