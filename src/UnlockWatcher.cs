@@ -7,26 +7,26 @@ using System.Collections;
 public class UnlockWatcher : MonoBehaviour {
 	private UserProfile userProfile;
 	private int currentLevel;
-	private int unlockNoteLever;
+	private int unlockNoteLevel;
 	
 	// Use this for initialization
 	private void Start () {
 		userProfile = Manager.UserProfileManager.GetSelectedProfile();
-		int c = userProfile.GetLastDungeon();
-		int s = userProfile.GetLastStage(c);
-		currentLevel = Manager.DungeonConfig.GetStageLevel(c, s);
-		unlockNoteLever = userProfile.UnlockNotificationLevel;
+		int lastDungeon = userProfile.GetLastDungeon();
+		int lastStage = userProfile.GetLastStage(lastDungeon);
+		currentLevel = Manager.DungeonConfig.GetStageLevel(lastDungeon, lastStage);
+		unlockNoteLevel = userProfile.UnlockNotificationLevel;
 		
 		// Only a level above the last one announced counts, so going back to an older stage shows
 		// nothing.
-		if(unlockNoteLever < currentLevel) {
+		if(unlockNoteLevel < currentLevel) {
 			// Show popup
 			if(currentLevel != 1) {
 				StopCoroutine("ShowUnlockPopup");
 				StartCoroutine("ShowUnlockPopup");
 			}
 			
-			// Update Note Lever
+			// Update Note Level
 			userProfile.UnlockNotificationLevel = currentLevel;
 			userProfile.SaveUserProfile();
 		}
@@ -196,7 +196,7 @@ public class UnlockWatcher : MonoBehaviour {
 			attMap.Add("ImagePosition", "-240,0");
 			
 			// Show Popup
-			string msgKey = 1.ToString();
+			string msgKey = ((int)PopupType.Massage).ToString();
 			Definition msgDef = new Definition(msgKey);
 			msgDef.AttributeMap = attMap;
 		 	Manager.PopupManager.ShowPopup(null, msgDef);
