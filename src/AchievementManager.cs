@@ -31,21 +31,21 @@ public class AchievementManager : MonoBehaviour {
 	public void ProcessMapAchievemnt()
 	{
 		var achList = Manager.UserProfileManager.loadAchievementList();
-		int stage = Manager.UserProfileManager.GetSelectedProfile().GetLastDungeon();
-		int stage2 = Manager.UserProfileManager.GetSelectedProfile().GetLastStage(stage);
+		int lastDungeon = Manager.UserProfileManager.GetSelectedProfile().GetLastDungeon();
+		int lastStage = Manager.UserProfileManager.GetSelectedProfile().GetLastStage(lastDungeon);
 		
 		// ToList makes a copy, so the loop is not affected if the config list changes.
 		List<Definition> list = Manager.AchConfig.CompleteMapList.ToList();
 		bool changed = false;
 		for(int i=0; i<list.Count; ++i)
 		{
-			if(list[i].AttributeMap.Contains("dungeon") && list[i].AttributeMap.Contains("stage"))
+			if(list[i].AttributeMap.Contains(AchievementConfiguration.KEY_ACH_DUNGEON) && list[i].AttributeMap.Contains(AchievementConfiguration.KEY_ACH_STAGE))
 			{
 				if(!achList.Contains(list[i].Key))
 				{
-					int dungeon = int.Parse((string)list[i].AttributeMap["dungeon"]);
-					int eventStage = int.Parse((string)list[i].AttributeMap["stage"]);
-					if(stage > dungeon || (stage == dungeon && stage2 > eventStage))
+					int dungeon = int.Parse((string)list[i].AttributeMap[AchievementConfiguration.KEY_ACH_DUNGEON]);
+					int eventStage = int.Parse((string)list[i].AttributeMap[AchievementConfiguration.KEY_ACH_STAGE]);
+					if(lastDungeon > dungeon || (lastDungeon == dungeon && lastStage > eventStage))
 					{
 						Debug.Log("get map achievement " + list[i].Key);
 						// For the Amazon store the scan goes on to the next entry; for any other
