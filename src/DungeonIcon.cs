@@ -95,10 +95,10 @@ public class DungeonIcon : MonoBehaviour {
 	
 	public void OnClick(){
 		
-		string confirmKey = 9.ToString();
+		string confirmKey = ((int)PopupType.Dungeon).ToString();
 		Definition indicatorDef = Manager.DungeonConfig.getDungeonSetting(this.dungeonID);
 		// Replaces the key on the definition returned by the dungeon config, so every later reader
-		// of that definition sees popup key 9.
+		// of that definition sees the dungeon popup's key.
 		indicatorDef.Key = confirmKey;
 		Manager.PopupManager.ShowPopup(ConfirmBuy, indicatorDef);
 		return;
