@@ -41,12 +41,11 @@ public class FriendListItem : MonoBehaviour
             button.SetupButton(lobby, room.Name);
         }
 
-        string pic = picURL;
         // With no URL the picture is hidden, so no download is started.
-        if (pic != null && pic != string.Empty)
+        if (picURL != null && picURL != string.Empty)
         {
             profilePicture.enabled = true;
-            StartCoroutine(LoadTexture(pic));
+            StartCoroutine(LoadTexture(picURL));
         }
         else
         {
