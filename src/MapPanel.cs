@@ -292,16 +292,16 @@ public class MapPanel : MonoBehaviour
 			#region Map Lerp
 			if(lastLineSP != null)
 			{
-				TweenScale sclae = lastLineSP.gameObject.AddComponent<TweenScale>();
+				TweenScale lineScale = lastLineSP.gameObject.AddComponent<TweenScale>();
 				// The line tweens from a width of 1 to its full length, keeping the 10-unit height
 				// set in CreateMap.
-				sclae.from = new Vector3(1, 10, 1);
-				sclae.to = lastLineSP.cachedTransform.localScale ;
-				sclae.delay = 1f;
-				sclae.duration = 0.5f;
-				sclae.method = UITweener.Method.EaseInOut;
-				sclae.style = UITweener.Style.Once;
-				sclae.Reset();
+				lineScale.from = new Vector3(1, 10, 1);
+				lineScale.to = lastLineSP.cachedTransform.localScale ;
+				lineScale.delay = 1f;
+				lineScale.duration = 0.5f;
+				lineScale.method = UITweener.Method.EaseInOut;
+				lineScale.style = UITweener.Style.Once;
+				lineScale.Reset();
 			}
 			#endregion
 			
@@ -421,11 +421,11 @@ public class MapPanel : MonoBehaviour
             setting.Add("OKButtonLabel", localization.Get("txt_OK"));
             setting.Add("CloseButtonVisible", "false");
 
-            string sequence = "1";
-            Definition mgsDef = new Definition(sequence);
-            mgsDef.AttributeMap = setting;
+            string sequence = ((int)PopupType.Massage).ToString();
+            Definition msgDef = new Definition(sequence);
+            msgDef.AttributeMap = setting;
 
-            Manager.PopupManager.ShowPopup(new PopupController.PopupHandler(ConfirmUnlockDungeon), mgsDef);
+            Manager.PopupManager.ShowPopup(new PopupController.PopupHandler(ConfirmUnlockDungeon), msgDef);
 
             // play new message sound.
             Manager.Audio.SoundControl.PlayCommonSFX(SoundControl.CommonSFX.AlertSound);
@@ -572,11 +572,11 @@ public class MapPanel : MonoBehaviour
 				setting.Add("PopupIcon", "icon_caution");
 
 				
-				string sequence = 1.ToString();
-				Definition mgsDef = new Definition(sequence);
-				mgsDef.AttributeMap = setting;
+				string sequence = ((int)PopupType.Massage).ToString();
+				Definition msgDef = new Definition(sequence);
+				msgDef.AttributeMap = setting;
 				
-				Manager.PopupManager.ShowPopup(new PopupController.PopupHandler(PressRatingPopup), mgsDef);
+				Manager.PopupManager.ShowPopup(new PopupController.PopupHandler(PressRatingPopup), msgDef);
 			}
 			break;
 		}
@@ -586,12 +586,12 @@ public class MapPanel : MonoBehaviour
 	
 	public void PressRatingPopup(PopupResponse response) 
     {
-		UserProfileManager useProfileMgr = Manager.UserProfileManager;
+		UserProfileManager userProfileMgr = Manager.UserProfileManager;
 		switch (response) 
         {
 			case PopupResponse.Confirm:
 				{
-					useProfileMgr.RatingPopupPercentage = 0;
+					userProfileMgr.RatingPopupPercentage = 0;
 					
                     if (Manager.CurrentStore == System.Enum.GetName(typeof(Manager.Store), Manager.Store.Google))
                     {
@@ -611,14 +611,14 @@ public class MapPanel : MonoBehaviour
 
 			case PopupResponse.Cancel:
 		    case PopupResponse.Close:
-				UserProfile userProfile = useProfileMgr.GetSelectedProfile();
+				UserProfile userProfile = userProfileMgr.GetSelectedProfile();
 				// Each decline halves the chance, and below 0.25 it drops to 0. Example: 1.0 goes
 				// to 0.5, then 0.25, then 0.125, which becomes 0, so the player is asked at most
 				// three times.
-				useProfileMgr.RatingPopupPercentage = useProfileMgr.RatingPopupPercentage * 0.5f;
-				if (useProfileMgr.RatingPopupPercentage < 0.25f)
+				userProfileMgr.RatingPopupPercentage = userProfileMgr.RatingPopupPercentage * 0.5f;
+				if (userProfileMgr.RatingPopupPercentage < 0.25f)
 				{
-					useProfileMgr.RatingPopupPercentage = 0;	
+					userProfileMgr.RatingPopupPercentage = 0;	
 				}
 				break;
 		}
@@ -690,17 +690,17 @@ public class MapPanel : MonoBehaviour
 				sp.target.MakePixelPerfect();
 				
 				// set the postion to point
-				string postionSetting = dungeonDef.AttributeMap[ (i + 1).ToString() ] as string;
+				string positionSetting = dungeonDef.AttributeMap[ (i + 1).ToString() ] as string;
 				
 				// A point without a position is skipped and never added, so it takes up no index
 				// in pointList.
-				if(string.IsNullOrEmpty(postionSetting))
+				if(string.IsNullOrEmpty(positionSetting))
 				{
 					Destroy(sp.gameObject);
 					continue;
 				}
 				
-				string[] x_AND_y = postionSetting.Split(',');
+				string[] x_AND_y = positionSetting.Split(',');
 				
 				// A value that does not split into exactly two parts leaves the point at the
 				// prefab position, but the point is still added.
