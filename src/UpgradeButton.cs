@@ -107,7 +107,7 @@ public class UpgradeButton : MonoBehaviour {
 		
 		// Enum.Parse throws if the buyUnit value is not a BuyUnit name or number.
 		buyUnit = (BuyUnit)System.Enum.Parse(typeof(BuyUnit), utVal);
-		buyUnitSprite.spriteName = ((int)buyUnit == (int)BuyUnit.Coins) ? "icon_gold" : "icon_gem";
+		buyUnitSprite.spriteName = (buyUnit == BuyUnit.Coins) ? "icon_gold" : "icon_gem";
 		buyUnitSprite.MakePixelPerfect();
 		
 		buyAmountLabel.text = price.ToString();
@@ -191,7 +191,7 @@ public class UpgradeButton : MonoBehaviour {
 			// too because the balance they share has changed.
 			currentLevel = int.Parse(Manager.UserProfileManager.GetSelectedProfile().GetCurrectLevel(config, def.Key).LevelNum);
 			RefreshPeerButton();
-			Manager.Audio.SoundControl.PlaySFX(0);
+			Manager.Audio.SoundControl.PlaySFX((int)SoundControl.UpgradeSFX.PurchaseSuccess);
 			
 			Muneris.LogEventParams("[" + Manager.UserProfileManager.GetSelectedProfile().GameMode + "] Upgrade " + Enum.GetName(typeof(PurchaseType), purType),
 				new object[] { "ID", def.Key, "ToLevel", currentLevel });
@@ -211,7 +211,7 @@ public class UpgradeButton : MonoBehaviour {
 				// Coins lead to the Transfer popup and gems to the Shop popup. Nothing is charged.
 				if(notEnoughCash) {
 					upgradePopup.SkipAnimation = true;
-					if((int)buyUnit == (int)BuyUnit.Coins) {
+					if(buyUnit == BuyUnit.Coins) {
 						Manager.PopupManager.ShowPopup(PopupType.Transfer, new PopupController.PopupHandler(OnShopPopupClose), null, null);	
 					} else {
 						Manager.PopupManager.ShowPopup(PopupType.Shop, new PopupController.PopupHandler(OnShopPopupClose), null, null);	
@@ -262,7 +262,7 @@ public class UpgradeButton : MonoBehaviour {
 		attMap.Add("PopupIcon", "UI_popup_icon_warning");
 		attMap.Add("OKButtonLabel", loc.Get("txt_OK"));
 		
-		string key = 1.ToString();
+		string key = ((int)PopupType.Massage).ToString();
 		Definition def = new Definition(key);
 		def.AttributeMap = attMap;
 	 	Manager.PopupManager.ShowPopup(null, def);
