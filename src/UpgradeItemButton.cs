@@ -29,21 +29,21 @@ public class UpgradeItemButton : UpgradeButton
 		// A missing buyUnit is read as "0", which the sprite choice below treats as coins.
 		string buyUnitKey = (def.AttributeMap[KEY_BUY_UNIT] == null) ? "0" : def.AttributeMap[KEY_BUY_UNIT].ToString();
 		int price = (def.AttributeMap[KEY_UPGRADE_PRICE] == null) ? 0 : int.Parse(def.AttributeMap[KEY_UPGRADE_PRICE].ToString());
-        int stageX_X = (def.AttributeMap[KEY_UNLOCK_LEVEL] == null) ? 0 : int.Parse(def.AttributeMap[KEY_UNLOCK_LEVEL].ToString());
+        int unlockLevel = (def.AttributeMap[KEY_UNLOCK_LEVEL] == null) ? 0 : int.Parse(def.AttributeMap[KEY_UNLOCK_LEVEL].ToString());
 				
 		buyUnit = (BuyUnit)System.Enum.Parse(typeof(BuyUnit), buyUnitKey);
-		buyUnitSprite.spriteName = ((int)buyUnit == 0)? "icon_gold" : "icon_gem";
+		buyUnitSprite.spriteName = (buyUnit == BuyUnit.Coins)? "icon_gold" : "icon_gem";
 		buyUnitSprite.MakePixelPerfect();
 		buyAmountLabel.text = price.ToString();
 		
 		UserProfile userProfile = Manager.UserProfileManager.GetSelectedProfile();
 		int dungeon = userProfile.GetLastDungeon();
-		int stageY = userProfile.GetLastStage(dungeon);
-		int stageZ	= Manager.DungeonConfig.GetStageLevel(dungeon,stageY);
+		int lastStage = userProfile.GetLastStage(dungeon);
+		int lastStageLevel	= Manager.DungeonConfig.GetStageLevel(dungeon,lastStage);
 		
 		// Locked when the item's unlock level is past the stage level of the player's last reached
 		// stage.
-		if(stageX_X > stageZ)
+		if(unlockLevel > lastStageLevel)
 		{
 			isLocked = true;
 			buttonLabel.text = Localization.instance.Get("txt_Lock");
@@ -71,8 +71,8 @@ public class UpgradeItemButton : UpgradeButton
 		
 		userProfile = Manager.UserProfileManager.GetSelectedProfile();
 		// Only the display is marked here; PurchaseItem repeats the funds check.
-		int isLimit = (buyUnit==BuyUnit.Coins)? userProfile.Coins : userProfile.Gems;
-		if(isLimit < price)
+		int cash = (buyUnit==BuyUnit.Coins)? userProfile.Coins : userProfile.Gems;
+		if(cash < price)
 		{
 			notEnoughCash = true;
 			buyAmountLabel.color = Color.red;
