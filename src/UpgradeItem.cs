@@ -11,7 +11,7 @@ public class UpgradeItem : MonoBehaviour
 	public GameObject upgradeItem;
 	public void Start()
 	{		  
-		UIPanel pan = NGUITools.FindInParents<UIPanel>(gameObject);
+		UIPanel panel = NGUITools.FindInParents<UIPanel>(gameObject);
 		UserProfileManager userProfileMgr = Manager.UserProfileManager;
 		UserProfile userProfile = userProfileMgr.GetSelectedProfile();
 		// Copied so the PVP step below can add before-game quantities without touching the
@@ -49,8 +49,8 @@ public class UpgradeItem : MonoBehaviour
 				itemObject.transform.parent = transform;
 				itemObject.transform.localScale = Vector3.one;
 				itemObject.transform.localPosition = Vector3.zero;
-				UpgradeButton updSup = itemObject.GetComponentInChildren<UpgradeItemButton>();
-				updSup.SetupButton(pan,PurchaseType.Item,config,lstItem[i],invItem[lstItem[i].Key]);
+				UpgradeButton btn = itemObject.GetComponentInChildren<UpgradeItemButton>();
+				btn.SetupButton(panel,PurchaseType.Item,config,lstItem[i],invItem[lstItem[i].Key]);
 			}
 		}
 		// Rows are all placed at the origin, so the table must reposition after the last one is

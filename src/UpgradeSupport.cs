@@ -13,19 +13,19 @@ public class UpgradeSupport : MonoBehaviour
 	
 	public void Start()
 	{
-		UIPanel pan = NGUITools.FindInParents<UIPanel>(gameObject);
+		UIPanel panel = NGUITools.FindInParents<UIPanel>(gameObject);
 		UserProfileManager userProfileMgr = Manager.UserProfileManager;
 		
 		//Base
-		GameObject port = (GameObject)Instantiate(upgradeCreatureItem);
-		port.transform.parent = transform;
-		port.transform.localScale = Vector3.one;
-		port.transform.localPosition = Vector3.zero;
-		UpgradeButton upgCr = port.GetComponentInChildren<UpgradeCreatureButton>();
+		GameObject item = (GameObject)Instantiate(upgradeCreatureItem);
+		item.transform.parent = transform;
+		item.transform.localScale = Vector3.one;
+		item.transform.localPosition = Vector3.zero;
+		UpgradeButton upgCr = item.GetComponentInChildren<UpgradeCreatureButton>();
 		Definition def = Manager.EnvUnitConfig.BaseDef;
 		// The base row uses the profile's current base level.
 		ObjectLevelDefinition baseLv = userProfileMgr.GetSelectedProfile().GetCurrectLevel(Manager.EnvUnitConfig,def.Key);
-		upgCr.SetupButton(pan,PurchaseType.Base,Manager.EnvUnitConfig,def,int.Parse(baseLv.LevelNum));
+		upgCr.SetupButton(panel,PurchaseType.Base,Manager.EnvUnitConfig,def,int.Parse(baseLv.LevelNum));
 		
 		//Unit
 		Dictionary<string,ObjectLevelDefinition> allArmy = new Dictionary<string, ObjectLevelDefinition>(userProfileMgr.GetSelectedProfile().AllArmyLevel);
@@ -34,12 +34,12 @@ public class UpgradeSupport : MonoBehaviour
 		{
 			// Every configured unit must have a level in the profile, or the lookup throws.
 			int lv = int.Parse(allArmy[lstUnit[i].Key].LevelNum);
-			port = (GameObject)Instantiate(upgradeCreatureItem);
-			port.transform.parent = transform;
-			port.transform.localScale = Vector3.one;
-			port.transform.localPosition = Vector3.zero;
-			upgCr = port.GetComponentInChildren<UpgradeCreatureButton>();
-			upgCr.SetupButton(pan,PurchaseType.Unit,Manager.EnvUnitConfig,lstUnit[i],lv);
+			item = (GameObject)Instantiate(upgradeCreatureItem);
+			item.transform.parent = transform;
+			item.transform.localScale = Vector3.one;
+			item.transform.localPosition = Vector3.zero;
+			upgCr = item.GetComponentInChildren<UpgradeCreatureButton>();
+			upgCr.SetupButton(panel,PurchaseType.Unit,Manager.EnvUnitConfig,lstUnit[i],lv);
 		}
 		
 		//Support
@@ -51,12 +51,12 @@ public class UpgradeSupport : MonoBehaviour
 		{
 			Configuration config = Manager.GameConfig;
 			def = config.GetDefinitionByInternalKey(kvPair.Key);
-			port = (GameObject)Instantiate(upgradeSupportItem);
-			port.transform.parent = transform;
-			port.transform.localScale = Vector3.one;
-			port.transform.localPosition = Vector3.zero;
-			UpgradeButton updSup = port.GetComponentInChildren<UpgradeSupportButton>();
-			updSup.SetupButton(pan,PurchaseType.Support,config,def,int.Parse(kvPair.Value.LevelNum));
+			item = (GameObject)Instantiate(upgradeSupportItem);
+			item.transform.parent = transform;
+			item.transform.localScale = Vector3.one;
+			item.transform.localPosition = Vector3.zero;
+			UpgradeButton updSup = item.GetComponentInChildren<UpgradeSupportButton>();
+			updSup.SetupButton(panel,PurchaseType.Support,config,def,int.Parse(kvPair.Value.LevelNum));
 		}
 		// All rows sit at the origin until the table repositions them.
 		gameObject.GetComponent<UITable>().Reposition();
