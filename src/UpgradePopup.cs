@@ -182,16 +182,16 @@ public class UpgradePopup : PopupController
 
 		// setup unit icon to display in upgrade popup
 		BuyUnit unitType = (BuyUnit)Enum.Parse (typeof(BuyUnit), buyUnit);
-		// Enum value 0 uses gold coins and any other value uses gems; the same rule picks the
+		// Coins use the gold icon and any other unit the gem icon; the same rule picks the
 		// balance below.
-		unitIcon.spriteName = (int)unitType == 0 ? "icon_gold" : "icon_gem";
+		unitIcon.spriteName = unitType == BuyUnit.Coins ? "icon_gold" : "icon_gem";
 		unitIcon.MakePixelPerfect ();
 
 		// highlight price when insufficient money
-		int qty = (int)unitType == 0 ? Manager.UserProfileManager.GetSelectedProfile ().Coins : Manager.UserProfileManager.GetSelectedProfile ().Gems;
+		int cash = unitType == BuyUnit.Coins ? Manager.UserProfileManager.GetSelectedProfile ().Coins : Manager.UserProfileManager.GetSelectedProfile ().Gems;
 		// The price label text has to parse as a number, whether it came from the level
 		// definition, the unlock attributes, or the "0" default.
-		if (qty < float.Parse (infoLabels [(int)InfoLabel.Price].text, CultureInfo.InvariantCulture)) {
+		if (cash < float.Parse (infoLabels [(int)InfoLabel.Price].text, CultureInfo.InvariantCulture)) {
 			// The warning icon stays hidden either way; only the red price color marks coins or
 			// gems that are too few.
 			warningIcon.enabled = false;			
