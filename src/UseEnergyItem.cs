@@ -33,7 +33,7 @@ public class UseEnergyItem : MonoBehaviour {
 		itemDef = Manager.ItemConfig.GetDefinitionByInternalKey(KEY_ENERGY);
 		// Hidden when no potion is owned or when the PvP point total is exactly 90; the lookup
 		// throws if the quantity table has no entry for this key.
-		if (Manager.UserProfileManager.GetSelectedProfile().BeforeGameItemQty[KEY_ENERGY] < 1 || Manager.UserProfileManager.PvpPoint == 90) {
+		if (Manager.UserProfileManager.GetSelectedProfile().BeforeGameItemQty[KEY_ENERGY] < 1 || Manager.UserProfileManager.PvpPoint == UserProfileManager.PVP_POINT_MAX) {
 			Visible = false;
 		}
 	}
