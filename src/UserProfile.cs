@@ -531,8 +531,8 @@ public class UserProfile
 		List<Definition> unitKeys = Manager.ArmyUnitConfig.GetSummonableUnitList().ToList();
 		allArmyLevel = LoadUnitLevel(Manager.ArmyUnitConfig, unitKeys);
 		
-		List<Definition> unitKeys2 = Manager.EnvUnitConfig.EnvUnitList.ToList();
-		Dictionary<string, ObjectLevelDefinition> enviUnitLevelDict = LoadUnitLevel(Manager.EnvUnitConfig, unitKeys2);
+		List<Definition> envUnitKeys = Manager.EnvUnitConfig.EnvUnitList.ToList();
+		Dictionary<string, ObjectLevelDefinition> enviUnitLevelDict = LoadUnitLevel(Manager.EnvUnitConfig, envUnitKeys);
 		
 		foreach(KeyValuePair<string, ObjectLevelDefinition> element in enviUnitLevelDict){
 			// An environment unit key also used by a summonable unit throws on Add.
@@ -661,8 +661,7 @@ public class UserProfile
 		string value = userProfileMgr.GetKeyPairConfig(heroKey + "_" + key);
 		// A missing key passes -1, the level used for a locked unit.
 		int level = (value == null) ? -1 : int.Parse(value);
-		ObjectLevelDefinition ret = config.GetSpecificLevel(key, level);
-		return ret;
+		return config.GetSpecificLevel(key, level);
 	}
 	
 	
