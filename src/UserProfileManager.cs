@@ -89,19 +89,19 @@ public class UserProfileManager : MonoBehaviour
 	/// </summary>
 	private ForceUpdateData? RetrieveForceUpdateInfo()
 	{
-		string muneriCargo = string.Empty;
+		string munerisCargo = string.Empty;
 		try
 		{
-			muneriCargo = Muneris.GetCargo();			
+			munerisCargo = Muneris.GetCargo();			
 		}catch(Exception e){
 			Debug.LogWarning("Fail to get Cargo, " + e.Message);
 			return null;
 		}
 		
 		
-		if (!string.IsNullOrEmpty(muneriCargo))
+		if (!string.IsNullOrEmpty(munerisCargo))
 		{
-			IDictionary cargo = Json.Deserialize(muneriCargo) as IDictionary;
+			IDictionary cargo = Json.Deserialize(munerisCargo) as IDictionary;
 			if (cargo.Contains("forceUpdate"))
 			{
 				IDictionary forceUpdateDict = cargo["forceUpdate"] as IDictionary;
@@ -347,28 +347,28 @@ public class UserProfileManager : MonoBehaviour
 		}
 	}
 	
-	private float ratingPopupPercentrage = -1f;
+	private float ratingPopupPercentage = -1f;
 	
 	public float RatingPopupPercentage
     {
 		get
 		{
 			// A negative value means not loaded yet. The default is 1.00 when nothing is stored.
-			if (ratingPopupPercentrage < 0f)
+			if (ratingPopupPercentage < 0f)
 			{
-				ratingPopupPercentrage = PlayerPrefs.GetFloat(KEY_RATING_POPUP_PERCENTAGE, 1.00f);
+				ratingPopupPercentage = PlayerPrefs.GetFloat(KEY_RATING_POPUP_PERCENTAGE, 1.00f);
 			}
 			
-			return ratingPopupPercentrage; 
+			return ratingPopupPercentage; 
 		}
 		set
 		{
 			// Writes only when the value changes. The first set before any get compares against
 			// the -1 sentinel and so always writes.
-			if (value != ratingPopupPercentrage)
+			if (value != ratingPopupPercentage)
 			{
-				ratingPopupPercentrage = value;
-				PlayerPrefs.SetFloat(KEY_RATING_POPUP_PERCENTAGE, ratingPopupPercentrage);	
+				ratingPopupPercentage = value;
+				PlayerPrefs.SetFloat(KEY_RATING_POPUP_PERCENTAGE, ratingPopupPercentage);	
 			}
 		}
 	}
@@ -594,9 +594,9 @@ public class UserProfileManager : MonoBehaviour
 		Debug.Log("UserProfileManager Awake DO NOT HAS KEY_LANGUAGE");
 		// Queries the Android default locale through JNI. The value from getLanguage may be just a
 		// language code such as "en", which is why both short and region forms are listed.
-		AndroidJavaClass jAC = new AndroidJavaClass("java.util.Locale");
-		AndroidJavaObject jO = jAC.CallStatic<AndroidJavaObject>("getDefault"); 
-		string language = jO.Call<string>("getLanguage"); 
+		AndroidJavaClass localeClass = new AndroidJavaClass("java.util.Locale");
+		AndroidJavaObject defaultLocale = localeClass.CallStatic<AndroidJavaObject>("getDefault"); 
+		string language = defaultLocale.Call<string>("getLanguage"); 
 		switch (language) 
 		{ 
 		case "en_CA": 
