@@ -457,7 +457,7 @@ public class UserProfileManager : MonoBehaviour
 		{
 			if (!PlayerPrefs.HasKey(KEY_PVP_POINT))
 			{
-				pvpPoint = 90f;
+				pvpPoint = PVP_POINT_MAX;
 				PlayerPrefs.SetInt(KEY_PVP_POINT, PVP_POINT_MAX);
 			}
            
