@@ -75,7 +75,7 @@ public class UserProfilePanel : MonoBehaviour {
 			popupAttrs.Add("CancelButtonVisible", "False");
 			popupAttrs.Add("CloseButtonVisible", "False");
 
-			string popupDefKey = "1";
+			string popupDefKey = ((int)PopupType.Massage).ToString();
 			Definition popupDef = new Definition(popupDefKey);
 			popupDef.AttributeMap = popupAttrs;
 			Manager.PopupManager.ShowPopup(null, popupDef);
@@ -215,8 +215,7 @@ public class UserProfilePanel : MonoBehaviour {
 	}
 
 	string ConvertIndexToHeroName (int index){
-		string heroName = "Hero" + (index + 1);
-		return heroName;
+		return "Hero" + (index + 1);
 	}
 	
 }
