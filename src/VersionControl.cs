@@ -36,8 +36,7 @@ public class VersionControl : MonoBehaviour {
 	private bool CheckVersionFormat(string version) {
 		string pattern = "(v\\d+.\\d+.\\d+ \\([a-z]\\))";
 		Regex rx = new Regex(pattern, RegexOptions.IgnoreCase);
-		bool isMatch = rx.IsMatch(version);
-		return isMatch;
+		return rx.IsMatch(version);
 	}
 	
 	/// <summary>
