@@ -92,13 +92,13 @@ public class FacebookWrapper : MonoBehaviour
 		Debug.Log( "facebook PostAppRequest" );
 		
 
-		Localization l = Localization.instance;
+		Localization loc = Localization.instance;
 
 		Dictionary<string, string> parameters = new Dictionary<string, string>();
 		// The app id is sent as a plain dialog parameter, so it must match the app the plugin was
 		// initialised for.
 		parameters.Add("app_id", "YOUR_FACEBOOK_APP_ID" );
-		parameters.Add("message", l.Get( "txt_FBRequestContent" ) + " " + l.Get( "txt_GameTitle" ) + "!" );
+		parameters.Add("message", loc.Get( "txt_FBRequestContent" ) + " " + loc.Get( "txt_GameTitle" ) + "!" );
 		parameters.Add("filters", "all");
 		
 		ShowDialog( "apprequests", parameters );
@@ -113,14 +113,14 @@ public class FacebookWrapper : MonoBehaviour
 	{
 		Debug.Log( "facebook PostFeed" );
 		
-		Localization l = Localization.instance;
+		Localization loc = Localization.instance;
 
 		Dictionary<string, string> parameters = new Dictionary<string, string>();
 		parameters.Add("app_id", "YOUR_FACEBOOK_APP_ID" );
-		parameters.Add("name", l.Get( "txt_FBFeedTitle" ) );
+		parameters.Add("name", loc.Get( "txt_FBFeedTitle" ) );
 		parameters.Add("picture", "http://cdn.gamestudio.example/icon_512.png");
-		parameters.Add("caption", l.Get( "txt_FBFeedCaption" ) );
-		parameters.Add("description", l.Get( "txt_FBFeedContent" ) );
+		parameters.Add("caption", loc.Get( "txt_FBFeedCaption" ) );
+		parameters.Add("description", loc.Get( "txt_FBFeedContent" ) );
 
 		// Store names are compared exactly; any value other than "Google" or "Olleh", including
 		// null, falls through to the Amazon link.
