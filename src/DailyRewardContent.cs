@@ -24,11 +24,11 @@ public class DailyRewardContent : MonoBehaviour
 	[SerializeField]
 	private UISprite gemsImage;
 	[SerializeField]
-	private UILabel awardGems;	// item description label
+	private UILabel awardGems;	// gem amount label
 	[SerializeField]
-	private UILabel awardCookies;	// item description label
+	private UILabel awardCookies;	// cookie amount label
 	[SerializeField]
-	private UILabel awardDay;	// item description label
+	private UILabel awardDay;	// day label
 
 	#endregion
 	#region MonoBehaviour functions

@@ -10,16 +10,16 @@ public class DailyRewardPopup : PopupController
 	private UISprite screenPlane;	// main background of the popup
 
 	[SerializeField]
-	private UILabel title;	// name label of the item
+	private UILabel title;	// title label of the popup
 
 	[SerializeField]
-	private UILabel message;	// name label of the item
+	private UILabel message;	// message label of the popup
 	
 	[SerializeField]
-	private UILabel okButtonLabel;	// name label of the item
+	private UILabel okButtonLabel;	// label of the OK button
 	
 	[SerializeField]
-	private UILabel cancelButtonLabel;	// name label of the item
+	private UILabel cancelButtonLabel;	// label of the cancel button
 
 	[SerializeField]
 	private UIImageButton okButton;
