@@ -405,7 +405,7 @@ public class Unit : MonoBehaviour
             if (hpSprite != null)
             {
                 Vector2 scale = hpSprite.scale;
-                scale.x = Mathf.Clamp01((float)hp / (float)maxHp);
+                scale.x = Mathf.Clamp01(hp / maxHp);
                 hpSprite.scale = scale;
             }
         }
