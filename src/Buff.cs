@@ -57,11 +57,10 @@ public abstract class Buff : MonoBehaviour {
 	/// "atk007", so stacks of the same kind coexist.
 	/// </summary>
 	public virtual void AddStack(BuffData buff) {
-		BuffData temp = buff;
 		if (buffs.ContainsKey(buff.id)) {
-			temp.id += nextBuffIndex.ToString("000");			
+			buff.id += nextBuffIndex.ToString("000");			
 		}
-		buffs.Add(temp.id, temp);
+		buffs.Add(buff.id, buff);
 		nextBuffIndex++;
 		Debug.Log("AddStack " + Time.realtimeSinceStartup);
 	}
