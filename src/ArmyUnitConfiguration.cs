@@ -240,7 +240,6 @@ public class ArmyUnitConfiguration : Configuration, IConfiguration {
 		Dictionary<string, string> searchMap = new Dictionary<string, string>();
 		searchMap.Add(KEY_UNIT_TYPE, Enum.GetName(typeof(UnitType), UnitType.SummonUnit) );
 		searchMap.Add(KEY_UNLOCK_LEVEL, unlockLevel.ToString() );
-		ArrayList result = filterByAttributeMap(searchMap);
-		return result;
+		return filterByAttributeMap(searchMap);
 	}
 }
