@@ -44,10 +44,10 @@ public class MPPotion : Item
 				hero = unitManager.SummonedHero;
 				break;
 			case GamePlayMode.PVP:
-				// In PVP, sender 0 on the host or Client on a client means the local player used
+				// In PVP, sender Host on the host or Client on a client means the local player used
 				// it. Otherwise the opponent did.
 				var sender = (EventSender)((int)args[ItemArgsKey.EventSender]);
-				if(((int)sender == 0 && Manager.PhotonNetworkManager.IsHost()) ||
+				if((sender == EventSender.Host && Manager.PhotonNetworkManager.IsHost()) ||
 					(sender == EventSender.Client && !Manager.PhotonNetworkManager.IsHost()))
 				{
 					hero = unitManager.SummonedHero;

@@ -90,8 +90,8 @@ public class SkillSpeedUp : Item
 			
 			// target is seen from the user. "Player" hits the user's own hero and "Opponent" hits
 			// the other hero. The sender and host checks map that onto the local and remote hero.
-			if(((int)sender == 0 && Manager.PhotonNetworkManager.IsHost() && target == "Player") ||
-				((int)sender == 0 && !Manager.PhotonNetworkManager.IsHost() && target == "Opponent")||
+			if((sender == EventSender.Host && Manager.PhotonNetworkManager.IsHost() && target == "Player") ||
+				(sender == EventSender.Host && !Manager.PhotonNetworkManager.IsHost() && target == "Opponent")||
 				(sender == EventSender.Client && Manager.PhotonNetworkManager.IsHost() && target == "Opponent")||
 				(sender == EventSender.Client && !Manager.PhotonNetworkManager.IsHost() && target == "Player"))
 			{
@@ -108,7 +108,7 @@ public class SkillSpeedUp : Item
 			{
 				// Speed-up used by the remote side plays only its effect here, with value 0. The
 				// real change applies on the side that owns the hero.
-				if(((int)sender == 0 && !Manager.PhotonNetworkManager.IsHost()) ||
+				if((sender == EventSender.Host && !Manager.PhotonNetworkManager.IsHost()) ||
 					(sender == EventSender.Client && Manager.PhotonNetworkManager.IsHost()))
 				{
 					buffData.effectOnly = true;
@@ -118,7 +118,7 @@ public class SkillSpeedUp : Item
 			}else if(itemDef.Key == "CI24_FreezeSkill")
 			{
 				// Freeze from the local side lands on the remote hero, so here it is effect only.
-				if(((int)sender == 0 && Manager.PhotonNetworkManager.IsHost()) ||
+				if((sender == EventSender.Host && Manager.PhotonNetworkManager.IsHost()) ||
 					(sender == EventSender.Client && !Manager.PhotonNetworkManager.IsHost()))
 				{
 					buffData.effectOnly = true;

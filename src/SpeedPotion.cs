@@ -54,7 +54,7 @@ public class SpeedPotion : Item
 			buffData.length = affectedDuration;
 			
 			// Local sender buffs SummonedHero; otherwise SummonedEnemyHero gets the buff.
-			if(((int)sender == 0 && Manager.PhotonNetworkManager.IsHost()) ||
+			if((sender == EventSender.Host && Manager.PhotonNetworkManager.IsHost()) ||
 				(sender == EventSender.Client && !Manager.PhotonNetworkManager.IsHost()))
 			{
 				target = unitManager.SummonedHero;

@@ -40,7 +40,7 @@ public class SuperArmorPotion : Item
 				break;
 			case GamePlayMode.PVP:
 				var sender = (EventSender)((int)args[ItemArgsKey.EventSender]);
-				if(((int)sender == 0 && Manager.PhotonNetworkManager.IsHost()) ||
+				if((sender == EventSender.Host && Manager.PhotonNetworkManager.IsHost()) ||
 					(sender == EventSender.Client && !Manager.PhotonNetworkManager.IsHost()))
 				{
 					hero = unitManager.SummonedHero;
