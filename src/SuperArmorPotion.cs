@@ -57,7 +57,7 @@ public class SuperArmorPotion : Item
 	
 	/// <summary>
 	/// Does not stack: it returns false while an InvincibleBuff is already on the hero. A value of
-	/// 100000 acts as armour too large to break.
+	/// INVINCIBLE_ARMOR acts as armour too large to break.
 	/// </summary>
 	private bool addBuff()
     {
@@ -66,7 +66,7 @@ public class SuperArmorPotion : Item
 			float duration = float.Parse(itemDef.GetAttributeValue("affectedDuration"), CultureInfo.InvariantCulture);
 	        var buffData = new BuffData();
 	        buffData.id = "Armor";
-	        buffData.value = 100000;
+	        buffData.value = InvincibleBuff.INVINCIBLE_ARMOR;
 	        buffData.length = duration;
 	        InvincibleBuff buff = hero.gameObject.AddComponent<InvincibleBuff>();
             buff.AddBuff(buffData);
