@@ -76,7 +76,7 @@ public class Hero : Character
             scale.x = this.unitOwner == UnitOwner.Player ? scale.x : scale.x * -1;
             spObject.transform.localScale = scale;
             
-            spObject.layer = (this.unitOwner == UnitOwner.Player) ? 10 : 11;
+            spObject.layer = (this.unitOwner == UnitOwner.Player) ? (int)CustomLayer.BulletAlly : (int)CustomLayer.BulletEnemy;
 
             SpecialAttack sp = spObject.GetComponent<SpecialAttack>();
             sp.SpIndex = spIndex;

@@ -118,12 +118,12 @@ public class RangedAttack : Action
         if (this.OwnerCharacter.UnitOwner == UnitOwner.Player)
         {
             ammo.FlyingDirection = Character.Direction.Right;
-            ammo.gameObject.layer = 10;
+            ammo.gameObject.layer = (int)CustomLayer.BulletAlly;
         }
         else
         {
             ammo.FlyingDirection = Character.Direction.Left;
-            ammo.gameObject.layer = 11;
+            ammo.gameObject.layer = (int)CustomLayer.BulletEnemy;
         }
 
         if(this.OwnerCharacter.InverseDirection)
