@@ -39,11 +39,11 @@ public class HealingSpell : Action
 		
 		enemies = new List<Unit>();
 
-		Transform body = transform;
+		Transform bodyTransform = transform;
 
-		if(body != null)
+		if(bodyTransform != null)
 		{
-			this.body = body.GetComponent<PhysicsEventDispatcher>();
+			this.body = bodyTransform.GetComponent<PhysicsEventDispatcher>();
 		}
 	}
 	
@@ -128,16 +128,16 @@ public class HealingSpell : Action
 
 				if(hitEffects.Length > currentCombo)
 				{
-					Transform parentUnit = unit.transform;
+					Transform unitTransform = unit.transform;
 					// Targets must use a BoxCollider, or the cast throws.
 					var collider = (BoxCollider) unit.collider;
 					// Spreads the effect over the middle half of the box. A box 2 wide gives an x
 					// offset within ±0.5.
-					Vector2 colliderSize = new Vector2(collider.size.x / 4, collider.size.y / 4);
-					Vector2 colliderRandom = new Vector2(Random.Range (-colliderSize.x, colliderSize.x),Random.Range (-colliderSize.y, colliderSize.y));
-					Vector2 newPosition = parentUnit.TransformPoint(collider.center);
+					Vector2 offsetLimit = new Vector2(collider.size.x / 4, collider.size.y / 4);
+					Vector2 colliderRandom = new Vector2(Random.Range (-offsetLimit.x, offsetLimit.x),Random.Range (-offsetLimit.y, offsetLimit.y));
+					Vector2 newPosition = unitTransform.TransformPoint(collider.center);
 					// Placed slightly in front of the unit on z.
-					Vector3 effectPositionApply = new Vector3(newPosition.x + colliderRandom.x, newPosition.y + colliderRandom.y, parentUnit.position.z - 0.001f);
+					Vector3 effectPositionApply = new Vector3(newPosition.x + colliderRandom.x, newPosition.y + colliderRandom.y, unitTransform.position.z - 0.001f);
 					if(effectPosition != null){
 						effectPosition = Vector3.Lerp(effectPosition.Value, effectPositionApply, 0.5f);
 					}else{
