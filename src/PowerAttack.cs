@@ -14,7 +14,7 @@ public class PowerAttack : Action
 
             int targetsCount = 0;
 
-            foreach (Unit user in this.targets)
+            foreach (Unit target in this.targets)
             {
                 targetsCount++;
             }
