@@ -2,7 +2,7 @@ using UnityEngine;
 using HutongGames.PlayMaker;
 
 /// <summary>
-/// Straight-flying bullet that plays an optional "Fly" clip and, when a unit has an "Explode" clip,
+/// Straight-flying bullet that plays an optional "Fly" clip and, when it has an "Explode" clip,
 /// plays it before being destroyed.
 /// </summary>
 public class Bullet : Ammo {
