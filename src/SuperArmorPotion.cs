@@ -40,7 +40,7 @@ public class SuperArmorPotion : Item
 				break;
 			case GamePlayMode.PVP:
 				var sender = (EventSender)((int)args[ItemArgsKey.EventSender]);
-				if(((int)sender == 0 && Manager.PhotonNetworkManager.IsHost()) ||
+				if((sender == EventSender.Host && Manager.PhotonNetworkManager.IsHost()) ||
 					(sender == EventSender.Client && !Manager.PhotonNetworkManager.IsHost()))
 				{
 					hero = unitManager.SummonedHero;
@@ -57,7 +57,7 @@ public class SuperArmorPotion : Item
 	
 	/// <summary>
 	/// Does not stack: it returns false while an InvincibleBuff is already on the hero. A value of
-	/// 100000 acts as armour too large to break.
+	/// INVINCIBLE_ARMOR acts as armour too large to break.
 	/// </summary>
 	private bool addBuff()
     {
@@ -66,7 +66,7 @@ public class SuperArmorPotion : Item
 			float duration = float.Parse(itemDef.GetAttributeValue("affectedDuration"), CultureInfo.InvariantCulture);
 	        var buffData = new BuffData();
 	        buffData.id = "Armor";
-	        buffData.value = 100000;
+	        buffData.value = InvincibleBuff.INVINCIBLE_ARMOR;
 	        buffData.length = duration;
 	        InvincibleBuff buff = hero.gameObject.AddComponent<InvincibleBuff>();
             buff.AddBuff(buffData);
