@@ -98,11 +98,10 @@ public class DropItemsManager : MonoBehaviour
 		
 		if (hero == null) {
 			UnitManager unitManager = gameObject.GetComponent<UnitManager>();
-			hero = (Hero)unitManager.SummonedHero;
+			hero = unitManager.SummonedHero;
 		}
 		
-		int curLevel = LevelManager.CurrentLevel;
-		levelDef = levelConfig.GetLevel(curLevel);
+		levelDef = levelConfig.GetLevel(LevelManager.CurrentLevel);
 		
 		dropLimit = new Dictionary<string, int>();
 		
@@ -286,7 +285,7 @@ public class DropItemsManager : MonoBehaviour
 			if (autoCollect) {
 				if (hero == null) {
 					UnitManager unitManager = gameObject.GetComponent<UnitManager>();
-					hero = (Hero)unitManager.SummonedHero;
+					hero = unitManager.SummonedHero;
 				}
 				cloneItem.GetComponent<Item>().SentAutoCollect(hero, autoCollect);
 		    }
@@ -560,7 +559,7 @@ public class DropItemsManager : MonoBehaviour
 	{
 		if (hero == null) {
 			UnitManager unitManager = gameObject.GetComponent<UnitManager>();
-			hero = (Hero)unitManager.SummonedHero;
+			hero = unitManager.SummonedHero;
 		}
 		
 		Vector2 screenSzie = new Vector2(Screen.width, Screen.height);
