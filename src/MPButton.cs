@@ -54,7 +54,7 @@ public class MPButton : UIButton
 		readyImage.enabled = false;
 		
 		
-		// Subscribed here and never removed in the shown code, so this handler receives every
+		// Subscribed here and never removed by this class, so this handler receives every
 		// custom Photon event and must filter by response code itself.
 		Manager.PhotonNetworkManager.CustomEventHandler += HandleResponseUpgradeMP;
 	}
@@ -63,7 +63,7 @@ public class MPButton : UIButton
 	public void Update ()
 	{	
 		//change magic point bar size
-		mpBar.fillAmount =(float) (MPGenerator.PlayerMP / mpGenerator.Capacity);
+		mpBar.fillAmount =MPGenerator.PlayerMP / mpGenerator.Capacity;
 		// Floored, so 9.8 MP shows as "9" and the label never claims MP the player cannot spend
 		// yet.
 		info.text = Mathf.Floor(MPGenerator.PlayerMP).ToString("0");
@@ -139,18 +139,17 @@ public class MPButton : UIButton
 			return;
 		}
 		
-		// Key 1 holds the upgrade flag and key 2 the MPData; both must be present before either is
-		// cast.
-		if(!evData.Contains(1) || !evData.Contains(2))
+		// The upgrade flag and the MPData must both be present before either is cast.
+		if(!evData.Contains((int)ParamKeyUpgradeMP.UpgradeSuccess) || !evData.Contains((int)ParamKeyUpgradeMP.MPData))
 		{
 			Debug.Log("Require ParamKeyDataSync not found");
 			return;
 		}
 			
-		bool hasUpgrade = (bool)evData[1];
+		bool hasUpgrade = (bool)evData[(int)ParamKeyUpgradeMP.UpgradeSuccess];
 		if(hasUpgrade)
 		{
-			MPData newMpInfo = (MPData) evData[2];
+			MPData newMpInfo = (MPData) evData[(int)ParamKeyUpgradeMP.MPData];
 			mpGenerator.SyncMPInfo(newMpInfo);
 			   
 			mpGenerator.PlayUpLevelEffect(UnitOwner.Player);
