@@ -171,12 +171,12 @@ public class LevelManager : MonoBehaviour
             }
             else if (this.playerWinLose == global::PlayerWinLose.Win)
             {
-                Manager.Audio.SoundControl.PlaySFX(0, false);
+                Manager.Audio.SoundControl.PlaySFX((int)SoundControl.InGameSFX.Victory, false);
             }
             else
             {
                 this.endGameWaitTime = 1.5f;
-                Manager.Audio.SoundControl.PlaySFX(1, false);
+                Manager.Audio.SoundControl.PlaySFX((int)SoundControl.InGameSFX.Fail, false);
             }
         }
         

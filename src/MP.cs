@@ -19,7 +19,7 @@ public class MP : Item
 				MPGenerator.PlayerMP += int.Parse((string)itemDef.AttributeMap[key]);
 			}
 		}
-		Manager.Audio.SoundControl.PlaySFX(4);
+		Manager.Audio.SoundControl.PlaySFX((int)SoundControl.InGameSFX.PickMP);
 		PlaySpecifictHealEffect(RESOURCE_MP_EFFECT, collider);
 		PlayGetItemEffect();
 		SentDestoryEvent();

@@ -21,7 +21,7 @@ public class SummonCoolDown : Item
 	public override void TriggerEffect(Collider collider)
 	{
 		font.text = "X 1";
-		Manager.Audio.SoundControl.PlaySFX(6);
+		Manager.Audio.SoundControl.PlaySFX((int)SoundControl.InGameSFX.PickItem);
 		AddToUserProfile(1);
 		PlayGetItemEffect();
 		SentDestoryEvent();
