@@ -35,23 +35,23 @@ public class SummonCoolDown : Item
 	{
 		if(args[ItemArgsKey.EventSender] != null)
 		{
-			float duration = float.Parse(itemDef.GetAttributeValue("affectedValue"), CultureInfo.InvariantCulture);
+			float buffValue = float.Parse(itemDef.GetAttributeValue("affectedValue"), CultureInfo.InvariantCulture);
 			float length = float.Parse(itemDef.GetAttributeValue("affectedDuration"), CultureInfo.InvariantCulture);
 			var buffData = new BuffData();
 			buffData.id = "SummonCoolDown";
-			buffData.value = duration;
+			buffData.value = buffValue;
 			buffData.length = length;
 			
 			EventSender sender = (EventSender)((int)args[ItemArgsKey.EventSender]);
 			// When the local side uses it, the buff goes on the enemy hero as effect only. Its
 			// value is the FSM's current summonInterval, not the item value.
-			if(((int)sender == 0 && Manager.PhotonNetworkManager.IsHost()) ||
+			if((sender == EventSender.Host && Manager.PhotonNetworkManager.IsHost()) ||
 				(sender == EventSender.Client && !Manager.PhotonNetworkManager.IsHost()))
 			{
 				hero = unitManager.SummonedEnemyHero;
 				
-				var generator = unitManager.gameObject.GetComponent<PlayMakerFSM>();
-				buffData.value = generator.FsmVariables.GetFsmFloat("summonInterval").Value;
+				var gameCoreFsm = unitManager.gameObject.GetComponent<PlayMakerFSM>();
+				buffData.value = gameCoreFsm.FsmVariables.GetFsmFloat("summonInterval").Value;
 				buffData.effectOnly = true;
 				
 			}else{
