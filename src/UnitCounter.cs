@@ -2,8 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
-/// Tracks units spawned and killed per side for summon limits and versus scoring; owner 0 is the
-/// player.
+/// Tracks units spawned and killed per side for summon limits and versus scoring.
 /// </summary>
 public class UnitCounter
 {
@@ -130,7 +129,7 @@ public class UnitCounter
 
     public bool AddSummonCounter(Character character)
     {
-        if ((int)character.UnitOwner == 0)
+        if (character.UnitOwner == UnitOwner.Player)
         {
             // SummonName must be unique per live unit; a repeated name makes Add throw.
             playerSpawnList.Add(character.SummonName, character);
@@ -155,7 +154,7 @@ public class UnitCounter
 
     public bool ReduceSummonCounter(Character character)
     {
-        if ((int)character.UnitOwner == 0)
+        if (character.UnitOwner == UnitOwner.Player)
         {
             
             // A dead player unit is recorded in enemyKillList; kills are keyed by name, so a name
@@ -231,7 +230,7 @@ public class UnitCounter
         spawnCounter.Add(count);
        
 
-        if ((int)unitOwner == 0)
+        if (unitOwner == UnitOwner.Player)
         {
             return Mathf.Max(0, spawnCounter[0] - spawnCounter[1]);
         }
