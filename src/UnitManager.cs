@@ -401,7 +401,7 @@ public class UnitManager : MonoBehaviour
 					}
 						
 					// Bounds the whole enemy parent object, not just this unit.
-					envManager.BoundInMap(characterRef.transform.parent.gameObject, 0, -3);
+					envManager.BoundInMap(characterRef.transform.parent.gameObject, 0, EnvManager.STAGE_BOUNDARY_OFFSET);
 				} else {
 					PVPProfile enemyProfile = Manager.UserProfileManager.EnemyProfile;
 					level = enemyProfile.SelectedSummonArmyLevel[unitDef.Key];
