@@ -471,23 +471,23 @@ public class UnitManager : MonoBehaviour
 	/// equals y. For example lane index 1 gives y between 0.2 and 0.5.
 	/// </summary>
 	public Vector3 GetNextSpawnPosition(Definition unitDef, UnitOwner unitOwner) {
-		float minX, maxX;
-		float xPosition = 0.0f;
+		float spawnX, laneY;
+		float depth = 0.0f;
 		string lanes = unitDef.GetAttributeValue("lanes").ToUpper();
 		
-		minX = ARMY_SPAWN_X_POINT;
+		spawnX = ARMY_SPAWN_X_POINT;
 		if (unitOwner == UnitOwner.Enemy) {
-			minX = ENEMY_SPAWN_X_POINT;
+			spawnX = ENEMY_SPAWN_X_POINT;
 		}
 		
 		Lanes laneEnum = (Lanes)Enum.Parse(typeof(Lanes), lanes);
 		// The "lanes" attribute must name a Lanes value whose index is below 3, the length of
 		// LANES_Position.
-		maxX = LANES_Position[(int)laneEnum] + UnityEngine.Random.Range(0, LANES_DIFF);
+		laneY = LANES_Position[(int)laneEnum] + UnityEngine.Random.Range(0, LANES_DIFF);
 
-		xPosition = maxX;
+		depth = laneY;
 
-		return new Vector3(minX, maxX, xPosition);
+		return new Vector3(spawnX, laneY, depth);
 	}
 	
 	/// <summary>
