@@ -13,7 +13,7 @@ public class LevelManager : MonoBehaviour
 	private PlayMakerFSM gameCoreFsm;
 	private DropItemsManager dropItemsManager;
 	private GameTimer gameTimer;
-	private bool trigger;
+	private bool isPaused;
     public bool tutorialMode = false;
     private int retryPopupTicket = 0;
     private GamePlayMode currentGameMode;
@@ -53,8 +53,7 @@ public class LevelManager : MonoBehaviour
     {
         currentGameMode = Manager.UserProfileManager.GetSelectedProfile().GameMode;
 
-        UserProfileManager userProfileMgr = Manager.UserProfileManager;
-        UserProfile selectedProfile = userProfileMgr.GetSelectedProfile();
+        UserProfile selectedProfile = Manager.UserProfileManager.GetSelectedProfile();
 
         // Get component references
         this.gameTimer      = GameObject.Find("Timer").GetComponent<GameTimer>();
@@ -231,7 +230,7 @@ public class LevelManager : MonoBehaviour
             yield return new WaitForSeconds(endGameWaitTime);
         }
         unitManager.GameFinish();
-        mpGenerator.TriggerTimer = trigger;
+        mpGenerator.TriggerTimer = isPaused;
         gameTimer.StopTimer();
         if (this.gameCoreFsm != null)
         {
@@ -292,14 +291,14 @@ public class LevelManager : MonoBehaviour
 	
 	public bool isGamePaused()
 	{
-		return trigger;
+		return isPaused;
 	}
 
     float pauseTimeScale = 1;
 	public void PauseInGame()
     {
-		trigger = !trigger;
-        if (trigger)
+		isPaused = !isPaused;
+        if (isPaused)
         {
             pauseTimeScale = Time.timeScale;
             Time.timeScale = 0;
@@ -430,7 +429,7 @@ public class LevelManager : MonoBehaviour
         param.Add("OKButtonPosition", "0,-120");
         param.Add("CloseButtonVisible", "False");
         param.Add("PopupIcon", "UI_popup_icon_warning");
-        string popupID = "" + (int)1;
+        string popupID = "" + (int)PopupType.Massage;
         Definition def = new Definition(popupID);
         def.AttributeMap = param;
         Manager.PopupManager.ShowPopup(this.PressQuitMessage, def);
