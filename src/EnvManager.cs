@@ -136,9 +136,9 @@ public class EnvManager : MonoBehaviour
 	public Vector3 ConvertPositionToOtherSide(UnitOwner owner, Vector3 position){
 		Vector3 v = position;
 		if(owner == UnitOwner.Player){
-			v.x = 40.5f - (position.x - (-2.5f));
+			v.x = UnitManager.ENEMY_SPAWN_X_POINT - (position.x - UnitManager.ARMY_SPAWN_X_POINT);
 		}else{
-			v.x = -2.5f + (40.5f - position.x);
+			v.x = UnitManager.ARMY_SPAWN_X_POINT + (UnitManager.ENEMY_SPAWN_X_POINT - position.x);
 		}
 		
 		return v;
