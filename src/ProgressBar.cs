@@ -32,10 +32,10 @@ public class ProgressBar : MonoBehaviour
 			return;
 		}
 		
-		int currentStage = LevelManager.CurrentLevel;
+		int currentLevel = LevelManager.CurrentLevel;
 
 		//get stage total wave
-        LevelDefinition currentLevelSetting = levelConfig.GetLevel(currentStage);
+        LevelDefinition currentLevelSetting = levelConfig.GetLevel(currentLevel);
 
 		// calculate total enemies on stage
 		for (int i = 0; i < currentLevelSetting.WaveList.Count; i++) {			
