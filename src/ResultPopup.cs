@@ -73,12 +73,12 @@ public class ResultPopup : PopupController
             // coinLabels needs at least six entries: coin award, picked and total, then gem award,
             // picked and total.
             coinLabels[0].text = pDef.GetAttributeValue(KEY_AWARD_COIN_NUM);
-			totalCoin+= int.Parse(pDef.GetAttributeValue(KEY_AWARD_COIN_NUM).ToString());
+			totalCoin+= int.Parse(pDef.GetAttributeValue(KEY_AWARD_COIN_NUM));
         }
         if (pDef.AttributeMap[KEY_PICKED_COIN_NUM] != null)
         {
             coinLabels[1].text = pDef.GetAttributeValue(KEY_PICKED_COIN_NUM);
-			totalCoin+= int.Parse(pDef.GetAttributeValue(KEY_PICKED_COIN_NUM).ToString());
+			totalCoin+= int.Parse(pDef.GetAttributeValue(KEY_PICKED_COIN_NUM));
         }
 		coinLabels[2].text = totalCoin.ToString();
        
@@ -86,12 +86,12 @@ public class ResultPopup : PopupController
         if (pDef.AttributeMap[KEY_AWARD_GEM_NUM] != null)
         {
             coinLabels[3].text = pDef.GetAttributeValue(KEY_AWARD_GEM_NUM);
-			totalGem += int.Parse(pDef.GetAttributeValue(KEY_AWARD_GEM_NUM).ToString());
+			totalGem += int.Parse(pDef.GetAttributeValue(KEY_AWARD_GEM_NUM));
         }
         if (pDef.AttributeMap[KEY_PICKED_GEM_NUM] != null)
         {
             coinLabels[4].text = pDef.GetAttributeValue(KEY_PICKED_GEM_NUM);
-			totalGem += int.Parse(pDef.GetAttributeValue(KEY_PICKED_GEM_NUM).ToString());
+			totalGem += int.Parse(pDef.GetAttributeValue(KEY_PICKED_GEM_NUM));
         }
 		coinLabels[5].text = totalGem.ToString();
 
