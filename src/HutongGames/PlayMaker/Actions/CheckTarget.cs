@@ -88,7 +88,7 @@ namespace HutongGames.PlayMaker.Actions
         {
             // Stays true only if nothing is cooling down, being watched or idle-targeted. False
             // sends cooldownEvent instead of noTargetsEvent.
-            bool flag = true;
+            bool noTargets = true;
 
             // Check healing first
             if (this.healingSpell != null)
@@ -107,18 +107,18 @@ namespace HutongGames.PlayMaker.Actions
                         }
                         else
                         {   // Waiting for cooling down
-                            flag = false;
+                            noTargets = false;
                         }
                     }
                     else if (this.healingSpell.IsBeingWatched)
                     {   // Waiting for attack
-                        flag = false;
+                        noTargets = false;
                     }
                 }
                 // Check watching
                 else if (this.healingSpell.IsBeingWatched)
                 {
-                    flag = false;
+                    noTargets = false;
                 }
             }
 
@@ -146,7 +146,7 @@ namespace HutongGames.PlayMaker.Actions
                 }
                 else
                 {   // Waiting for cooling down
-                    flag = false;
+                    noTargets = false;
                 }
             }
             // Ranged attack
@@ -163,17 +163,17 @@ namespace HutongGames.PlayMaker.Actions
                 }
                 else
                 {   // Waiting for cooling down
-                    flag = false;
+                    noTargets = false;
                 }
             }
         
             // Idle action has higher priority when idle
             if (this.idleAction != null && this.idleAction.HasTarget)
             {
-                flag = false;
+                noTargets = false;
             }
 
-            if (flag)
+            if (noTargets)
             {
                 if (this.noTargetsEvent != null)
                 {
