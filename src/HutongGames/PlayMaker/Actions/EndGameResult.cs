@@ -144,10 +144,7 @@ namespace HutongGames.PlayMaker.Actions
 				resultValue.Add("AwardCoinNum",awardCoins.ToString());
 			}
 			
-			// Key 7 is passed as the popup's definition key.
-			string key = (7).ToString();
-
-			Definition result = new Definition(key);
+			Definition result = new Definition(((int)PopupType.Result).ToString());
 			result.AttributeMap = resultValue;
 				
 			Manager.PopupManager.ShowPopup(ResultPopupHandler,result);
