@@ -59,8 +59,7 @@ namespace HutongGames.PlayMaker.Actions
 			Hashtable resultValue = new Hashtable();
 			resultValue.Add("BattleResult",levelManager.playerWinLose);
 			
-			UserProfileManager userProfileMgr = Manager.UserProfileManager;
-			UserProfile userProfile = userProfileMgr.GetSelectedProfile();
+			UserProfile userProfile = Manager.UserProfileManager.GetSelectedProfile();
 
 			if(levelManager.playerWinLose == PlayerWinLose.Win)
 			{
