@@ -3,7 +3,7 @@ using UnityEngine;
 namespace HutongGames.PlayMaker.Actions
 {
     /// <summary>
-    /// Sends sendEvent once the character's moving state differs from yesOrNo, then finishes; until
+    /// Sends sendEvent once the character's moving state matches yesOrNo, then finishes; until
     /// then it rechecks every frame.
     /// </summary>
     [ActionCategory(ActionCategory.Logic)]
