@@ -45,20 +45,20 @@ namespace HutongGames.PlayMaker.Actions
 		}
 		
 		private void setupSkill() {
-			SkillButton[] items = GameObject.Find("SkillControl").GetComponentsInChildren<SkillButton>();
-			for(int i = 0; i<items.Length; i++) {
-				items[i].LockButton();
+			SkillButton[] skills = GameObject.Find("SkillControl").GetComponentsInChildren<SkillButton>();
+			for(int i = 0; i<skills.Length; i++) {
+				skills[i].LockButton();
 			}
 		}
 		
 		private void setupSummon() {
-			AutoHeroSummonButton[] autoItems = GameObject.Find("AutoHero").GetComponentsInChildren<AutoHeroSummonButton>();
-			SummonButton[] items = GameObject.Find("SummonControl").GetComponentsInChildren<SummonButton>();
+			AutoHeroSummonButton[] autoSummons = GameObject.Find("AutoHero").GetComponentsInChildren<AutoHeroSummonButton>();
+			SummonButton[] summons = GameObject.Find("SummonControl").GetComponentsInChildren<SummonButton>();
 			
 			// AutoHeroSummonButton items are copied into a List of SummonButton, so they are
 			// handled as summon buttons and get the same lock.
-			System.Collections.Generic.List<SummonButton> list = new System.Collections.Generic.List<SummonButton>(autoItems);
-			list.AddRange(items);
+			System.Collections.Generic.List<SummonButton> list = new System.Collections.Generic.List<SummonButton>(autoSummons);
+			list.AddRange(summons);
 			
 			for(int i = 0; i<list.Count; i++) {
 				// An index of -1 and a disabled behaviour and collider mean these buttons take no
