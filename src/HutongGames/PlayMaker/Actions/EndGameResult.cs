@@ -59,8 +59,7 @@ namespace HutongGames.PlayMaker.Actions
 			Hashtable resultValue = new Hashtable();
 			resultValue.Add("BattleResult",levelManager.playerWinLose);
 			
-			UserProfileManager userProfileMgr = Manager.UserProfileManager;
-			UserProfile userProfile = userProfileMgr.GetSelectedProfile();
+			UserProfile userProfile = Manager.UserProfileManager.GetSelectedProfile();
 
 			if(levelManager.playerWinLose == PlayerWinLose.Win)
 			{
@@ -144,10 +143,7 @@ namespace HutongGames.PlayMaker.Actions
 				resultValue.Add("AwardCoinNum",awardCoins.ToString());
 			}
 			
-			// Key 7 is passed as the popup's definition key.
-			string key = (7).ToString();
-
-			Definition result = new Definition(key);
+			Definition result = new Definition(((int)PopupType.Result).ToString());
 			result.AttributeMap = resultValue;
 				
 			Manager.PopupManager.ShowPopup(ResultPopupHandler,result);
