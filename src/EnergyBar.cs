@@ -21,7 +21,7 @@ public class EnergyBar : MonoBehaviour
     public void Update()
     {
         // 90 is the full value: at full energy, "MAX" is shown instead of a countdown.
-        if(Manager.UserProfileManager.PvpPoint != 90f)
+        if(Manager.UserProfileManager.PvpPoint != UserProfileManager.PVP_POINT_MAX)
         {
             timeText.text = FormatTime(Manager.NetworkEventManager.GetNextPvpRemainTime());
         }
@@ -29,7 +29,7 @@ public class EnergyBar : MonoBehaviour
         {
             timeText.text = "MAX";
         }
-        energySprite.fillAmount = Manager.UserProfileManager.PvpPoint / 90f;
+        energySprite.fillAmount = Manager.UserProfileManager.PvpPoint / UserProfileManager.PVP_POINT_MAX;
     }
 
     /// <summary>
