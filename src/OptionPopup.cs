@@ -291,10 +291,9 @@ public class OptionPopup : PopupController {
 		popupAttributes.Add("CancelButtonLabel", Localization.instance.Get("txt_No"));
 		popupAttributes.Add("PopupIcon", "UI_popup_icon_warning");
 		
-		// Passes "1" as the Definition's constructor argument.
-		string buttonIndex = 1.ToString();
+		string id = ((int)PopupType.Massage).ToString();
 		
-		Definition popupDef = new Definition(buttonIndex);
+		Definition popupDef = new Definition(id);
 		popupDef.AttributeMap = popupAttributes;
 		
 		Manager.PopupManager.ShowPopup( new PopupHandler( ResetDateResponse) , popupDef);

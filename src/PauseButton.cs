@@ -104,7 +104,7 @@ public class PauseButton : MonoBehaviour {
 		data.Add("ExitButtonLabel", local.Get("txt_Exit"));
 			
 		// Popup definitions are looked up by this numeric key as a string.
-		string pausePopupKey = 10.ToString();
+		string pausePopupKey = ((int)PopupType.Pause).ToString();
 		Definition pausePopupDef = new Definition(pausePopupKey);
 		pausePopupDef.AttributeMap = data;
 		Manager.PopupManager.ShowPopup(PauseResponse, pausePopupDef);

@@ -149,10 +149,8 @@ public class PausePopup : PopupController
             hashTable.Add(PopupController.KEY_OK_BTN_LABEL, localization.Get("txt_Yes")); 
             hashTable.Add("CancelButtonLabel" , localization.Get("txt_No"));
             hashTable.Add("PopupIcon", "UI_popup_icon_warning");
-            // This local shadows the showTicket field; the confirmation Definition is built with
-            // "1", not this popup's ticket.
-            string showTicket = 1.ToString();
-            Definition pDef = new Definition(showTicket);
+            string id = ((int)PopupType.Massage).ToString();
+            Definition pDef = new Definition(id);
             pDef.AttributeMap = hashTable;
             Manager.PopupManager.ShowPopup(ConfirmRestart, pDef);
         }
@@ -192,8 +190,8 @@ public class PausePopup : PopupController
                 hashTable.Add(PopupController.KEY_OK_BTN_LABEL, localization.Get("txt_Yes")); //Yes
                 hashTable.Add("CancelButtonLabel", localization.Get("txt_No")); // No
                 hashTable.Add("PopupIcon", "UI_popup_icon_warning"); // Warning
-                string showTicket = 1.ToString();
-                Definition pDef = new Definition(showTicket);
+                string id = ((int)PopupType.Massage).ToString();
+                Definition pDef = new Definition(id);
                 pDef.AttributeMap = hashTable;
                 Manager.PopupManager.ShowPopup(ConfirmExit, pDef);
             }
