@@ -320,7 +320,7 @@ public class OptionPopup : PopupController {
 		languageIndex++;
 		
 		// Wraps to the first language after the last one; LangLeftPressed wraps the other way.
-		if(languageIndex>(int)( System.Enum.GetValues(typeof(GameLanguage)).Length-1) )
+		if(languageIndex>System.Enum.GetValues(typeof(GameLanguage)).Length-1 )
 		{
 			languageIndex=0;
 		}
