@@ -11,25 +11,25 @@ public class ContinueButton : MonoBehaviour
             if(Manager.UserProfileManager.isPassedTutorial){
             	Manager.SceneManager.LoadSceneWithLoadingScreen(Scene.MapSelection);
 			}
-			else{{
-            	string sl = Manager.UserProfileManager.GetSelectedHero();
-            	if (sl == "Hero1")
+			else{
+            	string selectedHero = Manager.UserProfileManager.GetSelectedHero();
+            	if (selectedHero == "Hero1")
             		Manager.SceneManager.LoadSceneWithLoadingScreen(Scene.OP_Slayer);
-            	else if (sl == "Hero2")
+            	else if (selectedHero == "Hero2")
             		Manager.SceneManager.LoadSceneWithLoadingScreen(Scene.OP_Gunner);
-            	else if (sl == "Hero3")
+            	else if (selectedHero == "Hero3")
             		Manager.SceneManager.LoadSceneWithLoadingScreen(Scene.OP_Mage);
-            }}
+            }
         }
         else if (Manager.SceneManager.CurrentScene == Scene.MapSelection)
         {
             UserProfile user = Manager.UserProfileManager.GetSelectedProfile();
-            int currentScene = Manager.DungeonConfig.GetStageLevel(user.CurrentDungeon, user.CurrentStage);
-            int totalScene = Manager.LevelConfig.GetTotalLevel();
-            Debug.Log ("currentLevel - " + currentScene + " ; totalLevel - " + totalScene);
+            int currentLevel = Manager.DungeonConfig.GetStageLevel(user.CurrentDungeon, user.CurrentStage);
+            int totalLevel = Manager.LevelConfig.GetTotalLevel();
+            Debug.Log ("currentLevel - " + currentLevel + " ; totalLevel - " + totalLevel);
             // Play goes on only while the chosen stage is within the total level count, and sets
             // PVE mode first.
-            if(currentScene <= totalScene){
+            if(currentLevel <= totalLevel){
             	Manager.UserProfileManager.GetSelectedProfile().GameMode = GamePlayMode.PVE;
             	Manager.SceneManager.LoadSceneWithLoadingScreen(Scene.UpgradeMenu);
 			}
