@@ -203,28 +203,28 @@ public class TutorialManager : MonoBehaviour {
 		ally = allyObject.GetComponentInChildren<Character> ();
 	}
 
-    private Vector3 GetTargetPointFromString(string src, Vector3 def)
+    private Vector3 GetTargetPointFromString(string src, Vector3 defaultPoint)
     {
         
         // Accepts "UI:name" for a registered object or "Point:x,y" for a world point with z 0.
         // Anything else returns the default. An unknown UI name throws KeyNotFoundException.
-        string[] pointer = src.Split(':');
-        if (pointer.Length == 2)
+        string[] target = src.Split(':');
+        if (target.Length == 2)
         {
-            if (pointer[0] == "UI")
+            if (target[0] == "UI")
             {
-                return tutorialPointsObject[pointer[1]].position;
+                return tutorialPointsObject[target[1]].position;
             }
-            else if (pointer[0] == "Point")
+            else if (target[0] == "Point")
             {
-                string[] point = pointer[1].Split(',');
+                string[] point = target[1].Split(',');
                 return new Vector3(float.Parse(point[0], CultureInfo.InvariantCulture), float.Parse(point[1], CultureInfo.InvariantCulture), 0);
             }
             else
-                return def;
+                return defaultPoint;
         }
         else
-            return def;
+            return defaultPoint;
     }
 
 	public void EndTutorial(){

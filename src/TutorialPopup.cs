@@ -355,9 +355,9 @@ public class TutorialPopup : PopupController
 
 	/// <summary>
 	/// The format is "UI:name", which uses a named transform from the manager, or "Point:x,y" with
-	/// z = 0; anything else returns def. For example "Point:100,-50" gives (100, -50, 0).
+	/// z = 0; anything else returns defaultPoint. For example "Point:100,-50" gives (100, -50, 0).
 	/// </summary>
-	Vector3 GetTargetPointFromString(string src, Vector3 def) {
+	Vector3 GetTargetPointFromString(string src, Vector3 defaultPoint) {
 		string[] targetComponents = src.Split(':');
 		if (targetComponents.Length == 2) {
 			if (targetComponents[0] == "UI" && manager != null) {
@@ -366,10 +366,10 @@ public class TutorialPopup : PopupController
 				string[] pos = targetComponents[1].Split(',');
 				return new Vector3(float.Parse(pos[0], CultureInfo.InvariantCulture), float.Parse(pos[1], CultureInfo.InvariantCulture), 0);
 			} else {
-				return def;
+				return defaultPoint;
 			}
 		} else {
-			return def;
+			return defaultPoint;
 		}
 	}
 }
