@@ -242,8 +242,7 @@ public class TutorialPopup : PopupController
 		// Move dialog box
 		if (stepDef.AttributeMap["dialogPosition"] != null) {
 			dialogBox.from = dialogBox.transform.localPosition;						
-			string dialogPosString = stepDef.GetAttributeValue("dialogPosition");
-			string[] dialogPositions = dialogPosString.Split(',');
+			string[] dialogPositions = stepDef.GetAttributeValue("dialogPosition").Split(',');
 			if (dialogPositions.Length == 2) {
 				// On the first step the dialog slides in from x = 1280 at the target height; later
 				// steps move from where it is now.
