@@ -25,8 +25,8 @@ public class TitleEventListener : MonoBehaviour
 
 	private TweenPosition startBtTween;
 	private TweenPosition optionBtTween;
-	private TweenPosition moregameBtBtTween;
-	private TweenPosition privacyBtBtTween;
+	private TweenPosition moregameBtTween;
+	private TweenPosition privacyBtTween;
 	private TweenPosition likeBtTween;
 	private TweenPosition supportBtTween;
 	private TweenPosition advBtTween;
@@ -46,8 +46,8 @@ public class TitleEventListener : MonoBehaviour
 		
 		startBtTween = startBt.GetComponent<TweenPosition>();
 		optionBtTween = optionBt.GetComponent<TweenPosition>();
-		moregameBtBtTween = moregameBt.GetComponent<TweenPosition>();
-		privacyBtBtTween = privacyBt.GetComponent<TweenPosition>();
+		moregameBtTween = moregameBt.GetComponent<TweenPosition>();
+		privacyBtTween = privacyBt.GetComponent<TweenPosition>();
 		likeBtTween = likeBt.GetComponent<TweenPosition>();
 		supportBtTween = supportBt.GetComponent<TweenPosition>();
 		advBtTween = advBt.GetComponent<TweenPosition>();
@@ -219,9 +219,9 @@ public class TitleEventListener : MonoBehaviour
 		}
 	}
 	
-	private IEnumerator WaitAndPlay(float num) 
+	private IEnumerator WaitAndPlay(float delay) 
 	{
-		yield return new WaitForSeconds(num);
+		yield return new WaitForSeconds(delay);
 		
 		Manager.SceneManager.LoadSceneWithLoadingScreen( Scene.UserProfile);
 
@@ -469,8 +469,8 @@ public class TitleEventListener : MonoBehaviour
 	{
 		startBtTween.enabled = true;
 		optionBtTween.enabled = true;
-		moregameBtBtTween.enabled = true;
-		privacyBtBtTween.enabled = true;
+		moregameBtTween.enabled = true;
+		privacyBtTween.enabled = true;
 		likeBtTween.enabled = true;
 		supportBtTween.enabled = true;
 		advBtTween.enabled = true;
