@@ -100,8 +100,7 @@ public class BannerPopup : PopupController
 		if( closeButton != null && pDef.AttributeMap["CloseButtonVisible"] != null )
 		{
 			// if there is close button
-			bool closeButtonVisibility = bool.Parse((string)pDef.AttributeMap["CloseButtonVisible"]);
-			closeButton.target.enabled = closeButtonVisibility;
+			closeButton.target.enabled = bool.Parse((string)pDef.AttributeMap["CloseButtonVisible"]);
 		}
 
 

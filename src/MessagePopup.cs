@@ -112,12 +112,10 @@ public class MessagePopup : PopupController {
 				}
 			}
 			if(pDef.AttributeMap["MessageLineWidth"]!=null) {
-				int size= int.Parse(pDef.GetAttributeValue("MessageLineWidth"));
-				message.lineWidth = size;
+				message.lineWidth = int.Parse(pDef.GetAttributeValue("MessageLineWidth"));
 			}
 			if(pDef.AttributeMap["MessagePivot"]!=null) {
-				UIWidget.Pivot pivot= (UIWidget.Pivot) System.Enum.Parse( typeof(UIWidget.Pivot),  pDef.GetAttributeValue("MessagePivot"), true);
-				message.pivot = pivot;
+				message.pivot = (UIWidget.Pivot) System.Enum.Parse( typeof(UIWidget.Pivot),  pDef.GetAttributeValue("MessagePivot"), true);
 			}
 		}
 

@@ -115,16 +115,14 @@ public class RewardPopup : PopupController
 			
 			if (pDef.AttributeMap["MessageLineWidth"] != null)
 			{
-				int messageLineWidth = int.Parse( pDef.GetAttributeValue("MessageLineWidth") ) ;
-				message.lineWidth = messageLineWidth;
+				message.lineWidth = int.Parse( pDef.GetAttributeValue("MessageLineWidth") ) ;
 			}
 			
 			if (pDef.AttributeMap["MessagePivot"] != null)
 			{
 				// Pivot names are matched case-insensitively. An unknown name makes Enum.Parse
 				// throw.
-				UIWidget.Pivot messagePivot = (UIWidget.Pivot)System.Enum.Parse(typeof(UIWidget.Pivot) , pDef.GetAttributeValue("MessagePivot") , true ) ;
-				message.pivot = messagePivot;
+				message.pivot = (UIWidget.Pivot)System.Enum.Parse(typeof(UIWidget.Pivot) , pDef.GetAttributeValue("MessagePivot") , true ) ;
 			}
 		}
 
