@@ -202,7 +202,7 @@ public class MenuJobsTests
 		Tap("optionBt");
 		Host.Run(1f);
 		Shown(PopupType.Option).SendMessage("TutorialPressed");
-		Assert.Equal(new string[] { "MainMenu", "Loading", "CoreGame" }, Scenes(3f).ToArray());
+		Assert.Equal(new string[] { "MainMenu", "Loading", "CoreGame" }, Scenes(3f));
 		Assert.Equal(0, Manager.PopupManager.NumOfPopupOnTop());
 		Assert.Empty(Host.Exceptions);
 	}
@@ -302,7 +302,7 @@ public class MenuJobsTests
 		Manager.UserProfileManager.isPassedTutorial = true;
 		GameObject.Find("Opening").SendMessage("EnableSkip");
 		Host.PressKey(KeyCode.Escape);
-		Assert.Equal(new string[] { "OP_slayer", "Loading", "UserProfile" }, Scenes(3f).ToArray());
+		Assert.Equal(new string[] { "OP_slayer", "Loading", "UserProfile" }, Scenes(3f));
 		Assert.Empty(Host.Exceptions);
 	}
 
@@ -432,7 +432,7 @@ public class MenuJobsTests
 		Host.PressKey(KeyCode.Escape);
 		Host.Run(0.5f);
 		Shown(PopupType.Pause).SendMessage("ExitPressed");
-		Assert.Equal(new string[] { "CoreGame", "Loading", "MapSelection" }, Scenes(3f).ToArray());
+		Assert.Equal(new string[] { "CoreGame", "Loading", "MapSelection" }, Scenes(3f));
 		Assert.True(Manager.UserProfileManager.isPassedTutorial);
 		Assert.Equal(1f, Time.timeScale);
 		Assert.Empty(Host.Exceptions);
