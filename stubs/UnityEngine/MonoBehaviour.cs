@@ -21,8 +21,7 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(string methodName, object value)
         {
-            object result = Engine.Call(this, methodName, value, value != null);
-            return Engine.StartCoroutine(this, (IEnumerator)result, methodName);
+            return Engine.StartCoroutine(this, (IEnumerator)Engine.Call(this, methodName, value, value != null), methodName);
         }
 
         /// <summary>Stops the coroutines of this behaviour that were started by this name.</summary>
