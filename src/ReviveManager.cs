@@ -218,7 +218,7 @@ public class ReviveManager : MonoBehaviour
 		BuffData bd = new BuffData();
 		bd.id = "Armor";
 		// A very large armor value so the buff acts as invincibility.
-		bd.value = 100000;
+		bd.value = InvincibleBuff.INVINCIBLE_ARMOR;
 		bd.length = affectedDuration;// using new AffectedDuration 
 		
 		targetUnit.Hp = targetUnit.MaxHp;

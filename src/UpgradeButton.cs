@@ -142,7 +142,7 @@ public class UpgradeButton : MonoBehaviour {
 		upgradeTitle.text = Localization.instance.Get(def.GetAttributeValue("name"));
 							
 		UserProfile user = Manager.UserProfileManager.GetSelectedProfile();
-		int cash = ((int)buyUnit == (int)BuyUnit.Coins) ? user.Coins : user.Gems;
+		int cash = (buyUnit == BuyUnit.Coins) ? user.Coins : user.Gems;
 		// Flags shortage even at max level, but only colours the price red when an upgrade is
 		// still possible.
 		if(cash < price) {
