@@ -27,7 +27,7 @@ public class MPPotion : Item
 	public override void TriggerEffect(Collider collider)
 	{
 		font.text = "X 1";
-		Manager.Audio.SoundControl.PlaySFX(4);
+		Manager.Audio.SoundControl.PlaySFX((int)SoundControl.InGameSFX.PickMP);
 		AddToUserProfile(1);
 		PlayGetItemEffect();
 		SentDestoryEvent();
@@ -96,7 +96,7 @@ public class MPPotion : Item
 			}
 		}
 		
-		Manager.Audio.SoundControl.PlaySFX(4);
+		Manager.Audio.SoundControl.PlaySFX((int)SoundControl.InGameSFX.PickMP);
 		PlaySpecifictHealEffect(RESOURCE_MP_EFFECT, hero.collider);
 		return true;
 	}

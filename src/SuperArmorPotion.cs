@@ -22,7 +22,7 @@ public class SuperArmorPotion : Item
 	public override void TriggerEffect(Collider collider)
 	{
 		font.text = "X 1";
-		Manager.Audio.SoundControl.PlaySFX(6);
+		Manager.Audio.SoundControl.PlaySFX((int)SoundControl.InGameSFX.PickItem);
 		AddToUserProfile(1);
 		PlayGetItemEffect();
 		SentDestoryEvent();
